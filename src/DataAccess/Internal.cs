@@ -1,0 +1,104 @@
+/*
+ * Holds small helpers: a connection test that reports its outcome as a context output, number and
+ * string helpers, and QuoteStyle, which tells the SQL writers how to quote names and whether TOP
+ * or LIMIT is available.
+ */
+using System;
+using MelmeTro;
+
+namespace DataAccess {
+  internal class ConnectionTester {
+    /*
+     *  Internal Utilities.
+     *  testconnection is used for testing connections
+     */
+    public static void TestConnection(ConnectionHolder conn, MIRORELContext context, string connString) {
+      bool failWithError = false;
+      string retVal = "false";
+      ConnectionBase wrapper = null;
+      try {
+        wrapper = QueryHelper.GetConnection(connString, context);
+        // The failwitherror input is read after GetConnection returns, so an exception from
+        // GetConnection itself leaves the flag false and only produces result false.
+        failWithError = MIRORELUtils.GetAsBool(context.GetInput("failwitherror"));
+        conn.AddWrapper(wrapper);
+        wrapper.Open();
+        wrapper.Close();
+        retVal = "true";
+      }
+      catch(Exception e) {
+        if(failWithError) {
+          throw new MIRORELException("testconnection", e.Message);
+        }
+      } finally {
+        // This is set in finally, so result is written as true or false even when the failure is
+        // rethrown; errors while disposing are ignored.
+        context.SetOutput("result", retVal);
+        try {
+          if (wrapper != null) {
+            wrapper.Dispose();
+          }
+        } catch(Exception) { }
+      }
+    }
+  }
+
+  internal class ValueHelpers {
+    public static bool IsNullOrEmpty(string value) {
+      return (value == null || value.Length <= 0);
+    }
+
+    public static double ParseDoubleOrDefault(string value, double defaultval) {
+      double retval;
+
+      if (IsNullOrEmpty(value)) {
+        return defaultval;
+      }
+      else {
+        // An unparsable string throws instead of falling back, so abc fails while an empty string
+        // returns defaultval; TryParse here uses the current culture.
+        if (!double.TryParse(value, out retval)) {
+          throw new Exception("Error parsing double value [" + value + "].");
+        }
+        else {
+          return retval;
+        }
+      }
+    }
+
+    public static string ToStringOrEmpty(object value) {
+      if (value == null) {
+        return "";
+      }
+      else {
+        return value.ToString();
+      }
+    }
+  }
+
+  public class QuoteStyle {
+    public char OpenQuote = '[';
+    public char CloseQuote = ']';
+    public string WhitespaceChars = " \r\n\t";
+    public bool LimitSupported;
+    public bool TopSupported;
+
+    public QuoteStyle(char quoteChar, bool limitSupported, bool topSupported)
+      : this(quoteChar, quoteChar, limitSupported, topSupported) { }
+
+    public QuoteStyle(char openQuote, char closeQuote, bool limitSupported, bool topSupported) {
+      this.OpenQuote = openQuote;
+      this.CloseQuote = closeQuote;
+      this.LimitSupported = limitSupported;
+      this.TopSupported = topSupported;
+    }
+
+    /// <summary>
+    /// Bracket quoting pairs with LIMIT, double quotes with TOP, and PlainQuoting writes neither
+    /// row limit.
+    /// </summary>
+    public static QuoteStyle Brackets = new QuoteStyle('[', ']', true, false);
+    public static QuoteStyle DoubleQuoting = new QuoteStyle('"', false, true);
+    public static QuoteStyle PlainQuoting = new QuoteStyle('"', false, false);
+  }
+}

@@ -1,0 +1,40 @@
+/*
+ * Helpers that create ColumnItem-backed items and convert an ObjectList into a typed item list.
+ */
+using RSSBus;
+
+namespace DataAccess
+{
+    internal class ItemFactory
+    {
+        public static RSBItem CreateEmptyItem()
+        {
+            ColumnItem item = new ColumnItem(new AttributeBag());
+            item.tJ(true);
+            return item;
+        }
+
+        public static RSBItem CloneItem(RSBItem source)
+        {
+            AttributeBag attributes = new AttributeBag();
+            // source must be a ColumnItem, otherwise the cast throws InvalidCastException; the new
+            // item gets a fresh attribute bag filled from the original's bag.
+            AttributeBag original = ((ColumnItem)source).tB();
+            attributes.e(original, true);
+            ColumnItem item = new ColumnItem(attributes);
+            item.tJ(true);
+            return item;
+        }
+
+        public static ItemList<RSBItem> ToItemList(ObjectList list)
+        {
+            ItemList<RSBItem> result = new ItemList<RSBItem>();
+            for (int i = 0; i < list.tG(); i++)
+            {
+                // Every element is cast to RSBItem, so an element of any other type throws.
+                result.Add((RSBItem)list.tD(i));
+            }
+            return result;
+        }
+    }
+}

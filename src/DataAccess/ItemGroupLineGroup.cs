@@ -1,0 +1,431 @@
+/*
+ * Holds an item group line (group reference, quantity, unit of measure and the item lines inside
+ * it) for estimates, invoices, purchase orders, sales orders, sales receipts, credit memos or a
+ * generic item document. groupType, from 0 to 6, selects the document kind. SetGroupType renames
+ * the item-line elements, and the same numbers choose the modify tags and the line writer in
+ * BuildXml. ParseXml reads a returned group element, works out groupType from its root name and
+ * then hands the document to itemLines. BuildXml writes the group's modify element.
+ */
+using System;
+
+using System.Data.RSSBus.QuickBooks;
+
+namespace DataAccess
+{
+  sealed class ItemGroupLineGroup : QbRequestBase
+  {
+    internal QbSpecialField itemGroupRef;
+    internal QuantityField quantity;
+    internal ItemLineList itemLines;
+    /// <summary>
+    /// groupType chooses the document kind, and the strings hold values read from XML or set
+    /// directly. description and totalAmount are not written by BuildXml.
+    /// </summary>
+    internal int groupType = 0;
+    internal string txnLineId = "";
+    internal string description = "";
+    internal bool isFlagged = false;
+    internal string totalAmount = "";
+    internal string unitOfMeasure = "";
+
+    public ItemGroupLineGroup(object parent, object owner)
+      : base(owner)
+    {
+      this.ResetRequest();
+    }
+
+    internal protected override void ClearFieldState()
+    {
+      // New field objects replace any earlier ones, and itemLines restarts with the generic
+      // ItemLine names, which match groupType 0.
+      this.quantity = new QuantityField((QbMessageBase) this, "", "Quantity", "Quantity", 1, 1, 2);
+      this.itemGroupRef = new QbSpecialField((QbMessageBase) this, "", "ItemGroupRef", "ItemGroupRef", 1, 1, 2);
+      this.itemLines = new ItemLineList((object) this, "ItemLine", "ItemLineGroup", "ItemLineRet", "ItemLineGroupRet", 1, 1, 2);
+      this.isFlagged = false;
+      this.groupType = 0;
+      this.description = "";
+      this.txnLineId = "";
+      this.totalAmount = "";
+      this.unitOfMeasure = "";
+    }
+
+    /// <summary>
+    /// The four tag methods and EntityName all return empty strings.
+    /// </summary>
+    internal override string QueryCloseTag() {
+      string tag = "";
+      return tag;
+    }
+
+    internal override string QueryOpenTag() {
+      string tag = "";
+      return tag;
+    }
+
+    internal override string GetOpenTag() {
+      string tag = "";
+      return tag;
+    }
+
+    internal override string GetCloseTag() {
+      string tag = "";
+      return tag;
+    }
+
+    internal override string EntityName() {
+      string name = "";
+      return name;
+    }
+
+    /// <summary>
+    /// BuildGetRequest, SelectXmlPath and HasXPathMatch only forward a value: to itemGroupRef
+    /// through HJ, to itemGroupRef through HR, and to quantity through HJ.
+    /// </summary>
+    public void BuildGetRequest(string value)
+    {
+      this.itemGroupRef.HJ(value);
+    }
+
+    public void SelectXmlPath(string value)
+    {
+      this.itemGroupRef.HR(value);
+    }
+
+    public void HasXPathMatch(string value)
+    {
+      this.quantity.HJ(value);
+    }
+
+    public void SetTxnLineId(string value)
+    {
+      this.txnLineId = value;
+    }
+
+    public void SetDescription(string value)
+    {
+      this.description = value;
+    }
+
+    public void SetGroupType(int type)
+    {
+      // Only 0 to 6 are accepted; a value such as 7 or -1 throws QbException 104 before groupType
+      // changes.
+      bool isValid = type >= 0 && type < 7;
+      if (!isValid) {
+        throw new QbException(104, "Invalid value for GroupType.");
+      }
+      this.groupType = type;
+      // Each type passes its returned name to Ue and its line name to UP: 1 credit memo, 2
+      // estimate, 3 invoice, 4 purchase order, 5 sales order, 6 sales receipt, and 0 the generic
+      // ItemLine pair.
+      switch (this.groupType) {
+        case 2:
+          this.itemLines.Ue("EstimateLineRet");
+          this.itemLines.UP("EstimateLine");
+          break;
+        case 3:
+          this.itemLines.Ue("InvoiceLineRet");
+          this.itemLines.UP("InvoiceLine");
+          break;
+        case 4:
+          this.itemLines.Ue("PurchaseOrderLineRet");
+          this.itemLines.UP("PurchaseOrderLine");
+          break;
+        case 5:
+          this.itemLines.Ue("SalesOrderLineRet");
+          this.itemLines.UP("SalesOrderLine");
+          break;
+        case 6:
+          this.itemLines.Ue("SalesReceiptLineRet");
+          this.itemLines.UP("SalesReceiptLine");
+          break;
+        default:
+          if (this.groupType == 1) {
+            this.itemLines.Ue("CreditMemoLineRet");
+            this.itemLines.UP("CreditMemoLine");
+          } else {
+            this.itemLines.Ue("ItemLineRet");
+            this.itemLines.UP("ItemLine");
+          }
+          break;
+      }
+    }
+
+    public void SetUnitOfMeasure(string value)
+    {
+      this.unitOfMeasure = value;
+    }
+
+    public string GetItemGroupRef()
+    {
+      return this.itemGroupRef.HL();
+    }
+
+    /// <summary>
+    /// SendQuery, BuildAddRequest, BuildModRequest, GetCurrentText and CountNodes are plain reads
+    /// of itemGroupRef.Ht(), txnLineId, groupType, totalAmount and itemLines.Ue().
+    /// </summary>
+    public string SendQuery()
+    {
+      return this.itemGroupRef.Ht();
+    }
+
+    public string BuildAddRequest()
+    {
+      return this.txnLineId;
+    }
+
+    public int BuildModRequest()
+    {
+      return this.groupType;
+    }
+
+    public string GetCurrentText()
+    {
+      return this.totalAmount;
+    }
+
+    public ValueList CountNodes()
+    {
+      return this.itemLines.Ue();
+    }
+
+    private string GetGroupModStartTag() {
+      string tag;
+      // Uses the same 0 to 6 mapping as SetGroupType; 1 is handled inside the default branch, and
+      // 0 ends in ItemGroupLineMod.
+      switch (this.BuildModRequest()) {
+        case 2:
+          tag = "<EstimateLineGroupMod>";
+          break;
+        case 3:
+          tag = "<InvoiceLineGroupMod>";
+          break;
+        case 4:
+          tag = "<PurchaseOrderLineGroupMod>";
+          break;
+        case 5:
+          tag = "<SalesOrderLineGroupMod>";
+          break;
+        case 6:
+          tag = "<SalesReceiptLineGroupMod>";
+          break;
+        default:
+          if (this.BuildModRequest() == 1) {
+            tag = "<CreditMemoLineGroupMod>";
+            break;
+          }
+          tag = "<ItemGroupLineMod>";
+          break;
+      }
+      return tag;
+    }
+
+    private string GetGroupModEndTag() {
+      string tag;
+      // This switch has to match GetGroupModStartTag case by case so that the element closes with
+      // the name it opened with.
+      switch (this.BuildModRequest()) {
+        case 2:
+          tag = "</EstimateLineGroupMod>";
+          break;
+        case 3:
+          tag = "</InvoiceLineGroupMod>";
+          break;
+        case 4:
+          tag = "</PurchaseOrderLineGroupMod>";
+          break;
+        case 5:
+          tag = "</SalesOrderLineGroupMod>";
+          break;
+        case 6:
+          tag = "</SalesReceiptLineGroupMod>";
+          break;
+        default:
+          if (this.BuildModRequest() == 1) {
+            tag = "</CreditMemoLineGroupMod>";
+            break;
+          }
+          tag = "</ItemGroupLineMod>";
+          break;
+      }
+      return tag;
+    }
+
+    public string BuildXml()
+    {
+      // Example: with groupType 3, txnLineId 5 and no unit of measure, the output starts
+      // <InvoiceLineGroupMod><TxnLineID>5</TxnLineID>, goes on with itemGroupRef.UM() and possibly
+      // the quantity, and ends with </InvoiceLineGroupMod>.
+      string text = "";
+      string header = text + this.GetGroupModStartTag();
+      // TxnLineID is written every time, even when empty, and the value is inserted as given.
+      header = header + "<TxnLineID>" + this.txnLineId + "</TxnLineID>";
+      text = header + this.itemGroupRef.UM();
+      bool includeQuantity;
+      // Quantity is written when quantity.UB() is true or, failing that, when its cxy flag is set.
+      if (this.quantity.UB()) {
+        includeQuantity = true;
+      } else {
+        includeQuantity = this.quantity.cxy;
+      }
+      if (includeQuantity) {
+        text += this.quantity.UM();
+      }
+      // UnitOfMeasure is left out when the string is empty.
+      if (this.unitOfMeasure.Length > 0) {
+        text = text + "<UnitOfMeasure>" + this.unitOfMeasure + "</UnitOfMeasure>";
+      }
+      // Lines are written only when itemLines.IsEmpty() returns true. The list's HH(1) output is
+      // parsed and then re-read by a writer chosen by groupType, and that writer's HH(1) output is
+      // appended.
+      if (this.itemLines.IsEmpty()) {
+        string lines;
+        QbXmlDocument request = new QbXmlDocument();
+        request.HW(true);
+        // The Dummy wrapper gives the joined line fragments one root element, which XML requires
+        // before the document can be loaded.
+        request.HG("<Dummy>" + this.itemLines.HH(1) + "</Dummy>");
+        // The writers follow the same mapping: 2 EstimateLineWriter, 4 PurchaseOrderLineWriter, 5
+        // SalesOrderLineWriter, 0 ItemLineWriter, and 1, 3 and 6 the shared LineWriter, each with
+        // its own line and modify names.
+        switch (this.BuildModRequest()) {
+          case 2: {
+            EstimateLineWriter writer = new EstimateLineWriter(this, "EstimateLine", "", "EstimateLineMod", "", 1, 1, 2);
+            writer.Uo(request);
+            lines = writer.HH(1);
+            break;
+          }
+          case 3: {
+            LineWriter writer = new LineWriter(this, "InvoiceLine", "", "InvoiceLineMod", "", 1, 1, 2);
+            writer.Uo(request);
+            lines = writer.HH(1);
+            break;
+          }
+          case 4: {
+            PurchaseOrderLineWriter writer = new PurchaseOrderLineWriter(this, "PurchaseOrderLine", "", "PurchaseOrderLineMod", "", 1, 1, 2);
+            writer.Uo(request);
+            lines = writer.HH(1);
+            break;
+          }
+          case 5: {
+            SalesOrderLineWriter writer = new SalesOrderLineWriter(this, "SalesOrderLine", "", "SalesOrderLineMod", "", 1, 1, 2);
+            writer.Uo(request);
+            lines = writer.HH(1);
+            break;
+          }
+          case 6: {
+            LineWriter writer = new LineWriter(this, "SalesReceiptLine", "", "SalesReceiptLineMod", "", 1, 1, 2);
+            writer.Uo(request);
+            lines = writer.HH(1);
+            break;
+          }
+          default:
+            if (this.BuildModRequest() == 1) {
+              LineWriter writer = new LineWriter(this, "CreditMemoLine", "", "CreditMemoLineMod", "", 1, 1, 2);
+              writer.Uo(request);
+              lines = writer.HH(1);
+            } else {
+              ItemLineWriter writer = new ItemLineWriter(this, "ItemLine", "", "ItemLineMod", "", 1, 1, 2);
+              writer.Uo(request);
+              lines = writer.HH(1);
+            }
+            break;
+        }
+        text += lines;
+      }
+      text += this.GetGroupModEndTag();
+      string result = text;
+      return result;
+    }
+
+    public void ParseXml(string xml)
+    {
+      QbXmlDocument document = new QbXmlDocument();
+      document.HW(true);
+      document.HG(xml);
+      document.HD("/[1]");
+      QbNode root = document.dlc;
+      // The root name is kept so that groupType can be chosen after the child loop.
+      string rootName = root.Ka();
+      ValueList children = root.Ko();
+      bool notMatched;
+      // Only direct children are examined, and names must match exactly. Other children are
+      // ignored, and a repeated child overwrites the earlier value.
+      for (int i = 0; i < children.Kt(); ++i) {
+        QbNode child = (QbNode) children.Ka(i);
+        string name = child.Ka();
+        notMatched = !name.Equals("TxnLineID");
+        if (!notMatched) {
+          this.SetTxnLineId(child.Ke());
+        } else {
+          notMatched = !name.Equals("Quantity");
+          if (!notMatched) {
+            this.quantity.UM(child.Ke());
+          } else {
+            notMatched = !name.Equals("UnitOfMeasure");
+            if (!notMatched) {
+              this.unitOfMeasure = child.Ke();
+            } else {
+              notMatched = !name.Equals("TotalAmount");
+              if (!notMatched) {
+                this.totalAmount = child.Ke();
+              } else {
+                notMatched = !name.Equals("Desc");
+                if (!notMatched) {
+                  this.SetDescription(child.Ke());
+                } else {
+                  notMatched = !name.Equals("ItemGroupRef");
+                  if (!notMatched) {
+                    // The ItemGroupRef child goes through document.HJ before UM, while the other
+                    // children pass their Ke() text.
+                    this.itemGroupRef.UM(document.HJ(child));
+                  }
+                }
+              }
+            }
+          }
+        }
+      }
+      // This runs after the loop whether or not a Quantity child was present.
+      this.quantity.UP(false);
+      // Prefixes are tested in the order Estimate, Invoice, PurchaseOrder, SalesOrder,
+      // SalesReceipt, CreditMemo, and any other root gives 0. Example: a root of
+      // InvoiceLineGroupRet sets 3, so itemLines get InvoiceLineRet and InvoiceLine.
+      notMatched = !rootName.StartsWith("EstimateLineGroup");
+      if (!notMatched) {
+        this.SetGroupType(2);
+      } else {
+        notMatched = !rootName.StartsWith("InvoiceLineGroup");
+        if (!notMatched) {
+          this.SetGroupType(3);
+        } else {
+          notMatched = !rootName.StartsWith("PurchaseOrderLineGroup");
+          if (!notMatched) {
+            this.SetGroupType(4);
+          } else {
+            notMatched = !rootName.StartsWith("SalesOrderLineGroup");
+            if (!notMatched) {
+              this.SetGroupType(5);
+            } else {
+              notMatched = !rootName.StartsWith("SalesReceiptLineGroup");
+              if (!notMatched) {
+                this.SetGroupType(6);
+              } else {
+                notMatched = !rootName.StartsWith("CreditMemoLineGroup");
+                if (!notMatched) {
+                  this.SetGroupType(1);
+                } else {
+                  this.SetGroupType(0);
+                }
+              }
+            }
+          }
+        }
+      }
+      // This runs after SetGroupType, so itemLines read the document with the names already set
+      // for the document kind.
+      this.itemLines.Uo(document);
+    }
+  }
+}
