@@ -1,0 +1,64 @@
+/*
+ * The engine's part of a run, and no more: finds an operation or formatter of the built assembly
+ * by its class name, fills a context from name=value arguments (a repeated name gives an array),
+ * runs it and prints each pushed item with its attributes, or the formatted value.
+ *
+ *   example <ClassName> name=value ...      an operation: Exec; a formatter: Format(value, param...)
+ *   example <ClassName> --info              prints Info()
+ */
+using System;
+using System.Collections.Generic;
+using RSSBus;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        if (args.Length < 1)
+        {
+            Console.Error.WriteLine("usage: example <ClassName> [name=value ...] | example <ClassName> --info");
+            return 2;
+        }
+        // Loads the project's assembly, where the engine looks for the class.
+        typeof(DataAccess.StringHelper2).Assembly.GetTypes();
+        object target = EngineHandle.Create(args[0]);
+        if (target == null)
+        {
+            Console.Error.WriteLine("No operation or formatter named " + args[0]);
+            return 2;
+        }
+        try
+        {
+            if (args.Length > 1 && args[1] == "--info")
+            {
+                Console.WriteLine(target is RSBOperation ? ((RSBOperation)target).Info() : ((RSBFormatter)target).Info());
+                return 0;
+            }
+            RSBContext ctx = new RSBContext();
+            for (int i = 1; i < args.Length; i++)
+            {
+                string[] nv = args[i].Split(new[] { '=' }, 2);
+                ctx.SetInput(nv[0], nv.Length > 1 ? nv[1] : "");
+            }
+            if (target is RSBOperation)
+            {
+                ctx.OnPush = item => Console.WriteLine("item" + Environment.NewLine + item);
+                ((RSBOperation)target).Exec(ctx);
+            }
+            else
+            {
+                // A formatter reads "value" as the attribute value and each "param" in order.
+                RSBItem input = ctx.GetInputItem();
+                List<string> param = new List<string>();
+                for (int i = 0; i < input.GetAttrCount("param"); i++) param.Add(input.GetAttr("param", i));
+                Console.WriteLine(((RSBFormatter)target).Format(ctx.GetInput("value"), param.ToArray()));
+            }
+            return 0;
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine("error: " + e.Message);
+            return 1;
+        }
+    }
+}

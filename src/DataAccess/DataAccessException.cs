@@ -1,0 +1,12 @@
+/*
+ * The error the data access code raises for bad input and failed database work.
+ */
+namespace DataAccess
+{
+    using System;
+
+    public class DataAccessException : Exception
+    {
+        public DataAccessException(String message) : base(message) { }
+    }
+}

@@ -1,0 +1,68 @@
+/*
+ * String helpers shared by the formatters, the operations and the SQL engine: empty and blank
+ * tests, boolean inputs, integer parsing with a default, file existence and the names the host
+ * shows for a formatter or an error.
+ */
+namespace DataAccess
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+
+    public static class StringHelper2
+    {
+        /// <summary>Line separator used in messages.</summary>
+        public static readonly String L = Environment.NewLine;
+
+        /// <summary>True for null or the empty string.</summary>
+        public static bool SN(String value) { return String.IsNullOrEmpty(value); }
+
+        /// <summary>True for a value made only of white space.</summary>
+        public static bool te(String value) { return value != null && value.Trim().Length == 0; }
+
+        /// <summary>True when a file exists at the path.</summary>
+        public static bool tc(String path) { return File.Exists(path); }
+
+        /// <summary>The integer in the text, or the default when there is none.</summary>
+        public static int ta(String text, int defaultValue)
+        {
+            int value;
+            return text != null && Int32.TryParse(text.Trim(), out value) ? value : defaultValue;
+        }
+
+        /// <summary>The number in the text, read the invariant way, or the default when there is none.</summary>
+        public static double tG(String text, double defaultValue)
+        {
+            double value;
+            return text != null && Double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
+        /// <summary>A number as the shortest text that reads back the same, without a trailing ".0".</summary>
+        public static String Si(double number)
+        {
+            if (number == Math.Floor(number) && Math.Abs(number) < 1e15) return ((long)number).ToString(CultureInfo.InvariantCulture);
+            String text = number.ToString("R", CultureInfo.InvariantCulture);
+            for (int digits = 1; digits < 17; digits++)
+            {
+                String shorter = number.ToString("G" + digits, CultureInfo.InvariantCulture);
+                if (Double.Parse(shorter, CultureInfo.InvariantCulture) == number) return shorter;
+            }
+            return text;
+        }
+
+        /// <summary>The name the host knows an operation or formatter by: its class name.</summary>
+        public static String UH(Object obj) { return obj.GetType().Name; }
+
+        /// <summary>The message of an exception.</summary>
+        public static String SZ(Exception e) { return e.Message; }
+
+        public static bool IsTrue(String value)
+        {
+            if (SN(value)) return false;
+            String v = value.Trim().ToLowerInvariant();
+            return v == "true" || v == "yes" || v == "1" || v == "on";
+        }
+
+        public static bool IsFalse(String value) { return !IsTrue(value); }
+    }
+}

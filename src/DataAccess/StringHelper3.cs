@@ -1,0 +1,16 @@
+/*
+ * Substring and comparison helpers of the SQL engine and the database operations.
+ */
+namespace DataAccess
+{
+    using System;
+
+    public static class StringHelper3
+    {
+        /// <summary>The text from start up to, not including, end.</summary>
+        public static String R(String text, int start, int end) { return text.Substring(start, end - start); }
+
+        /// <summary>The text from start to its end.</summary>
+        public static String tB(String text, int start) { return text.Substring(start); }
+    }
+}
