@@ -18,6 +18,33 @@ namespace RSSBus
     public interface RSBCallback { void FireItem(RSBItem item); }
     public interface RSBFileService { object Open(string path, string mode, bool binary); object OpenWrite(string path, string mode, bool binary); }
 
+    /// <summary>A file opened through the engine's file service.</summary>
+    public class FileHandle
+    {
+        private readonly FileStream stream;
+
+        public FileHandle(FileStream stream) { this.stream = stream; }
+
+        /// <summary>Writes the bytes.</summary>
+        public void V(byte[] data) { stream.Write(data, 0, data.Length); }
+
+        /// <summary>Reads up to count bytes; 0 at the end.</summary>
+        public int U(byte[] buffer, int offset, int count) { return stream.Read(buffer, offset, count); }
+
+        /// <summary>The file's length.</summary>
+        public int tK() { return (int)stream.Length; }
+
+        /// <summary>Closes the file.</summary>
+        public void tN() { stream.Dispose(); }
+    }
+
+    /// <summary>The engine's "file.service": files on the local disk.</summary>
+    public class LocalFileService : RSBFileService
+    {
+        public object Open(string path, string mode, bool binary) { return new FileHandle(File.OpenRead(path)); }
+        public object OpenWrite(string path, string mode, bool binary) { return new FileHandle(File.Create(path)); }
+    }
+
     public class RSBException : Exception
     {
         public RSBException(string code, string message) : base(message) { Code = code; }
@@ -87,7 +114,7 @@ namespace RSSBus
     {
         private RSBItem input = new RSBItem();
         private RSBItem output = new RSBItem();
-        private readonly Dictionary<string, object> services = new Dictionary<string, object>();
+        private readonly Dictionary<string, object> services = new Dictionary<string, object> { { "file.service", new LocalFileService() } };
 
         /// <summary>Items pushed so far, in order.</summary>
         public List<RSBItem> Pushed { get; } = new List<RSBItem>();
@@ -102,7 +129,6 @@ namespace RSSBus
         public void SetOutput(string name, string value) { output.SetAttr(name, value); }
         public RSBItem CreateItem() { return new RSBItem(); }
         public object GetService(string name) { object s; return services.TryGetValue(name, out s) ? s : null; }
-        public void AddService(string name, object service) { services[name] = service; }
 
         /// <summary>Resolves a path against the current directory.</summary>
         public string MapPath(string path) { return path == null ? null : Path.GetFullPath(path); }

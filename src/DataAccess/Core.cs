@@ -46,3 +46,6 @@ namespace DataAccess
         }
     }
 }
+
+// Named by the database operations' base (DbBase); it holds nothing they call.
+namespace MelmeTro.Core { }

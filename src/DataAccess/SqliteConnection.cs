@@ -79,7 +79,7 @@ namespace DataAccess
 			_connection.ConnectionString = BuildConnectionString();
 
 			_connection.Open();
-			SetState( System.Data.ConnectionState.Open );
+			SetState( (int)System.Data.ConnectionState.Open );
 		}
     }
 

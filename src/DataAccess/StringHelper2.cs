@@ -50,6 +50,23 @@ namespace DataAccess
             return text;
         }
 
+        /// <summary>An input value as the operations use it: trimmed.</summary>
+        public static String DecodePass(String value) { return value == null ? null : value.Trim(); }
+
+        /// <summary>Reads a date and time written in exactly the given format.</summary>
+        public static DateTime SU(String text, String format) { return DateTime.ParseExact(text, format, CultureInfo.InvariantCulture); }
+
+        /// <summary>Reads a date and time in any form the invariant culture knows.</summary>
+        public static DateTime Ut(String text) { return DateTime.Parse(text, CultureInfo.InvariantCulture); }
+
+        /// <summary>Writes a date and time in the given format.</summary>
+        public static String SH(DateTime value, String format) { return value.ToString(format, CultureInfo.InvariantCulture); }
+
+        public static String FormatDateTime(DateTime value, String format) { return SH(value, format); }
+
+        /// <summary>A column name made fit to be an output attribute name.</summary>
+        public static String SY(String name) { return System.Text.RegularExpressions.Regex.Replace(name, "[^A-Za-z0-9_:.-]", "_"); }
+
         /// <summary>The name the host knows an operation or formatter by: its class name.</summary>
         public static String UH(Object obj) { return obj.GetType().Name; }
 

@@ -12,5 +12,10 @@ namespace DataAccess
 
         /// <summary>The text from start to its end.</summary>
         public static String tB(String text, int start) { return text.Substring(start); }
+
+        public static bool AreEqual(String a, String b) { return String.Equals(a, b); }
+
+        /// <summary>The pieces of the text between the separators.</summary>
+        public static String[] split(String text, String separator) { return text.Split(new[] { separator }, StringSplitOptions.None); }
     }
 }
