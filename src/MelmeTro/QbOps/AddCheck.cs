@@ -5,7 +5,7 @@
  * connection on every path. Info builds the description of accepted inputs and outputs.
  */
 using MelmeTro.rvlt2V;
-using MelmeTro.DataAccess;
+using DataAccess;
 using nsoftware.InQB;
 
 namespace MelmeTro.QbOps

@@ -1,0 +1,102 @@
+/*
+ * The base of the QuickBooks operations. It holds the description fragments that their Info texts
+ * are built from, opens and closes the connection of an nsoftware.InQB object from the context's
+ * inputs, logs or writes out the request XML, sets custom fields, and normalizes dates. Searches
+ * that return their results over several calls keep their search object in connectionTable under
+ * the caller's connection guid.
+ */
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using DataAccess;
+using nsoftware.InQB;
+
+namespace MelmeTro
+{
+    public abstract class QBBase
+    {
+        public static String NS = "<rsb:ns prefix='qb' uri='http://schemas.rssbus.com/quickbooks'/>";
+        public static String CONN = "<input name='companyfile' desc='The QuickBooks company file to open.' required='true'/>";
+        public static String InLogFile = "<input name='logfile' desc='A file the request XML is appended to before it is sent.'/>";
+        public static String QBBasic = CONN + InLogFile + "<input name='qbxmlversion' desc='The version of QBXML used.' default='6.0'/>";
+        public static String InWriteToFile = "<input name='writetofile' desc='Whether to write the request XML to a file instead of sending it to QuickBooks.' values='TRUE,FALSE' default='FALSE'/>"
+            + "<input name='filename' desc='The file the request XML is written to when writetofile is true.'/>";
+        public static String InCustomField = "<input name='customfield:*' desc='A custom field to set on the record, named after the colon.'/>";
+
+        /// <summary>Search objects of the searches still open, by connection guid.</summary>
+        public static Hashtable connectionTable = new Hashtable();
+
+        /// <summary>0 for an operation that adds a record, 1 for one that updates one.</summary>
+        protected internal abstract int GetJobType();
+
+        protected void OpenQBConnection(RSBContext ctx, EQBObject obj)
+        {
+            obj.SetCompanyFile(ctx.MapPath(ctx.GetInput("companyfile")));
+            obj.SetQBXMLVersion(ctx.GetInput("qbxmlversion"));
+            obj.OpenQBConnection();
+        }
+
+        protected void OpenQBConnection(RSBContext ctx, EQBObject obj, String connectionGuid) { OpenQBConnection(ctx, obj); }
+
+        protected void CloseQBConnection(RSBContext ctx, EQBObject obj) { obj.CloseQBConnection(); }
+
+        /// <summary>Closes the connection and forgets the search kept under the guid.</summary>
+        protected void CloseQBConnection(RSBContext ctx, EQBObject obj, String connectionGuid)
+        {
+            obj.CloseQBConnection();
+            if (connectionGuid != null) connectionTable.Remove(connectionGuid);
+        }
+
+        /// <summary>Appends the request XML to the logfile input's file, when one is given.</summary>
+        protected void LogRequest(RSBContext ctx, EQBObject obj)
+        {
+            String logFile = ctx.GetInput("logfile");
+            if (!StringHelper2.SN(logFile)) File.AppendAllText(ctx.MapPath(logFile), obj.GetRequestXml() + Environment.NewLine);
+        }
+
+        protected void WriteToFile(RSBContext ctx, String xml)
+        {
+            String fileName = ctx.GetInput("filename");
+            if (StringHelper2.SN(fileName)) throw new DataAccessException("A filename is required when writetofile is true.");
+            File.WriteAllText(ctx.MapPath(fileName), xml);
+        }
+
+        /// <summary>Sets each customfield:name input on the record the object holds.</summary>
+        protected void UpdateCustomFields(RSBContext ctx, EQBObject obj)
+        {
+            foreach (String name in ctx.GetInputItem().ListAttrs("customfield:*"))
+                obj.SetCustomField(name.Substring("customfield:".Length), ctx.GetInput(name));
+        }
+
+        /// <summary>Throws when a version is given and it is below the least one the operation needs.</summary>
+        protected void EnsureQbXmlVer(String version, double least)
+        {
+            if (!StringHelper2.SN(version) && ToDouble(version) < least)
+                throw new DataAccessException("This operation requires QBXML version " + least.ToString("0.0", CultureInfo.InvariantCulture) + " or higher.");
+        }
+
+        protected double ToDouble(String value) { return StringHelper2.tG(value, 0); }
+
+        /// <summary>A date in QBXML form (yyyy-MM-dd), or null when none is given.</summary>
+        protected String NormalizeDate(String date)
+        {
+            return StringHelper2.SN(date) ? null : StringHelper2.SH(StringHelper2.Ut(date), "yyyy-MM-dd");
+        }
+
+        protected String NormalizeDateTime(RSBContext ctx, String date)
+        {
+            return StringHelper2.SN(date) ? null : StringHelper2.SH(StringHelper2.Ut(date), "yyyy-MM-ddTHH:mm:ss");
+        }
+
+        /// <summary>Sets the record's custom fields as customfield:name outputs.</summary>
+        protected void PushCustomFields(RSBContext ctx, EQBObject obj)
+        {
+            foreach (var field in obj.GetLines("DataExt"))
+                ctx.SetOutput("customfield:" + (string)field.Element("DataExtName"), (string)field.Element("DataExtValue"));
+        }
+    }
+}
+
+// Named by the operations that add checks; it holds nothing they call.
+namespace MelmeTro.rvlt2V { }

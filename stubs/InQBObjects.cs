@@ -1,0 +1,211 @@
+/*
+ * Replacement for the QuickBooks objects of the nsoftware.InQB library, which no registry serves.
+ * An object keeps the fields set on it, builds the QBXML add, modify or query request from them,
+ * sends it to the QuickBooks program (here the stand-in QuickBooks.Host and the company file
+ * named by SetCompanyFile) and reads the record of the reply back. Fields are named by their
+ * QBXML element, with '/' for a nested one (e.g. "AccountRef/FullName").
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security;
+using System.Xml.Linq;
+
+namespace nsoftware.InQB
+{
+    public class EQBObject
+    {
+        protected string requestType = "Txn";
+        protected string operation;
+        private string companyFile;
+        private string qbxmlVersion = "6.0";
+        private bool fullRequest;
+        private bool connected;
+        private string response;
+        private readonly List<string> rawFields = new List<string>();
+        /// <summary>The record as QuickBooks last returned it, with the fields set since.</summary>
+        protected XElement record = new XElement("Record");
+        /// <summary>The fields set since the record was last read; they make up the request.</summary>
+        protected XElement changes = new XElement("Changes");
+
+        public EQBObject() { }
+
+        protected EQBObject(string requestType, string operation)
+        {
+            this.requestType = requestType;
+            this.operation = operation;
+        }
+
+        public void SetCompanyFile(string path) { companyFile = path; }
+
+        public void SetQBXMLVersion(string version) { if (!string.IsNullOrEmpty(version)) qbxmlVersion = version; }
+
+        public void OpenQBConnection()
+        {
+            if (string.IsNullOrEmpty(companyFile)) throw new EInQBException(600, "No QuickBooks company file is open.");
+            connected = true;
+        }
+
+        public void CloseQBConnection() { connected = false; }
+
+        /// <summary>Takes a "name=value" setting; FullRequest=True makes the request XML a whole QBXML document.</summary>
+        public string Config(string setting)
+        {
+            string[] pair = setting.Split(new[] { '=' }, 2);
+            if (pair[0].Equals("FullRequest", StringComparison.OrdinalIgnoreCase) && pair.Length > 1)
+                fullRequest = pair[1].Equals("True", StringComparison.OrdinalIgnoreCase);
+            return "";
+        }
+
+        public string SetConfig(string setting) { return Config(setting); }
+
+        public void SetRequestType(string type) { requestType = type; }
+
+        public void SetOperation(string name) { operation = name; }
+
+        /// <summary>Adds a field to a raw request; a value that starts with '<' is taken as XML.</summary>
+        public void AddField(string name, string value)
+        {
+            rawFields.Add("<" + name + ">" + (value.StartsWith("<") ? value : SecurityElement.Escape(value)) + "</" + name + ">");
+        }
+
+        /// <summary>Sends the raw request: a modify when a ListID or TxnID field is given, else an add.</summary>
+        public void Process()
+        {
+            string kind = rawFields.Any(f => f.StartsWith("<ListID>") || f.StartsWith("<TxnID>")) ? "Mod" : "Add";
+            XElement ret = Send("<" + operation + kind + "Rq><" + operation + kind + ">" + string.Join("", rawFields) + "</" + operation + kind + "></" + operation + kind + "Rq>").Elements().FirstOrDefault();
+            response = ret == null ? "" : ret.ToString();
+        }
+
+        public string GetResponse() { return response; }
+
+        public string GetId() { return Get(IdName); }
+
+        /// <summary>Reads the record with this id from QuickBooks.</summary>
+        public void SetId(string id)
+        {
+            XElement rs = Send("<" + operation + "QueryRq><" + IdName + ">" + SecurityElement.Escape(id) + "</" + IdName + "></" + operation + "QueryRq>");
+            SetXML(rs.Elements().First().ToString());
+        }
+
+        /// <summary>Loads a record from its QBXML (an ...Ret element).</summary>
+        public void SetXML(string xml)
+        {
+            record = new XElement("Record", XElement.Parse(xml).Elements());
+            changes = new XElement("Changes");
+        }
+
+        public void SetQbXML(string xml) { SetXML(xml); }
+
+        public string Get(string field)
+        {
+            XElement element = Find(record, field, false);
+            return element == null ? "" : element.Value;
+        }
+
+        public void Set(string field, string value)
+        {
+            if (value == null) return;
+            Find(record, field, true).Value = value;
+            Find(changes, field, true).Value = value;
+        }
+
+        /// <summary>Adds a line of a kind (e.g. "ExpenseLine") with its fields.</summary>
+        public void AddLine(string kind, IEnumerable<KeyValuePair<string, string>> fields)
+        {
+            XElement line = new XElement(kind);
+            foreach (var field in fields) if (!string.IsNullOrEmpty(field.Value)) Find(line, field.Key, true).Value = field.Value;
+            changes.Add(line);
+        }
+
+        /// <summary>The record's lines of a kind, each as its fields.</summary>
+        public List<XElement> GetLines(string kind) { return record.Elements(kind + "Ret").ToList(); }
+
+        public void Add() { Store(Send(GetRequest())); }
+
+        public void Update() { Store(Send(GetRequest())); }
+
+        /// <summary>Sets a custom field (a data extension) on the record.</summary>
+        public void SetCustomField(string name, string value)
+        {
+            string type = requestType == "List" ? "ListDataExtType" : "TxnDataExtType";
+            XElement ext = Send("<DataExtModRq><DataExtMod><OwnerID>0</OwnerID><DataExtName>" + SecurityElement.Escape(name) + "</DataExtName><" + type + ">" + operation + "</" + type + "><" + IdName + ">" + SecurityElement.Escape(GetId()) + "</" + IdName + "><DataExtValue>" + SecurityElement.Escape(value) + "</DataExtValue></DataExtMod></DataExtModRq>");
+            record.Elements("DataExtRet").Where(e => (string)e.Element("DataExtName") == name).Remove();
+            record.Add(ext.Elements().First());
+        }
+
+        public string GetRequestXml() { return Wrap(GetRequest()); }
+
+        protected string IdName { get { return requestType == "List" ? "ListID" : "TxnID"; } }
+
+        /// <summary>An add request while the record has no id, else a modify of the fields set since it was read.</summary>
+        protected string GetRequest()
+        {
+            bool mod = GetId() != "";
+            string kind = mod ? "Mod" : "Add";
+            XElement body = new XElement(operation + kind);
+            if (mod) body.Add(new XElement(IdName, GetId()), new XElement("EditSequence", Get("EditSequence")));
+            foreach (XElement field in changes.Elements())
+            {
+                XElement copy = new XElement(field);
+                if (field.Name.LocalName.EndsWith("Line"))
+                {
+                    copy.Name = field.Name.LocalName + kind;
+                    if (mod) copy.AddFirst(new XElement("TxnLineID", "-1"));
+                }
+                body.Add(copy);
+            }
+            return new XElement(operation + kind + "Rq", body).ToString(SaveOptions.DisableFormatting);
+        }
+
+        protected string Wrap(string request)
+        {
+            if (!fullRequest) return request;
+            return "<?xml version=\"1.0\"?><?qbxml version=\"" + qbxmlVersion + "\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\">" + request + "</QBXMLMsgsRq></QBXML>";
+        }
+
+        /// <summary>Sends one request and gives its response element; a status other than 0 throws.</summary>
+        protected XElement Send(string request)
+        {
+            if (!connected) throw new EInQBException(601, "The connection to QuickBooks is not open.");
+            bool wasFull = fullRequest;
+            fullRequest = true;
+            string reply = QuickBooks.Host.Process(companyFile, Wrap(request));
+            fullRequest = wasFull;
+            XElement rs = XDocument.Parse(reply).Descendants("QBXMLMsgsRs").Elements().First();
+            int code = (int)rs.Attribute("statusCode");
+            if (code != 0) throw new EInQBException(code, (string)rs.Attribute("statusMessage"));
+            return rs;
+        }
+
+        private void Store(XElement rs) { SetXML(rs.Elements().First().ToString()); }
+
+        private static XElement Find(XElement parent, string path, bool create)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                XElement child = parent.Element(name);
+                if (child == null)
+                {
+                    if (!create) return null;
+                    child = new XElement(name);
+                    parent.Add(child);
+                }
+                parent = child;
+            }
+            return parent;
+        }
+    }
+
+    public class EInQBException : Exception
+    {
+        public int Code { get; private set; }
+
+        public EInQBException(int code, string message) : base(message) { Code = code; }
+    }
+
+    public class ECheck : EQBObject
+    {
+        public ECheck() : base("Txn", "Check") { }
+    }
+}

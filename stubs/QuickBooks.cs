@@ -1,0 +1,187 @@
+/*
+ * Stand-in for the QuickBooks desktop program, which this machine lacks. It answers the QBXML
+ * requests that the nsoftware.InQB stand-in sends (add, modify and query of lists and
+ * transactions, and custom field values) from a small company data file: an XML file holding one
+ * element per record, created empty on first use. Records keep what the requests gave them; the
+ * program adds the ids, edit sequences, times and a transaction's amount (the sum of its lines).
+ */
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace QuickBooks
+{
+    public static class Host
+    {
+        private static readonly object fileLock = new object();
+
+        /// <summary>Answers one QBXML request document against the company file.</summary>
+        public static string Process(string companyFile, string request)
+        {
+            lock (fileLock)
+            {
+                XDocument company = File.Exists(companyFile) ? XDocument.Load(companyFile) : new XDocument(new XElement("QBCompany", new XAttribute("NextId", "1")));
+                XElement responses = new XElement("QBXMLMsgsRs");
+                foreach (XElement rq in XDocument.Parse(request).Descendants("QBXMLMsgsRq").Elements())
+                {
+                    string name = rq.Name.LocalName;
+                    XElement rs = new XElement(name.Substring(0, name.Length - 2) + "Rs");
+                    try
+                    {
+                        if (name == "DataExtModRq") rs.Add(SetDataExt(company.Root, rq.Elements().First()));
+                        else if (name.EndsWith("AddRq")) rs.Add(AddRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
+                        else if (name.EndsWith("ModRq")) rs.Add(ModRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
+                        else if (name.EndsWith("QueryRq")) Query(company.Root, name.Substring(0, name.Length - 7), rq, rs);
+                        else throw new InvalidOperationException("3 Request " + name + " is not supported.");
+                        SetStatus(rs, "0", "Status OK");
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        int space = e.Message.IndexOf(' ');
+                        SetStatus(rs, e.Message.Substring(0, space), e.Message.Substring(space + 1));
+                    }
+                    responses.Add(rs);
+                }
+                company.Save(companyFile);
+                return new XDocument(new XElement("QBXML", responses)).ToString();
+            }
+        }
+
+        private static void SetStatus(XElement rs, string code, string message)
+        {
+            rs.SetAttributeValue("statusCode", code);
+            rs.SetAttributeValue("statusSeverity", code == "0" ? "Info" : "Error");
+            rs.SetAttributeValue("statusMessage", message);
+        }
+
+        private static bool IsList(string kind)
+        {
+            return kind.StartsWith("Item") || kind == "Customer" || kind == "Employee" || kind == "Vendor" || kind == "Account";
+        }
+
+        private static string IdName(string kind) { return IsList(kind) ? "ListID" : "TxnID"; }
+
+        private static string NextId(XElement root)
+        {
+            int next = int.Parse(root.Attribute("NextId").Value);
+            root.SetAttributeValue("NextId", next + 1);
+            return next.ToString("X") + "-" + DateTime.Now.Ticks.ToString("X").Substring(0, 10);
+        }
+
+        private static XElement AddRecord(XElement root, string kind, XElement add)
+        {
+            XElement ret = new XElement(kind + "Ret", new XElement(IdName(kind), NextId(root)));
+            string now = DateTime.Now.ToString("s", CultureInfo.InvariantCulture);
+            ret.Add(new XElement("TimeCreated", now), new XElement("TimeModified", now), new XElement("EditSequence", DateTime.Now.Ticks.ToString()));
+            CopyFields(root, ret, add);
+            root.Add(ret);
+            return new XElement(ret);
+        }
+
+        private static XElement ModRecord(XElement root, string kind, XElement mod)
+        {
+            string id = (string)mod.Element(IdName(kind));
+            XElement ret = root.Elements(kind + "Ret").FirstOrDefault(r => (string)r.Element(IdName(kind)) == id);
+            if (ret == null) throw new InvalidOperationException("3120 Object \"" + id + "\" specified in the request cannot be found.");
+            if ((string)mod.Element("EditSequence") != (string)ret.Element("EditSequence"))
+                throw new InvalidOperationException("3200 The provided edit sequence \"" + (string)mod.Element("EditSequence") + "\" is out-of-date.");
+            ret.SetElementValue("TimeModified", DateTime.Now.ToString("s", CultureInfo.InvariantCulture));
+            ret.SetElementValue("EditSequence", DateTime.Now.Ticks.ToString());
+            CopyFields(root, ret, mod);
+            return new XElement(ret);
+        }
+
+        /// <summary>Sets a custom field's value on the record it names.</summary>
+        private static XElement SetDataExt(XElement root, XElement mod)
+        {
+            XElement type = mod.Element("TxnDataExtType") ?? mod.Element("ListDataExtType");
+            XElement id = mod.Element("TxnID") ?? mod.Element("ListID");
+            XElement ret = root.Elements(type.Value + "Ret").FirstOrDefault(r => (string)r.Element(id.Name) == id.Value);
+            if (ret == null) throw new InvalidOperationException("3120 Object \"" + id.Value + "\" specified in the request cannot be found.");
+            XElement ext = new XElement("DataExtRet", mod.Element("OwnerID"), mod.Element("DataExtName"), new XElement("DataExtType", "STR255TYPE"), mod.Element("DataExtValue"));
+            ret.Elements("DataExtRet").Where(e => (string)e.Element("DataExtName") == (string)mod.Element("DataExtName")).Remove();
+            ret.Add(ext);
+            return new XElement(ext);
+        }
+
+        /// <summary>Copies the given fields over the record; given lines replace the lines of their kind.</summary>
+        private static void CopyFields(XElement root, XElement ret, XElement source)
+        {
+            foreach (XElement field in source.Elements().Where(f => f.Name.LocalName.EndsWith("LineAdd") || f.Name.LocalName.EndsWith("LineMod")).Select(f => f.Name.LocalName).Distinct().ToList()
+                .Select(n => n.Substring(0, n.Length - 3) + "Ret").SelectMany(n => ret.Elements(n)).ToList())
+                field.Remove();
+            foreach (XElement field in source.Elements())
+            {
+                string name = field.Name.LocalName;
+                if (name == "ListID" || name == "TxnID" || name == "EditSequence") continue;
+                if (name.EndsWith("LineAdd") || name.EndsWith("LineMod"))
+                {
+                    XElement line = new XElement(name.Substring(0, name.Length - 3) + "Ret", new XElement("TxnLineID", NextId(root)));
+                    line.Add(field.Elements().Where(e => e.Name.LocalName != "TxnLineID"));
+                    ret.Add(line);
+                }
+                else if (ret.Element(name) != null) ret.Element(name).ReplaceWith(new XElement(field));
+                else ret.Add(new XElement(field));
+            }
+            var amounts = ret.Elements().Where(e => e.Name.LocalName.EndsWith("LineRet")).Select(e => (string)e.Element("Amount")).Where(a => a != null).ToList();
+            if (amounts.Count > 0)
+                ret.SetElementValue("Amount", amounts.Sum(a => decimal.Parse(a, CultureInfo.InvariantCulture)).ToString("0.00", CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>Answers a query by ids, ref number, entity, date ranges and paid status, a page at a time.</summary>
+        private static void Query(XElement root, string kind, XElement rq, XElement rs)
+        {
+            var found = root.Elements(kind + "Ret").Where(r => Matches(r, kind, rq)).ToList();
+            int skip = rq.Attribute("iterator") != null && (string)rq.Attribute("iterator") == "Continue" ? int.Parse((string)rq.Attribute("iteratorID")) : 0;
+            int max = rq.Element("MaxReturned") == null ? int.MaxValue : (int)rq.Element("MaxReturned");
+            var page = found.Skip(skip).Take(max).ToList();
+            if (page.Count == 0 && (rq.Element("TxnID") != null || rq.Element("ListID") != null || rq.Element("FullName") != null))
+                throw new InvalidOperationException("500 The query request has not been fully completed. There was a required element that could not be found in QuickBooks.");
+            rs.Add(page.Select(r => new XElement(r)));
+            if (rq.Attribute("iterator") != null)
+            {
+                rs.SetAttributeValue("iteratorRemainingCount", found.Count - skip - page.Count);
+                rs.SetAttributeValue("iteratorID", skip + page.Count);
+            }
+        }
+
+        private static bool Matches(XElement r, string kind, XElement rq)
+        {
+            var ids = rq.Elements(IdName(kind)).Select(e => e.Value).ToList();
+            if (ids.Count > 0 && !ids.Contains((string)r.Element(IdName(kind)))) return false;
+            if (rq.Element("FullName") != null && (string)r.Element("Name") != (string)rq.Element("FullName")) return false;
+            XElement refFilter = rq.Element("RefNumberFilter");
+            if (refFilter != null)
+            {
+                string number = (string)r.Element("RefNumber") ?? "", wanted = (string)refFilter.Element("RefNumber");
+                switch ((string)refFilter.Element("MatchCriterion"))
+                {
+                    case "StartsWith": if (!number.StartsWith(wanted)) return false; break;
+                    case "EndsWith": if (!number.EndsWith(wanted)) return false; break;
+                    case "Contains": if (!number.Contains(wanted)) return false; break;
+                    default: if (number != wanted) return false; break;
+                }
+            }
+            XElement entity = rq.Descendants("EntityFilter").FirstOrDefault();
+            if (entity != null && !r.Elements().Where(e => e.Name.LocalName.EndsWith("EntityRef")).Any(e => e.Elements().Any(n => n.Value == entity.Elements().First().Value)))
+                return false;
+            XElement account = rq.Descendants("AccountFilter").FirstOrDefault();
+            if (account != null && !r.Elements().Where(e => e.Name.LocalName.EndsWith("AccountRef")).Any(e => e.Elements().Any(n => n.Value == account.Elements().First().Value)))
+                return false;
+            if (!InRange((string)r.Element("TxnDate"), rq.Descendants("FromTxnDate").FirstOrDefault(), rq.Descendants("ToTxnDate").FirstOrDefault())) return false;
+            if (!InRange((string)r.Element("TimeModified"), rq.Descendants("FromModifiedDate").FirstOrDefault(), rq.Descendants("ToModifiedDate").FirstOrDefault())) return false;
+            string paid = (string)rq.Element("PaidStatus");
+            if (paid != null && paid != "All" && ((string)r.Element("IsPaid") == "true") != (paid == "PaidOnly")) return false;
+            return true;
+        }
+
+        private static bool InRange(string value, XElement from, XElement to)
+        {
+            if (from == null && to == null) return true;
+            if (value == null) return false;
+            return (from == null || string.CompareOrdinal(value, from.Value) >= 0) && (to == null || string.CompareOrdinal(value.Substring(0, Math.Min(value.Length, to.Value.Length)), to.Value) <= 0);
+        }
+    }
+}
