@@ -208,4 +208,15 @@ namespace nsoftware.InQB
     {
         public ECheck() : base("Txn", "Check") { }
     }
+
+    public class ECCCharge : EQBObject
+    {
+        public ECCCharge() : base("Txn", "CreditCardCharge") { }
+
+        public string GetCCChargeListXml() { return GetRequestXml(); }
+
+        public int GetExpenseLineRetCount() { return GetLines("ExpenseLine").Count; }
+
+        public int GetItemLineRetCount() { return GetLines("ItemLine").Count; }
+    }
 }

@@ -50,6 +50,18 @@ public class QbOpsTests
     }
 
     [Fact]
+    public void CCChargeIsAddedUnlessWrittenToFileThenUpdated()
+    {
+        string file = company + ".req";
+        Assert.Empty(Run("AddCCCharge", "accountname=Visa", "writetofile=true", "filename=" + file));
+        Assert.Contains("<CreditCardChargeAddRq>", File.ReadAllText(file));
+        string id = Run("AddCCCharge", "accountname=Visa", "expenseaccount=Supplies", "expenseamount=20").Single().GetAttr("id");
+        RSBItem updated = Run("UpdateCCCharge", "id=" + id, "expenseaccount=Supplies", "expenseamount=25").Single();
+        Assert.Equal("25.00", updated.GetAttr("amount"));
+        Assert.Equal("Visa", updated.GetAttr("accountname"));
+    }
+
+    [Fact]
     public void CheckUpdateErrors()
     {
         Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateCheck", "memo=x"));

@@ -8,5 +8,8 @@ namespace DataAccess
     public class DataAccessException : Exception
     {
         public DataAccessException(String message) : base(message) { }
+
+        /// <summary>Wraps another error, keeping its message.</summary>
+        public DataAccessException(Exception inner) : base(inner.Message, inner) { }
     }
 }

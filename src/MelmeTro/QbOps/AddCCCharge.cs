@@ -24,8 +24,8 @@ namespace MelmeTro.QbOps
 				LogRequest(ctx, cCChargeCtl);
 
                 bool writeToFile = StringHelper2.IsTrue(ctx.GetInput("writetofile"));
-                if (writeToFile) {
-                    cCChargeCtl.ClearCCChargeList();
+                if (!writeToFile) {
+                    cCChargeCtl.Add();
                     UpdateCustomFields(ctx, cCChargeCtl);
 					PushCCCharge(ctx, cCChargeCtl);
 				}

@@ -2,7 +2,7 @@
  * The base of the check operations: the check's inputs and outputs, copying the inputs onto an
  * ECheck (header fields, then one expense line per expenseaccount value and one item line per
  * itemname value) and pushing a check back as one transaction item, or one item per item line or
- * expense line as the outputitem input asks.
+ * expense line as the outputitem input asks. Credit card charges have the same fields.
  */
 using System;
 using System.Collections.Generic;
@@ -45,7 +45,10 @@ namespace MelmeTro
                 + "<input name='itemquantity' desc='The quantity of an item line.'/><input name='itemamount' desc='The amount of an item line.'/>";
         }
 
-        protected void GetData(RSBContext ctx, ECheck check)
+        protected void GetData(RSBContext ctx, ECheck check) { GetTxnData(ctx, check); }
+
+        /// <summary>Copies the header and line inputs onto a check or a charge, which share them.</summary>
+        protected void GetTxnData(RSBContext ctx, EQBObject check)
         {
             for (int i = 0; i < HeaderFields.GetLength(0); i++)
                 check.Set(HeaderFields[i, 1], i == 3 ? NormalizeDate(ctx.GetInput("date")) : ctx.GetInput(HeaderFields[i, 0]));
@@ -66,7 +69,10 @@ namespace MelmeTro
             }
         }
 
-        protected void PushCheck(RSBContext ctx, ECheck check)
+        protected void PushCheck(RSBContext ctx, ECheck check) { PushTxn(ctx, check, "Check", null); }
+
+        /// <summary>Pushes a check or a charge; a next-page token, when given, goes out as rows@next.</summary>
+        protected void PushTxn(RSBContext ctx, EQBObject check, String title, String next)
         {
             String outputItem = ctx.GetInput("outputitem");
             if ("lineitem".Equals(outputItem) || "expenseitem".Equals(outputItem))
@@ -76,7 +82,8 @@ namespace MelmeTro
                 {
                     ctx.SetOutput("id", check.GetId());
                     SetLineOutputs(ctx.GetOutputItem(), line, items ? ItemFields : ExpenseFields, false);
-                    ctx.PushItem("Check " + check.GetId(), null);
+                    if (next != null) ctx.SetOutput("rows@next", next);
+                    ctx.PushItem(title + " " + check.GetId(), null);
                 }
                 return;
             }
@@ -88,7 +95,8 @@ namespace MelmeTro
             PushCustomFields(ctx, check);
             foreach (XElement line in check.GetLines("ExpenseLine")) SetLineOutputs(ctx.GetOutputItem(), line, ExpenseFields, true);
             foreach (XElement line in check.GetLines("ItemLine")) SetLineOutputs(ctx.GetOutputItem(), line, ItemFields, true);
-            ctx.PushItem("Check " + check.GetId(), null);
+            if (next != null) ctx.SetOutput("rows@next", next);
+            ctx.PushItem(title + " " + check.GetId(), null);
         }
 
         /// <summary>Sets a line's fields as outputs; on a transaction item each line adds one more value.</summary>
