@@ -84,8 +84,7 @@ namespace nsoftware.InQB
         /// <summary>Reads the record with this id from QuickBooks.</summary>
         public void SetId(string id)
         {
-            XElement rs = Send("<" + operation + "QueryRq><" + IdName + ">" + SecurityElement.Escape(id) + "</" + IdName + "></" + operation + "QueryRq>");
-            SetXML(rs.Elements().First().ToString());
+            Store(Send("<" + operation + "QueryRq><" + IdName + ">" + SecurityElement.Escape(id) + "</" + IdName + "></" + operation + "QueryRq>"));
         }
 
         /// <summary>Loads a record from its QBXML (an ...Ret element).</summary>
@@ -134,7 +133,7 @@ namespace nsoftware.InQB
             record.Add(ext.Elements().First());
         }
 
-        public string GetRequestXml() { return Wrap(GetRequest()); }
+        public string GetRequestXml() { return fullRequest ? Document(GetRequest()) : GetRequest(); }
 
         protected string IdName { get { return requestType == "List" ? "ListID" : "TxnID"; } }
 
@@ -158,9 +157,9 @@ namespace nsoftware.InQB
             return new XElement(operation + kind + "Rq", body).ToString(SaveOptions.DisableFormatting);
         }
 
-        protected string Wrap(string request)
+        /// <summary>The whole QBXML document around one request.</summary>
+        protected string Document(string request)
         {
-            if (!fullRequest) return request;
             return "<?xml version=\"1.0\"?><?qbxml version=\"" + qbxmlVersion + "\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\">" + request + "</QBXMLMsgsRq></QBXML>";
         }
 
@@ -168,10 +167,7 @@ namespace nsoftware.InQB
         protected XElement Send(string request)
         {
             if (!connected) throw new EInQBException(601, "The connection to QuickBooks is not open.");
-            bool wasFull = fullRequest;
-            fullRequest = true;
-            string reply = QuickBooks.Host.Process(companyFile, Wrap(request));
-            fullRequest = wasFull;
+            string reply = QuickBooks.Host.Process(companyFile, Document(request));
             XElement rs = XDocument.Parse(reply).Descendants("QBXMLMsgsRs").Elements().First();
             int code = (int)rs.Attribute("statusCode");
             if (code != 0) throw new EInQBException(code, (string)rs.Attribute("statusMessage"));

@@ -109,9 +109,9 @@ namespace QuickBooks
         /// <summary>Copies the given fields over the record; given lines replace the lines of their kind.</summary>
         private static void CopyFields(XElement root, XElement ret, XElement source)
         {
-            foreach (XElement field in source.Elements().Where(f => f.Name.LocalName.EndsWith("LineAdd") || f.Name.LocalName.EndsWith("LineMod")).Select(f => f.Name.LocalName).Distinct().ToList()
-                .Select(n => n.Substring(0, n.Length - 3) + "Ret").SelectMany(n => ret.Elements(n)).ToList())
-                field.Remove();
+            var givenLines = source.Elements().Select(f => f.Name.LocalName).Where(n => n.EndsWith("LineAdd") || n.EndsWith("LineMod"))
+                .Select(n => n.Substring(0, n.Length - 3) + "Ret").ToList();
+            ret.Elements().Where(e => givenLines.Contains(e.Name.LocalName)).Remove();
             foreach (XElement field in source.Elements())
             {
                 string name = field.Name.LocalName;
