@@ -88,9 +88,11 @@ namespace nsoftware.InQB
         }
 
         /// <summary>Loads a record from its QBXML (an ...Ret element).</summary>
-        public void SetXML(string xml)
+        public virtual void SetXML(string xml)
         {
-            record = new XElement("Record", XElement.Parse(xml).Elements());
+            XElement ret = XElement.Parse(xml);
+            if (ret.Name.LocalName.EndsWith("Ret")) operation = ret.Name.LocalName.Substring(0, ret.Name.LocalName.Length - 3);
+            record = new XElement("Record", ret.Elements());
             changes = new XElement("Changes");
         }
 
@@ -120,6 +122,10 @@ namespace nsoftware.InQB
         /// <summary>The record's lines of a kind, each as its fields.</summary>
         public List<XElement> GetLines(string kind) { return record.Elements(kind + "Ret").ToList(); }
 
+        public int GetExpenseLineRetCount() { return GetLines("ExpenseLine").Count; }
+
+        public int GetItemLineRetCount() { return GetLines("ItemLine").Count; }
+
         public void Add() { Store(Send(GetRequest())); }
 
         public void Update() { Store(Send(GetRequest())); }
@@ -138,7 +144,7 @@ namespace nsoftware.InQB
         protected string IdName { get { return requestType == "List" ? "ListID" : "TxnID"; } }
 
         /// <summary>An add request while the record has no id, else a modify of the fields set since it was read.</summary>
-        protected string GetRequest()
+        protected virtual string GetRequest()
         {
             bool mod = GetId() != "";
             string kind = mod ? "Mod" : "Add";
@@ -210,9 +216,102 @@ namespace nsoftware.InQB
         public ECCCharge() : base("Txn", "CreditCardCharge") { }
 
         public string GetCCChargeListXml() { return GetRequestXml(); }
+    }
 
-        public int GetExpenseLineRetCount() { return GetLines("ExpenseLine").Count; }
+    public class ECCCredit : EQBObject
+    {
+        public ECCCredit() : base("Txn", "CreditCardCredit") { }
+    }
 
-        public int GetItemLineRetCount() { return GetLines("ItemLine").Count; }
+    /// <summary>A bill payment; its kind (BillPaymentCheck or BillPaymentCreditCard) comes from the record read.</summary>
+    public class EBillPayment : EQBObject
+    {
+        public EBillPayment() : base("Txn", "BillPaymentCheck") { }
+
+        public int GetAppliedToRetCount() { return GetLines("AppliedToTxn").Count; }
+    }
+
+    /// <summary>An item; its kind (ItemService, ItemInventory, ...) is set by SetOperation or comes from the record read.</summary>
+    public class EItem : EQBObject
+    {
+        public EItem() : base("List", "Item") { }
+
+        /// <summary>Sets the item's name.</summary>
+        public void JB(string name) { Set("Name", name); }
+
+        public void SetNewName(string name) { Set("Name", name); }
+
+        /// <summary>Adds the item.</summary>
+        public void NR() { Add(); }
+
+        /// <summary>Takes a "name=value" setting, as Config does.</summary>
+        public string RF(string setting) { return Config(setting); }
+
+        /// <summary>The request XML.</summary>
+        public string NB() { return GetRequestXml(); }
+
+        /// <summary>The item type, e.g. "Service" for an ItemService.</summary>
+        public string GetItemType() { return operation.Substring("Item".Length); }
+    }
+
+    /// <summary>
+    /// Searches the transactions of one kind with the filters set on it (as QBXML query fields);
+    /// with a page size it reads one page at a time through a QuickBooks iterator.
+    /// </summary>
+    public class EObjSearch : EQBObject
+    {
+        private static readonly Dictionary<int, string> ObjectTypes = new Dictionary<int, string> {
+            { 10, "CreditCardCredit" }, { 11, "CreditCardCharge" }, { 40, "BillPaymentCheck" }, { 41, "BillPaymentCreditCard" } };
+        private bool paged;
+        private string iteratorId;
+        private int remaining;
+        private List<string> results = new List<string>();
+
+        public EObjSearch() : base("Txn", null) { }
+
+        public void SetObjectType_1(int type) { operation = ObjectTypes[type]; }
+
+        /// <summary>Sets the page size; the search then reads a page at a time.</summary>
+        public void SetMaxReturned_2(int max)
+        {
+            Set("MaxReturned", max.ToString());
+            paged = true;
+        }
+
+        /// <summary>0 for no paid status filter, 1 all, 2 paid only, 3 not paid only.</summary>
+        public void SetPaidStatus(int status)
+        {
+            changes.Elements("PaidStatus").Remove();
+            if (status > 0) Set("PaidStatus", new[] { "All", "PaidOnly", "NotPaidOnly" }[status - 1]);
+        }
+
+        public void SetIngoreItemLineDetail(bool ignore) { Set("IncludeLineItems", ignore ? "false" : "true"); }
+
+        public void Search() { Read(paged ? "Start" : null); }
+
+        public void GetNextPage() { Read("Continue"); }
+
+        public int GetCount() { return results.Count; }
+
+        public string GetXMLbyIndex(int index) { return results[index]; }
+
+        /// <summary>The number of records still to be read after this page.</summary>
+        public int GetResponseStatusCount() { return remaining; }
+
+        protected override string GetRequest()
+        {
+            return new XElement(operation + "QueryRq", changes.Elements()).ToString(SaveOptions.DisableFormatting);
+        }
+
+        private void Read(string iterator)
+        {
+            XElement rq = XElement.Parse(GetRequest());
+            if (iterator != null) rq.SetAttributeValue("iterator", iterator);
+            if (iterator == "Continue") rq.SetAttributeValue("iteratorID", iteratorId);
+            XElement rs = Send(rq.ToString(SaveOptions.DisableFormatting));
+            results = rs.Elements().Select(e => e.ToString()).ToList();
+            remaining = (int?)rs.Attribute("iteratorRemainingCount") ?? 0;
+            iteratorId = (string)rs.Attribute("iteratorID");
+        }
     }
 }

@@ -122,18 +122,26 @@ namespace QuickBooks
                     line.Add(field.Elements().Where(e => e.Name.LocalName != "TxnLineID"));
                     ret.Add(line);
                 }
-                else if (ret.Element(name) != null) ret.Element(name).ReplaceWith(new XElement(field));
-                else ret.Add(new XElement(field));
+                else Merge(ret, field);
             }
             var amounts = ret.Elements().Where(e => e.Name.LocalName.EndsWith("LineRet")).Select(e => (string)e.Element("Amount")).Where(a => a != null).ToList();
             if (amounts.Count > 0)
                 ret.SetElementValue("Amount", amounts.Sum(a => decimal.Parse(a, CultureInfo.InvariantCulture)).ToString("0.00", CultureInfo.InvariantCulture));
         }
 
+        /// <summary>Sets a field on the record; a nested one keeps the parts not given.</summary>
+        private static void Merge(XElement ret, XElement field)
+        {
+            XElement existing = ret.Element(field.Name);
+            if (existing != null && field.HasElements) foreach (XElement part in field.Elements()) Merge(existing, part);
+            else if (existing != null) existing.ReplaceWith(new XElement(field));
+            else ret.Add(new XElement(field));
+        }
+
         /// <summary>Answers a query by ids, ref number, entity, date ranges and paid status, a page at a time.</summary>
         private static void Query(XElement root, string kind, XElement rq, XElement rs)
         {
-            var found = root.Elements(kind + "Ret").Where(r => Matches(r, kind, rq)).ToList();
+            var found = root.Elements().Where(r => r.Name.LocalName == kind + "Ret" || kind == "Item" && r.Name.LocalName.StartsWith("Item")).Where(r => Matches(r, kind, rq)).ToList();
             int skip = rq.Attribute("iterator") != null && (string)rq.Attribute("iterator") == "Continue" ? int.Parse((string)rq.Attribute("iteratorID")) : 0;
             int max = rq.Element("MaxReturned") == null ? int.MaxValue : (int)rq.Element("MaxReturned");
             var page = found.Skip(skip).Take(max).ToList();
@@ -152,7 +160,7 @@ namespace QuickBooks
             var ids = rq.Elements(IdName(kind)).Select(e => e.Value).ToList();
             if (ids.Count > 0 && !ids.Contains((string)r.Element(IdName(kind)))) return false;
             if (rq.Element("FullName") != null && (string)r.Element("Name") != (string)rq.Element("FullName")) return false;
-            XElement refFilter = rq.Element("RefNumberFilter");
+            XElement refFilter = rq.Element("RefNumberFilter") ?? (rq.Element("RefNumber") != null ? rq : null);
             if (refFilter != null)
             {
                 string number = (string)r.Element("RefNumber") ?? "", wanted = (string)refFilter.Element("RefNumber");

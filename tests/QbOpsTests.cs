@@ -68,4 +68,60 @@ public class QbOpsTests
         Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateCheck", "id=1", "qbxmlversion=5.0"));
         Assert.Throws<nsoftware.InQB.EInQBException>(() => Run("UpdateCheck", "id=missing"));
     }
+
+    [Fact]
+    public void ItemIsAddedUnlessWrittenToFileThenUpdated()
+    {
+        string file = company + ".req";
+        Assert.Empty(Run("AddItem", "name=Desk", "type=Inventory", "account=Sales", "cogsaccount=COGS", "writetofile=true", "filename=" + file));
+        Assert.Contains("<ItemInventoryAddRq><ItemInventoryAdd><Name>Desk</Name><IncomeAccountRef><FullName>Sales</FullName>", File.ReadAllText(file));
+        Assert.Throws<DataAccess.DataAccessException>(() => Run("AddItem", "type=Service", "writetofile=false"));
+
+        RSBItem added = Run("AddItem", "name=Pens", "type=Service", "account=Sales", "description=Blue pens", "price=2.50", "writetofile=false").Single();
+        RSBItem updated = Run("UpdateItem", "id=" + added.GetAttr("id"), "newname=Red pens", "price=3").Single();
+        Assert.Equal("Red pens", updated.GetAttr("name"));
+        Assert.Equal("Service", updated.GetAttr("type"));
+        Assert.Equal("Blue pens", updated.GetAttr("description"));
+        Assert.Equal("3", updated.GetAttr("price"));
+    }
+
+    [Fact]
+    public void CCChargeSearchFiltersAndPages()
+    {
+        foreach (string number in new[] { "101", "102", "203" })
+            Run("AddCCCharge", "accountname=Visa", "refnumber=" + number, "itemname=Pens", "itemamount=" + number);
+        Run("AddCCCharge", "accountname=Visa", "refnumber=104", "expenseaccount=Rent", "expenseamount=1");
+        string[] search = { "qbxmlversion=6.0", "paidstatus=ALL", "outputitem=transaction" };
+
+        var found = Run("SearchCCCharge", search.Concat(new[] { "referencenumber=10", "referencenumbermatchtype=STARTSWITH" }).ToArray());
+        Assert.Equal(new[] { "101", "102", "104" }, found.Select(i => i.GetAttr("refnumber")));
+        Assert.Equal(new[] { "203" }, Run("SearchCCCharge", "paidstatus=ALL", "outputitem=lineitem", "referencenumber=203", "referencenumbermatchtype=EXACT").Select(i => i.GetAttr("itemamount")));
+        Assert.Equal(new[] { "Rent" }, Run("SearchCCCharge", "paidstatus=ALL", "outputitem=expenseitem").Select(i => i.GetAttr("expenseaccount")));
+
+        var first = Run("SearchCCCharge", search.Concat(new[] { "pagesize=3", "connectionguid=g" }).ToArray());
+        Assert.Equal("3", first.Last().GetAttr("rows@next"));
+        var next = Run("SearchCCCharge", search.Concat(new[] { "pagesize=3", "connectionguid=g", "rows@next=3" }).ToArray());
+        Assert.Equal(new[] { "104" }, next.Select(i => i.GetAttr("refnumber")));
+        Assert.Throws<DataAccess.DataAccessException>(() => Run("SearchCCCharge", search.Concat(new[] { "pagesize=3", "connectionguid=g", "rows@next=3" }).ToArray()));
+    }
+
+    [Fact]
+    public void CCCreditIsUpdatedAndBillPaymentsAreFound()
+    {
+        File.WriteAllText(company, "<QBCompany NextId='9'>"
+            + "<CreditCardCreditRet><TxnID>5-1</TxnID><EditSequence>1</EditSequence><AccountRef><FullName>Visa</FullName></AccountRef><RefNumber>R1</RefNumber></CreditCardCreditRet>"
+            + "<BillPaymentCheckRet><TxnID>6-1</TxnID><PayeeEntityRef><FullName>Acme</FullName></PayeeEntityRef><BankAccountRef><FullName>Checking</FullName></BankAccountRef><Amount>30.00</Amount>"
+            + "<AppliedToTxnRet><TxnID>2-1</TxnID><PaymentAmount>10.00</PaymentAmount></AppliedToTxnRet><AppliedToTxnRet><TxnID>3-1</TxnID><PaymentAmount>20.00</PaymentAmount></AppliedToTxnRet></BillPaymentCheckRet>"
+            + "<BillPaymentCheckRet><TxnID>7-1</TxnID><PayeeEntityRef><FullName>Other</FullName></PayeeEntityRef></BillPaymentCheckRet></QBCompany>");
+
+        Assert.Equal("7.00", Run("UpdateCCCredit", "id=5-1", "expenseaccount=Refunds", "expenseamount=7").Single().GetAttr("amount"));
+        Assert.Equal("Refunds", Run("SearchCCCredit", "paidstatus=ALL", "outputitem=transaction", "accountname=Visa").Single().GetAttr("expenseaccount"));
+
+        RSBItem payment = Run("SearchBillPayment", "paymentmethod=Check", "outputitem=transaction", "payeename=Acme").Single();
+        Assert.Equal("Checking", payment.GetAttr("paymentaccount"));
+        Assert.Equal(2, payment.GetAttrCount("appliedtoid"));
+        var applied = Run("SearchBillPayment", "paymentmethod=Check", "outputitem=applyto");
+        Assert.Equal(new[] { "10.00", "20.00" }, applied.Select(i => i.GetAttr("appliedtoamount")));
+        Assert.Empty(Run("SearchBillPayment", "paymentmethod=CreditCard", "outputitem=transaction"));
+    }
 }

@@ -17,6 +17,8 @@ namespace DataAccess
         /// <summary>True for null or the empty string.</summary>
         public static bool SN(String value) { return String.IsNullOrEmpty(value); }
 
+        public static bool IsEmpty(String value) { return SN(value); }
+
         /// <summary>True for a value made only of white space.</summary>
         public static bool te(String value) { return value != null && value.Trim().Length == 0; }
 

@@ -39,7 +39,7 @@ namespace MelmeTro.QbOps
                 //Logging
                 LogRequest(ctx, item);
 
-                if (!StringHelper2.SN(ctx.GetInput("writetofile")))
+                if (StringHelper2.IsFalse(ctx.GetInput("writetofile")))
                 {
                     item.NR();
 

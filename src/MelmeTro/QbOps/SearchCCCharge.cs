@@ -221,8 +221,8 @@ namespace MelmeTro.QbOps
                         // reports a nonzero count for its line collection, and 'transaction'
                         // always emits. Unknown or differently cased values emit nothing and do
                         // not advance the count.
-                        if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCharge.GetExpenseLineRetCount() > 0) ||
-                            (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCharge.GetItemLineRetCount() > 0) ||
+                        if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCharge.GetItemLineRetCount() > 0) ||
+                            (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCharge.GetExpenseLineRetCount() > 0) ||
                             (ctx.GetInput("outputitem").Equals("transaction")))
                         {
                             currentOutputCount++;
@@ -283,8 +283,8 @@ namespace MelmeTro.QbOps
                             ObjCCCharge.SetXML(objSearch.GetXMLbyIndex(i));
 							ctx.Clear(null);
                             
-                            if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCharge.GetExpenseLineRetCount() > 0) ||
-                                (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCharge.GetItemLineRetCount() > 0) ||
+                            if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCharge.GetItemLineRetCount() > 0) ||
+                                (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCharge.GetExpenseLineRetCount() > 0) ||
                                 (ctx.GetInput("outputitem").Equals("transaction")))
                             {
                                 currentOutputCount++;

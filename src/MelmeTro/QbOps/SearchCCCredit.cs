@@ -220,8 +220,8 @@ namespace MelmeTro.QbOps
                         // record is above zero, while 'transaction' always emits. Any other value,
                         // including different casing, emits nothing and does not advance the
                         // count.
-                        if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCredit.GetExpenseLineRetCount() > 0) ||
-                            (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCredit.GetItemLineRetCount() > 0) ||
+                        if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCredit.GetItemLineRetCount() > 0) ||
+                            (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCredit.GetExpenseLineRetCount() > 0) ||
                             (ctx.GetInput("outputitem").Equals("transaction")))
                         {
                             currentOutputCount++;
@@ -281,8 +281,8 @@ namespace MelmeTro.QbOps
                             ObjCCCredit.SetXML(objSearch.GetXMLbyIndex(i));
 							ctx.Clear(null);
                             
-                            if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCredit.GetExpenseLineRetCount() > 0) ||
-                                (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCredit.GetItemLineRetCount() > 0) ||
+                            if ((ctx.GetInput("outputitem").Equals("lineitem") && ObjCCCredit.GetItemLineRetCount() > 0) ||
+                                (ctx.GetInput("outputitem").Equals("expenseitem") && ObjCCCredit.GetExpenseLineRetCount() > 0) ||
                                 (ctx.GetInput("outputitem").Equals("transaction")))
                             {
                                 currentOutputCount++;

@@ -25,10 +25,16 @@ namespace MelmeTro
         public static String InCustomField = "<input name='customfield:*' desc='A custom field to set on the record, named after the colon.'/>";
 
         /// <summary>Search objects of the searches still open, by connection guid.</summary>
-        public static Hashtable connectionTable = new Hashtable();
+        public static Hashtable connectionTable = new ConnectionTable();
 
-        /// <summary>0 for an operation that adds a record, 1 for one that updates one.</summary>
-        protected internal abstract int GetJobType();
+        /// <summary>A search given no connection guid cannot be resumed, so it is not kept.</summary>
+        private class ConnectionTable : Hashtable
+        {
+            public override void Add(object key, object value) { if (key != null) base.Add(key, value); }
+        }
+
+        /// <summary>0 for an operation that adds a record, 1 for one that updates one; searches keep 0.</summary>
+        protected internal virtual int GetJobType() { return 0; }
 
         protected void OpenQBConnection(RSBContext ctx, EQBObject obj)
         {
@@ -54,6 +60,35 @@ namespace MelmeTro
             String logFile = ctx.GetInput("logfile");
             if (!StringHelper2.SN(logFile)) File.AppendAllText(ctx.MapPath(logFile), obj.GetRequestXml() + Environment.NewLine);
         }
+
+        /// <summary>Appends the search's query request XML to the logfile input's file, when one is given.</summary>
+        protected void LogSearch(RSBContext ctx, EObjSearch search) { LogRequest(ctx, search); }
+
+        /// <summary>
+        /// Sets a transaction search's filters: the reference number as referencenumbermatchtype asks
+        /// (CONTAINS when not given), the entity and the account by id or else by name, the
+        /// transaction and modified date ranges and the most records to return.
+        /// </summary>
+        protected void SearchTx(RSBContext ctx, EObjSearch search, String refNumber, String entityName, String entityId, String accountName, String accountId,
+            String startDate, String endDate, String startModified, String endModified, String maxResults)
+        {
+            String match = (ctx.GetInput("referencenumbermatchtype") ?? "CONTAINS").Trim().ToUpperInvariant();
+            if (match == "EXACT") Filter(search, "RefNumber", refNumber);
+            else if (!StringHelper2.SN(refNumber))
+            {
+                search.Set("RefNumberFilter/MatchCriterion", match == "STARTSWITH" ? "StartsWith" : match == "ENDSWITH" ? "EndsWith" : "Contains");
+                search.Set("RefNumberFilter/RefNumber", refNumber);
+            }
+            Filter(search, StringHelper2.SN(entityId) ? "EntityFilter/FullName" : "EntityFilter/ListID", StringHelper2.SN(entityId) ? entityName : entityId);
+            Filter(search, StringHelper2.SN(accountId) ? "AccountFilter/FullName" : "AccountFilter/ListID", StringHelper2.SN(accountId) ? accountName : accountId);
+            Filter(search, "TxnDateRangeFilter/FromTxnDate", startDate);
+            Filter(search, "TxnDateRangeFilter/ToTxnDate", endDate);
+            Filter(search, "ModifiedDateRangeFilter/FromModifiedDate", startModified);
+            Filter(search, "ModifiedDateRangeFilter/ToModifiedDate", endModified);
+            Filter(search, "MaxReturned", maxResults);
+        }
+
+        private static void Filter(EObjSearch search, String field, String value) { if (!StringHelper2.SN(value)) search.Set(field, value); }
 
         protected void WriteToFile(RSBContext ctx, String xml)
         {
@@ -98,5 +133,6 @@ namespace MelmeTro
     }
 }
 
-// Named by the operations that add checks; it holds nothing they call.
+// Named by the operations that add checks and items; they use nothing from them.
 namespace MelmeTro.rvlt2V { }
+namespace System.Data.RSSBus.Designer { }
