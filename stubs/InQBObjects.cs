@@ -48,10 +48,15 @@ namespace nsoftware.InQB
 
         public void CloseQBConnection() { connected = false; }
 
-        /// <summary>Takes a "name=value" setting; FullRequest=True makes the request XML a whole QBXML document.</summary>
+        /// <summary>Takes a "name=value" setting; FullRequest=True makes the request XML a whole QBXML document. ShippingAddress alone reads the ship address.</summary>
         public string Config(string setting)
         {
             string[] pair = setting.Split(new[] { '=' }, 2);
+            if (pair[0] == "ShippingAddress")
+            {
+                if (pair.Length == 1) return GetShipAddress();
+                SetShipAddress(pair[1]);
+            }
             if (pair[0].Equals("FullRequest", StringComparison.OrdinalIgnoreCase) && pair.Length > 1)
                 fullRequest = pair[1].Equals("True", StringComparison.OrdinalIgnoreCase);
             return "";
@@ -82,9 +87,12 @@ namespace nsoftware.InQB
         public string GetId() { return Get(IdName); }
 
         /// <summary>Reads the record with this id from QuickBooks.</summary>
-        public void SetId(string id)
+        public void SetId(string id) { Load(IdName, id); }
+
+        /// <summary>Reads the record whose field (an id or FullName) has this value from QuickBooks.</summary>
+        protected void Load(string field, string value)
         {
-            Store(Send("<" + operation + "QueryRq><" + IdName + ">" + SecurityElement.Escape(id) + "</" + IdName + "></" + operation + "QueryRq>"));
+            Store(Send("<" + operation + "QueryRq><" + field + ">" + SecurityElement.Escape(value) + "</" + field + "></" + operation + "QueryRq>"));
         }
 
         /// <summary>Loads a record from its QBXML (an ...Ret element).</summary>
@@ -109,6 +117,45 @@ namespace nsoftware.InQB
             if (value == null) return;
             Find(record, field, true).Value = value;
             Find(changes, field, true).Value = value;
+        }
+
+        /// <summary>Sets a reference (e.g. CustomerRef) to the one named by FullName or ListID.</summary>
+        protected void SetRef(string name, string by, string value)
+        {
+            record.Elements(name).Remove();
+            changes.Elements(name).Remove();
+            Set(name + "/" + by, value);
+        }
+
+        public void SetCustomerName(string name) { SetRef("CustomerRef", "FullName", name); }
+
+        public void SetCustomerId(string id) { SetRef("CustomerRef", "ListID", id); }
+
+        public void SetTemplateName(string name) { SetRef("TemplateRef", "FullName", name); }
+
+        /// <summary>An address as the XML of its parts (e.g. "&lt;Addr1&gt;1 Main St&lt;/Addr1&gt;&lt;City&gt;...").</summary>
+        public string GetBillAddress() { return GetParts("BillAddress"); }
+
+        public string GetShipAddress() { return GetParts("ShipAddress"); }
+
+        public void SetBillAddress(string xml) { SetParts("BillAddress", xml); }
+
+        public void SetShipAddress(string xml) { SetParts("ShipAddress", xml); }
+
+        private string GetParts(string name)
+        {
+            XElement element = record.Element(name);
+            return element == null ? "" : string.Concat(element.Elements().Select(e => e.ToString(SaveOptions.DisableFormatting)));
+        }
+
+        private void SetParts(string name, string xml)
+        {
+            record.Elements(name).Remove();
+            changes.Elements(name).Remove();
+            if (string.IsNullOrEmpty(xml)) return;
+            XElement element = new XElement(name, XElement.Parse("<" + name + ">" + xml + "</" + name + ">").Elements());
+            record.Add(element);
+            changes.Add(new XElement(element));
         }
 
         /// <summary>Adds a line of a kind (e.g. "ExpenseLine") with its fields.</summary>
@@ -221,6 +268,39 @@ namespace nsoftware.InQB
     public class ECCCredit : EQBObject
     {
         public ECCCredit() : base("Txn", "CreditCardCredit") { }
+    }
+
+    public class ECustomer : EQBObject
+    {
+        public ECustomer() : base("List", "Customer") { }
+
+        /// <summary>Reads the customer with this full name from QuickBooks.</summary>
+        public void SetName(string name) { Load("FullName", name); }
+    }
+
+    public class EEmployee : EQBObject
+    {
+        public EEmployee() : base("List", "Employee") { }
+    }
+
+    public class EInvoice : EQBObject
+    {
+        public EInvoice() : base("Txn", "Invoice") { }
+    }
+
+    public class EEstimate : EQBObject
+    {
+        public EEstimate() : base("Txn", "Estimate") { }
+    }
+
+    public class ECreditMemo : EQBObject
+    {
+        public ECreditMemo() : base("Txn", "CreditMemo") { }
+    }
+
+    public class EDeposit : EQBObject
+    {
+        public EDeposit() : base("Txn", "Deposit") { }
     }
 
     /// <summary>A bill payment; its kind (BillPaymentCheck or BillPaymentCreditCard) comes from the record read.</summary>

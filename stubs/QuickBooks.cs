@@ -129,11 +129,11 @@ namespace QuickBooks
                 ret.SetElementValue("Amount", amounts.Sum(a => decimal.Parse(a, CultureInfo.InvariantCulture)).ToString("0.00", CultureInfo.InvariantCulture));
         }
 
-        /// <summary>Sets a field on the record; a nested one keeps the parts not given.</summary>
+        /// <summary>Sets a field on the record; a nested one other than a reference keeps the parts not given.</summary>
         private static void Merge(XElement ret, XElement field)
         {
             XElement existing = ret.Element(field.Name);
-            if (existing != null && field.HasElements) foreach (XElement part in field.Elements()) Merge(existing, part);
+            if (existing != null && field.HasElements && !field.Name.LocalName.EndsWith("Ref")) foreach (XElement part in field.Elements()) Merge(existing, part);
             else if (existing != null) existing.ReplaceWith(new XElement(field));
             else ret.Add(new XElement(field));
         }

@@ -124,4 +124,63 @@ public class QbOpsTests
         Assert.Equal(new[] { "10.00", "20.00" }, applied.Select(i => i.GetAttr("appliedtoamount")));
         Assert.Empty(Run("SearchBillPayment", "paymentmethod=CreditCard", "outputitem=transaction"));
     }
+
+    void Seed(string records) { File.WriteAllText(company, "<QBCompany NextId='20'>" + records + "</QBCompany>"); }
+
+    [Fact]
+    public void SalesTransactionsAreUpdatedOverTheCustomersAddresses()
+    {
+        Seed("<CustomerRet><ListID>C-1</ListID><EditSequence>1</EditSequence><Name>Ann</Name><BillAddress><Addr1>1 Main St</Addr1><City>Springfield</City></BillAddress></CustomerRet>"
+            + "<InvoiceRet><TxnID>I-1</TxnID><EditSequence>1</EditSequence><CustomerRef><FullName>Bob</FullName></CustomerRef></InvoiceRet>"
+            + "<EstimateRet><TxnID>E-1</TxnID><EditSequence>1</EditSequence><ShipAddress><City>Oldtown</City></ShipAddress></EstimateRet>"
+            + "<CreditMemoRet><TxnID>M-1</TxnID><EditSequence>1</EditSequence></CreditMemoRet>");
+
+        RSBItem invoice = Run("UpdateInvoice", "id=I-1", "customername=Ann", "billing_addr2=Suite 4", "itemname=Pens", "itemamount=12").Single();
+        Assert.Equal("Ann", invoice.GetAttr("customername"));
+        Assert.Equal("1 Main St", invoice.GetAttr("billing_addr1"));
+        Assert.Equal("Suite 4", invoice.GetAttr("billing_addr2"));
+        Assert.Equal("12.00", invoice.GetAttr("amount"));
+
+        RSBItem estimate = Run("UpdateEstimate", "id=E-1", "shipping_state=IL").Single();
+        Assert.Equal("Oldtown", estimate.GetAttr("shipping_city"));
+        Assert.Equal("IL", estimate.GetAttr("shipping_state"));
+
+        RSBItem line = Run("UpdateCreditMemo", "id=M-1", "customername=Ann", "itemname=Pens", "itemamount=5", "outputitem=lineitem").Single();
+        Assert.Equal("Pens", line.GetAttr("itemname"));
+        Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateInvoice", "customername=Ann"));
+    }
+
+    [Fact]
+    public void DepositAndEmployeeAreUpdated()
+    {
+        Seed("<DepositRet><TxnID>D-1</TxnID><EditSequence>1</EditSequence></DepositRet><EmployeeRet><ListID>P-1</ListID><EditSequence>1</EditSequence><FirstName>Eve</FirstName></EmployeeRet>");
+        RSBItem deposit = Run("UpdateDeposit", "id=D-1", "account=Checking", "itemname=Sales", "itemamount=50").Single();
+        Assert.Equal("Checking", deposit.GetAttr("account"));
+        Assert.Equal("50.00", deposit.GetAttr("amount"));
+        Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateDeposit", "id=D-1", "qbxmlversion=6.0"));
+
+        RSBItem employee = Run("UpdateEmployee", "id=P-1", "lastname=Stone", "hireddate=01/02/2025", "address_city=Metropolis").Single();
+        Assert.Equal("Eve", employee.GetAttr("firstname"));
+        Assert.Equal("2025-01-02", employee.GetAttr("hireddate"));
+        Assert.Equal("Metropolis", employee.GetAttr("address_city"));
+    }
+
+    [Fact]
+    public void CustomerIsUpdatedWithOrWithoutEditSequence()
+    {
+        Seed("<CustomerRet><ListID>C-1</ListID><EditSequence>1</EditSequence><Name>Ann</Name><BillAddress><Addr1>1 Main St</Addr1></BillAddress></CustomerRet>");
+        RSBItem updated = Run("UpdateCustomer", "id=C-1", "phone=555", "billing_city=Springfield", "shipto_name=Dock", "customfield:Tier=gold").Single();
+        Assert.Equal("555", updated.GetAttr("phone"));
+        Assert.Equal("1 Main St", updated.GetAttr("billing_addr1"));
+        Assert.Equal("Springfield", updated.GetAttr("billing_city"));
+        Assert.Equal("Dock", updated.GetAttr("shipto_name"));
+        Assert.Equal("gold", updated.GetAttr("customfield:Tier"));
+
+        string sequence = updated.GetAttr("editsequence");
+        RSBItem raw = Run("UpdateCustomer", "id=C-1", "editsequence=" + sequence, "terms=Net 30", "isactive=TRUE").Single();
+        Assert.Equal("Net 30", raw.GetAttr("terms"));
+        Assert.Equal("true", raw.GetAttr("isactive"));
+        Assert.Equal("555", raw.GetAttr("phone"));
+        Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateCustomer", "id=C-1", "editsequence=" + sequence, "fax=1"));
+    }
 }

@@ -2,10 +2,12 @@
  * The base of the check operations: the check's inputs and outputs, copying the inputs onto an
  * ECheck (header fields, then one expense line per expenseaccount value and one item line per
  * itemname value) and pushing a check back as one transaction item, or one item per item line or
- * expense line as the outputitem input asks. Credit card charges have the same fields.
+ * expense line as the outputitem input asks. Credit card charges have the same fields; the other
+ * transactions and the lists push their records the same way and take item lines from the same inputs.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 using nsoftware.InQB;
 
@@ -25,7 +27,7 @@ namespace MelmeTro
             { "accountname", "AccountRef/FullName" }, { "payeename", "PayeeEntityRef/FullName" }, { "refnumber", "RefNumber" },
             { "date", "TxnDate" }, { "memo", "Memo" } };
         private static readonly String[,] ExpenseFields = { { "expenseaccount", "AccountRef/FullName" }, { "expenseamount", "Amount" }, { "expensememo", "Memo" } };
-        private static readonly String[,] ItemFields = { { "itemname", "ItemRef/FullName" }, { "itemdescription", "Desc" }, { "itemquantity", "Quantity" }, { "itemamount", "Amount" } };
+        protected static readonly String[,] ItemFields = { { "itemname", "ItemRef/FullName" }, { "itemdescription", "Desc" }, { "itemquantity", "Quantity" }, { "itemamount", "Amount" } };
 
         protected String GetInCheckInfo()
         {
@@ -56,17 +58,35 @@ namespace MelmeTro
             AddLines(ctx, check, "ItemLine", ItemFields);
         }
 
-        /// <summary>Adds one line per value of the first input in the table, taking the others at the same index.</summary>
-        protected void AddLines(RSBContext ctx, EQBObject obj, String kind, String[,] fields)
+        /// <summary>The inputs and outputs of a sales transaction (invoice, estimate, credit memo) beside its customer.</summary>
+        protected static String GetInSalesInfo()
         {
-            RSBItem input = ctx.GetInputItem();
-            for (int line = 0; line < input.GetAttrCount(fields[0, 0]); line++)
-            {
-                List<KeyValuePair<String, String>> values = new List<KeyValuePair<String, String>>();
-                for (int i = 0; i < fields.GetLength(0); i++)
-                    values.Add(new KeyValuePair<String, String>(fields[i, 1], input.GetAttr(fields[i, 0], line)));
-                obj.AddLine(kind, values);
-            }
+            return "<input name='refnumber' desc='The reference number.'/><input name='date' desc='The transaction date (ex: 2011-01-01).'/><input name='memo' desc='A memo.'/>"
+                + "<input name='billing_*' desc='A part of the billing address: addr1, addr2, city, state, postalcode or country.'/>"
+                + "<input name='shipping_*' desc='A part of the shipping address: addr1, addr2, city, state, postalcode or country.'/>";
+        }
+
+        public static String OutSalesInfo = "<output name='id' desc='The transaction ID.'/><output name='editsequence' desc='The edit sequence QuickBooks assigned.'/>"
+            + "<output name='customername' desc='The customer.'/><output name='refnumber' desc='The reference number.'/><output name='date' desc='The transaction date.'/>"
+            + "<output name='memo' desc='The memo.'/><output name='amount' desc='The total.'/><output name='billing_*' desc='The billing address.'/>"
+            + "<output name='shipping_*' desc='The shipping address.'/><output name='linkedtxnid' desc='A linked transaction.'/><output name='customfield:*' desc='The custom fields.'/>";
+
+        private static readonly String[,] SalesFields = Table(new[] { "customername", "CustomerRef/FullName", "refnumber", "RefNumber", "date", "TxnDate", "memo", "Memo" }
+            .Concat(AddressFields("billing", "BillAddress")).Concat(AddressFields("shipping", "ShipAddress")).ToArray());
+
+        /// <summary>Copies a transaction's reference number, date and memo inputs.</summary>
+        protected void GetOtherData(RSBContext ctx, EQBObject txn)
+        {
+            txn.Set("RefNumber", ctx.GetInput("refnumber"));
+            txn.Set("TxnDate", NormalizeDate(ctx.GetInput("date")));
+            txn.Set("Memo", ctx.GetInput("memo"));
+        }
+
+        /// <summary>Pushes a sales transaction with its lines of a kind (e.g. "InvoiceLine") and its linked transactions.</summary>
+        protected void PushSales(RSBContext ctx, EQBObject txn, String title, String lineKind)
+        {
+            PushRecord(ctx, txn, title, null, SalesFields, new Lines("lineitem", lineKind, ItemFields),
+                new Lines("linkedtxn", "LinkedTxn", Table("linkedtxnid", "TxnID", "linkedtxntype", "TxnType", "linkedtxnamount", "Amount")));
         }
 
         protected void PushCheck(RSBContext ctx, ECheck check) { PushTxn(ctx, check, "Check", null); }
@@ -74,41 +94,7 @@ namespace MelmeTro
         /// <summary>Pushes a check or a charge; a next-page token, when given, goes out as rows@next.</summary>
         protected void PushTxn(RSBContext ctx, EQBObject check, String title, String next)
         {
-            String outputItem = ctx.GetInput("outputitem");
-            if ("lineitem".Equals(outputItem) || "expenseitem".Equals(outputItem))
-            {
-                bool items = "lineitem".Equals(outputItem);
-                foreach (XElement line in check.GetLines(items ? "ItemLine" : "ExpenseLine"))
-                {
-                    ctx.SetOutput("id", check.GetId());
-                    SetLineOutputs(ctx.GetOutputItem(), line, items ? ItemFields : ExpenseFields, false);
-                    if (next != null) ctx.SetOutput("rows@next", next);
-                    ctx.PushItem(title + " " + check.GetId(), null);
-                }
-                return;
-            }
-            ctx.SetOutput("id", check.GetId());
-            ctx.SetOutput("editsequence", check.Get("EditSequence"));
-            for (int i = 0; i < HeaderFields.GetLength(0); i++)
-                ctx.SetOutput(HeaderFields[i, 0], check.Get(HeaderFields[i, 1]));
-            ctx.SetOutput("amount", check.Get("Amount"));
-            PushCustomFields(ctx, check);
-            foreach (XElement line in check.GetLines("ExpenseLine")) SetLineOutputs(ctx.GetOutputItem(), line, ExpenseFields, true);
-            foreach (XElement line in check.GetLines("ItemLine")) SetLineOutputs(ctx.GetOutputItem(), line, ItemFields, true);
-            if (next != null) ctx.SetOutput("rows@next", next);
-            ctx.PushItem(title + " " + check.GetId(), null);
-        }
-
-        /// <summary>Sets a line's fields as outputs; on a transaction item each line adds one more value.</summary>
-        protected void SetLineOutputs(RSBItem output, XElement line, String[,] fields, bool add)
-        {
-            for (int i = 0; i < fields.GetLength(0); i++)
-            {
-                XElement value = line;
-                foreach (String name in fields[i, 1].Split('/')) value = value == null ? null : value.Element(name);
-                if (add) output.AddAttr(fields[i, 0], value == null ? "" : value.Value);
-                else output.SetAttr(fields[i, 0], value == null ? "" : value.Value);
-            }
+            PushRecord(ctx, check, title, next, HeaderFields, new Lines("expenseitem", "ExpenseLine", ExpenseFields), new Lines("lineitem", "ItemLine", ItemFields));
         }
     }
 }

@@ -9,6 +9,10 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using System.Collections.Generic;
 using DataAccess;
 using nsoftware.InQB;
 
@@ -122,6 +126,103 @@ namespace MelmeTro
         protected String NormalizeDateTime(RSBContext ctx, String date)
         {
             return StringHelper2.SN(date) ? null : StringHelper2.SH(StringHelper2.Ut(date), "yyyy-MM-ddTHH:mm:ss");
+        }
+
+        /// <summary>Adds one line per value of the first input in the table, taking the others at the same index.</summary>
+        protected void AddLines(RSBContext ctx, EQBObject obj, String kind, String[,] fields)
+        {
+            RSBItem input = ctx.GetInputItem();
+            for (int line = 0; line < input.GetAttrCount(fields[0, 0]); line++)
+            {
+                List<KeyValuePair<String, String>> values = new List<KeyValuePair<String, String>>();
+                for (int i = 0; i < fields.GetLength(0); i++)
+                    values.Add(new KeyValuePair<String, String>(fields[i, 1], input.GetAttr(fields[i, 0], line)));
+                obj.AddLine(kind, values);
+            }
+        }
+
+        /// <summary>The lines of one kind, and the outputitem value that pushes one item per line.</summary>
+        protected class Lines
+        {
+            public String Output, Kind;
+            public String[,] Fields;
+
+            public Lines(String output, String kind, String[,] fields) { Output = output; Kind = kind; Fields = fields; }
+        }
+
+        /// <summary>
+        /// Pushes a record as one item with its header fields and all its lines, or, when outputitem
+        /// names a kind of line, one item per line of that kind.
+        /// </summary>
+        protected void PushRecord(RSBContext ctx, EQBObject record, String title, String next, String[,] header, params Lines[] lines)
+        {
+            title = title + " " + record.GetId();
+            foreach (Lines kind in lines)
+            {
+                if (!kind.Output.Equals(ctx.GetInput("outputitem"))) continue;
+                foreach (XElement line in record.GetLines(kind.Kind))
+                {
+                    ctx.SetOutput("id", record.GetId());
+                    SetLineOutputs(ctx.GetOutputItem(), line, kind.Fields, false);
+                    if (next != null) ctx.SetOutput("rows@next", next);
+                    ctx.PushItem(title, null);
+                }
+                return;
+            }
+            ctx.SetOutput("id", record.GetId());
+            ctx.SetOutput("editsequence", record.Get("EditSequence"));
+            for (int i = 0; i < header.GetLength(0); i++)
+                ctx.SetOutput(header[i, 0], record.Get(header[i, 1]));
+            if (record.Get("Amount") != "") ctx.SetOutput("amount", record.Get("Amount"));
+            PushCustomFields(ctx, record);
+            foreach (Lines kind in lines)
+                foreach (XElement line in record.GetLines(kind.Kind)) SetLineOutputs(ctx.GetOutputItem(), line, kind.Fields, true);
+            if (next != null) ctx.SetOutput("rows@next", next);
+            ctx.PushItem(title, null);
+        }
+
+        /// <summary>Sets a line's fields as outputs; on a transaction item each line adds one more value.</summary>
+        protected void SetLineOutputs(RSBItem output, XElement line, String[,] fields, bool add)
+        {
+            for (int i = 0; i < fields.GetLength(0); i++)
+            {
+                XElement value = line;
+                foreach (String name in fields[i, 1].Split('/')) value = value == null ? null : value.Element(name);
+                if (add) output.AddAttr(fields[i, 0], value == null ? "" : value.Value);
+                else output.SetAttr(fields[i, 0], value == null ? "" : value.Value);
+            }
+        }
+        /// <summary>The parts of an address, each an input and an output named after the address kind (e.g. billing_city).</summary>
+        protected static readonly String[] AddressParts = { "Addr1", "Addr2", "City", "State", "PostalCode", "Country" };
+
+        /// <summary>
+        /// An address as the XML of its parts: each part the kind's inputs give (e.g. billing_addr1
+        /// for kind "billing"), else the part of the current address.
+        /// </summary>
+        protected String InputAddress(RSBContext ctx, String kind, String current)
+        {
+            XElement address = XElement.Parse("<Address>" + current + "</Address>");
+            StringBuilder parts = new StringBuilder();
+            foreach (String part in AddressParts)
+            {
+                String value = ctx.GetInput(kind + "_" + part.ToLowerInvariant()) ?? (string)address.Element(part);
+                if (value != null) parts.Append(new XElement(part, value).ToString(SaveOptions.DisableFormatting));
+            }
+            return parts.ToString();
+        }
+
+        /// <summary>A table of inputs or outputs and the fields they stand for, from name and field pairs.</summary>
+        protected static String[,] Table(params String[] pairs)
+        {
+            String[,] table = new String[pairs.Length / 2, 2];
+            for (int i = 0; i < pairs.Length; i++) table[i / 2, i % 2] = pairs[i];
+            return table;
+        }
+
+        /// <summary>Name and field pairs for the parts of an address (e.g. billing_city, BillAddress/City).</summary>
+        protected static String[] AddressFields(String kind, String element)
+        {
+            return AddressParts.SelectMany(part => new[] { kind + "_" + part.ToLowerInvariant(), element + "/" + part }).ToArray();
         }
 
         /// <summary>Sets the record's custom fields as customfield:name outputs.</summary>
