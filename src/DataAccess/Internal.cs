@@ -1,7 +1,6 @@
 /*
- * Holds small helpers: a connection test that reports its outcome as a context output, number and
- * string helpers, and QuoteStyle, which tells the SQL writers how to quote names and whether TOP
- * or LIMIT is available.
+ * Holds small helpers: a connection test that reports its outcome as a context output, and number
+ * and string helpers.
  */
 using System;
 using MelmeTro;
@@ -74,31 +73,5 @@ namespace DataAccess {
         return value.ToString();
       }
     }
-  }
-
-  public class QuoteStyle {
-    public char OpenQuote = '[';
-    public char CloseQuote = ']';
-    public string WhitespaceChars = " \r\n\t";
-    public bool LimitSupported;
-    public bool TopSupported;
-
-    public QuoteStyle(char quoteChar, bool limitSupported, bool topSupported)
-      : this(quoteChar, quoteChar, limitSupported, topSupported) { }
-
-    public QuoteStyle(char openQuote, char closeQuote, bool limitSupported, bool topSupported) {
-      this.OpenQuote = openQuote;
-      this.CloseQuote = closeQuote;
-      this.LimitSupported = limitSupported;
-      this.TopSupported = topSupported;
-    }
-
-    /// <summary>
-    /// Bracket quoting pairs with LIMIT, double quotes with TOP, and PlainQuoting writes neither
-    /// row limit.
-    /// </summary>
-    public static QuoteStyle Brackets = new QuoteStyle('[', ']', true, false);
-    public static QuoteStyle DoubleQuoting = new QuoteStyle('"', false, true);
-    public static QuoteStyle PlainQuoting = new QuoteStyle('"', false, false);
   }
 }

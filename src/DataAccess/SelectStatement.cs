@@ -233,7 +233,7 @@ namespace DataAccess {
       // names collects the current table and, if present, its alias, and AddTableAlias flushes it
       // into tableAliases at a comma or a clause terminator. Only the first table becomes
       // tableName.
-      ColumnIndex names = new ColumnIndex();
+      ObjectList names = new ObjectList();
       names.Add(token.Val);
       tableName = token.Val;
       bool hasAs = false;
@@ -298,7 +298,7 @@ namespace DataAccess {
     }
 
     /* Stores the collected table name and its optional alias, then clears the list */
-    private void AddTableAlias(ColumnIndex names) {
+    private void AddTableAlias(ObjectList names) {
       // A second collected entry is the alias; otherwise the table is stored with an empty alias.
       if (names.Count > 0) {
         string alias = "";
