@@ -3,20 +3,9 @@ using DataAccess;
 
 public class SqlStatementTests
 {
-    // Reads the leading keyword and hands the rest to the statement class, as the query plan does.
     static QueryCommand Parse(string sql)
     {
-        var reader = new SqlTokenReader(sql);
-        switch (reader.NextTokenValue().ToUpperInvariant())
-        {
-            case "SELECT": return new SelectStatement(reader);
-            case "INSERT": return new InsertStatement(reader);
-            case "UPDATE": return new UpdateStatement(reader);
-            case "DELETE": return new DeleteStatement(reader);
-            case "CACHE": return new CacheStatement(reader);
-            case "GETDELETED": return new GetDeletedStatement(reader);
-            default: return new MetaQueryStatement(reader);
-        }
+        return QueryPlan.U(sql).t;
     }
 
     [Theory]
@@ -34,6 +23,20 @@ public class SqlStatementTests
     {
         Assert.Equal(expected, Parse(sql).ToSql(QuoteStyle.Brackets));
     }
+
+    [Fact]
+    public void WhereBecomesATreeWithAndBindingTighterThanOr()
+    {
+        var tree = (CompoundExpression)Parse("DELETE FROM Customers WHERE Name = 'A' OR Balance >= ? AND Phone IS NOT NULL").Condition;
+        Assert.Equal("OR", tree.Operator);
+        Assert.Equal("Name = A", Describe((Comparison)tree.Left));
+        var and = (CompoundExpression)tree.Right;
+        Assert.Equal("Balance >= @0", Describe((Comparison)and.Left));
+        Assert.Same(ConstantValue.Null, ((Comparison)and.Right).Right);
+        Assert.Equal("IS NOT", ((Comparison)and.Right).Operator);
+    }
+
+    static string Describe(Comparison c) => c.Left.Val + " " + c.Operator + " " + c.Right.Val;
 
     [Fact]
     public void TopIsWrittenWhereTheStyleSupportsIt()

@@ -82,7 +82,7 @@ namespace DataAccess
         /// <param name="command">The command.</param>
         /// <param name="connection">The connection.</param>
         /// <param name="tableInfo">The table description.</param>
-        public TableDataReader(List<RSBItem> records, KeyedCache<string, ItemList<RSBItem>> tableColumns, QueryCommand command, ConnectionBase connection, MelmeTro.RSBItem tableInfo)
+        public TableDataReader(List<RSBItem> records, KeyedCache<string, ItemList<RSBItem>> tableColumns, QueryCommand command, ConnectionBase connection, RSBItem tableInfo)
         {
             this.records = records;
             this.command = command;

@@ -11,10 +11,10 @@ namespace DataAccess {
   public abstract class QueryCommand {
     public string tableName = "";
     public TokenList whereClause;
-    public List<ColumnAlias> columnList = new List<ColumnAlias>();
+    public ItemList<ColumnAlias> columnList = new ItemList<ColumnAlias>();
     public List<OrderByItem> orderByList = new List<OrderByItem>();
     public List<ConstantValue> groupByList = new List<ConstantValue>();
-    public List<JoinClause> joinList = new List<JoinClause>();
+    public ItemList<JoinClause> joinList = new ItemList<JoinClause>();
     /// <summary>Table name to alias, empty when the table has none.</summary>
     public OrderedDictionary tableAliases = new OrderedDictionary();
     /// <summary>Row count and first row of TOP or LIMIT; -1 when not given.</summary>
@@ -24,6 +24,25 @@ namespace DataAccess {
     public bool defaults;
     /// <summary>Numbers the ? placeholders as @0, @1 and so on.</summary>
     public int paramCount;
+
+    public string TableName { get { return tableName; } }
+    public string wb { get { return tableName; } }
+    public ItemList<ColumnAlias> Columns { get { return columnList; } }
+    public ItemList<ColumnAlias> Items { get { return columnList; } }
+    public ItemList<ColumnAlias> wa { get { return columnList; } }
+    public ItemList<JoinClause> Joins { get { return joinList; } }
+    public ItemList<JoinClause> wf { get { return joinList; } }
+    public OrderedDictionary TableAliases { get { return tableAliases; } }
+    /// <summary>The table aliases as a map from table name to alias.</summary>
+    public LookupMap<string, string> L {
+      get {
+        LookupMap<string, string> map = new LookupMap<string, string>();
+        foreach (System.Collections.DictionaryEntry entry in tableAliases) map.Put((string)entry.Key, (string)entry.Value);
+        return map;
+      }
+    }
+    /// <summary>The WHERE condition as a tree; null when the statement has none.</summary>
+    public Expression Condition { get { return Expression.Parse(whereClause); } }
 
     protected internal abstract QueryCommand CreateInstance();
 
@@ -190,6 +209,13 @@ namespace DataAccess {
     public string alias;
     public ConstantValue nameValScransform;
 
+    public string Name { get { return name; } }
+    public string t { get { return name; } }
+    /// <summary>The name the column is output under: its alias, else its name.</summary>
+    public string S { get { return alias.Length > 0 ? alias : name; } }
+    public ConstantValue Value { get { return nameValScransform; } }
+    public ParamDirection Direction { get { return ParamDirection.Input; } }
+
     public ColumnAlias(string name, string alias, ConstantValue value) {
       this.name = name;
       this.alias = alias;
@@ -201,6 +227,9 @@ namespace DataAccess {
     public string joinType;
     public string tableName;
     public TokenList condition;
+
+    public string TableName { get { return tableName; } }
+    public string t { get { return tableName; } }
   }
 
   public enum SortDirection { ASCENDING, DESCENDING }

@@ -26,7 +26,7 @@ namespace DataAccess
         /// <summary>
         /// Holds the column descriptions.
         /// </summary>
-        private List<MelmeTro.RSBItem> items;
+        private List<RSBItem> items;
 
         /// <summary>
         /// Released in Close, after the wrapped reader has been closed.
@@ -63,7 +63,7 @@ namespace DataAccess
             schemaTable = reader.GetSchemaTable();
         }
 
-        internal SchemaDataReader(CommandContext context, System.Data.IDataReader reader, System.Collections.Generic.List<MelmeTro.RSBItem> knownItems, ConnectionBase connection)
+        internal SchemaDataReader(CommandContext context, System.Data.IDataReader reader, System.Collections.Generic.List<RSBItem> knownItems, ConnectionBase connection)
         {
             this.reader = reader;
             this.context = context;

@@ -8,10 +8,12 @@ using System.Collections.Generic;
 using System.Text;
 
 namespace DataAccess {
-  public enum ValueKind { Empty, Word, Number, Quoted, Symbol, Comment }
+  public enum ValueKind { Empty, Word, Number, Quoted, Symbol, Comment, Null, Boolean }
 
   public class ConstantValue {
     public static ConstantValue QUESTION = new ConstantValue("?", ValueKind.Symbol);
+    public static ConstantValue Placeholder = QUESTION;
+    public static ConstantValue Null = new ConstantValue("NULL", ValueKind.Null);
     internal static ConstantValue EmptyToken = new ConstantValue("", ValueKind.Empty);
 
     public string Val;
@@ -25,6 +27,15 @@ namespace DataAccess {
       Val = val;
       type = kind;
       isParam = kind == ValueKind.Word && val != null && val.StartsWith("@");
+    }
+
+    public string Text { get { return Val; } set { Val = value; } }
+    public string ve { get { return Val; } }
+    public ValueKind Kind { get { return type; } }
+    public ValueKind L { get { return type; } }
+
+    public bool IsParameter() {
+      return isParam || this == QUESTION;
     }
 
     public bool IsEmpty() {

@@ -93,9 +93,9 @@ namespace DataAccess {
             this.tableName = this.GetTableName();
             recordsAffected[0] = 0;
             bool singleRow = false;
-            MelmeTro.RSBItem lastItem;
+            RSBItem lastItem;
             ItemList<string> columns;
-            ItemList<MelmeTro.RSBItem> items;
+            ItemList<RSBItem> items;
             CommandBase result;
             // When the behavior value has bit 8 set, singleRow is true and FetchItems keeps only
             // the first returned row.
@@ -119,8 +119,8 @@ namespace DataAccess {
             return result;
         }
         
-        private ItemList<MelmeTro.RSBItem> FetchItems(bool singleRow, ItemList<ParameterValue> parameters, MelmeTro.RSBItem lastItem) {
-            ItemList<MelmeTro.RSBItem> result;
+        private ItemList<RSBItem> FetchItems(bool singleRow, ItemList<ParameterValue> parameters, RSBItem lastItem) {
+            ItemList<RSBItem> result;
             DataSession current = this.session;
             // The session request is begun before any schema lookup or statement call made below.
             current.BeginRequest();
@@ -139,9 +139,9 @@ namespace DataAccess {
             // name is sent as given without ResolveTableName.
             flag = (this.commandType != 4);
             if (!flag) {
-                ItemList<MelmeTro.RSBItem> procedures = current.GetSchemaObjects(SchemaObjectKind.Procedures);
+                ItemList<RSBItem> procedures = current.GetSchemaObjects(SchemaObjectKind.Procedures);
                 bool missing = true;
-                foreach (MelmeTro.RSBItem procedure in procedures) {
+                foreach (RSBItem procedure in procedures) {
                     string procedureName = procedure.GetAttr(StringHelper.ProcedureNameAttribute);
                     flag = ((procedureName != null) 
                                 && StringHelper3.EqualsIgnoreCase(procedureName, this.tableName));
@@ -213,7 +213,7 @@ namespace DataAccess {
             flag = ((results.Size() > 0) 
                         && ((kind != StatementKind.Direct) && (operation == 0)));
             if (flag) {
-                MelmeTro.RSBItem last = ((RSBItem)(results.Get((results.Size() - 1))));
+                RSBItem last = ((RSBItem)(results.Get((results.Size() - 1))));
                 current.ApplyResult(last, record, target, current.ResultMode);
             }
             lastItem = current.GetLastItem();
@@ -254,7 +254,7 @@ namespace DataAccess {
         private void FillRecordFromClauses(DataRecord record, QueryClauses clauses, ItemList<ParameterValue> parameters, int operation) {
             // Column metadata for the clause table is fetched once and passed on so literal
             // numbers can be normalized by column type.
-            ItemList<MelmeTro.RSBItem> columns = this.session.GetTableColumns(clauses.TableName);
+            ItemList<RSBItem> columns = this.session.GetTableColumns(clauses.TableName);
             // Clause items are only added for insert, update, delete or exec, and only those with
             // text and an input direction.
             bool flag = ((clauses.Items != null) 
@@ -288,7 +288,7 @@ namespace DataAccess {
         /// right side is not the Null operator add a value, so for Name = 'A' AND Amount &gt; 5
         /// only Name is added.
         /// </summary>
-        private void AddEqualityConditions(DataRecord record, Expression expression, ItemList<ParameterValue> parameters, ItemList<MelmeTro.RSBItem> columns) {
+        private void AddEqualityConditions(DataRecord record, Expression expression, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             if ((expression is Comparison)) {
                 Comparison comparison = ((Comparison)(expression));
                 bool flag = (comparison.Operator.Equals("=") 
@@ -309,10 +309,10 @@ namespace DataAccess {
         /// key column the update is refused with an exception. With key ListID and WHERE ListID = ?
         /// AND Name = 'x', only the ListID value reaches the record.
         /// </summary>
-        private void AddKeyConditions(DataRecord record, Expression expression, ItemList<ParameterValue> parameters, ItemList<MelmeTro.RSBItem> columns) {
+        private void AddKeyConditions(DataRecord record, Expression expression, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             ItemList<Comparison> found = new ItemList<Comparison>();
             ItemList<string> keys = new ItemList<string>();
-            foreach (MelmeTro.RSBItem column in columns) {
+            foreach (RSBItem column in columns) {
                 bool isKey = StringHelper.IsKey(column);
                 if (isKey) {
                     keys.Add(StringHelper.GetColumnName(column));
@@ -356,13 +356,13 @@ namespace DataAccess {
             return this.FindKeyComparison(compound.Left, keys, found);
         }
         
-        private void AddComparisons(DataRecord record, ItemList<Comparison> comparisons, ItemList<ParameterValue> parameters, ItemList<MelmeTro.RSBItem> columns) {
+        private void AddComparisons(DataRecord record, ItemList<Comparison> comparisons, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             foreach (Comparison comparison in comparisons) {
                 this.AddValue(record, comparison.Left.Text, comparison.Right, parameters, columns);
             }
         }
         
-        private void AddValue(DataRecord record, string column, ComparisonOperator value, ItemList<ParameterValue> parameters, ItemList<MelmeTro.RSBItem> columns) {
+        private void AddValue(DataRecord record, string column, ComparisonOperator value, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             // Parameter references resolve either by name or, for the unnamed placeholder, by
             // position through parameterIndex.
             bool isParameter = value.IsParameter();
@@ -404,7 +404,7 @@ namespace DataAccess {
         /// through the helper formatters; text that fails to parse, and every other type, is
         /// returned unchanged.
         /// </summary>
-        private string NormalizeNumber(ItemList<MelmeTro.RSBItem> columns, string column, string value) {
+        private string NormalizeNumber(ItemList<RSBItem> columns, string column, string value) {
             string type = this.GetColumnAttribute(columns, column, StringHelper.TypeAttribute);
             string text = value;
             bool flag = "double".Equals(type);
@@ -434,9 +434,9 @@ namespace DataAccess {
         /// Finds the first column whose name attribute matches case-insensitively and returns the
         /// requested attribute; returns null when nothing matches or the lookup throws.
         /// </summary>
-        private string GetColumnAttribute(ItemList<MelmeTro.RSBItem> columns, string column, string attribute) {
+        private string GetColumnAttribute(ItemList<RSBItem> columns, string column, string attribute) {
             try {
-                foreach (MelmeTro.RSBItem item in columns) {
+                foreach (RSBItem item in columns) {
                     string name = item.GetAttr(StringHelper.ColumnNameAttribute);
                     bool flag = StringHelper3.EqualsIgnoreCase(column, name);
                     if (flag) {
@@ -499,17 +499,17 @@ namespace DataAccess {
         /// table changed, and one affected record is reported.
         /// </summary>
         private CommandBase ExecuteQuery(bool singleRow, int behavior, ItemList<ParameterValue> parameters, int[] recordsAffected) {
-            MelmeTro.RSBItem lastItem = null;
+            RSBItem lastItem = null;
             CommandBase result = null;
-            ItemList<MelmeTro.RSBItem> items;
+            ItemList<RSBItem> items;
             bool flag = ((this.query.GetSelect() != null) 
                         || (this.query.GetExec() != null));
             if (flag) {
-                ItemList<MelmeTro.RSBItem> columns = new ItemList<MelmeTro.RSBItem>();
-                items = new ItemList<MelmeTro.RSBItem>();
+                ItemList<RSBItem> columns = new ItemList<RSBItem>();
+                items = new ItemList<RSBItem>();
                 // Column metadata is keyed by lowercased table name, for the main table and for
                 // each joined table, so the reader can resolve columns from any of them.
-                LookupMap<string, ItemList<MelmeTro.RSBItem>> columnsByTable = new LookupMap<string, ItemList<MelmeTro.RSBItem>>();
+                LookupMap<string, ItemList<RSBItem>> columnsByTable = new LookupMap<string, ItemList<RSBItem>>();
                 flag = ((this.tableName != null) 
                             && (this.tableName.Length > 0));
                 if (flag) {
@@ -626,9 +626,9 @@ namespace DataAccess {
     /// </summary>
     internal sealed class ColumnIndex {
         
-        public LookupMap<string, ItemList<MelmeTro.RSBItem>> ColumnsByName = new LookupMap<string, ItemList<MelmeTro.RSBItem>>();
+        public LookupMap<string, ItemList<RSBItem>> ColumnsByName = new LookupMap<string, ItemList<RSBItem>>();
         
-        public LookupMap<string, ItemList<MelmeTro.RSBItem>> ColumnsByAlias = new LookupMap<string, ItemList<MelmeTro.RSBItem>>();
+        public LookupMap<string, ItemList<RSBItem>> ColumnsByAlias = new LookupMap<string, ItemList<RSBItem>>();
         
         public ColumnIndex() {
         }

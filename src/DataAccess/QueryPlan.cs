@@ -1,0 +1,140 @@
+/*
+ * A parsed statement ready for the executor: QueryPlan picks the statement class from the leading
+ * keyword, and the statement's WHERE tokens become an Expression tree of comparisons joined by AND
+ * and OR, which the executor walks for the values a change needs.
+ */
+using System.Collections.Generic;
+
+namespace DataAccess {
+  public class QueryPlan {
+    public QueryClauses t;
+
+    public QueryClauses Clauses { get { return t; } }
+
+    /// <summary>Parses one statement; a keyword no statement starts with is taken as a METAQUERY name.</summary>
+    public static QueryPlan U(string sql) {
+      SqlTokenReader reader = new SqlTokenReader(sql);
+      QueryPlan plan = new QueryPlan();
+      switch (reader.NextTokenValue().ToUpperInvariant()) {
+        case "SELECT": plan.t = new SelectStatement(reader); break;
+        case "INSERT": plan.t = new InsertStatement(reader); break;
+        case "UPDATE": plan.t = new UpdateStatement(reader); break;
+        case "DELETE": plan.t = new DeleteStatement(reader); break;
+        case "CACHE": plan.t = new CacheStatement(reader); break;
+        case "GETDELETED": plan.t = new GetDeletedStatement(reader); break;
+        case "METAQUERY": plan.t = new MetaQueryStatement(reader); break;
+        default: throw reader.SyntaxError("Unknown statement: " + reader.CurrentToken().Val);
+      }
+      return plan;
+    }
+
+    /// <summary>The same parse as U; the statement classes accept every form either path needs.</summary>
+    public static QueryPlan K(string sql) {
+      return U(sql);
+    }
+
+    public SelectStatement G() { return GetSelect(); }
+    public SelectStatement GetSelect() { return t as SelectStatement; }
+    public InsertStatement GetInsert() { return t as InsertStatement; }
+    public UpdateStatement GetUpdate() { return t as UpdateStatement; }
+    public DeleteStatement GetDelete() { return t as DeleteStatement; }
+    /// <summary>No statement class parses EXEC, so a plan never holds one.</summary>
+    public QueryCommand GetExec() { return null; }
+    public string GetProcedureName() { return t.tableName; }
+  }
+
+  public enum ParamDirection { Input }
+
+  public abstract class Expression {
+    /// <summary>
+    /// Builds the tree for a WHERE token list: OR binds loosest, then AND, then NOT and brackets;
+    /// each leaf is a column, an operator and a value.
+    /// </summary>
+    public static Expression Parse(TokenList tokens) {
+      if (tokens == null) return null;
+      int position = 0;
+      Expression result = ParseOr(tokens, ref position);
+      if (position < tokens.Count)
+        throw new DataAccessException("Syntax error: Unexpected token: " + tokens[position].Val);
+      return result;
+    }
+
+    private static Expression ParseOr(TokenList tokens, ref int position) {
+      Expression left = ParseAnd(tokens, ref position);
+      while (position < tokens.Count && tokens[position].IsKeyword("OR")) {
+        position++;
+        left = new CompoundExpression(left, "OR", ParseAnd(tokens, ref position));
+      }
+      return left;
+    }
+
+    private static Expression ParseAnd(TokenList tokens, ref int position) {
+      Expression left = ParseTerm(tokens, ref position);
+      while (position < tokens.Count && tokens[position].IsKeyword("AND")) {
+        position++;
+        left = new CompoundExpression(left, "AND", ParseTerm(tokens, ref position));
+      }
+      return left;
+    }
+
+    private static Expression ParseTerm(TokenList tokens, ref int position) {
+      if (position >= tokens.Count)
+        throw new DataAccessException("Syntax error: Expected a condition but found: end of statement");
+      if (tokens[position].IsKeyword("NOT")) {
+        position++;
+        return new CompoundExpression(null, "NOT", ParseTerm(tokens, ref position));
+      }
+      if (tokens[position].Equals("(")) {
+        position++;
+        Expression inner = ParseOr(tokens, ref position);
+        if (position >= tokens.Count || !tokens[position].Equals(")"))
+          throw new DataAccessException("Syntax error: Expected ')'");
+        position++;
+        return inner;
+      }
+      ConstantValue left = tokens[position++];
+      string op = position < tokens.Count ? tokens[position++].Val.ToUpperInvariant() : "";
+      if (op == "NOT" || ((op == "<" || op == ">" || op == "!") && position < tokens.Count && tokens[position].type == ValueKind.Symbol && tokens[position].Val != "("))
+        op += tokens[position++].Val.ToUpperInvariant();
+      if (op == "IS" && position < tokens.Count && tokens[position].IsKeyword("NOT")) {
+        op = "IS NOT";
+        position++;
+      }
+      if (position >= tokens.Count)
+        throw new DataAccessException("Syntax error: Expected a value after " + left.Val + " " + op);
+      ConstantValue right = tokens[position++];
+      if (right.IsKeyword("NULL")) right = ConstantValue.Null;
+      return new Comparison(left, op, right);
+    }
+  }
+
+  public class Comparison : Expression {
+    public ConstantValue Left;
+    public string Operator;
+    public ConstantValue Right;
+
+    public Comparison(ConstantValue left, string op, ConstantValue right) {
+      Left = left;
+      Operator = op;
+      Right = right;
+    }
+  }
+
+  /// <summary>Two conditions joined by AND or OR, or NOT with only a right side.</summary>
+  public class CompoundExpression : Expression {
+    public Expression Left;
+    public string Operator;
+    public Expression Right;
+
+    public CompoundExpression(Expression left, string op, Expression right) {
+      Left = left;
+      Operator = op;
+      Right = right;
+    }
+  }
+
+  /// <summary>A select item that asks for the last identity the session created.</summary>
+  public class IdentityMarker : ColumnAlias {
+    public IdentityMarker(string name) : base(name, "", null) { }
+  }
+}
