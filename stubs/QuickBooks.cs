@@ -1,7 +1,7 @@
 /*
  * Stand-in for the QuickBooks desktop program, which this machine lacks. It answers the QBXML
- * requests that the nsoftware.InQB stand-in sends (add, modify and query of lists and
- * transactions, and custom field values) from a small company data file: an XML file holding one
+ * requests that the nsoftware.InQB stand-in and the SQL engine send (add, modify, query and
+ * delete of lists and transactions, and custom field values) from a small company data file: an XML file holding one
  * element per record, created empty on first use. Records keep what the requests gave them; the
  * program adds the ids, edit sequences, times and a transaction's amount (the sum of its lines).
  */
@@ -33,6 +33,7 @@ namespace QuickBooks
                         if (name == "DataExtModRq") rs.Add(SetDataExt(company.Root, rq.Elements().First()));
                         else if (name.EndsWith("AddRq")) rs.Add(AddRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
                         else if (name.EndsWith("ModRq")) rs.Add(ModRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
+                        else if (name == "ListDelRq" || name == "TxnDelRq") rs.Add(DelRecord(company.Root, rq));
                         else if (name.EndsWith("QueryRq")) Query(company.Root, name.Substring(0, name.Length - 7), rq, rs);
                         else throw new InvalidOperationException("3 Request " + name + " is not supported.");
                         SetStatus(rs, "0", "Status OK");
@@ -91,6 +92,16 @@ namespace QuickBooks
             ret.SetElementValue("EditSequence", DateTime.Now.Ticks.ToString());
             CopyFields(root, ret, mod);
             return new XElement(ret);
+        }
+
+        /// <summary>Removes the record of the kind and id given, answering with both.</summary>
+        private static XElement[] DelRecord(XElement root, XElement del)
+        {
+            XElement type = del.Elements().First(), id = del.Elements().Last();
+            XElement ret = root.Elements(type.Value + "Ret").FirstOrDefault(r => (string)r.Element(id.Name) == id.Value);
+            if (ret == null) throw new InvalidOperationException("3120 Object \"" + id.Value + "\" specified in the request cannot be found.");
+            ret.Remove();
+            return new[] { new XElement(type), new XElement(id) };
         }
 
         /// <summary>Sets a custom field's value on the record it names.</summary>

@@ -89,7 +89,7 @@ namespace RSSBus
         }
 
         /// <summary>Names matching a pattern where * stands for any text, e.g. "param:*".</summary>
-        public string[] ListAttrs(string pattern)
+        public string[] ListAttrs(string pattern = "*")
         {
             Regex match = new Regex("^" + Regex.Escape(pattern ?? "*").Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
             return attrs.Select(a => a.Key).Where(k => match.IsMatch(k)).ToArray();
@@ -114,6 +114,7 @@ namespace RSSBus
     {
         private RSBItem input = new RSBItem();
         private RSBItem output = new RSBItem();
+        private RSBItem meta = new RSBItem();
         private readonly Dictionary<string, object> services = new Dictionary<string, object> { { "file.service", new LocalFileService() } };
 
         /// <summary>Items pushed so far, in order.</summary>
@@ -126,6 +127,8 @@ namespace RSSBus
         public RSBItem GetInputItem() { return input; }
         public void SetInput(string name, string value) { input.AddAttr(name, value); }
         public RSBItem GetOutputItem() { return output; }
+        /// <summary>Describes the columns of the items pushed, as prov:column@property attributes.</summary>
+        public RSBItem GetMetaItem() { return meta; }
         public void SetOutput(string name, string value) { output.SetAttr(name, value); }
         public RSBItem CreateItem() { return new RSBItem(); }
         public object GetService(string name) { object s; return services.TryGetValue(name, out s) ? s : null; }

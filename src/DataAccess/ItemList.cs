@@ -35,8 +35,8 @@ namespace DataAccess {
     public ColumnEnumerator(IList<T> items) : base(items) { }
   }
 
-  /// <summary>A map that enumerates its keys in the order they were first put.</summary>
-  public class KeyedCache<K, V> : IEnumerable<KeyValuePair<K, V>> {
+  /// <summary>Enumerates its entries as DictionaryEntry, in the order the keys were first put.</summary>
+  public class KeyedCache<K, V> : IEnumerable {
     private readonly OrderedDictionary entries = new OrderedDictionary();
     public int Count { get { return entries.Count; } }
     public bool ContainsKey(K key) { return entries.Contains(key); }
@@ -46,10 +46,7 @@ namespace DataAccess {
     public V tF(K key) { return Get(key); }
     public void Remove(K key) { entries.Remove(key); }
     public RecordEnumerator tD() { return new RecordEnumerator(entries.Keys); }
-    public IEnumerator<KeyValuePair<K, V>> GetEnumerator() {
-      foreach (DictionaryEntry entry in entries) yield return new KeyValuePair<K, V>((K)entry.Key, (V)entry.Value);
-    }
-    IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    public IEnumerator GetEnumerator() { return entries.GetEnumerator(); }
   }
 
   public class LookupMap<K, V> : KeyedCache<K, V> { }

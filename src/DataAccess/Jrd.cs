@@ -606,7 +606,7 @@ namespace DataAccess
             {
                 typeName = "string";
             }
-            bool isKey = MelmeTro.RSBUtils.GetAsBool(row[ColumnAttributes.IsKey].ToString());
+            bool isKey = RSBUtils.GetAsBool(row[ColumnAttributes.IsKey].ToString());
 
             // In trial builds, once more rows have been read than TrialRowLimit, non-key string
             // columns return a fixed placeholder. Example: with a limit of 10, string values from

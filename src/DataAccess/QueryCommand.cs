@@ -209,7 +209,10 @@ namespace DataAccess {
     public string alias;
     public ConstantValue nameValScransform;
 
+    public ColumnAlias(string name, string alias) : this(name, alias, null) { }
+
     public string Name { get { return name; } }
+    public string Alias { get { return S; } }
     public string t { get { return name; } }
     /// <summary>The name the column is output under: its alias, else its name.</summary>
     public string S { get { return alias.Length > 0 ? alias : name; } }

@@ -47,7 +47,7 @@ namespace DataAccess {
 
   public abstract class Expression {
     /// <summary>
-    /// Builds the tree for a WHERE token list: OR binds loosest, then AND, then NOT and brackets;
+    /// Builds the tree for a WHERE token list: OR binds loosest, then AND, then brackets;
     /// each leaf is a column, an operator and a value.
     /// </summary>
     public static Expression Parse(TokenList tokens) {
@@ -80,10 +80,6 @@ namespace DataAccess {
     private static Expression ParseTerm(TokenList tokens, ref int position) {
       if (position >= tokens.Count)
         throw new DataAccessException("Syntax error: Expected a condition but found: end of statement");
-      if (tokens[position].IsKeyword("NOT")) {
-        position++;
-        return new CompoundExpression(null, "NOT", ParseTerm(tokens, ref position));
-      }
       if (tokens[position].Equals("(")) {
         position++;
         Expression inner = ParseOr(tokens, ref position);
@@ -120,7 +116,7 @@ namespace DataAccess {
     }
   }
 
-  /// <summary>Two conditions joined by AND or OR, or NOT with only a right side.</summary>
+  /// <summary>Two conditions joined by AND or OR.</summary>
   public class CompoundExpression : Expression {
     public Expression Left;
     public string Operator;

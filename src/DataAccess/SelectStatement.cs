@@ -15,6 +15,8 @@ namespace DataAccess {
   public class SelectStatement : QueryCommand {    
     /* Fields */
     public bool Distinct = false;
+    /// <summary>Read the rows from the session's cache instead of the data source.</summary>
+    public bool FromCache = false;
 
     /* Constructors */
     public SelectStatement() { }

@@ -31,6 +31,7 @@ namespace DataAccess {
 
     public string Text { get { return Val; } set { Val = value; } }
     public string ve { get { return Val; } }
+    public string Value { get { return Val; } }
     public ValueKind Kind { get { return type; } }
     public ValueKind L { get { return type; } }
 

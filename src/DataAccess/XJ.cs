@@ -550,7 +550,7 @@ namespace DataAccess {
                                 items = this.session.GetCachedItems(this.tableName);
                             }
                             else {
-                                items = this.FetchItems(singleRow, parameters, lastItem);
+                                items = this.session.Arrange(this.FetchItems(singleRow, parameters, lastItem), this.query.Clauses, parameters);
                             }
                         }
                     }

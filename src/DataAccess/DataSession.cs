@@ -1,0 +1,377 @@
+/*
+ * The SQL engine's connection to QuickBooks. ConnectionBase holds the connection string settings
+ * and the trial state; DataSession knows the tables (QuickBooksTables.xml), turns a statement's
+ * record of column values into a QBXML add, modify, query or delete request, sends it to the
+ * QuickBooks program named by the CompanyFile setting and returns the rows it answers. The
+ * sys_tables and sys_tablecolumns tables describe the tables themselves.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Security;
+using System.Xml.Linq;
+
+// The example host and the tests start statements the way the engine does.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("example")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
+namespace DataAccess {
+  internal abstract class ConnectionBase : IDisposable {
+    public const string ValueFormatProperty = "ValueFormat";
+    private readonly LookupMap<string, string> settings = new LookupMap<string, string>();
+    /// <summary>Without a licence the session runs as a trial: rows past TrialRowLimit show no text.</summary>
+    public bool IsTrial = true;
+    public int TrialRowLimit = 10;
+
+    public void S(string name, string value) { settings.Put(name.ToLowerInvariant(), value); }
+    public string GetSetting(string name) { return settings.Get(name.ToLowerInvariant()) ?? ""; }
+
+    public abstract void Open();
+    public abstract void Close();
+
+    /// <summary>Every request answers in full, so there is never a next page.</summary>
+    public virtual List<RSBItem> FetchNextPage(QueryResult reader) { return new List<RSBItem>(); }
+
+    /// <summary>The session defines no formulas or constants.</summary>
+    public Formula FindFormula(string name) { return null; }
+    public ConstantValue FindConstant(string name) { return null; }
+
+    public void Dispose() { Close(); }
+  }
+
+  internal abstract class Formula {
+    public abstract FormulaInfo R();
+    public FormulaInfo GetInfo() { return R(); }
+    public abstract string Evaluate(RSBItem record);
+  }
+
+  internal class FormulaInfo {
+    public string Name;
+    public string ResultType;
+    public string L { get { return Name; } }
+    public string rz { get { return ResultType; } }
+  }
+
+  internal enum StatementKind { Standard, Direct }
+
+  internal enum SchemaObjectKind { Procedures }
+
+  internal static class ServerFlags {
+    public static bool IsServer = false;
+  }
+
+  internal static class FunctionRegistry {
+    /// <summary>No functions are registered.</summary>
+    public static object Find(string name) { return null; }
+  }
+
+  internal static class IdentifierHelper {
+    public static string Normalize(string name) {
+      return StringHelper.IsQuoted(name) ? StringHelper.Unquote(name) : name;
+    }
+  }
+
+  /// <summary>Rows a CACHE statement kept, by lower-cased table name.</summary>
+  internal class SessionCache : LookupMap<string, ItemList<RSBItem>> {
+    public void Invalidate(string table) { Remove(table.ToLowerInvariant()); }
+  }
+
+  internal abstract class DataSession : ConnectionBase {
+    private static XElement tables;
+    private bool open;
+    private RSBItem lastItem;
+    private string lastIdentity;
+    public int ResultMode = 0;
+    public SessionCache Cache = new SessionCache();
+
+    protected DataSession(string name, string appRoot, string appBin) { }
+
+    protected internal abstract void Initialize();
+
+    /// <summary>Loads the table descriptions and checks the licence; a refused licence leaves the trial on.</summary>
+    public void tG() {
+      if (tables == null)
+        tables = XDocument.Load(typeof(DataSession).Assembly.GetManifestResourceStream("DataAccess.QuickBooksTables.xml")).Root;
+      int evalMethod = 0;
+      try {
+        LicenseStore.Si(14, typeof(DataSession), ref evalMethod);
+        IsTrial = false;
+      } catch (LicenseException) {
+      }
+    }
+
+    public override void Open() {
+      if (open) return;
+      Initialize();
+      open = true;
+    }
+
+    public override void Close() { open = false; }
+    public void tx() { Open(); }
+    public void tF() { Close(); }
+    public bool IsOpen() { return open; }
+    public bool to() { return open; }
+    public bool Z() { return tables != null; }
+
+    public int MaxRows {
+      get { int rows; return int.TryParse(GetSetting("MaxRows"), out rows) ? rows : -1; }
+    }
+
+    public Formula B(string name) { return FindFormula(name); }
+    public ConstantValue M(string name) { return FindConstant(name); }
+
+    public void BeginRequest() { lastItem = null; }
+    public RSBItem GetLastItem() { return lastItem; }
+    public void ApplyResult(RSBItem last, DataRecord record, string target, int mode) { lastItem = last; }
+    public void OnTableChanged(string table, ItemList<RSBItem> items) {
+      if (items.Count > 0) lastIdentity = items[items.Count - 1].GetAttr(IdName(Table(table)));
+    }
+
+    public ItemList<RSBItem> GetLastIdentity() {
+      RSBItem item = new RSBItem();
+      item.SetAttr("SCOPE_IDENTITY", lastIdentity);
+      return new ItemList<RSBItem>(new[] { item });
+    }
+
+    public ItemList<RSBItem> GetCachedItems(string table) {
+      return Cache.Get(table.ToLowerInvariant()) ?? new ItemList<RSBItem>();
+    }
+
+    public ItemList<RSBItem> GetSchemaObjects(SchemaObjectKind kind) { return new ItemList<RSBItem>(); }
+
+    /// <summary>The table's name as QuickBooksTables.xml spells it; the record needs no table field.</summary>
+    public string ResolveTableName(string name, bool isText, bool[] hasTable) {
+      hasTable[0] = false;
+      return IsSystemTable(name) ? name.ToLowerInvariant() : (string)Table(name).Attribute("name");
+    }
+
+    public ItemList<RSBItem> V(string table) { return GetColumnItems(table, 0); }
+    public ItemList<RSBItem> GetTableColumns(string table) { return GetColumnItems(table, 0); }
+
+    public ItemList<RSBItem> GetColumnItems(string table, int kind) {
+      ItemList<RSBItem> columns = new ItemList<RSBItem>();
+      if (IsSystemTable(table)) {
+        string[] names = table.ToLowerInvariant() == "sys_tables" ? new[] { "TableName", "Entity" } : new[] { "TableName", "ColumnName", "DataType", "IsKey", "IsReadOnly" };
+        for (int i = 0; i < names.Length; i++) columns.Add(ColumnAttributes.CreateColumn(table, names[i], i, "string", false, true, ""));
+        return columns;
+      }
+      XElement description = Table(table);
+      foreach (XElement column in description.Elements("Column")) {
+        columns.Add(ColumnAttributes.CreateColumn((string)description.Attribute("name"), (string)column.Attribute("name"), columns.Count,
+          (string)column.Attribute("type") ?? "string", (bool?)column.Attribute("key") ?? false, (bool?)column.Attribute("readonly") ?? false, ""));
+      }
+      return columns;
+    }
+
+    /// <summary>
+    /// Runs one statement: operation 0 queries, 1 adds, 2 modifies and 3 deletes. The record holds
+    /// the column values given, and for a modify or delete the key or the columns that pick the rows.
+    /// </summary>
+    public ObjectList ExecuteStatement(string target, DataRecord record, int operation, StatementKind kind) {
+      ObjectList rows = new ObjectList();
+      if (IsSystemTable(target)) {
+        foreach (XElement table in tables.Elements("Table")) {
+          if (target == "sys_tables") {
+            rows.Add(Row("TableName", (string)table.Attribute("name"), "Entity", (string)table.Attribute("entity")));
+            continue;
+          }
+          foreach (XElement column in table.Elements("Column"))
+            rows.Add(Row("TableName", (string)table.Attribute("name"), "ColumnName", (string)column.Attribute("name"), "DataType", (string)column.Attribute("type") ?? "string",
+              "IsKey", ((bool?)column.Attribute("key") ?? false).ToString(), "IsReadOnly", ((bool?)column.Attribute("readonly") ?? false).ToString()));
+        }
+        return rows;
+      }
+      XElement description = Table(target);
+      string entity = (string)description.Attribute("entity");
+      string id = IdName(description);
+      if (operation == 1) {
+        rows.Add(ToRow(Send(new XElement(entity + "AddRq", new XElement(entity + "Add", Fields(record, id))), entity + "Ret").Single()));
+        return rows;
+      }
+      foreach (XElement found in Send(Query(entity, id, record), entity + "Ret")) {
+        // A delete takes the rows whose columns equal the record's; a modify finds its row by the
+        // key alone, and a query's condition is applied whole by Arrange.
+        if (operation == 3 && !Matches(found, record)) continue;
+        if (operation == 2) {
+          XElement mod = new XElement(entity + "Mod", new XElement(id, (string)found.Element(id)), new XElement("EditSequence", (string)found.Element("EditSequence")), Fields(record, id));
+          rows.Add(ToRow(Send(new XElement(entity + "ModRq", mod), entity + "Ret").Single()));
+        } else if (operation == 3) {
+          string list = id == "ListID" ? "List" : "Txn";
+          Send(new XElement(list + "DelRq", new XElement(list + "DelType", entity), new XElement(id, (string)found.Element(id))), null);
+          rows.Add(ToRow(found));
+        } else {
+          rows.Add(ToRow(found));
+        }
+      }
+      return rows;
+    }
+
+    /// <summary>
+    /// Shapes the rows of a SELECT: keeps those the WHERE condition holds for, sorts them by ORDER
+    /// BY, keeps the first LIMIT rows and copies each aliased column's value to its alias.
+    /// </summary>
+    public ItemList<RSBItem> Arrange(ItemList<RSBItem> rows, QueryCommand clauses, ItemList<ParameterValue> parameters) {
+      Expression condition = clauses.Condition;
+      IEnumerable<RSBItem> kept = rows.Where(row => condition == null || Holds(condition, row, parameters));
+      IOrderedEnumerable<RSBItem> sorted = null;
+      foreach (OrderByItem order in clauses.orderByList) {
+        Func<RSBItem, string> key = row => row.GetAttr(IdentifierHelper.Normalize(order.colName));
+        bool descending = order.direction == SortDirection.DESCENDING;
+        sorted = sorted == null
+          ? (descending ? kept.OrderByDescending(key, ValueComparer.Instance) : kept.OrderBy(key, ValueComparer.Instance))
+          : (descending ? sorted.ThenByDescending(key, ValueComparer.Instance) : sorted.ThenBy(key, ValueComparer.Instance));
+      }
+      kept = sorted ?? kept;
+      if (clauses.maxTop >= 0) kept = kept.Take(clauses.maxTop);
+      ItemList<RSBItem> result = new ItemList<RSBItem>(kept);
+      foreach (RSBItem row in result)
+        foreach (ColumnAlias column in clauses.Columns)
+          if (column.alias.Length > 0) row.SetAttr(column.alias, row.GetAttr(IdentifierHelper.Normalize(column.name)));
+      return result;
+    }
+
+    private static bool Holds(Expression expression, RSBItem row, ItemList<ParameterValue> parameters) {
+      CompoundExpression compound = expression as CompoundExpression;
+      if (compound != null) {
+        bool left = Holds(compound.Left, row, parameters);
+        return compound.Operator == "AND" ? left && Holds(compound.Right, row, parameters) : left || Holds(compound.Right, row, parameters);
+      }
+      Comparison comparison = (Comparison)expression;
+      string value = row.GetAttr(IdentifierHelper.Normalize(comparison.Left.Val));
+      if (string.IsNullOrEmpty(value)) value = null;
+      string wanted = comparison.Right.Val;
+      if (comparison.Right.IsParameter()) {
+        // A ? is numbered @0, @1, ... and takes the parameter at that position when none has its name.
+        ParameterValue parameter = ParameterLookup.Find(parameters, comparison.Right.Val);
+        int position;
+        if (parameter == null && int.TryParse(comparison.Right.Val.Substring(1), out position) && position < parameters.Count) parameter = parameters[position];
+        if (parameter == null) throw new DataAccessException("No value was given for parameter " + comparison.Right.Val + ".");
+        wanted = parameter.Value;
+      }
+      switch (comparison.Operator) {
+        case "IS": return value == null;
+        case "IS NOT": return value != null;
+        case "LIKE": return value != null && Like(value, wanted);
+        case "NOTLIKE": return value != null && !Like(value, wanted);
+      }
+      if (value == null || comparison.Right.Kind == ValueKind.Null) return false;
+      int order = ValueComparer.Instance.Compare(value, wanted);
+      switch (comparison.Operator) {
+        case "=": return order == 0;
+        case "<>": case "!=": return order != 0;
+        case "<": return order < 0;
+        case ">": return order > 0;
+        case "<=": return order <= 0;
+        case ">=": return order >= 0;
+      }
+      throw new DataAccessException("Syntax error: Unknown operator: " + comparison.Operator);
+    }
+
+    private static bool Like(string value, string pattern) {
+      string regex = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
+      return System.Text.RegularExpressions.Regex.IsMatch(value, regex, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+    }
+
+    /// <summary>Compares as numbers when both sides are numbers, else as text ignoring case; no value sorts first.</summary>
+    private sealed class ValueComparer : IComparer<string> {
+      public static readonly ValueComparer Instance = new ValueComparer();
+      public int Compare(string a, string b) {
+        double x, y;
+        if (a == null || b == null) return a == null ? (b == null ? 0 : -1) : 1;
+        if (double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out x) && double.TryParse(b, NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return x.CompareTo(y);
+        return string.Compare(a, b, StringComparison.OrdinalIgnoreCase);
+      }
+    }
+
+    private static bool IsSystemTable(string name) {
+      return name.Equals("sys_tables", StringComparison.OrdinalIgnoreCase) || name.Equals("sys_tablecolumns", StringComparison.OrdinalIgnoreCase);
+    }
+
+    private static XElement Table(string name) {
+      XElement table = tables.Elements("Table").FirstOrDefault(t => string.Equals((string)t.Attribute("name"), IdentifierHelper.Normalize(name), StringComparison.OrdinalIgnoreCase));
+      if (table == null) throw new DataAccessException("Table \"" + name + "\" doesn't exist.");
+      return table;
+    }
+
+    private static string IdName(XElement table) {
+      return table.Elements("Column").Any(c => (string)c.Attribute("name") == "ListID") ? "ListID" : "TxnID";
+    }
+
+    private static RSBItem Row(params string[] values) {
+      RSBItem row = new RSBItem();
+      for (int i = 0; i < values.Length; i += 2) row.SetAttr(values[i], values[i + 1]);
+      return row;
+    }
+
+    /// <summary>A query for the key when the record gives one, else for every row of the kind.</summary>
+    private static XElement Query(string entity, string id, DataRecord record) {
+      XElement query = new XElement(entity + "QueryRq");
+      if (record.ContainsKey(id) && record.Get(id) is string) query.Add(new XElement(id, (string)record.Get(id)));
+      return query;
+    }
+
+    /// <summary>Leaves out the key, which QuickBooks assigns, and the record's table field.</summary>
+    private static IEnumerable<XElement> Fields(DataRecord record, string id) {
+      foreach (System.Collections.DictionaryEntry entry in record) {
+        string name = (string)entry.Key;
+        if (name == id || name == "Table") continue;
+        IEnumerable<string> values = entry.Value as ItemList<string> ?? new List<string> { (string)entry.Value };
+        foreach (string value in values) yield return new XElement(name, value);
+      }
+    }
+
+    /// <summary>True when every column in the record equals the row's value ignoring case.</summary>
+    private static bool Matches(XElement row, DataRecord record) {
+      foreach (System.Collections.DictionaryEntry entry in record) {
+        string name = (string)entry.Key;
+        if (!(entry.Value is string)) continue;
+        if (!string.Equals((string)row.Element(name), (string)entry.Value, StringComparison.OrdinalIgnoreCase)) return false;
+      }
+      return true;
+    }
+
+    /// <summary>The row's fields; a field with parts, such as an address, gives Field_Part columns.</summary>
+    private static RSBItem ToRow(XElement ret) {
+      RSBItem row = new RSBItem();
+      foreach (XElement field in ret.Elements()) {
+        if (!field.HasElements) row.SetAttr(field.Name.LocalName, field.Value);
+        else foreach (XElement part in field.Elements()) row.SetAttr(field.Name.LocalName + "_" + part.Name.LocalName, part.Value);
+      }
+      return row;
+    }
+
+    /// <summary>Sends one request and returns the answer's elements of the given name; an error status is thrown.</summary>
+    private IEnumerable<XElement> Send(XElement request, string returned) {
+      XDocument document = new XDocument(new XProcessingInstruction("qbxml", "version=\"13.0\""),
+        new XElement("QBXML", new XElement("QBXMLMsgsRq", new XAttribute("onError", "stopOnError"), request)));
+      XElement response = XDocument.Parse(QuickBooks.Host.Process(GetSetting("CompanyFile"), document.ToString())).Descendants("QBXMLMsgsRs").Elements().First();
+      string status = (string)response.Attribute("statusCode");
+      if (status != "0" && status != "1")
+        throw new DataAccessException((string)response.Attribute("statusMessage"));
+      return returned == null ? Enumerable.Empty<XElement>() : response.Elements(returned).ToList();
+    }
+  }
+
+  internal class ConnectionHolder {
+    public readonly List<ConnectionBase> Connections = new List<ConnectionBase>();
+    public void AddWrapper(ConnectionBase connection) { Connections.Add(connection); }
+    public void t(ConnectionBase connection) { AddWrapper(connection); }
+  }
+
+  /// <summary>One run of a query: the executor, its session and parameters, and the action that parsed it.</summary>
+  internal class QueryState {
+    public StatementExecutor ow;
+    public DataSession oz;
+    public ItemList<ParameterValue> oy;
+    public int pa;
+    /// <summary>The command behavior passed to the executor.</summary>
+    public int pb;
+
+    public CommandBase t(QueryPlan plan) {
+      ow.SetQuery(plan);
+      return ow.Execute(pb, oy, new int[1]);
+    }
+  }
+}

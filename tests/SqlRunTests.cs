@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DataAccess;
+
+// Statements run as the select request runs them: a context with the query, its parameters and a
+// connection string naming the company file.
+public class SqlRunTests
+{
+    readonly string connection = "CompanyFile=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+
+    List<RSBItem> Run(string query, params string[] parameters)
+    {
+        RSBContext ctx = new RSBContext();
+        ctx.SetInput("query", query);
+        foreach (string parameter in parameters)
+        {
+            string[] nv = parameter.Split(new[] { '=' }, 2);
+            ctx.SetInput("param:" + nv[0], nv[1]);
+        }
+        SelectCommand.ExecuteSelect(new ConnectionHolder(), ctx, connection);
+        return ctx.Pushed;
+    }
+
+    string AddCustomers()
+    {
+        Run("INSERT INTO Customers (Name, Phone, Balance) VALUES ('Ann Lee', '555-1', 12.5)");
+        Run("INSERT INTO Customers (Name, Phone, Balance) VALUES ('Bob Ray', '555-2', 40)");
+        Run("INSERT INTO Customers (Name, Balance) VALUES ('Cy Doe', 3)");
+        return Run("SELECT ListID FROM Customers WHERE Name = 'Bob Ray'").Single().GetAttr("ListID");
+    }
+
+    static string Names(List<RSBItem> rows) => string.Join(",", rows.Select(r => r.GetAttr("Name")));
+
+    [Fact]
+    public void SelectFiltersSortsAndRenamesTheRowsInserted()
+    {
+        AddCustomers();
+        List<RSBItem> rows = Run("SELECT Name, Phone AS Tel FROM Customers WHERE Balance > @min OR Name LIKE 'c%' ORDER BY Balance DESC", "min=10");
+        Assert.Equal("Bob Ray,Ann Lee,Cy Doe", Names(rows));
+        Assert.Equal("555-1", rows[1].GetAttr("Tel"));
+        Assert.Equal("Cy Doe", Names(Run("SELECT Name FROM Customers WHERE (Balance < ? OR Name = 'Ann Lee') AND Phone IS NULL", "p=5")));
+        Assert.Equal("Ann Lee", Names(Run("SELECT * FROM Customers ORDER BY Name LIMIT 1")));
+    }
+
+    [Fact]
+    public void UpdateChangesTheKeyedRowAndNeedsTheKey()
+    {
+        string id = AddCustomers();
+        Assert.Empty(Run("UPDATE Customers SET Phone = '555-9', Balance = 41 WHERE ListID = @id AND Name = 'x'", "id=" + id));
+        RSBItem bob = Run("SELECT Phone, Balance FROM Customers WHERE ListID = '" + id + "'").Single();
+        Assert.Equal("555-9", bob.GetAttr("Phone"));
+        Assert.Equal("41", bob.GetAttr("Balance"));
+        var e = Assert.Throws<RSBException>(() => Run("UPDATE Customers SET Phone = '1' WHERE Name = 'Ann Lee'"));
+        Assert.Equal("The Primary Key must be specified to make changes.", e.Message);
+    }
+
+    [Fact]
+    public void DeleteRemovesTheRowsItNames()
+    {
+        string id = AddCustomers();
+        Run("DELETE FROM Customers WHERE ListID = '" + id + "'");
+        Run("DELETE FROM Customers WHERE Name = 'Cy Doe'");
+        Assert.Equal("Ann Lee", Names(Run("SELECT Name FROM Customers")));
+    }
+
+    [Fact]
+    public void MetadataTablesDescribeTheTablesAndColumns()
+    {
+        Assert.Equal("Customers,Vendors", string.Join(",", Run("SELECT TableName FROM sys_tables").Select(r => r.GetAttr("TableName"))));
+        RSBItem key = Run("SELECT * FROM sys_tablecolumns WHERE TableName = 'Customers' AND IsKey = 'True'").Single();
+        Assert.Equal("ListID", key.GetAttr("ColumnName"));
+    }
+
+    [Fact]
+    public void ErrorsNameTheirCause()
+    {
+        Assert.Equal("Syntax error: Expected a condition but found: ", Assert.Throws<RSBException>(() => Run("SELECT Name FROM Customers WHERE")).Message);
+        Assert.Equal("Table \"Orders\" doesn't exist.", Assert.Throws<RSBException>(() => Run("SELECT * FROM Orders")).Message);
+        Assert.Equal(":Column \"Nme\" doesn't exist.", Assert.Throws<RSBException>(() => Run("SELECT Nme FROM Customers")).Message);
+    }
+
+    [Fact]
+    public void WithoutALicenceRowsPastTheTrialLimitHideTheirText()
+    {
+        for (int i = 0; i < 11; i++) Run("INSERT INTO Vendors (Name, Balance) VALUES ('V" + i + "', " + i + ")");
+        RSBItem last = Run("SELECT Name, Balance FROM Vendors ORDER BY Balance").Last();
+        Assert.Equal("N/A-Trial Version", last.GetAttr("Name"));
+        Assert.Equal("10", last.GetAttr("Balance"));
+    }
+}
