@@ -8,7 +8,9 @@ using DataAccess;
 // connection string naming the company file.
 public class SqlRunTests
 {
-    readonly string connection = "CompanyFile=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+    static readonly string directory = Path.GetTempPath();
+    readonly string name = Guid.NewGuid().ToString("N");
+    string connection => "CompanyFile=" + Path.Combine(directory, name + ".xml") + ";CacheConnection='Data Source=" + Path.Combine(directory, name + ".db") + "'";
 
     List<RSBItem> Run(string query, params string[] parameters)
     {
@@ -63,6 +65,20 @@ public class SqlRunTests
         Run("DELETE FROM Customers WHERE ListID = '" + id + "'");
         Run("DELETE FROM Customers WHERE Name = 'Cy Doe'");
         Assert.Equal("Ann Lee", Names(Run("SELECT Name FROM Customers")));
+    }
+
+    [Fact]
+    public void CacheCopiesTheSelectedRowsIntoTheCacheDatabase()
+    {
+        AddCustomers();
+        Run("CACHE people SELECT Name AS Who, Balance FROM Customers WHERE Balance > 10");
+        Run("CACHE people WITH TRUNCATE SELECT Name AS Who, Balance FROM Customers WHERE Balance > 20");
+        RSBContext ctx = new RSBContext();
+        ctx.SetInput("database", Path.Combine(directory, name + ".db"));
+        ctx.SetInput("query", "SELECT Who, Balance FROM people");
+        ctx.SetInput("returnrows", "auto");
+        ((RSBOperation)EngineHandle.Create("Query")).Exec(ctx);
+        Assert.Equal("Bob Ray 40", string.Join(",", ctx.Pushed.Select(r => r.GetAttr("Who") + " " + r.GetAttr("Balance"))));
     }
 
     [Fact]

@@ -73,9 +73,65 @@ namespace DataAccess {
     }
   }
 
-  /// <summary>Rows a CACHE statement kept, by lower-cased table name.</summary>
-  internal class SessionCache : LookupMap<string, ItemList<RSBItem>> {
-    public void Invalidate(string table) { Remove(table.ToLowerInvariant()); }
+  /// <summary>
+  /// The database CACHE statements copy rows into, named by the CacheConnection setting (a SQLite
+  /// file by default, or the provider CacheProvider names). A cached table is named after the
+  /// CACHE name, else after the table.
+  /// </summary>
+  internal class SessionCache {
+    private readonly DbSession database;
+
+    public SessionCache(string provider, string connection) {
+      database = SqlHelper.Create(provider, connection);
+    }
+
+    /// <summary>Copies the rows, creating the table from the columns and their types first.</summary>
+    public void Store(CacheStatement cache, List<KeyValuePair<string, string>> columns, ItemList<RSBItem> rows) {
+      string name = cache.CacheName.Length > 0 ? cache.CacheName : cache.tableName;
+      try {
+        if (cache.DropExisting) SqlHelper.DropTable(database, name);
+        if (!SqlHelper.TableExists(database, name))
+          SqlHelper.ExecuteScript(database, "CREATE TABLE " + database.QuoteIdentifier(name) + " ("
+            + string.Join(", ", columns.Select(c => database.QuoteIdentifier(c.Key) + " " + database.GetSqlTypeName(c.Value, 2000))) + ")");
+        if (cache.WithTruncate) SqlHelper.ExecuteScript(database, "DELETE FROM " + database.QuoteIdentifier(name));
+        if (cache.SchemaOnly) return;
+        string insert = "INSERT INTO " + database.QuoteIdentifier(name) + " (" + string.Join(", ", columns.Select(c => database.QuoteIdentifier(c.Key)))
+          + ") VALUES (" + string.Join(", ", columns.Select((c, i) => database.GetParameterPrefix() + "p" + (i + 1))) + ")";
+        foreach (RSBItem row in rows) {
+          ObjectList values = new ObjectList();
+          foreach (KeyValuePair<string, string> column in columns) values.Add(row.GetAttr(column.Key));
+          SqlHelper.ExecuteWithValues(database, insert, values);
+        }
+      } finally {
+        database.ReleaseResources();
+      }
+    }
+
+    public ItemList<RSBItem> Read(string table) {
+      ItemList<RSBItem> rows = new ItemList<RSBItem>();
+      try {
+        database.Open();
+        database.Prepare(SqlHelper.BuildSelect(database, table, null));
+        database.ExecuteQuery();
+        while (database.ReadNext()) {
+          RSBItem row = new RSBItem();
+          for (int i = 0; i < database.GetFieldCount(); i++) row.SetAttr(database.GetColumnName(i), StringHelper2.ToText(database.GetValue(i)));
+          rows.Add(row);
+        }
+      } finally {
+        database.ReleaseResources();
+      }
+      return rows;
+    }
+
+    /// <summary>A change to a table drops its cached copy, which a later CACHE builds again.</summary>
+    public void Invalidate(string table) {
+      try {
+        SqlHelper.DropTable(database, table);
+      } finally {
+        database.ReleaseResources();
+      }
+    }
   }
 
   internal abstract class DataSession : ConnectionBase {
@@ -84,7 +140,8 @@ namespace DataAccess {
     private RSBItem lastItem;
     private string lastIdentity;
     public int ResultMode = 0;
-    public SessionCache Cache = new SessionCache();
+    /// <summary>Null until a CacheConnection is set.</summary>
+    public SessionCache Cache;
 
     protected DataSession(string name, string appRoot, string appBin) { }
 
@@ -105,6 +162,7 @@ namespace DataAccess {
     public override void Open() {
       if (open) return;
       Initialize();
+      if (GetSetting("CacheConnection").Length > 0) Cache = new SessionCache(GetSetting("CacheProvider"), GetSetting("CacheConnection"));
       open = true;
     }
 
@@ -136,7 +194,8 @@ namespace DataAccess {
     }
 
     public ItemList<RSBItem> GetCachedItems(string table) {
-      return Cache.Get(table.ToLowerInvariant()) ?? new ItemList<RSBItem>();
+      if (Cache == null) throw new DataAccessException("No CacheConnection is set.");
+      return Cache.Read(table);
     }
 
     public ItemList<RSBItem> GetSchemaObjects(SchemaObjectKind kind) { return new ItemList<RSBItem>(); }
@@ -210,7 +269,8 @@ namespace DataAccess {
 
     /// <summary>
     /// Shapes the rows of a SELECT: keeps those the WHERE condition holds for, sorts them by ORDER
-    /// BY, keeps the first LIMIT rows and copies each aliased column's value to its alias.
+    /// BY, keeps the first LIMIT rows and copies each aliased column's value to its alias. A CACHE
+    /// statement then copies the rows into the cache.
     /// </summary>
     public ItemList<RSBItem> Arrange(ItemList<RSBItem> rows, QueryCommand clauses, ItemList<ParameterValue> parameters) {
       Expression condition = clauses.Condition;
@@ -229,6 +289,16 @@ namespace DataAccess {
       foreach (RSBItem row in result)
         foreach (ColumnAlias column in clauses.Columns)
           if (column.alias.Length > 0) row.SetAttr(column.alias, row.GetAttr(IdentifierHelper.Normalize(column.name)));
+      CacheStatement cache = clauses as CacheStatement;
+      if (cache != null) {
+        if (Cache == null) throw new DataAccessException("No CacheConnection is set.");
+        List<KeyValuePair<string, string>> columns = new List<KeyValuePair<string, string>>();
+        foreach (RSBItem column in GetColumnItems(cache.tableName, 0))
+          foreach (ColumnAlias selected in ColumnAttributes.IsSelectAll(cache) ? new ItemList<ColumnAlias> { new ColumnAlias(StringHelper.GetColumnName(column), "") } : cache.Columns)
+            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), StringHelper.GetColumnName(column)))
+              columns.Add(new KeyValuePair<string, string>(selected.S, StringHelper.a(column)));
+        Cache.Store(cache, columns, result);
+      }
       return result;
     }
 

@@ -42,6 +42,8 @@ namespace DataAccess {
     public bool ContainsKey(K key) { return entries.Contains(key); }
     public void Put(K key, V value) { entries[key] = value; }
     public void tx(K key, V value) { Put(key, value); }
+    public void Add(K key, V value) { Put(key, value); }
+    public V this[K key] { get { return Get(key); } set { Put(key, value); } }
     public V Get(K key) { return entries.Contains(key) ? (V)entries[key] : default(V); }
     public V tF(K key) { return Get(key); }
     public void Remove(K key) { entries.Remove(key); }

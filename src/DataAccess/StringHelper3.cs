@@ -21,4 +21,10 @@ namespace DataAccess
         /// <summary>The pieces of the text between the separators.</summary>
         public static String[] split(String text, String separator) { return text.Split(new[] { separator }, StringSplitOptions.None); }
     }
+
+    /// <summary>Matches provider and other names ignoring case.</summary>
+    public static class TextMatcher
+    {
+        public static bool to(String a, String b) { return StringHelper3.EqualsIgnoreCase(a, b); }
+    }
 }
