@@ -94,13 +94,16 @@ namespace QuickBooks
             return new XElement(ret);
         }
 
-        /// <summary>Removes the record of the kind and id given, answering with both.</summary>
+        /// <summary>Removes the record of the kind and id given, keeping it as deleted, and answers with both.</summary>
         private static XElement[] DelRecord(XElement root, XElement del)
         {
             XElement type = del.Elements().First(), id = del.Elements().Last();
             XElement ret = root.Elements(type.Value + "Ret").FirstOrDefault(r => (string)r.Element(id.Name) == id.Value);
             if (ret == null) throw new InvalidOperationException("3120 Object \"" + id.Value + "\" specified in the request cannot be found.");
             ret.Remove();
+            string list = del.Name.LocalName.Substring(0, del.Name.LocalName.Length - 5);
+            root.Add(new XElement(list + "DeletedRet", new XElement(type), new XElement(id), ret.Element("TimeCreated"),
+                new XElement("TimeDeleted", DateTime.Now.ToString("s", CultureInfo.InvariantCulture)), new XElement("FullName", (string)ret.Element("Name"))));
             return new[] { new XElement(type), new XElement(id) };
         }
 
@@ -169,6 +172,8 @@ namespace QuickBooks
         private static bool Matches(XElement r, string kind, XElement rq)
         {
             var ids = rq.Elements(IdName(kind)).Select(e => e.Value).ToList();
+            XElement delType = rq.Element("ListDelType") ?? rq.Element("TxnDelType");
+            if (delType != null && (string)r.Element(delType.Name) != delType.Value) return false;
             if (ids.Count > 0 && !ids.Contains((string)r.Element(IdName(kind)))) return false;
             if (rq.Element("FullName") != null && (string)r.Element("Name") != (string)rq.Element("FullName")) return false;
             XElement refFilter = rq.Element("RefNumberFilter") ?? (rq.Element("RefNumber") != null ? rq : null);

@@ -59,12 +59,15 @@ public class SqlRunTests
     }
 
     [Fact]
-    public void DeleteRemovesTheRowsItNames()
+    public void DeleteRemovesTheRowsItNamesAndGetDeletedListsThem()
     {
         string id = AddCustomers();
         Run("DELETE FROM Customers WHERE ListID = '" + id + "'");
         Run("DELETE FROM Customers WHERE Name = 'Cy Doe'");
         Assert.Equal("Ann Lee", Names(Run("SELECT Name FROM Customers")));
+        List<RSBItem> deleted = Run("GETDELETED FROM Customers WHERE TimeDeleted > '2000-01-01' AND ListID = '" + id + "'");
+        Assert.Equal("ListID,TimeCreated,TimeDeleted", string.Join(",", deleted.Single().ListAttrs()));
+        Assert.Empty(Run("GETDELETED FROM Vendors WHERE TimeDeleted > '2000-01-01'"));
     }
 
     [Fact]

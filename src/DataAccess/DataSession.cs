@@ -220,12 +220,14 @@ namespace DataAccess {
       foreach (XElement column in description.Elements("Column")) {
         columns.Add(ColumnAttributes.CreateColumn((string)description.Attribute("name"), (string)column.Attribute("name"), columns.Count,
           (string)column.Attribute("type") ?? "string", (bool?)column.Attribute("key") ?? false, (bool?)column.Attribute("readonly") ?? false, ""));
+        columns[columns.Count - 1].SetAttr(ColumnAttributes.IsExpression, ((bool?)column.Attribute("computed") ?? false).ToString());
       }
       return columns;
     }
 
     /// <summary>
-    /// Runs one statement: operation 0 queries, 1 adds, 2 modifies and 3 deletes. The record holds
+    /// Runs one statement: operation 0 queries, 1 adds, 2 modifies, 3 deletes and 4 lists the rows
+    /// deleted (GETDELETED), with the computed columns of the table. The record holds
     /// the column values given, and for a modify or delete the key or the columns that pick the rows.
     /// </summary>
     public ObjectList ExecuteStatement(string target, DataRecord record, int operation, StatementKind kind) {
@@ -245,6 +247,12 @@ namespace DataAccess {
       XElement description = Table(target);
       string entity = (string)description.Attribute("entity");
       string id = IdName(description);
+      string list = id == "ListID" ? "List" : "Txn";
+      if (operation == 4) {
+        foreach (XElement deleted in Send(new XElement(list + "DeletedQueryRq", new XElement(list + "DelType", entity)), list + "DeletedRet"))
+          rows.Add(ToRow(deleted));
+        return rows;
+      }
       if (operation == 1) {
         rows.Add(ToRow(Send(new XElement(entity + "AddRq", new XElement(entity + "Add", Fields(record, id))), entity + "Ret").Single()));
         return rows;
@@ -257,7 +265,6 @@ namespace DataAccess {
           XElement mod = new XElement(entity + "Mod", new XElement(id, (string)found.Element(id)), new XElement("EditSequence", (string)found.Element("EditSequence")), Fields(record, id));
           rows.Add(ToRow(Send(new XElement(entity + "ModRq", mod), entity + "Ret").Single()));
         } else if (operation == 3) {
-          string list = id == "ListID" ? "List" : "Txn";
           Send(new XElement(list + "DelRq", new XElement(list + "DelType", entity), new XElement(id, (string)found.Element(id))), null);
           rows.Add(ToRow(found));
         } else {

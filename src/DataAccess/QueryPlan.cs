@@ -38,8 +38,8 @@ namespace DataAccess {
     public InsertStatement GetInsert() { return t as InsertStatement; }
     public UpdateStatement GetUpdate() { return t as UpdateStatement; }
     public DeleteStatement GetDelete() { return t as DeleteStatement; }
-    /// <summary>No statement class parses EXEC, so a plan never holds one.</summary>
-    public QueryCommand GetExec() { return null; }
+    /// <summary>A statement run for the rows it answers without being a SELECT: GETDELETED.</summary>
+    public QueryCommand GetExec() { return t as GetDeletedStatement; }
     public string GetProcedureName() { return t.tableName; }
   }
 

@@ -536,7 +536,7 @@ namespace DataAccess {
                 else {
                     flag = (this.query.GetExec() != null);
                     if (flag) {
-                        items = this.FetchItems(singleRow, parameters, lastItem);
+                        items = this.session.Arrange(this.FetchItems(singleRow, parameters, lastItem), this.query.Clauses, parameters);
                     }
                     else {
                         // When behavior equals 2 and column metadata was found, no rows are
