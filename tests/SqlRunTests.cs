@@ -88,6 +88,7 @@ public class SqlRunTests
     public void MetadataTablesDescribeTheTablesAndColumns()
     {
         Assert.Equal("Customers,Vendors", string.Join(",", Run("SELECT TableName FROM sys_tables").Select(r => r.GetAttr("TableName"))));
+        Assert.Equal("Customers,Vendors", string.Join(",", Run("METAQUERY 'tables'").Select(r => r.GetAttr("TableName"))));
         RSBItem key = Run("SELECT * FROM sys_tablecolumns WHERE TableName = 'Customers' AND IsKey = 'True'").Single();
         Assert.Equal("ListID", key.GetAttr("ColumnName"));
     }

@@ -22,7 +22,12 @@ namespace DataAccess {
         case "DELETE": plan.t = new DeleteStatement(reader); break;
         case "CACHE": plan.t = new CacheStatement(reader); break;
         case "GETDELETED": plan.t = new GetDeletedStatement(reader); break;
-        case "METAQUERY": plan.t = new MetaQueryStatement(reader); break;
+        case "METAQUERY":
+          // A metadata query reads every column of the sys_ table of its name: 'tables' or 'tablecolumns'.
+          plan.t = new MetaQueryStatement(reader);
+          plan.t.tableName = "sys_" + ((MetaQueryStatement)plan.t).QueryName;
+          plan.t.columnList.Add(new ColumnAlias("*", "", new ConstantValue(null, ValueKind.Empty)));
+          break;
         default: throw reader.SyntaxError("Unknown statement: " + reader.CurrentToken().Val);
       }
       return plan;
@@ -38,8 +43,8 @@ namespace DataAccess {
     public InsertStatement GetInsert() { return t as InsertStatement; }
     public UpdateStatement GetUpdate() { return t as UpdateStatement; }
     public DeleteStatement GetDelete() { return t as DeleteStatement; }
-    /// <summary>A statement run for the rows it answers without being a SELECT: GETDELETED.</summary>
-    public QueryCommand GetExec() { return t as GetDeletedStatement; }
+    /// <summary>A statement run for the rows it answers without being a SELECT: GETDELETED or METAQUERY.</summary>
+    public QueryCommand GetExec() { return t is GetDeletedStatement || t is MetaQueryStatement ? t : null; }
     public string GetProcedureName() { return t.tableName; }
   }
 
