@@ -41,6 +41,7 @@ public class SqlRunTests
         AddCustomers();
         List<RSBItem> rows = Run("SELECT Name, Phone AS Tel FROM Customers WHERE Balance > @min OR Name LIKE 'c%' ORDER BY Balance DESC", "min=10");
         Assert.Equal("Bob Ray,Ann Lee,Cy Doe", Names(rows));
+        Assert.Equal("Ann Lee,Cy Doe", Names(Run("SELECT Name FROM Customers WHERE ListID = 'none' OR Balance < 20")));
         Assert.Equal("555-1", rows[1].GetAttr("Tel"));
         Assert.Equal("Cy Doe", Names(Run("SELECT Name FROM Customers WHERE (Balance < ? OR Name = 'Ann Lee') AND Phone IS NULL", "p=5")));
         Assert.Equal("Ann Lee", Names(Run("SELECT * FROM Customers ORDER BY Name LIMIT 1")));

@@ -257,7 +257,7 @@ namespace DataAccess {
         rows.Add(ToRow(Send(new XElement(entity + "AddRq", new XElement(entity + "Add", Fields(record, id))), entity + "Ret").Single()));
         return rows;
       }
-      foreach (XElement found in Send(Query(entity, id, record), entity + "Ret")) {
+      foreach (XElement found in Send(Query(entity, id, operation == 2 ? record.Get(id) as string : null), entity + "Ret")) {
         // A delete takes the rows whose columns equal the record's; a modify finds its row by the
         // key alone, and a query's condition is applied whole by Arrange.
         if (operation == 3 && !Matches(found, record)) continue;
@@ -382,10 +382,10 @@ namespace DataAccess {
       return row;
     }
 
-    /// <summary>A query for the key when the record gives one, else for every row of the kind.</summary>
-    private static XElement Query(string entity, string id, DataRecord record) {
+    /// <summary>A query for the row with the key given, else for every row of the kind.</summary>
+    private static XElement Query(string entity, string id, string key) {
       XElement query = new XElement(entity + "QueryRq");
-      if (record.ContainsKey(id) && record.Get(id) is string) query.Add(new XElement(id, (string)record.Get(id)));
+      if (key != null) query.Add(new XElement(id, key));
       return query;
     }
 
