@@ -153,7 +153,7 @@ namespace DataAccess {
         tables = XDocument.Load(typeof(DataSession).Assembly.GetManifestResourceStream("DataAccess.QuickBooksTables.xml")).Root;
       int evalMethod = 0;
       try {
-        LicenseStore.Si(14, typeof(DataSession), ref evalMethod);
+        LicenseStore.D(14, typeof(DataSession), LicenseStore.Si(14, typeof(DataSession), ref evalMethod), ref evalMethod);
         IsTrial = false;
       } catch (LicenseException) {
       }
