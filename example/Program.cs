@@ -6,6 +6,7 @@
  *   example <ClassName> name=value ...      an operation: Exec; a formatter: Format(value, param...)
  *   example <ClassName> --info              prints Info()
  *   example sql connection=... query=...    runs a SQL statement as the select request does
+ *   example testconnection connection=...   opens and closes a connection, printing the result
  */
 using System;
 using System.Collections.Generic;
@@ -22,7 +23,7 @@ static class Program
         }
         // Loads the project's assembly, where the engine looks for the class.
         typeof(DataAccess.StringHelper2).Assembly.GetTypes();
-        object target = args[0] == "sql" ? "sql" : EngineHandle.Create(args[0]);
+        object target = args[0] == "sql" || args[0] == "testconnection" ? args[0] : EngineHandle.Create(args[0]);
         if (target == null)
         {
             Console.Error.WriteLine("No operation or formatter named " + args[0]);
@@ -41,7 +42,12 @@ static class Program
                 string[] nv = args[i].Split(new[] { '=' }, 2);
                 ctx.SetInput(nv[0], nv.Length > 1 ? nv[1] : "");
             }
-            if (target is string)
+            if ("testconnection".Equals(target))
+            {
+                DataAccess.ConnectionTester.TestConnection(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));
+                Console.WriteLine(ctx.GetOutputItem());
+            }
+            else if (target is string)
             {
                 ctx.OnPush = item => Console.WriteLine("item" + Environment.NewLine + item);
                 DataAccess.SelectCommand.ExecuteSelect(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));

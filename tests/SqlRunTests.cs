@@ -103,6 +103,16 @@ public class SqlRunTests
     }
 
     [Fact]
+    public void TestConnectionReportsWhetherTheConnectionOpens()
+    {
+        RSBContext ctx = new RSBContext();
+        ConnectionTester.TestConnection(new ConnectionHolder(), ctx, connection);
+        Assert.Equal("true", ctx.GetOutputItem().GetAttr("result"));
+        ConnectionTester.TestConnection(new ConnectionHolder(), ctx, "CompanyFile='unclosed");
+        Assert.Equal("false", ctx.GetOutputItem().GetAttr("result"));
+    }
+
+    [Fact]
     public void WithoutALicenceRowsPastTheTrialLimitHideTheirText()
     {
         for (int i = 0; i < 11; i++) Run("INSERT INTO Vendors (Name, Balance) VALUES ('V" + i + "', " + i + ")");
