@@ -1,9 +1,10 @@
 /*
  * Stand-in for the QuickBooks desktop program, which this machine lacks. It answers the QBXML
  * requests that the nsoftware.InQB stand-in and the SQL engine send (add, modify, query and
- * delete of lists and transactions, and custom field values) from a small company data file: an XML file holding one
- * element per record, created empty on first use. Records keep what the requests gave them; the
- * program adds the ids, edit sequences, times and a transaction's amount (the sum of its lines).
+ * delete of lists and transactions, and custom field values) from a small company data file: an
+ * XML file holding one element per record, created empty on first use. Records keep what the
+ * requests gave them; the program adds the ids, edit sequences, times and a transaction's amount
+ * (the sum of its lines).
  */
 using System;
 using System.Globalization;

@@ -234,13 +234,14 @@ namespace DataAccess {
       ObjectList rows = new ObjectList();
       if (IsSystemTable(target)) {
         foreach (XElement table in tables.Elements("Table")) {
+          string name = (string)table.Attribute("name");
           if (target == "sys_tables") {
-            rows.Add(Row("TableName", (string)table.Attribute("name"), "Entity", (string)table.Attribute("entity")));
+            rows.Add(Row("TableName", name, "Entity", (string)table.Attribute("entity")));
             continue;
           }
-          foreach (XElement column in table.Elements("Column"))
-            rows.Add(Row("TableName", (string)table.Attribute("name"), "ColumnName", (string)column.Attribute("name"), "DataType", (string)column.Attribute("type") ?? "string",
-              "IsKey", ((bool?)column.Attribute("key") ?? false).ToString(), "IsReadOnly", ((bool?)column.Attribute("readonly") ?? false).ToString()));
+          foreach (RSBItem column in GetColumnItems(name, 0))
+            rows.Add(Row("TableName", name, "ColumnName", column.GetAttr(ColumnAttributes.ColumnName), "DataType", column.GetAttr(ColumnAttributes.DataType),
+              "IsKey", column.GetAttr(ColumnAttributes.IsKey), "IsReadOnly", column.GetAttr(ColumnAttributes.IsReadOnly)));
         }
         return rows;
       }
@@ -300,10 +301,12 @@ namespace DataAccess {
       if (cache != null) {
         if (Cache == null) throw new DataAccessException("No CacheConnection is set.");
         List<KeyValuePair<string, string>> columns = new List<KeyValuePair<string, string>>();
-        foreach (RSBItem column in GetColumnItems(cache.tableName, 0))
-          foreach (ColumnAlias selected in ColumnAttributes.IsSelectAll(cache) ? new ItemList<ColumnAlias> { new ColumnAlias(StringHelper.GetColumnName(column), "") } : cache.Columns)
-            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), StringHelper.GetColumnName(column)))
-              columns.Add(new KeyValuePair<string, string>(selected.S, StringHelper.a(column)));
+        foreach (RSBItem column in GetColumnItems(cache.tableName, 0)) {
+          string name = StringHelper.GetColumnName(column);
+          if (ColumnAttributes.IsSelectAll(cache)) columns.Add(new KeyValuePair<string, string>(name, StringHelper.a(column)));
+          else foreach (ColumnAlias selected in cache.Columns)
+            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), name)) columns.Add(new KeyValuePair<string, string>(selected.S, StringHelper.a(column)));
+        }
         Cache.Store(cache, columns, result);
       }
       return result;
@@ -363,11 +366,11 @@ namespace DataAccess {
     }
 
     private static bool IsSystemTable(string name) {
-      return name.Equals("sys_tables", StringComparison.OrdinalIgnoreCase) || name.Equals("sys_tablecolumns", StringComparison.OrdinalIgnoreCase);
+      return StringHelper3.EqualsIgnoreCase(name, "sys_tables") || StringHelper3.EqualsIgnoreCase(name, "sys_tablecolumns");
     }
 
     private static XElement Table(string name) {
-      XElement table = tables.Elements("Table").FirstOrDefault(t => string.Equals((string)t.Attribute("name"), IdentifierHelper.Normalize(name), StringComparison.OrdinalIgnoreCase));
+      XElement table = tables.Elements("Table").FirstOrDefault(t => StringHelper3.EqualsIgnoreCase((string)t.Attribute("name"), IdentifierHelper.Normalize(name)));
       if (table == null) throw new DataAccessException("Table \"" + name + "\" doesn't exist.");
       return table;
     }
@@ -404,7 +407,7 @@ namespace DataAccess {
       foreach (System.Collections.DictionaryEntry entry in record) {
         string name = (string)entry.Key;
         if (!(entry.Value is string)) continue;
-        if (!string.Equals((string)row.Element(name), (string)entry.Value, StringComparison.OrdinalIgnoreCase)) return false;
+        if (!StringHelper3.EqualsIgnoreCase((string)row.Element(name), (string)entry.Value)) return false;
       }
       return true;
     }

@@ -53,7 +53,7 @@ namespace DataAccess {
 
     public override DataTable GetSchemaTable() {
       DataTable table = new DataTable();
-      foreach (string name in ColumnAttributes.SchemaColumnNames) table.Columns.Add(name, ColumnAttributes.SchemaColumnTypes[System.Array.IndexOf(ColumnAttributes.SchemaColumnNames, name)]);
+      for (int i = 0; i < ColumnAttributes.SchemaColumnNames.Length; i++) table.Columns.Add(ColumnAttributes.SchemaColumnNames[i], ColumnAttributes.SchemaColumnTypes[i]);
       for (int i = 0; i < columns.Count; i++) table.Rows.Add(columns[i], columns[i], i, i + 1, typeof(string), false, true, 255, "", "");
       return table;
     }

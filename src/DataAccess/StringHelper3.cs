@@ -13,7 +13,7 @@ namespace DataAccess
         /// <summary>The text from start to its end.</summary>
         public static String tB(String text, int start) { return text.Substring(start); }
         public static String Substring(String text, int start, int end) { return R(text, start, end); }
-        public static bool EqualsIgnoreCase(String a, String b) { return String.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+        public static bool EqualsIgnoreCase(String a, String b) { return StringUtil.EqualsIgnoreCase(a, b); }
         public static bool tM(String a, String b) { return EqualsIgnoreCase(a, b); }
 
         public static bool AreEqual(String a, String b) { return String.Equals(a, b); }

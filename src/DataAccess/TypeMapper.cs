@@ -55,14 +55,14 @@ namespace DataAccess {
     /// <summary>Finds a parameter by name ignoring case and a leading @ on either side.</summary>
     public static ParameterValue Find(ItemList<ParameterValue> parameters, string name) {
       foreach (ParameterValue parameter in parameters) {
-        if (string.Equals(parameter.Name.TrimStart('@'), name.TrimStart('@'), StringComparison.OrdinalIgnoreCase)) return parameter;
+        if (StringHelper3.EqualsIgnoreCase(parameter.Name.TrimStart('@'), name.TrimStart('@'))) return parameter;
       }
       return null;
     }
 
     public static bool ContainsName(string name, ItemList<string> names) {
       foreach (string candidate in names) {
-        if (string.Equals(candidate, name, StringComparison.OrdinalIgnoreCase)) return true;
+        if (StringHelper3.EqualsIgnoreCase(candidate, name)) return true;
       }
       return false;
     }
