@@ -59,7 +59,7 @@ namespace DataAccess
                     long threadId = 0;
                     threadId = Thread.CurrentThread.ManagedThreadId;
                     DataSession engine;
-                    if (ConnectionCache.ContainsKey(conn))
+                    if (ConnectionCache.ContainsKey(conn + "ThreadId=" + threadId))
                     {
                         // The key given to the cache is the connection string followed by
                         // 'ThreadId=' and the managed thread id, so 'a=1' on thread 7 becomes
