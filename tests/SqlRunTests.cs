@@ -29,7 +29,7 @@ public class SqlRunTests
     {
         Run("INSERT INTO Customers (Name, Phone, Balance) VALUES ('Ann Lee', '555-1', 12.5)");
         Run("INSERT INTO Customers (Name, Phone, Balance) VALUES ('Bob Ray', '555-2', 40)");
-        Run("INSERT INTO Customers (Name, Balance) VALUES ('Cy Doe', 3)");
+        Run("INSERT INTO Customers (Name, Balance) VALUES (?, ?)", "a=Cy Doe", "b=3");
         return Run("SELECT ListID FROM Customers WHERE Name = 'Bob Ray'").Single().GetAttr("ListID");
     }
 

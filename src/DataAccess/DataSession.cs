@@ -323,10 +323,7 @@ namespace DataAccess {
       if (string.IsNullOrEmpty(value)) value = null;
       string wanted = comparison.Right.Val;
       if (comparison.Right.IsParameter()) {
-        // A ? is numbered @0, @1, ... and takes the parameter at that position when none has its name.
         ParameterValue parameter = ParameterLookup.Find(parameters, comparison.Right.Val);
-        int position;
-        if (parameter == null && int.TryParse(comparison.Right.Val.Substring(1), out position) && position < parameters.Count) parameter = parameters[position];
         if (parameter == null) throw new DataAccessException("No value was given for parameter " + comparison.Right.Val + ".");
         wanted = parameter.Value;
       }

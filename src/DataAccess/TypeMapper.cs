@@ -52,12 +52,16 @@ namespace DataAccess {
     public static string H(Type type) { return TypeMapper.ToTypeName(type); }
     public static Type S(string typeName) { return TypeMapper.ToType(typeName); }
 
-    /// <summary>Finds a parameter by name ignoring case and a leading @ on either side.</summary>
+    /// <summary>
+    /// Finds a parameter by name ignoring case and a leading @ on either side. A ? is numbered @0,
+    /// @1, ... and takes the parameter at that position when none has its name.
+    /// </summary>
     public static ParameterValue Find(ItemList<ParameterValue> parameters, string name) {
       foreach (ParameterValue parameter in parameters) {
         if (StringHelper3.EqualsIgnoreCase(parameter.Name.TrimStart('@'), name.TrimStart('@'))) return parameter;
       }
-      return null;
+      int position;
+      return int.TryParse(name.TrimStart('@'), out position) && position < parameters.Count ? parameters[position] : null;
     }
 
     public static bool ContainsName(string name, ItemList<string> names) {
