@@ -39,12 +39,12 @@ namespace DataAccess
             return text != null && Double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
 
-        /// <summary>A number as the shortest text that reads back the same, without a trailing ".0".</summary>
         public static String FormatDouble(double number) { return Si(number); }
 
         /// <summary>A value as invariant text; null stays null.</summary>
         public static String ToText(Object value) { return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
 
+        /// <summary>A number as the shortest text that reads back the same, without a trailing ".0".</summary>
         public static String Si(double number)
         {
             if (number == Math.Floor(number) && Math.Abs(number) < 1e15) return ((long)number).ToString(CultureInfo.InvariantCulture);
