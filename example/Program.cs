@@ -3,13 +3,15 @@
  * by its class name, fills a context from name=value arguments (a repeated name gives an array),
  * runs it and prints each pushed item with its attributes, or the formatted value.
  *
- *   example <ClassName> name=value ...      an operation: Exec; a formatter: Format(value, param...)
+ *   example <ClassName> name=value ...      an operation: Exec, with the defaults of Info() for
+ *                                           inputs not given; a formatter: Format(value, param...)
  *   example <ClassName> --info              prints Info()
  *   example sql connection=... query=...    runs a SQL statement as the select request does
  *   example testconnection connection=...   opens and closes a connection, printing the result
  */
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using RSSBus;
 
 static class Program
@@ -42,6 +44,11 @@ static class Program
                 string[] nv = args[i].Split(new[] { '=' }, 2);
                 ctx.SetInput(nv[0], nv.Length > 1 ? nv[1] : "");
             }
+            // As the engine does: each input that Info() declares with a default and the arguments
+            // leave out gets that default (an array input's name ends in '#' and gets none).
+            if (target is RSBOperation)
+                foreach (Match m in Regex.Matches(((RSBOperation)target).Info(), @"<input\s+name\s*=\s*'?([^'#\s/>]+)'?\s[^>]*?\bdefault\s*=\s*'([^']+)'"))
+                    if (ctx.GetInput(m.Groups[1].Value) == null) ctx.SetInput(m.Groups[1].Value, m.Groups[2].Value);
             if ("testconnection".Equals(target))
             {
                 DataAccess.ConnectionTester.TestConnection(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));
