@@ -60,6 +60,27 @@ public class SqlRunTests
     }
 
     [Fact]
+    public void QualifiedAndAliasedColumnsReadTheirTable()
+    {
+        AddCustomers();
+        Assert.Equal("Bob Ray", Run("SELECT c.Name AS Name FROM Customers c WHERE c.Phone = '555-2'").Single().GetAttr("Name"));
+        Assert.Equal("Cy Doe", Run("SELECT Customers.Name FROM Customers ORDER BY Customers.Name DESC").First().GetAttr("Customers.Name"));
+        Assert.Equal("Ann Lee", Run("SELECT c.Name FROM Customers c").First().GetAttr("c.Name"));
+    }
+
+    [Fact]
+    public void JoinsPairTheRowsTheirConditionHoldsFor()
+    {
+        AddCustomers();
+        Run("INSERT INTO Vendors (Name, Phone) VALUES ('Acme', '555-1')");
+        Func<string, string> pairs = join => string.Join(",", Run("SELECT c.Name, v.Name AS Vendor FROM Customers c " + join + " Vendors v ON c.Phone = v.Phone ORDER BY c.Name")
+            .Select(r => r.GetAttr("c.Name") + "+" + r.GetAttr("Vendor")));
+        Assert.Equal("Ann Lee+Acme", pairs("INNER JOIN"));
+        Assert.Equal("Ann Lee+Acme,Bob Ray+,Cy Doe+", pairs("LEFT JOIN"));
+        Assert.Equal(":Column \"v.Fax\" doesn't exist.", Assert.Throws<RSBException>(() => Run("SELECT c.Name FROM Customers c JOIN Vendors v ON c.Phone = v.Fax")).Message);
+    }
+
+    [Fact]
     public void DeleteRemovesTheRowsItNamesAndGetDeletedListsThem()
     {
         string id = AddCustomers();

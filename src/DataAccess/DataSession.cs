@@ -281,6 +281,7 @@ namespace DataAccess {
     /// statement then copies the rows into the cache.
     /// </summary>
     public ItemList<RSBItem> Arrange(ItemList<RSBItem> rows, QueryCommand clauses, ItemList<ParameterValue> parameters) {
+      rows = Join(rows, clauses, parameters);
       Expression condition = clauses.Condition;
       IEnumerable<RSBItem> kept = rows.Where(row => condition == null || Holds(condition, row, parameters));
       IOrderedEnumerable<RSBItem> sorted = null;
@@ -312,6 +313,63 @@ namespace DataAccess {
       return result;
     }
 
+    /// <summary>
+    /// Gives each row's columns also under "alias.column" (the table's name where it has no alias),
+    /// then pairs the rows with those of each joined table that its ON condition holds for: an INNER
+    /// join keeps the pairs alone, a LEFT join also each left row that pairs with none, a RIGHT join
+    /// each such right row, and a FULL join both.
+    /// </summary>
+    private ItemList<RSBItem> Join(ItemList<RSBItem> rows, QueryCommand clauses, ItemList<ParameterValue> parameters) {
+      HashSet<string> columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+      rows = Qualify(rows, clauses, clauses.tableName, columns);
+      foreach (JoinClause join in clauses.Joins) {
+        ItemList<RSBItem> right = Qualify(ItemFactory.ToItemList(ExecuteStatement(join.tableName, new DataRecord(), 0, StatementKind.Standard)), clauses, join.tableName, columns);
+        Expression on = Expression.Parse(join.condition);
+        CheckColumns(on, columns);
+        ItemList<RSBItem> pairs = new ItemList<RSBItem>();
+        HashSet<RSBItem> paired = new HashSet<RSBItem>();
+        foreach (RSBItem left in rows) {
+          bool found = false;
+          foreach (RSBItem row in right) {
+            RSBItem pair = Row();
+            foreach (RSBItem part in new[] { left, row })
+              foreach (string name in part.ListAttrs()) pair.SetAttr(name, part.GetAttr(name));
+            if (!Holds(on, pair, parameters)) continue;
+            pairs.Add(pair);
+            paired.Add(row);
+            found = true;
+          }
+          if (!found && (join.joinType.StartsWith("LEFT") || join.joinType.StartsWith("FULL"))) pairs.Add(left);
+        }
+        if (join.joinType.StartsWith("RIGHT") || join.joinType.StartsWith("FULL"))
+          pairs.AddRange(right.Where(row => !paired.Contains(row)));
+        rows = pairs;
+      }
+      return rows;
+    }
+
+    private ItemList<RSBItem> Qualify(ItemList<RSBItem> rows, QueryCommand clauses, string table, HashSet<string> columns) {
+      string alias = clauses.tableAliases[table] as string;
+      string prefix = (string.IsNullOrEmpty(alias) ? table : alias) + ".";
+      foreach (RSBItem column in GetColumnItems(table, 0)) columns.Add(prefix + StringHelper.GetColumnName(column));
+      foreach (RSBItem row in rows)
+        foreach (string name in row.ListAttrs()) row.SetAttr(prefix + name, row.GetAttr(name));
+      return rows;
+    }
+
+    /// <summary>Each column an ON condition names must be a column of the tables joined so far.</summary>
+    private static void CheckColumns(Expression expression, HashSet<string> columns) {
+      CompoundExpression compound = expression as CompoundExpression;
+      if (compound != null) {
+        CheckColumns(compound.Left, columns);
+        CheckColumns(compound.Right, columns);
+        return;
+      }
+      foreach (ConstantValue side in new[] { ((Comparison)expression).Left, ((Comparison)expression).Right })
+        if (side.type == ValueKind.Word && !side.IsParameter() && !columns.Contains(side.Val))
+          throw ErrorMessages.CreateExceptionWithDetail(400, "Column \"" + side.Val + "\" doesn't exist.");
+    }
+
     private static bool Holds(Expression expression, RSBItem row, ItemList<ParameterValue> parameters) {
       CompoundExpression compound = expression as CompoundExpression;
       if (compound != null) {
@@ -326,6 +384,9 @@ namespace DataAccess {
         ParameterValue parameter = ParameterLookup.Find(parameters, comparison.Right.Val);
         if (parameter == null) throw new DataAccessException("No value was given for parameter " + comparison.Right.Val + ".");
         wanted = parameter.Value;
+      } else if (comparison.Right.type == ValueKind.Word) {
+        // A name on the right, as in ON c.Phone = v.Phone, is the row's value of that column.
+        wanted = row.GetAttr(IdentifierHelper.Normalize(wanted));
       }
       switch (comparison.Operator) {
         case "IS": return value == null;

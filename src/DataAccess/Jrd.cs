@@ -379,17 +379,18 @@ namespace DataAccess
                             else if (command.Joins == null || command.Joins.GetCount() < 1)
                             {
                                 // Without joins, the first table column whose name equals the
-                                // selected name, ignoring case, is used; if none matches, no row
-                                // is added.
+                                // selected name, ignoring case and any 'table.' or 'alias.' before
+                                // it, is used; if none matches, no row is added.
                                 List<RSBItem> items = (List<RSBItem>)tableColumns.Get(command.TableName.ToLowerInvariant());
+                                string name = key.Substring(key.IndexOf('.') + 1);
                                 for (int i = 0; i < items.Count; i++)
                                 {
                                     RSBItem item = items[i];
-                                    if (string.Compare(item.GetAttr(ColumnAttributes.ColumnName), key, true) != 0)
+                                    if (string.Compare(item.GetAttr(ColumnAttributes.ColumnName), name, true) != 0)
                                     {
                                         continue;
                                     }
-                                    this.AddSchemaRow(alias, key, table, item);
+                                    this.AddSchemaRow(alias, name, table, item);
                                     break;
                                 }
                             }

@@ -11,7 +11,7 @@ namespace DataAccess {
 
     public QueryClauses Clauses { get { return t; } }
 
-    /// <summary>Parses one statement; a keyword no statement starts with is taken as a METAQUERY name.</summary>
+    /// <summary>Parses one statement; a keyword no statement starts with is a syntax error ("Unknown statement").</summary>
     public static QueryPlan U(string sql) {
       SqlTokenReader reader = new SqlTokenReader(sql);
       QueryPlan plan = new QueryPlan();

@@ -282,6 +282,8 @@ namespace DataAccess {
           hasAs = false;
         }
       } while (!tokenizer.IsAtEnd());
+      // A statement that ends in the FROM list keeps its last table and alias too.
+      AddTableAlias(names);
     }
 
     private bool IsTableNameToken(ConstantValue token) {
