@@ -11,7 +11,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using RSSBus;
 
 static class Program
@@ -44,11 +43,7 @@ static class Program
                 string[] nv = args[i].Split(new[] { '=' }, 2);
                 ctx.SetInput(nv[0], nv.Length > 1 ? nv[1] : "");
             }
-            // As the engine does: each input that Info() declares with a default and the arguments
-            // leave out gets that default (an array input's name ends in '#' and gets none).
-            if (target is RSBOperation)
-                foreach (Match m in Regex.Matches(((RSBOperation)target).Info(), @"<input\s+name\s*=\s*'?([^'#\s/>]+)'?\s[^>]*?\bdefault\s*=\s*'([^']+)'"))
-                    if (ctx.GetInput(m.Groups[1].Value) == null) ctx.SetInput(m.Groups[1].Value, m.Groups[2].Value);
+            if (target is RSBOperation) EngineHandle.SetDefaults((RSBOperation)target, ctx);
             if ("testconnection".Equals(target))
             {
                 DataAccess.ConnectionTester.TestConnection(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));

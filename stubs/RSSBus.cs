@@ -2,8 +2,9 @@
  * Stand-in for the RSSBus scripting engine API that hosts this project's operations and
  * formatters; the engine itself is not part of this project. Only the members that the project
  * calls are here: a context with named inputs (single and array values), output items that are
- * kept once pushed, items as ordered attribute lists, and the call of a feed through another
- * operation.
+ * kept once pushed, items as ordered attribute lists, the call of a feed through another
+ * operation, and an engine handle that runs an operation or formatter by name on an input item,
+ * filling the inputs left out with the defaults that its Info() declares.
  */
 using System;
 using System.Collections.Generic;
@@ -125,6 +126,7 @@ namespace RSSBus
 
         public string GetInput(string name) { return input.GetAttr(name); }
         public RSBItem GetInputItem() { return input; }
+        internal void SetInputItem(RSBItem item) { input = item; }
         public void SetInput(string name, string value) { input.AddAttr(name, value); }
         public RSBItem GetOutputItem() { return output; }
         /// <summary>Describes the columns of the items pushed, as prov:column@property attributes.</summary>
@@ -193,9 +195,47 @@ namespace RSSBus
         public static string ExceptionToString(Exception e) { return e.GetType().Name + ": " + e.Message; }
     }
 
-    /// <summary>Finds the operations and formatters that the engine loads, by class name.</summary>
+    /// <summary>
+    /// Finds the operations and formatters that the engine loads, by class name; an instance runs
+    /// them on one context, as the engine does for a caller that sets an input item and calls.
+    /// </summary>
     public class EngineHandle
     {
+        private readonly RSBContext context = new RSBContext();
+
+        public EngineHandle(string appRoot, string appBin) { }
+
+        public RSBItem CreateItem() { return new RSBItem(); }
+        public RSBContext GetContext() { return context; }
+        public void SetInput(RSBItem item) { context.SetInputItem(item); }
+
+        /// <summary>Runs an operation, or a formatter on "value" and each "param", whose result is the output's "value".</summary>
+        public void Call(string name)
+        {
+            object target = Create(name);
+            if (target == null) throw new RSBException("404", "No operation or formatter named " + name);
+            RSBOperation operation = target as RSBOperation;
+            if (operation != null) { SetDefaults(operation, context); operation.Exec(context); return; }
+            RSBItem input = context.GetInputItem();
+            string[] param = Enumerable.Range(0, input.GetAttrCount("param")).Select(i => input.GetAttr("param", i)).ToArray();
+            context.SetOutput("value", ((RSBFormatter)target).Format(input.GetAttr("value"), param));
+        }
+
+        /// <summary>
+        /// Gives each input that the operation's Info() declares with a default, and that the call
+        /// leaves out, that default (an array input's name ends in '#' and gets none).
+        /// </summary>
+        public static void SetDefaults(RSBOperation operation, RSBContext ctx)
+        {
+            foreach (Match m in Regex.Matches(operation.Info(), @"<input\s+name\s*=\s*'?([^'#\s/>]+)'?\s[^>]*?\bdefault\s*=\s*'([^']+)'"))
+                if (ctx.GetInput(m.Groups[1].Value) == null) ctx.SetInput(m.Groups[1].Value, m.Groups[2].Value);
+        }
+
+        public RSBItem tG() { return CreateItem(); }
+        public RSBContext tW() { return GetContext(); }
+        public void tB(string name) { Call(name); }
+        public void tR(RSBItem item) { SetInput(item); }
+
         public static Type Find(string name)
         {
             foreach (System.Reflection.Assembly asm in AppDomain.CurrentDomain.GetAssemblies())

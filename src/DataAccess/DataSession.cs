@@ -30,6 +30,8 @@ namespace DataAccess {
 
     public abstract void Open();
     public abstract void Close();
+    /// <summary>The column items of a table.</summary>
+    public abstract ItemList<RSBItem> GetColumns(string table);
 
     /// <summary>Every request answers in full, so there is never a next page.</summary>
     public virtual List<RSBItem> FetchNextPage(QueryResult reader) { return new List<RSBItem>(); }
@@ -208,6 +210,7 @@ namespace DataAccess {
 
     public ItemList<RSBItem> V(string table) { return GetColumnItems(table, 0); }
     public ItemList<RSBItem> GetTableColumns(string table) { return GetColumnItems(table, 0); }
+    public override ItemList<RSBItem> GetColumns(string table) { return GetColumnItems(table, 0); }
 
     public ItemList<RSBItem> GetColumnItems(string table, int kind) {
       ItemList<RSBItem> columns = new ItemList<RSBItem>();

@@ -123,6 +123,10 @@ namespace DataAccess {
             } catch (Exception) {
             }
         }
+        /// <summary>Releases the session once a reader over its result is done with it.</summary>
+        public void Release() {
+            ReleaseResources();
+        }
         public void Prepare(string sql) {
             EnsureOpen();
             CloseReader();

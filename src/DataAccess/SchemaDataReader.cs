@@ -154,27 +154,27 @@ namespace DataAccess
                 // of that name; missing columns are simply skipped.
                 if (schema.Columns.Contains("ColumnSize"))
                 {
-                    row["ColumnSize"] = MelmeTro.RSBUtils.GetAsInt(item.GetAttr("ColumnSize"));
+                    row["ColumnSize"] = RSBUtils.GetAsInt(item.GetAttr("ColumnSize"));
                 }
 
                 if (schema.Columns.Contains("NumericPrecision"))
                 {
-                    row["NumericPrecision"] = MelmeTro.RSBUtils.GetAsInt(item.GetAttr("NumericPrecision"));
+                    row["NumericPrecision"] = RSBUtils.GetAsInt(item.GetAttr("NumericPrecision"));
                 }
 
                 if (schema.Columns.Contains("NumericScale"))
                 {
-                    row["NumericScale"] = MelmeTro.RSBUtils.GetAsInt(item.GetAttr("NumericScale"));
+                    row["NumericScale"] = RSBUtils.GetAsInt(item.GetAttr("NumericScale"));
                 }
 
                 if (schema.Columns.Contains("IsUnique"))
                 {
-                    row["IsUnique"] = MelmeTro.RSBUtils.GetAsBool(item.GetAttr("IsUnique"));
+                    row["IsUnique"] = RSBUtils.GetAsBool(item.GetAttr("IsUnique"));
                 }
 
                 if (schema.Columns.Contains("IsKey"))
                 {
-                    row["IsKey"] = MelmeTro.RSBUtils.GetAsBool(item.GetAttr("IsKey"));
+                    row["IsKey"] = RSBUtils.GetAsBool(item.GetAttr("IsKey"));
                 }
 
                 if (schema.Columns.Contains("BaseCatalogName"))
@@ -196,7 +196,7 @@ namespace DataAccess
 
                 if (schema.Columns.Contains("AllowDBNull"))
                 {
-                    row["AllowDBNull"] = MelmeTro.RSBUtils.GetAsBool(item.GetAttr("AllowDBNull"));
+                    row["AllowDBNull"] = RSBUtils.GetAsBool(item.GetAttr("AllowDBNull"));
                 }
 
                 result.Add(item);
@@ -236,7 +236,7 @@ namespace DataAccess
             string dataType = TypeMapper.ToTypeName((System.Type)row["DataType"]);
             // Concatenating with an empty string turns DBNull into empty text, so a missing
             // IsReadOnly reaches GetAsBool as an empty string rather than null.
-            bool readOnly = MelmeTro.RSBUtils.GetAsBool((row["IsReadOnly"] + "").ToLowerInvariant());
+            bool readOnly = RSBUtils.GetAsBool((row["IsReadOnly"] + "").ToLowerInvariant());
             string description = "";
 
             RSBItem item = ColumnAttributes.CreateColumn(tableName, columnName, ordinal, dataType, isKey, readOnly, description);
