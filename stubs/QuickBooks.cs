@@ -1,10 +1,10 @@
 /*
  * Stand-in for the QuickBooks desktop program, which this machine lacks. It answers the QBXML
- * requests that the nsoftware.InQB stand-in and the SQL engine send (add, modify, query and
- * delete of lists and transactions, and custom field values) from a small company data file: an
- * XML file holding one element per record, created empty on first use. Records keep what the
- * requests gave them; the program adds the ids, edit sequences, times and a transaction's amount
- * (the sum of its lines).
+ * requests that the nsoftware.InQB stand-in, the SQL engine and the QBXML request classes send
+ * (add, modify, query and delete of lists and transactions, and custom field values) from a small
+ * company data file: an XML file holding one element per record, created empty on first use.
+ * Records keep what the requests gave them; the program adds the ids, edit sequences, times and a
+ * transaction's amount (the sum of its lines).
  */
 using System;
 using System.Globalization;
@@ -31,7 +31,7 @@ namespace QuickBooks
                     XElement rs = new XElement(name.Substring(0, name.Length - 2) + "Rs");
                     try
                     {
-                        if (name == "DataExtModRq") rs.Add(SetDataExt(company.Root, rq.Elements().First()));
+                        if (name == "DataExtAddRq" || name == "DataExtModRq") rs.Add(SetDataExt(company.Root, rq.Elements().First()));
                         else if (name.EndsWith("AddRq")) rs.Add(AddRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
                         else if (name.EndsWith("ModRq")) rs.Add(ModRecord(company.Root, name.Substring(0, name.Length - 5), rq.Elements().First()));
                         else if (name == "ListDelRq" || name == "TxnDelRq") rs.Add(DelRecord(company.Root, rq));
@@ -60,7 +60,7 @@ namespace QuickBooks
 
         private static bool IsList(string kind)
         {
-            return kind.StartsWith("Item") || kind == "Customer" || kind == "Employee" || kind == "Vendor" || kind == "Account";
+            return kind.StartsWith("Item") && kind != "ItemReceipt" || kind == "Customer" || kind == "Employee" || kind == "Vendor" || kind == "Account";
         }
 
         private static string IdName(string kind) { return IsList(kind) ? "ListID" : "TxnID"; }
@@ -121,20 +121,33 @@ namespace QuickBooks
             return new XElement(ext);
         }
 
-        /// <summary>Copies the given fields over the record; given lines replace the lines of their kind.</summary>
+        /// <summary>
+        /// The record's element for a given line (an XLineAdd or XLineMod is an XLineRet; a journal
+        /// entry's JournalDebitLine or JournalCreditLine keeps its name, and a JournalLineMod is the
+        /// one its JournalLineType names); null for a field that is no line.
+        /// </summary>
+        private static string LineName(XElement field)
+        {
+            string name = field.Name.LocalName;
+            if (name == "JournalLineMod") return "Journal" + (string)field.Element("JournalLineType") + "Line";
+            if (name == "JournalDebitLine" || name == "JournalCreditLine") return name;
+            return name.EndsWith("LineAdd") || name.EndsWith("LineMod") ? name.Substring(0, name.Length - 3) + "Ret" : null;
+        }
+
+        /// <summary>Copies the given fields over the record; given lines replace the lines of their kind (a journal line, both kinds).</summary>
         private static void CopyFields(XElement root, XElement ret, XElement source)
         {
-            var givenLines = source.Elements().Select(f => f.Name.LocalName).Where(n => n.EndsWith("LineAdd") || n.EndsWith("LineMod"))
-                .Select(n => n.Substring(0, n.Length - 3) + "Ret").ToList();
+            var givenLines = source.Elements().Select(LineName).Where(n => n != null).ToList();
+            if (givenLines.Any(n => n.StartsWith("Journal"))) givenLines.AddRange(new[] { "JournalDebitLine", "JournalCreditLine" });
             ret.Elements().Where(e => givenLines.Contains(e.Name.LocalName)).Remove();
             foreach (XElement field in source.Elements())
             {
                 string name = field.Name.LocalName;
                 if (name == "ListID" || name == "TxnID" || name == "EditSequence") continue;
-                if (name.EndsWith("LineAdd") || name.EndsWith("LineMod"))
+                if (LineName(field) != null)
                 {
-                    XElement line = new XElement(name.Substring(0, name.Length - 3) + "Ret", new XElement("TxnLineID", NextId(root)));
-                    line.Add(field.Elements().Where(e => e.Name.LocalName != "TxnLineID"));
+                    XElement line = new XElement(LineName(field), new XElement("TxnLineID", NextId(root)));
+                    line.Add(field.Elements().Where(e => e.Name.LocalName != "TxnLineID" && e.Name.LocalName != "JournalLineType"));
                     ret.Add(line);
                 }
                 else Merge(ret, field);

@@ -60,6 +60,15 @@ namespace DataAccess
         public int tG() { return Count; }
 
         public Object tD(int index) { return this[index]; }
+
+        public int Kt() { return Count; }
+        public Object KG(int index) { return this[index]; }
+        public Object Ka(int index) { return this[index]; }
+        /// <summary>The last element.</summary>
+        public Object KS() { return this[Count - 1]; }
+        /// <summary>Replaces the element at index.</summary>
+        public void Ui(Object value, int index) { this[index] = value; }
+        public void Remove(int index) { RemoveAt(index); }
     }
 
     /// <summary>Parameter value types, by the codes DbConst gives them.</summary>

@@ -1,0 +1,351 @@
+/*
+ * The base of the QBXML requests: the settings a request is sent with (the QBXML version, the
+ * company file, the region), the request document's header and footer, and the send hook UZ,
+ * which hands a request to the QuickBooks program for the company file set on the object. Also
+ * the exceptions the requests raise, the name (and value) of a setting read or written through
+ * SP, and the writer that sets a custom field of a list or transaction.
+ */
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Security;
+
+namespace DataAccess
+{
+	internal abstract class QbMessageBase
+	{
+		/// <summary>The version written on AcctSync exports.</summary>
+		internal static string L = "1.0";
+		/// <summary>Cleared by every ResetRequest.</summary>
+		internal static int cwd;
+		/// <summary>The object that made this request; a custom field writer is made with it.</summary>
+		internal object cvl;
+		/// <summary>The object the transaction was read from, handed on to a custom field writer.</summary>
+		internal object cvv;
+		internal object cwf;
+		/// <summary>The country code of the QuickBooks edition (US, CA, UK, AU or OZ).</summary>
+		internal string i = "US";
+		/// <summary>The connection ticket of QuickBooks Online; empty for the desktop program.</summary>
+		internal string D = "";
+		private string version = "13.0";
+		private string companyFile = "";
+		private bool handedOn;
+
+		protected QbMessageBase(object parent)
+		{
+			this.cvl = parent;
+		}
+
+		public abstract void SH(string name, string value);
+
+		public abstract string US(string name);
+
+		/// <summary>Reads or writes a setting by name; this base knows none, so a read gives "".</summary>
+		protected internal virtual string SP(QbQueryArgument input)
+		{
+			return "";
+		}
+
+		/// <summary>The QBXML version requests are written for.</summary>
+		public string UW()
+		{
+			return this.version;
+		}
+
+		public void UF(string version)
+		{
+			this.version = version;
+		}
+
+		/// <summary>True when the QBXML version is at least the one given.</summary>
+		public bool UB(string minimum)
+		{
+			return double.Parse(this.version, CultureInfo.InvariantCulture) >= double.Parse(minimum, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The company file that requests are answered from.</summary>
+		public string UQ()
+		{
+			return this.companyFile;
+		}
+
+		public void Uo(string companyFile)
+		{
+			this.companyFile = companyFile;
+		}
+
+		/// <summary>A flag a request hands on to the custom field writers it makes; a modify clears it.</summary>
+		public bool UD()
+		{
+			return this.handedOn;
+		}
+
+		public void UD(bool value)
+		{
+			this.handedOn = value;
+		}
+
+		public void Ut(bool value)
+		{
+			this.handedOn = value;
+		}
+
+		/// <summary>True for QuickBooks Online; these requests go to the desktop program.</summary>
+		public bool Ux()
+		{
+			return false;
+		}
+
+		/// <summary>The request document up to its messages.</summary>
+		public string UB()
+		{
+			return "<?xml version=\"1.0\"?><?qbxml version=\"" + this.version + "\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\">";
+		}
+
+		/// <summary>The header for the operation of the flags; every operation has the same one.</summary>
+		public string UW(int flags)
+		{
+			return this.UB();
+		}
+
+		public string UM()
+		{
+			return "</QBXMLMsgsRq></QBXML>";
+		}
+
+		/// <summary>Called once a whole request is built; a request keeps no state between sends.</summary>
+		public void HK()
+		{
+		}
+
+		public void Ua(string text)
+		{
+			Trace.WriteLine(text);
+		}
+
+		/// <summary>Reports a warning that does not stop the request.</summary>
+		public void SY(int code, string message)
+		{
+			Trace.WriteLine("Warning " + code + ": " + message);
+		}
+
+		/// <summary>Sends a request document to QuickBooks and returns the reply.</summary>
+		public string UZ(string request)
+		{
+			return QuickBooks.Host.Process(this.companyFile, request);
+		}
+
+		/// <summary>Sends a request document as given and returns the reply.</summary>
+		public string SM(string request, int flags)
+		{
+			return this.UZ(request);
+		}
+
+		/// <summary>The status of the reply at path, as tt gives it; null when it is OK.</summary>
+		internal QbException tL(QbXmlDocument reply, int flags, string path)
+		{
+			reply.HD(path);
+			QbException status = this.tt(int.Parse(reply.HY("statusCode")), reply.HY("statusMessage"), flags);
+			return status.UZ() == 0 ? null : status;
+		}
+
+		/// <summary>
+		/// The exception for a reply's status: code 0 for OK, and for a query that found nothing
+		/// (status 1); any other code is the error to throw.
+		/// </summary>
+		internal QbException tt(int code, string message, int flags)
+		{
+			return new QbException(code == 1 && flags == 5 ? 0 : code, message);
+		}
+	}
+
+	internal class QbParseException : Exception
+	{
+		private readonly int code;
+
+		public QbParseException(int code, string message) : base(message)
+		{
+			this.code = code;
+		}
+
+		public int UZ()
+		{
+			return this.code;
+		}
+	}
+
+	internal class QbException : QbParseException
+	{
+		/// <summary>The reply the error was found in, if any.</summary>
+		public readonly string Reply;
+
+		public QbException(int code, string message) : base(code, message)
+		{
+		}
+
+		public QbException(int code, string message, string reply) : base(code, message)
+		{
+			this.Reply = reply;
+		}
+	}
+
+	/// <summary>A setting read through SP: its name, with an index after a dot-path as "Lines.Item[2]".</summary>
+	internal class QbQueryArgument
+	{
+		private readonly string name;
+		private readonly string value;
+
+		public QbQueryArgument(string name)
+		{
+			this.name = name;
+		}
+
+		public string KW()
+		{
+			return this.name;
+		}
+
+		public string KF()
+		{
+			return this.value;
+		}
+
+		/// <summary>True for a read, which has no value.</summary>
+		public bool KM()
+		{
+			return this.value == null;
+		}
+
+		public bool KZ(string name)
+		{
+			return StringUtil.EqualsIgnoreCase(this.name, name);
+		}
+
+		public bool Ka()
+		{
+			return RSBUtils.GetAsBool(this.value);
+		}
+
+		/// <summary>The index in brackets at the end of the name, else -1.</summary>
+		public int KB()
+		{
+			int open = this.name.LastIndexOf('[');
+			return open == -1 || !this.name.EndsWith("]") ? -1 : int.Parse(this.name.Substring(open + 1, this.name.Length - open - 2));
+		}
+	}
+
+	/// <summary>A field's index and whether it was named as itself, by its Id or by its Name.</summary>
+	internal class FieldLookup
+	{
+		public int L;
+		public int t;
+
+		public FieldLookup(int index, int kind)
+		{
+			this.L = index;
+			this.t = kind;
+		}
+	}
+
+	internal static class XmlChecksum
+	{
+		/// <summary>A checksum of the text, which an import can compare with the MIC it was given.</summary>
+		public static int Uo(string text)
+		{
+			int sum = 0;
+			foreach (char c in text)
+			{
+				sum = unchecked(sum * 31 + c);
+			}
+			return sum & int.MaxValue;
+		}
+	}
+
+	internal static class QbConstants
+	{
+		/// <summary>What an import answers.</summary>
+		public const string cuy = "";
+	}
+
+	/// <summary>
+	/// Sets one custom field (a DataExt) of the list or transaction whose id it is given: an add
+	/// when the field has no value yet, else a modify. Kind 1 or 2 marks a transaction, 0 a list.
+	/// </summary>
+	internal class CustomFieldWriter : QbRequestBase
+	{
+		private string name = "";
+		private string value = "";
+		private string entity = "";
+		private string ownerId = "";
+		private int kind;
+
+		public CustomFieldWriter(object parent) : base(parent)
+		{
+		}
+
+		public new void Uo(string name)
+		{
+			this.name = name;
+		}
+
+		public void Ue(string value)
+		{
+			this.value = value;
+		}
+
+		public void UP(int kind)
+		{
+			this.kind = kind;
+		}
+
+		public void UV(string entity)
+		{
+			this.entity = entity;
+		}
+
+		public new void UZ(string ownerId)
+		{
+			this.ownerId = ownerId;
+		}
+
+		internal override string EntityName()
+		{
+			return "DataExt";
+		}
+
+		internal override string GetOpenTag()
+		{
+			return "";
+		}
+
+		internal override string GetCloseTag()
+		{
+			return "";
+		}
+
+		internal override string QueryOpenTag()
+		{
+			return "";
+		}
+
+		internal override string QueryCloseTag()
+		{
+			return "";
+		}
+
+		protected internal override void ClearFieldState()
+		{
+		}
+
+		protected internal override void ThrowUpdateUnsupported()
+		{
+		}
+
+		protected internal override string BuildBody(int flags)
+		{
+			string list = this.kind == 0 ? "List" : "Txn";
+			return "<OwnerID>0</OwnerID><DataExtName>" + SecurityElement.Escape(this.name) + "</DataExtName><" + list + "DataExtType>" + this.entity + "</" + list
+				+ "DataExtType><" + list + "ID>" + this.ownerId + "</" + list + "ID><DataExtValue>" + SecurityElement.Escape(this.value) + "</DataExtValue>";
+		}
+	}
+}

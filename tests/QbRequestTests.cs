@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using DataAccess;
+
+// The QBXML request classes, sent to the QuickBooks stand-in for a company file of their own.
+public class QbRequestTests
+{
+    readonly string companyFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+
+    JournalEntryTransaction AddJournalEntry()
+    {
+        JournalEntryTransaction entry = new JournalEntryTransaction(null, null);
+        entry.Uo(companyFile);
+        entry.SetRefNumber("J1");
+        entry.SetTransactionDate("2026-12-01");
+        foreach (string account in new[] { "Rent", "Checking" })
+        {
+            JournalLine line = new JournalLine();
+            line.SetAccountRef(account);
+            line.SetAmount("100.00");
+            (account == "Rent" ? entry.GetJournalDebitLines() : entry.GetJournalCreditLines()).Add(line);
+        }
+        entry.SendAdd();
+        return entry;
+    }
+
+    static string Found(QbRequestBase request, string path)
+    {
+        request.SelectXmlPath("/QBXML/QBXMLMsgsRs/[1]/" + path);
+        return request.GetCurrentName();
+    }
+
+    [Fact]
+    public void AJournalEntryIsAddedWithItsLinesAndFoundByAQuery()
+    {
+        JournalEntryTransaction entry = AddJournalEntry();
+        string id = entry.GetId();
+        Assert.NotEqual("", id);
+        JournalLine debit = (JournalLine)entry.GetJournalDebitLines().Cast<object>().Single();
+        Assert.Equal("Rent 100.00", debit.GetAccountValue() + " " + debit.GetAmount());
+        Assert.NotEqual("", debit.HL());
+        Assert.Equal("Checking", ((JournalLine)entry.GetJournalCreditLines().Cast<object>().Single()).GetAccountValue());
+        entry.SendQuery();
+        Assert.Equal(id, Found(entry, "JournalEntryRet/TxnID"));
+        Assert.Equal("J1", Found(entry, "JournalEntryRet/RefNumber"));
+    }
+
+    [Fact]
+    public void AnItemReceiptIsAddedWithItsItemLineAndFoundByAQuery()
+    {
+        ItemReceiptTransaction receipt = new ItemReceiptTransaction(null, null);
+        receipt.Uo(companyFile);
+        receipt.L.HR("Acme");
+        ItemLine line = new ItemLine();
+        line.Uc("ItemLine");
+        ((QbSpecialField)((ItemLineFieldsBase)line).L).HR("Pens");
+        line.cye.HR("3");
+        receipt.dad.L.Add(line);
+        receipt.SendAdd();
+        string id = receipt.SP(new QbQueryArgument("Id"));
+        Assert.NotEqual("", id);
+        ItemLine received = (ItemLine)receipt.dad.L.Cast<object>().Single();
+        Assert.Equal("Pens 3", ((QbSpecialField)((ItemLineFieldsBase)received).L).Ht() + " " + received.cye.Ux());
+        receipt.SendQuery();
+        Assert.Equal(id, Found(receipt, "ItemReceiptRet/TxnID"));
+        Assert.Equal("Acme", Found(receipt, "ItemReceiptRet/VendorRef/FullName"));
+    }
+
+    [Fact]
+    public void ACustomFieldIsSetAndReadBack()
+    {
+        JournalEntryTransaction entry = AddJournalEntry();
+        entry.SetCustomField("Project", "alpha");
+        JournalEntryTransaction read = new JournalEntryTransaction(null, null);
+        read.Uo(companyFile);
+        read.SendGet(entry.GetId());
+        Assert.Equal("alpha", read.GetCustomField("project"));
+    }
+
+    [Fact]
+    public void AModifyWithAStaleEditSequenceIsRefused()
+    {
+        JournalEntryTransaction entry = AddJournalEntry();
+        JournalEntryTransaction other = new JournalEntryTransaction(null, null);
+        other.Uo(companyFile);
+        other.SendGet(entry.GetId());
+        other.SetRefNumber("J2");
+        other.SendModify();
+        Assert.Equal("J2", other.GetRefNumber());
+        Assert.Equal(2, other.GetJournalDebitLines().Count + other.GetJournalCreditLines().Count);
+        entry.SetRefNumber("J3");
+        QbException e = Assert.Throws<QbException>(() => entry.SendModify());
+        Assert.Equal(3200, e.UZ());
+    }
+}
