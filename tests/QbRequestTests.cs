@@ -93,4 +93,17 @@ public class QbRequestTests
         QbException e = Assert.Throws<QbException>(() => entry.SendModify());
         Assert.Equal(3200, e.UZ());
     }
+
+    [Fact]
+    public void RequestsThatCannotBeSentAreRefused()
+    {
+        ItemReceiptTransaction receipt = new ItemReceiptTransaction(null, null);
+        receipt.Uo(companyFile);
+        Assert.Equal("Required field Vendor not specified.", Assert.Throws<QbException>(() => receipt.SendAdd()).Message);
+        Assert.Equal(110, Assert.Throws<QbException>(() => receipt.SendGet(" ")).UZ());
+        JournalEntryTransaction entry = AddJournalEntry();
+        entry.UF("5.0");
+        Assert.Equal(752, Assert.Throws<QbException>(() => entry.SendModify()).UZ());
+        Assert.DoesNotContain("ItemReceiptRet", File.ReadAllText(companyFile));
+    }
 }

@@ -189,11 +189,13 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>A setting read through SP: its name, with an index after a dot-path as "Lines.Item[2]".</summary>
+	/// <summary>
+	/// A setting read through SP by its name, with an index after a dot-path as "Lines.Item[2]".
+	/// The requests here only read settings, so an argument carries no value.
+	/// </summary>
 	internal class QbQueryArgument
 	{
 		private readonly string name;
-		private readonly string value;
 
 		public QbQueryArgument(string name)
 		{
@@ -207,13 +209,13 @@ namespace DataAccess
 
 		public string KF()
 		{
-			return this.value;
+			return null;
 		}
 
-		/// <summary>True for a read, which has no value.</summary>
+		/// <summary>True for a read.</summary>
 		public bool KM()
 		{
-			return this.value == null;
+			return true;
 		}
 
 		public bool KZ(string name)
@@ -223,7 +225,7 @@ namespace DataAccess
 
 		public bool Ka()
 		{
-			return RSBUtils.GetAsBool(this.value);
+			return false;
 		}
 
 		/// <summary>The index in brackets at the end of the name, else -1.</summary>
