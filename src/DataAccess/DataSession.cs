@@ -335,8 +335,8 @@ namespace DataAccess {
           bool found = false;
           foreach (RSBItem row in right) {
             RSBItem pair = Row();
-            foreach (RSBItem part in new[] { left, row })
-              foreach (string name in part.ListAttrs()) pair.SetAttr(name, part.GetAttr(name));
+            QueryHelper.CopyAttributes(left, pair);
+            QueryHelper.CopyAttributes(row, pair);
             if (!Holds(on, pair, parameters)) continue;
             pairs.Add(pair);
             paired.Add(row);
