@@ -10,7 +10,6 @@
  *   example testconnection connection=...   opens and closes a connection, printing the result
  */
 using System;
-using System.Collections.Generic;
 using RSSBus;
 
 static class Program
@@ -37,13 +36,14 @@ static class Program
                 Console.WriteLine(target is RSBOperation ? ((RSBOperation)target).Info() : ((RSBFormatter)target).Info());
                 return 0;
             }
-            RSBContext ctx = new RSBContext();
+            EngineHandle engine = new EngineHandle(".", ".");
+            RSBContext ctx = engine.GetContext();
+            ctx.OnPush = item => Console.WriteLine("item" + Environment.NewLine + item);
             for (int i = 1; i < args.Length; i++)
             {
                 string[] nv = args[i].Split(new[] { '=' }, 2);
                 ctx.SetInput(nv[0], nv.Length > 1 ? nv[1] : "");
             }
-            if (target is RSBOperation) EngineHandle.SetDefaults((RSBOperation)target, ctx);
             if ("testconnection".Equals(target))
             {
                 DataAccess.ConnectionTester.TestConnection(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));
@@ -51,21 +51,14 @@ static class Program
             }
             else if (target is string)
             {
-                ctx.OnPush = item => Console.WriteLine("item" + Environment.NewLine + item);
                 DataAccess.SelectCommand.ExecuteSelect(new DataAccess.ConnectionHolder(), ctx, ctx.GetInput("connection"));
-            }
-            else if (target is RSBOperation)
-            {
-                ctx.OnPush = item => Console.WriteLine("item" + Environment.NewLine + item);
-                ((RSBOperation)target).Exec(ctx);
             }
             else
             {
-                // A formatter reads "value" as the attribute value and each "param" in order.
-                RSBItem input = ctx.GetInputItem();
-                List<string> param = new List<string>();
-                for (int i = 0; i < input.GetAttrCount("param"); i++) param.Add(input.GetAttr("param", i));
-                Console.WriteLine(((RSBFormatter)target).Format(ctx.GetInput("value"), param.ToArray()));
+                // The engine runs an operation with the defaults of its Info(), and a formatter on
+                // "value" and each "param" in order, into the output's "value".
+                engine.Call(args[0]);
+                if (target is RSBFormatter) Console.WriteLine(ctx.GetOutputItem().GetAttr("value"));
             }
             return 0;
         }

@@ -225,7 +225,7 @@ namespace RSSBus
         /// Gives each input that the operation's Info() declares with a default, and that the call
         /// leaves out, that default (an array input's name ends in '#' and gets none).
         /// </summary>
-        public static void SetDefaults(RSBOperation operation, RSBContext ctx)
+        private static void SetDefaults(RSBOperation operation, RSBContext ctx)
         {
             foreach (Match m in Regex.Matches(operation.Info(), @"<input\s+name\s*=\s*'?([^'#\s/>]+)'?\s[^>]*?\bdefault\s*=\s*'([^']+)'"))
                 if (ctx.GetInput(m.Groups[1].Value) == null) ctx.SetInput(m.Groups[1].Value, m.Groups[2].Value);
