@@ -68,10 +68,10 @@ namespace nsoftware.InQB
 
         public void SetOperation(string name) { operation = name; }
 
-        /// <summary>Adds a field to a raw request; a value that starts with '<' is taken as XML.</summary>
+        /// <summary>Adds a field to a raw request; the value is XML, so the caller escapes its text.</summary>
         public void AddField(string name, string value)
         {
-            rawFields.Add("<" + name + ">" + (value.StartsWith("<") ? value : SecurityElement.Escape(value)) + "</" + name + ">");
+            rawFields.Add("<" + name + ">" + value + "</" + name + ">");
         }
 
         /// <summary>Sends the raw request: a modify when a ListID or TxnID field is given, else an add.</summary>

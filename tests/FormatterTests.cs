@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml.Linq;
 using DataAccess;
 using MelmeTro.Formatters;
 
@@ -17,6 +18,8 @@ public class FormatterTests
         Assert.Equal(".gz", Run("fileext", "/data/archive.tar.gz"));
         Assert.Equal("", Run("filename", "   "));
         Assert.Equal("", Run("fileext", null));
+        string info = ((RSBFormatter)EngineHandle.Create("fileext")).Info().Replace("rsb:", "");
+        Assert.Equal("The extension of the file, ie '.htm'.", (string)XElement.Parse(info).Element("output").Attribute("desc"));
     }
 
     [Fact]

@@ -177,8 +177,9 @@ public class QbOpsTests
         Assert.Equal("gold", updated.GetAttr("customfield:Tier"));
 
         string sequence = updated.GetAttr("editsequence");
-        RSBItem raw = Run("UpdateCustomer", "id=C-1", "editsequence=" + sequence, "terms=Net 30", "isactive=TRUE").Single();
+        RSBItem raw = Run("UpdateCustomer", "id=C-1", "editsequence=" + sequence, "terms=Net 30", "isactive=TRUE", "company=A & B", "notes=<3").Single();
         Assert.Equal("Net 30", raw.GetAttr("terms"));
+        Assert.Equal("A & B <3", raw.GetAttr("company") + " " + raw.GetAttr("notes"));
         Assert.Equal("true", raw.GetAttr("isactive"));
         Assert.Equal("555", raw.GetAttr("phone"));
         Assert.Throws<DataAccess.DataAccessException>(() => Run("UpdateCustomer", "id=C-1", "editsequence=" + sequence, "fax=1"));

@@ -55,6 +55,8 @@ public class SqliteOpsTests
         Sql("INSERT INTO items VALUES('pen', 2.5), ('ink', 0.5)");
         RSBItem row = Sql("SELECT name FROM items WHERE price > @p", "paramname=p", "paramvalue=1").Single();
         Assert.Equal("pen", row.GetAttr("name"));
+        RSBItem blank = Sql("SELECT 1 AS \"\", 2 AS \"\"").Single();
+        Assert.Equal("1 2", blank.GetAttr("column1") + " " + blank.GetAttr("column2"));
     }
 
     [Fact]

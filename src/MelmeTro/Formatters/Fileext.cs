@@ -19,7 +19,7 @@ public class getfileext : SingleValueNotNullFormatter, RSBFormatter
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
 		return "<rsb:info title='[rss:attr | " + StringHelper2.UH(this) + "()]' desc='Returns the file extension from the path represented by attribute value.'>"
-		+ Core.FPATHNS + "<output desc=\"\"The extension of the file, ie '.htm'.\"\"/></rsb:info>";
+		+ Core.FPATHNS + "<output desc=\"The extension of the file, ie '.htm'.\"/></rsb:info>";
 	}
 	
 	/// <summary>

@@ -152,7 +152,7 @@ namespace MelmeTro.QbOps
 				}
 				if (company != null)
 				{
-					session.AddField("CompanyName", company);
+					session.AddField("CompanyName", SecurityElement.Escape(company));
 				}
 				// With an empty base, these strings hold only what the address inputs supply, and
 				// each address field is added only when its result is non-empty.
@@ -171,27 +171,27 @@ namespace MelmeTro.QbOps
 
 				if (phone != null)
 				{
-					session.AddField("Phone", phone);
+					session.AddField("Phone", SecurityElement.Escape(phone));
 				}
 				if (alternatePhone != null)
 				{
-					session.AddField("AltPhone", alternatePhone);
+					session.AddField("AltPhone", SecurityElement.Escape(alternatePhone));
 				}
 				if (fax != null)
 				{
-					session.AddField("Fax", fax);
+					session.AddField("Fax", SecurityElement.Escape(fax));
 				}
 				if (email != null)
 				{
-					session.AddField("Email", email);
+					session.AddField("Email", SecurityElement.Escape(email));
 				}
 				if (contact != null)
 				{
-					session.AddField("Contact", contact);
+					session.AddField("Contact", SecurityElement.Escape(contact));
 				}
 				if (altcontact != null)
 				{
-					session.AddField("AltContact", altcontact);
+					session.AddField("AltContact", SecurityElement.Escape(altcontact));
 				}
 				if (type != null)
 				{
@@ -218,15 +218,15 @@ namespace MelmeTro.QbOps
 				}
 				if (resale != null)
 				{
-					session.AddField("ResaleNumber", resale);
+					session.AddField("ResaleNumber", SecurityElement.Escape(resale));
 				}
 				if (accountNumber != null)
 				{
-					session.AddField("AccountNumber", accountNumber);
+					session.AddField("AccountNumber", SecurityElement.Escape(accountNumber));
 				}
 				if (limit != null)
 				{
-					session.AddField("CreditLimit", limit);
+					session.AddField("CreditLimit", SecurityElement.Escape(limit));
 				}
 				// Any one of the six card inputs triggers a single CreditCardInfo field, whose
 				// child elements appear only for inputs that were given. For example, giving only
@@ -263,7 +263,7 @@ namespace MelmeTro.QbOps
 				}
 				if (jobstatus != null)
 				{
-					session.AddField("JobStatus", jobstatus);
+					session.AddField("JobStatus", SecurityElement.Escape(jobstatus));
 				}
 				if (jobstart != null)
 				{
@@ -281,11 +281,11 @@ namespace MelmeTro.QbOps
 				}
 				if (jobdesc != null)
 				{
-					session.AddField("JobDesc", jobdesc);
+					session.AddField("JobDesc", SecurityElement.Escape(jobdesc));
 				}
 				if (notes != null)
 				{
-					session.AddField("Notes", notes);
+					session.AddField("Notes", SecurityElement.Escape(notes));
 				}
 
 				// The log records the ECustomer, not the session that carries this request.

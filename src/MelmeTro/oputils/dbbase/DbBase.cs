@@ -635,9 +635,8 @@ namespace MelmeTro.oputils.dbbase
         /// </summary>
         protected internal String GetInputDatabaseToDburl(RSBContext ctx)
         {
-            // Reads the raw database value, without the DecodePass step that GetInputDatabase
-            // applies.
-            String database = ctx.GetInput("database");
+            // Reads the database value through GetInputDatabase, decoded as the other readers take it.
+            String database = GetInputDatabase(ctx);
             // A null or empty database input returns null here, so no connection string is
             // produced.
             if (database == null)
@@ -690,8 +689,7 @@ namespace MelmeTro.oputils.dbbase
         /// </summary>
         protected internal String GetInputDatabase(RSBContext ctx)
         {
-            // Returns the database value passed through StringHelper2.DecodePass, in contrast to
-            // the raw read in GetInputDatabaseToDburl.
+            // Returns the database value passed through StringHelper2.DecodePass.
             String channel = ctx.GetInput("database");
             return StringHelper2.DecodePass(channel);
         }

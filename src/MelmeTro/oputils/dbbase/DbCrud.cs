@@ -536,10 +536,11 @@ namespace MelmeTro.oputils.dbbase
 			}
 			finally
 			{
-				// Cleanup closes the command and the reader, and closes the connection only when
-				// _closeConnection is set. Failures while closing are ignored so they cannot
-				// replace the exception the query itself threw.
+				// Cleanup closes the command, drops the schema parameters from it and closes the
+				// reader, and closes the connection only when _closeConnection is set. Failures while
+				// closing are ignored so they cannot replace the exception the query itself threw.
 				this._command.Close();
+				this._command.ClearParameters();
 				try
 				{
 					if (dataReader != null)
@@ -1321,11 +1322,11 @@ namespace MelmeTro.oputils.dbbase
 						for (int i = 0; i < fieldCount; i++)
 						{
 							// Names are lower-cased with spaces removed, so 'Order Date' becomes
-							// 'orderdate'.
+							// 'orderdate'. A blank name becomes column and the 1-based position.
 							names[i] = reader.GetName(i).Replace(" ", "").ToLower();
 							if ("".Equals(names[i]))
 							{
-								names[i] = "column" + fieldCount;
+								names[i] = "column" + (i + 1);
 							}
 						}
 						int j = 0;
@@ -1414,8 +1415,14 @@ namespace MelmeTro.oputils.dbbase
 				}
 				text = text + "\\" + DbCrud.NewFileName();
 				FileHandle file = (FileHandle)fileService.OpenWrite(text, "w", true);
-				file.V(array);
-				file.tN();
+				try
+				{
+					file.V(array);
+				}
+				finally
+				{
+					file.tN();
+				}
 				result = text;
 				return result;
 			}
@@ -1532,15 +1539,22 @@ namespace MelmeTro.oputils.dbbase
 			try
 			{
 				FileHandle file = (FileHandle)fileService.Open(path, "r", false);
-				int length = file.tK();
-				byte[] array = new byte[length];
-				int offset = 0;
-				int read;
-				while ((read = file.U(array, offset, length - offset)) > 0)
+				byte[] array;
+				try
 				{
-					offset += read;
+					int length = file.tK();
+					array = new byte[length];
+					int offset = 0;
+					int read;
+					while ((read = file.U(array, offset, length - offset)) > 0)
+					{
+						offset += read;
+					}
 				}
-				file.tN();
+				finally
+				{
+					file.tN();
+				}
 				result = array;
 				return result;
 			}

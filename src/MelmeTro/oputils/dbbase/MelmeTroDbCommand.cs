@@ -170,9 +170,10 @@ namespace MelmeTro.oputils.dbbase
 			}
 
 			// A composite is returned only if at least one result-set output was found, and the
-			// main reader is then not part of the result.
+			// main reader is then not part of the result, so it is closed.
 			if (!composite.HasNoReaders())
 			{
+				reader.Close();
 				AddResults(command, composite);
 				return composite;
 			}
@@ -224,15 +225,15 @@ namespace MelmeTro.oputils.dbbase
 		}
 
 		/// <summary>
-		/// Here commandType_ is cast directly, without the 101 mapping, and no RETURN_VALUE is
-		/// bound even for procedures.
+		/// Code 101 is mapped to StoredProcedure as in ExecuteReader, but no RETURN_VALUE is bound
+		/// even for procedures.
 		/// </summary>
 		public int ExecuteNonQuery()
 		{
 			IDbConnection connection = _connection.GetInnerConnection();
 			IDbCommand command = connection.CreateCommand();
 			command.CommandText = GetSQL();
-			command.CommandType = (CommandType)commandType_;
+			command.CommandType = commandType_ == 101 ? CommandType.StoredProcedure : (CommandType)commandType_;
 			command.CommandTimeout = commandTimeout_;
 			command_ = command;
 			AddParameters(command, false);
