@@ -18,6 +18,8 @@ public class QuickBooksConnectionStringBuilderTests
         Assert.Equal("c.qbw", copy.CompanyFile);
         Assert.True(copy.Remove("URL"));
         Assert.Equal("", copy.URL);
+        copy.ConnectionString = "Timeout=45";
+        Assert.Equal("Timeout=45", copy.ConnectionString);
         Assert.Equal("Offline=False", new QuickBooksConnectionStringBuilder().ConnectionString);
         Assert.Throws<ArgumentException>(() => new QuickBooksConnectionStringBuilder("Foo=1"));
     }

@@ -131,6 +131,8 @@ public class SqlRunTests
         Assert.Equal("true", ctx.GetOutputItem().GetAttr("result"));
         ConnectionTester.TestConnection(new ConnectionHolder(), ctx, "CompanyFile='unclosed");
         Assert.Equal("false", ctx.GetOutputItem().GetAttr("result"));
+        ctx.SetInput("failwitherror", "true");
+        Assert.Throws<RSBException>(() => ConnectionTester.TestConnection(new ConnectionHolder(), ctx, "CompanyFile='unclosed"));
     }
 
     [Fact]

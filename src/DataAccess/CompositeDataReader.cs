@@ -119,7 +119,7 @@ namespace DataAccess
 		/// </summary>
 		public override bool NextResultSet()
 		{
-			if (current_ + 1 < readers_.Size())
+			if (readers_ != null && current_ + 1 < readers_.Size())
 			{
 				current_++;
 				return true;
@@ -135,7 +135,7 @@ namespace DataAccess
 
 		private MelmeTroDbDataReader GetCurrentReader()
 		{
-			if (current_ > -1 && current_ < readers_.Size())
+			if (readers_ != null && current_ > -1 && current_ < readers_.Size())
 			{
 				return (MelmeTroDbDataReader)readers_.Get(current_);
 			}

@@ -16,10 +16,10 @@ namespace DataAccess {
       string retVal = "false";
       ConnectionBase wrapper = null;
       try {
-        wrapper = QueryHelper.GetConnection(connString, context);
-        // The failwitherror input is read after GetConnection returns, so an exception from
-        // GetConnection itself leaves the flag false and only produces result false.
+        // The failwitherror input is read first, so an exception from GetConnection itself is
+        // rethrown too when it is set.
         failWithError = MIRORELUtils.GetAsBool(context.GetInput("failwitherror"));
+        wrapper = QueryHelper.GetConnection(connString, context);
         conn.AddWrapper(wrapper);
         wrapper.Open();
         wrapper.Close();

@@ -785,10 +785,11 @@ namespace System.Data.RSSBus.QuickBooks {
 	}
 		
 	/// <summary>
-	/// Assigns the defaults to the fields directly rather than through the setters, so no SetValue
-	/// call happens and the base dictionary entries are left as they are.
+	/// Empties the base dictionary and assigns the defaults to the fields directly rather than
+	/// through the setters, so no SetValue call puts an entry back.
 	/// </summary>
 	public override void Clear() {
+	  base.Clear();
 	  _applicationid = "";
 	  _applicationname = "";
 	  _autocache = false;
