@@ -47,11 +47,18 @@ namespace DataAccess
             finally
             {
                 // Cleanup errors are discarded, including the one raised when engine is still null
-                // because GetConnection failed, so the original exception reaches the caller.
+                // because GetConnection failed, so the original exception reaches the caller. The
+                // engine is released even when closing the result fails.
                 try
                 {
-                    if (qr != null) qr.K();
-                    engine.tF();
+                    try
+                    {
+                        if (qr != null) qr.K();
+                    }
+                    finally
+                    {
+                        engine.tF();
+                    }
                 }
                 catch (Exception)
                 {

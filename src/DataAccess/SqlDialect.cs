@@ -26,7 +26,7 @@ namespace DataAccess {
         /// <summary>
         /// Set once detection succeeds, so later connections from the same instance skip the schema
         /// queries. If DetectTypes throws, it stays false and the next connection tries again,
-        /// reusing the cached typeNames list.
+        /// reusing the typeNames list if it was read.
         /// </summary>
         private bool typesDetected = false;
         private ItemList<string> typeNames = null;
@@ -64,8 +64,9 @@ namespace DataAccess {
             return varCharType + "(" + length + ")";
         }
         /// <summary>
-        /// Tests the driver's QuotedIdentifierPattern regex against sample quote characters. The
-        /// bracket is tried first, so a pattern matching both "[" and a double quote yields
+        /// Tests the driver's QuotedIdentifierPattern regex, which matches the text between the
+        /// quotes, against sample quote characters: the quote is the sample it cannot match whole.
+        /// The bracket is tried first, so a pattern refusing both "[" and a double quote yields
         /// brackets. The value "[]" holds both delimiters and is recognised in
         /// DbSession.QuoteIdentifier by Contains("["). With no rows or a DBNull pattern, the
         /// double-quote default stands.
@@ -76,12 +77,12 @@ namespace DataAccess {
             if (info.Rows.Count > 0) {
                 object pattern = info.Rows[0]["QuotedIdentifierPattern"];
                 if (pattern != DBNull.Value) {
-                    Regex regex = new Regex(pattern.ToString());
-                    if (regex.IsMatch("[")) {
+                    Regex regex = new Regex("^(?:" + pattern + ")$");
+                    if (!regex.IsMatch("[")) {
                         quote = "[]";
-                    } else if (regex.IsMatch("`")) {
+                    } else if (!regex.IsMatch("`")) {
                         quote = "`";
-                    } else if (regex.IsMatch("\"")) {
+                    } else if (!regex.IsMatch("\"")) {
                         quote = "\"";
                     }
                 }
@@ -153,9 +154,8 @@ namespace DataAccess {
         }
         private ItemList<string> LoadTypeNames(DbConnection connection) {
             ItemList<string> names = new ItemList<string>();
-            // Any failure reading the schema is swallowed, leaving the list empty or partly
-            // filled. An empty list makes every SupportsType call false, so DetectTypes then
-            // throws for the text type.
+            // A failure reading the schema is thrown on, so no list is kept and the next
+            // connection reads the schema again.
             try {
                 DataTable types = connection.GetSchema("DataTypes");
                 foreach (DataRow row in types.Rows) {
@@ -163,6 +163,7 @@ namespace DataAccess {
                     names.Add(name.ToLower());
                 }
             } catch (Exception) {
+                throw;
             }
             return names;
         }
@@ -172,7 +173,13 @@ namespace DataAccess {
             // connection.
             connection.Open();
             if (!typesDetected) {
-                DetectTypes(connection);
+                // A connection whose detection fails is closed before the error goes on.
+                try {
+                    DetectTypes(connection);
+                } catch (Exception) {
+                    connection.Dispose();
+                    throw;
+                }
                 typesDetected = true;
             }
             return connection;

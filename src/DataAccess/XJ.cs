@@ -44,11 +44,10 @@ namespace DataAccess {
         private string tableName = null;
         
         /// <summary>
-        /// Index of the next unnamed parameter to consume; it starts at 1 and is incremented once
-        /// per placeholder, and nothing in this class resets it, so a second statement continues
-        /// where the first stopped.
+        /// Index of the next unnamed parameter to consume; Execute sets it to 0, the first
+        /// parameter, and it is incremented once per placeholder.
         /// </summary>
-        private int parameterIndex = 1;
+        private int parameterIndex = 0;
         
         public static string NextRowsMarker = "rows@next";
         
@@ -91,6 +90,7 @@ namespace DataAccess {
         public CommandBase Execute(int behavior, ItemList<ParameterValue> parameters, int[] recordsAffected) {
             this.EnsureConnected();
             this.tableName = this.GetTableName();
+            this.parameterIndex = 0;
             recordsAffected[0] = 0;
             bool singleRow = false;
             RSBItem lastItem;
@@ -112,14 +112,14 @@ namespace DataAccess {
             }
             else {
                 columns = this.GetColumnNames();
-                items = this.FetchItems(singleRow, parameters, lastItem);
+                items = this.FetchItems(singleRow, parameters, ref lastItem);
                 recordsAffected[0] = -1;
                 result = new ProcedureResult(this.tableName, columns, items, lastItem, this.session);
             }
             return result;
         }
         
-        private ItemList<RSBItem> FetchItems(bool singleRow, ItemList<ParameterValue> parameters, RSBItem lastItem) {
+        private ItemList<RSBItem> FetchItems(bool singleRow, ItemList<ParameterValue> parameters, ref RSBItem lastItem) {
             ItemList<RSBItem> result;
             DataSession current = this.session;
             // The session request is begun before any schema lookup or statement call made below.
@@ -523,10 +523,10 @@ namespace DataAccess {
                         }
                     }
                 }
-                // An empty table name with a select of exactly one identity marker named
+                // An empty or missing table name with a select of exactly one identity marker named
                 // SCOPE_IDENTITY (any case) returns the session's last identity instead of
                 // querying.
-                flag = ((this.tableName.Equals("") 
+                flag = ((string.IsNullOrEmpty(this.tableName) 
                             && ((this.query.GetSelect() != null) 
                             && ((this.query.GetSelect().Items.Size() == 1) 
                             && ((this.query.GetSelect().Items.Get(0) is IdentityMarker) && this.query.GetSelect().Items.Get(0).Name.ToUpper().Equals("SCOPE_IDENTITY"))))));
@@ -536,7 +536,7 @@ namespace DataAccess {
                 else {
                     flag = (this.query.GetExec() != null);
                     if (flag) {
-                        items = this.session.Arrange(this.FetchItems(singleRow, parameters, lastItem), this.query.Clauses, parameters);
+                        items = this.session.Arrange(this.FetchItems(singleRow, parameters, ref lastItem), this.query.Clauses, parameters);
                     }
                     else {
                         // When behavior equals 2 and column metadata was found, no rows are
@@ -550,7 +550,7 @@ namespace DataAccess {
                                 items = this.session.GetCachedItems(this.tableName);
                             }
                             else {
-                                items = this.session.Arrange(this.FetchItems(singleRow, parameters, lastItem), this.query.Clauses, parameters);
+                                items = this.session.Arrange(this.FetchItems(singleRow, parameters, ref lastItem), this.query.Clauses, parameters);
                             }
                         }
                     }
@@ -560,7 +560,7 @@ namespace DataAccess {
                 result.MaxRows = this.session.MaxRows;
             }
             else {
-                items = this.FetchItems(singleRow, parameters, lastItem);
+                items = this.FetchItems(singleRow, parameters, ref lastItem);
                 flag = (this.session.Cache != null);
                 if (flag) {
                     this.session.Cache.Invalidate(this.tableName);
