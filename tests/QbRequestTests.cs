@@ -28,7 +28,7 @@ public class QbRequestTests
     static string Found(QbRequestBase request, string path)
     {
         request.SelectXmlPath("/QBXML/QBXMLMsgsRs/[1]/" + path);
-        return request.GetCurrentName();
+        return request.GetNodeValue();
     }
 
     [Fact]
@@ -62,9 +62,33 @@ public class QbRequestTests
         Assert.NotEqual("", id);
         ItemLine received = (ItemLine)receipt.dad.L.Cast<object>().Single();
         Assert.Equal("Pens 3", ((QbSpecialField)((ItemLineFieldsBase)received).L).Ht() + " " + received.cye.Ux());
+        received.SetIsManuallyClosed(1);
+        receipt.SendModify();
+        ItemReceiptTransaction read = new ItemReceiptTransaction(null, null);
+        read.Uo(companyFile);
+        read.SendGet(id);
+        Assert.Equal(1, ((ItemLine)read.dad.L.Cast<object>().Single()).GetIsManuallyClosed());
         receipt.SendQuery();
         Assert.Equal(id, Found(receipt, "ItemReceiptRet/TxnID"));
         Assert.Equal("Acme", Found(receipt, "ItemReceiptRet/VendorRef/FullName"));
+    }
+
+    [Fact]
+    public void AnItemGroupReadFromAReplyKeepsItsLinesInItsModify()
+    {
+        ItemGroupLineGroup group = new ItemGroupLineGroup(null, null);
+        group.ParseXml("<InvoiceLineGroupRet><TxnLineID>7</TxnLineID><InvoiceLineRet><TxnLineID>8</TxnLineID><Quantity>2</Quantity></InvoiceLineRet></InvoiceLineGroupRet>");
+        Assert.Equal("<InvoiceLineGroupMod><TxnLineID>7</TxnLineID><ItemGroupRef></ItemGroupRef><InvoiceLineMod><TxnLineID>8</TxnLineID><Quantity>2</Quantity></InvoiceLineMod></InvoiceLineGroupMod>", group.BuildXml());
+    }
+
+    [Fact]
+    public void ClonedPurchaseDetailsChangeApartFromTheOriginal()
+    {
+        PurchaseDetails original = new PurchaseDetails();
+        original.SetDescription("pens");
+        PurchaseDetails copy = (PurchaseDetails)original.Clone();
+        copy.SetDescription("ink");
+        Assert.Equal("pens ink", original.GetDescription() + " " + copy.GetDescription());
     }
 
     [Fact]

@@ -283,14 +283,14 @@ namespace DataAccess
 		}
 
 		/// <summary>True when the list holds a line.</summary>
-		internal virtual bool IsEmpty()
+		internal virtual bool HasLines()
 		{
 			return this.L.Kt() > 0;
 		}
 
 		public override bool UB()
 		{
-			return this.IsEmpty();
+			return this.HasLines();
 		}
 
 		/// <summary>The lines' elements, in order.</summary>

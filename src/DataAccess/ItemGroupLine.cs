@@ -30,9 +30,12 @@ namespace DataAccess
     }
 
     public object Clone() {
-      // MemberwiseClone copies only references, so the clone shares itemRef and cye with the
-      // original, and a setter called on either one changes both.
-      object clone = MemberwiseClone();
+      // The clone gets copies of itemRef and cye, in its field list too, so a setter called on
+      // either one leaves the other as it is.
+      ItemGroupLine clone = (ItemGroupLine) MemberwiseClone();
+      clone.itemRef = (QbSpecialField) this.itemRef.Copy();
+      clone.cye = (QuantityField) cye.Copy();
+      ((FieldListBase) clone).L = new QbField[] { clone.itemRef, clone.cye };
       return clone;
     }
 

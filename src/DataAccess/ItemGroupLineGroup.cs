@@ -9,6 +9,7 @@
 using System;
 
 using System.Data.RSSBus.QuickBooks;
+using System.Security;
 
 namespace DataAccess
 {
@@ -272,20 +273,21 @@ namespace DataAccess
       if (includeQuantity) {
         text += this.quantity.UM();
       }
-      // UnitOfMeasure is left out when the string is empty.
+      // UnitOfMeasure is left out when the string is empty, and its text is escaped.
       if (this.unitOfMeasure.Length > 0) {
-        text = text + "<UnitOfMeasure>" + this.unitOfMeasure + "</UnitOfMeasure>";
+        text = text + "<UnitOfMeasure>" + SecurityElement.Escape(this.unitOfMeasure) + "</UnitOfMeasure>";
       }
-      // Lines are written only when itemLines.IsEmpty() returns true. The list's HH(1) output is
+      // Lines are written only when itemLines.HasLines() returns true. The list's HH(1) output is
       // parsed and then re-read by a writer chosen by groupType, and that writer's HH(1) output is
       // appended.
-      if (this.itemLines.IsEmpty()) {
+      if (this.itemLines.HasLines()) {
         string lines;
         QbXmlDocument request = new QbXmlDocument();
         request.HW(true);
         // The Dummy wrapper gives the joined line fragments one root element, which XML requires
-        // before the document can be loaded.
+        // before the document can be loaded; the writer reads the lines inside it.
         request.HG("<Dummy>" + this.itemLines.HH(1) + "</Dummy>");
+        request.HD("/[1]");
         // The writers follow the same mapping: 2 EstimateLineWriter, 4 PurchaseOrderLineWriter, 5
         // SalesOrderLineWriter, 0 ItemLineWriter, and 1, 3 and 6 the shared LineWriter, each with
         // its own line and modify names.

@@ -1,6 +1,6 @@
 /*
- * Represents an item line built on ItemLineBase's fields, arranged in a 19-entry list, and adds a
- * manually-closed flag. The xml constructor parses through UM and also keeps the raw fragment in
+ * Represents an item line built on ItemLineBase's fields and a manually-closed flag, arranged in
+ * a 20-entry list. The xml constructor parses through UM and also keeps the raw fragment in
  * NamedItemBase's t. BuildXml sets the QbField H member to 1 before every build. GetElementName
  * falls back to ItemLineMod when the base gives no name.
  */
@@ -43,7 +43,7 @@ namespace DataAccess
       base.InitializeFields();
       this.isManuallyClosed = new BoolIntField((QbMessageBase) null, 0, "IsManuallyClosed", "IsManuallyClosed", 2, 1, 2);
       cyc = 0;
-      QbField[] fields = new QbField[19];
+      QbField[] fields = new QbField[20];
       ((FieldListBase) this).L = fields;
       fields[cyc++] = (QbField) cyd;
       fields[cyc++] = (QbField) ((ItemLineFieldsBase) this).L;
@@ -64,6 +64,7 @@ namespace DataAccess
       fields[cyc++] = (QbField) this.H;
       fields[cyc++] = (QbField) cyp;
       fields[cyc++] = (QbField) cyq;
+      fields[cyc++] = (QbField) this.isManuallyClosed;
     }
 
     public int GetIsManuallyClosed()

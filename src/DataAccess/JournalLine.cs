@@ -36,8 +36,20 @@ namespace DataAccess
     }
 
     public object Clone() {
-      // This is a shallow copy: the clone shares all nine field objects with the original.
-      object clone = MemberwiseClone();
+      // The clone gets copies of the nine field objects, in its field list in the same order, so
+      // a setter called on either one leaves the other as it is.
+      JournalLine clone = (JournalLine) MemberwiseClone();
+      clone.cyd = (StringField) cyd.Copy();
+      clone.journalLineType = (EnumField) this.journalLineType.Copy();
+      clone.account = (QbSpecialField) this.account.Copy();
+      clone.amount = (AmountField) this.amount.Copy();
+      clone.memo = (StringField) this.memo.Copy();
+      clone.entity = (QbSpecialField) this.entity.Copy();
+      clone.classRef = (QbSpecialField) this.classRef.Copy();
+      clone.taxItem = (QbSpecialField) this.taxItem.Copy();
+      clone.billableStatus = (EnumField) this.billableStatus.Copy();
+      ((FieldListBase) clone).L = new QbField[] { clone.cyd, clone.journalLineType, clone.account, clone.amount, clone.memo,
+        clone.entity, clone.classRef, clone.taxItem, clone.billableStatus };
       return clone;
     }
 

@@ -112,7 +112,7 @@ namespace DataAccess
     /// Returns true when either list holds at least one line, and false when both are empty or
     /// null.
     /// </summary>
-    internal override bool IsEmpty() {
+    internal override bool HasLines() {
       bool hasLines;
       if (this.debitLines != null && this.debitLines.Kt() > 0) {
         hasLines = true;

@@ -168,9 +168,16 @@ namespace DataAccess
     }
 
     public object Clone() {
-      // The copy is shallow: both instances share the same seven field objects, so a setter called
-      // on the clone also changes the original.
-      object clone = this.MemberwiseClone();
+      // The clone gets copies of the seven field objects, so a setter called on the clone leaves
+      // the original as it is.
+      PurchaseDetails clone = (PurchaseDetails) this.MemberwiseClone();
+      clone.cost = (AmountField) this.cost.Copy();
+      clone.description = (StringField) this.description.Copy();
+      clone.date = (DateField) this.date.Copy();
+      clone.preferredVendor = (QbSpecialField) this.preferredVendor.Copy();
+      clone.expenseAccount = (QbSpecialField) this.expenseAccount.Copy();
+      clone.cogsAccount = (QbSpecialField) this.cogsAccount.Copy();
+      clone.assetAccount = (QbSpecialField) this.assetAccount.Copy();
       return clone;
     }
   }

@@ -44,6 +44,12 @@ namespace DataAccess
 			return this.name;
 		}
 
+		/// <summary>A copy of the field, whose value then changes apart from this one's.</summary>
+		internal QbField Copy()
+		{
+			return (QbField)this.MemberwiseClone();
+		}
+
 		public string UW()
 		{
 			return this.tag;

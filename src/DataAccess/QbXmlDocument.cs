@@ -169,12 +169,12 @@ namespace DataAccess
 
 		public string Hx()
 		{
-			return ((XElement)this.current).Name.LocalName;
+			return ((XElement)this.current).Value;
 		}
 
 		public string HM()
 		{
-			return ((XElement)this.current).Value;
+			return ((XElement)this.current).Name.LocalName;
 		}
 
 		/// <summary>Decodes the XML entities of a text.</summary>

@@ -155,14 +155,13 @@ namespace DataAccess
 
 		protected internal int FindFieldIndex(string name)
 		{
-			// Linear scan using StringUtil.Ue on each field's HN() name; returns -100 rather than
-			// -1 when nothing matches.
+			// Linear scan using StringUtil.Ue on each field's HN() name, passing over null slots;
+			// returns -100 rather than -1 when nothing matches.
 			int i = 0;
 			int result;
 			while (i < this.FieldCount)
 			{
-				string m_Name = this.Fields[i].HN();
-				if (StringUtil.Ue(m_Name, name))
+				if (this.Fields[i] != null && StringUtil.Ue(this.Fields[i].HN(), name))
 				{
 					result = i;
 					return result;
@@ -905,8 +904,22 @@ namespace DataAccess
 				customField2.SendModify();
 			}
 			// After a successful send, the local cache is kept in step: a new key is appended, a
-			// new non-empty value replaces the old one, and an empty value removes the entry.
-			int num = this.DataExtNames.IndexOf(key);
+			// new non-empty value replaces the old one, and an empty value removes the entry. The
+			// key is matched case-insensitively, as GetCustomField matches it; the lists are made
+			// here when no reply was parsed.
+			if (this.DataExtNames == null)
+			{
+				this.DataExtNames = new ValueList();
+				this.DataExtValues = new ValueList();
+			}
+			int num = -1;
+			for (int i = 0; i < this.DataExtNames.Kt() && num == -1; i++)
+			{
+				if (StringUtil.Ue((string)this.DataExtNames.Ka(i), key))
+				{
+					num = i;
+				}
+			}
 			if (num == -1)
 			{
 				this.DataExtNames.Add(key);
@@ -1018,14 +1031,14 @@ namespace DataAccess
 			{
 				if (input.KM())
 				{
-					return this.GetNodeValue();
+					return this.GetCurrentName();
 				}
 			}
 			else if (input.KZ("XText"))
 			{
 				if (input.KM())
 				{
-					return this.GetCurrentName();
+					return this.GetNodeValue();
 				}
 			}
 			else if (input.KZ("Get"))
@@ -1133,7 +1146,7 @@ namespace DataAccess
 				{
 					name = input.KW();
 				}
-				name.Trim();
+				name = name.Trim();
 				FieldLookup offsetType = this.ResolveField(name);
 				if (input.KM())
 				{
