@@ -116,6 +116,7 @@ public class QbOpsTests
 
         Assert.Equal("7.00", Run("UpdateCCCredit", "id=5-1", "expenseaccount=Refunds", "expenseamount=7").Single().GetAttr("amount"));
         Assert.Equal("Refunds", Run("SearchCCCredit", "paidstatus=ALL", "outputitem=transaction", "accountname=Visa").Single().GetAttr("expenseaccount"));
+        Assert.Equal("Refunds", Run("SearchCCCredit", "paidstatus=ALL", "outputitem=expenseitem", "accountname=Visa").Single().GetAttr("expenseaccount"));
 
         RSBItem payment = Run("SearchBillPayment", "paymentmethod=Check", "outputitem=transaction", "payeename=Acme").Single();
         Assert.Equal("Checking", payment.GetAttr("paymentaccount"));
