@@ -46,6 +46,3 @@ namespace DataAccess
         }
     }
 }
-
-// Named by the database operations' base (DbBase); it holds nothing they call.
-namespace MelmeTro.Core { }

@@ -4,7 +4,6 @@
  * custom fields and output, or only writes the request XML to a file. A finally block closes the
  * connection on every path. Info builds the description of accepted inputs and outputs.
  */
-using MelmeTro.rvlt2V;
 using DataAccess;
 using nsoftware.InQB;
 

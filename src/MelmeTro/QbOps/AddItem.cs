@@ -6,7 +6,6 @@
  * and outputs.
  */
 using System;
-using System.Data.RSSBus.Designer;
 using DataAccess;
 using nsoftware.InQB;
 
@@ -14,7 +13,7 @@ namespace MelmeTro.QbOps
 {
     public class AddItem : ItemBase, RSBOperation
     {
-        private static string L = "additem";
+        private static string ADDITEM = "additem";
 
         /// <summary>
         /// The connection is opened before any input is checked, so the finally block closes it on

@@ -10,7 +10,6 @@
  */
 using System;
 using DataAccess;
-using MelmeTro.Core;
 
 
 namespace MelmeTro.oputils.dbbase

@@ -233,7 +233,3 @@ namespace MelmeTro
         }
     }
 }
-
-// Named by the operations that add checks and items; they use nothing from them.
-namespace MelmeTro.rvlt2V { }
-namespace System.Data.RSSBus.Designer { }
