@@ -16,7 +16,7 @@ namespace DataAccess
     internal sealed class CallbackDataReader : QueryResult
     {
         private QueryResult inner;
-        private Action<TrackedReader> onRead;
+        private Action<TableDataReader> onRead;
         private Action<bool> onClose;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace DataAccess
         /// <param name="inner">The wrapped result.</param>
         /// <param name="onRead">Called after each row that was read.</param>
         /// <param name="onClose">Called when the result is closed.</param>
-        internal CallbackDataReader(QueryResult inner, Action<TrackedReader> onRead, Action<bool> onClose)
+        internal CallbackDataReader(QueryResult inner, Action<TableDataReader> onRead, Action<bool> onClose)
         {
             this.inner = inner;
             this.onRead = onRead;
@@ -73,9 +73,9 @@ namespace DataAccess
             {
                 if (this.onRead != null)
                 {
-                    // Whenever onRead is set, the inner result must be a TrackedReader, or this
+                    // Whenever onRead is set, the inner result must be a TableDataReader, or this
                     // cast throws on the first row found.
-                    this.onRead((TrackedReader)this.inner);
+                    this.onRead((TableDataReader)this.inner);
                 }
             }
 

@@ -116,7 +116,7 @@ namespace DataAccess
 			document.HW(true);
 			document.HG(xml);
 			document.HD("/[1]");
-			ValueList children = document.HN();
+			ObjectList children = document.HN();
 			for (int i = 0; i < children.Kt(); i++)
 			{
 				QbNode child = (QbNode)children.Ka(i);
@@ -227,7 +227,7 @@ namespace DataAccess
 	/// </summary>
 	internal abstract class LineListBase : QbField
 	{
-		internal ValueList L = new ValueList();
+		internal ObjectList L = new ObjectList();
 		internal string cyy;
 		internal string S;
 		internal string t;
@@ -253,7 +253,7 @@ namespace DataAccess
 			this.cyy = lineName;
 		}
 
-		public ValueList Ue()
+		public ObjectList Ue()
 		{
 			return this.L;
 		}
@@ -261,7 +261,7 @@ namespace DataAccess
 		/// <summary>Reads the lines among the children of the document's current element.</summary>
 		public void Uo(QbXmlDocument document)
 		{
-			ValueList children = document.HN();
+			ObjectList children = document.HN();
 			for (int i = 0; i < children.Kt(); i++)
 			{
 				QbNode child = (QbNode)children.Ka(i);

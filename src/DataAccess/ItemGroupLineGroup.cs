@@ -186,7 +186,7 @@ namespace DataAccess
       return this.totalAmount;
     }
 
-    public ValueList CountNodes()
+    public ObjectList CountNodes()
     {
       return this.itemLines.Ue();
     }
@@ -288,47 +288,46 @@ namespace DataAccess
         // before the document can be loaded; the writer reads the lines inside it.
         request.HG("<Dummy>" + this.itemLines.HH(1) + "</Dummy>");
         request.HD("/[1]");
-        // The writers follow the same mapping: 2 EstimateLineWriter, 4 PurchaseOrderLineWriter, 5
-        // SalesOrderLineWriter, 0 ItemLineWriter, and 1, 3 and 6 the shared LineWriter, each with
-        // its own line and modify names.
+        // The writers follow the same mapping: each kind's ItemLineList has its own line and
+        // modify names.
         switch (this.BuildModRequest()) {
           case 2: {
-            EstimateLineWriter writer = new EstimateLineWriter(this, "EstimateLine", "", "EstimateLineMod", "", 1, 1, 2);
+            ItemLineList writer = new ItemLineList(this, "EstimateLine", "", "EstimateLineMod", "", 1, 1, 2);
             writer.Uo(request);
             lines = writer.HH(1);
             break;
           }
           case 3: {
-            LineWriter writer = new LineWriter(this, "InvoiceLine", "", "InvoiceLineMod", "", 1, 1, 2);
+            ItemLineList writer = new ItemLineList(this, "InvoiceLine", "", "InvoiceLineMod", "", 1, 1, 2);
             writer.Uo(request);
             lines = writer.HH(1);
             break;
           }
           case 4: {
-            PurchaseOrderLineWriter writer = new PurchaseOrderLineWriter(this, "PurchaseOrderLine", "", "PurchaseOrderLineMod", "", 1, 1, 2);
+            ItemLineList writer = new ItemLineList(this, "PurchaseOrderLine", "", "PurchaseOrderLineMod", "", 1, 1, 2);
             writer.Uo(request);
             lines = writer.HH(1);
             break;
           }
           case 5: {
-            SalesOrderLineWriter writer = new SalesOrderLineWriter(this, "SalesOrderLine", "", "SalesOrderLineMod", "", 1, 1, 2);
+            ItemLineList writer = new ItemLineList(this, "SalesOrderLine", "", "SalesOrderLineMod", "", 1, 1, 2);
             writer.Uo(request);
             lines = writer.HH(1);
             break;
           }
           case 6: {
-            LineWriter writer = new LineWriter(this, "SalesReceiptLine", "", "SalesReceiptLineMod", "", 1, 1, 2);
+            ItemLineList writer = new ItemLineList(this, "SalesReceiptLine", "", "SalesReceiptLineMod", "", 1, 1, 2);
             writer.Uo(request);
             lines = writer.HH(1);
             break;
           }
           default:
             if (this.BuildModRequest() == 1) {
-              LineWriter writer = new LineWriter(this, "CreditMemoLine", "", "CreditMemoLineMod", "", 1, 1, 2);
+              ItemLineList writer = new ItemLineList(this, "CreditMemoLine", "", "CreditMemoLineMod", "", 1, 1, 2);
               writer.Uo(request);
               lines = writer.HH(1);
             } else {
-              ItemLineWriter writer = new ItemLineWriter(this, "ItemLine", "", "ItemLineMod", "", 1, 1, 2);
+              ItemLineList writer = new ItemLineList(this, "ItemLine", "", "ItemLineMod", "", 1, 1, 2);
               writer.Uo(request);
               lines = writer.HH(1);
             }
@@ -350,7 +349,7 @@ namespace DataAccess
       QbNode root = document.dlc;
       // The root name is kept so that groupType can be chosen after the child loop.
       string rootName = root.Ka();
-      ValueList children = root.Ko();
+      ObjectList children = root.Ko();
       bool notMatched;
       // Only direct children are examined, and names must match exactly. Other children are
       // ignored, and a repeated child overwrites the earlier value.

@@ -82,7 +82,7 @@ namespace DataAccess
       this.linkToTxnId.HN(value);
     }
 
-    public ValueList GetLinkedTxn()
+    public ObjectList GetLinkedTxn()
     {
       return cyz.Ue();
     }

@@ -115,12 +115,12 @@ namespace DataAccess
       return this.isAdjustment.HL();
     }
 
-    public ValueList GetJournalDebitLines()
+    public ObjectList GetJournalDebitLines()
     {
       return this.journalLines.GetDebitLines();
     }
 
-    public ValueList GetJournalCreditLines()
+    public ObjectList GetJournalCreditLines()
     {
       return this.journalLines.GetCreditLines();
     }

@@ -12,16 +12,16 @@ namespace DataAccess
 {
   sealed class JournalLines : LineListBase
   {
-    private ValueList debitLines = (ValueList) null;
-    private ValueList creditLines = (ValueList) null;
-    private ValueList lineKeys = (ValueList) null;
+    private ObjectList debitLines = (ObjectList) null;
+    private ObjectList creditLines = (ObjectList) null;
+    private ObjectList lineKeys = (ObjectList) null;
 
     internal JournalLines(object owner, int queryUsage, int addUsage, int modUsage)
       : base(owner, "", "", "JournalCreditLine", "JournalDebitLine", queryUsage, addUsage, modUsage)
     {
-      this.debitLines = new ValueList();
-      this.creditLines = new ValueList();
-      this.lineKeys = new ValueList();
+      this.debitLines = new ObjectList();
+      this.creditLines = new ObjectList();
+      this.lineKeys = new ObjectList();
     }
 
     public override void AddLine(string xml)
@@ -124,12 +124,12 @@ namespace DataAccess
       return hasLines;
     }
 
-    public ValueList GetDebitLines()
+    public ObjectList GetDebitLines()
     {
       return this.debitLines;
     }
 
-    public ValueList GetCreditLines()
+    public ObjectList GetCreditLines()
     {
       return this.creditLines;
     }

@@ -237,8 +237,8 @@ namespace DataAccess
 	/// <summary>One of the named values Sa registers, given and read by its number and written by its name.</summary>
 	internal class EnumField : QbField
 	{
-		private readonly ValueList names = new ValueList();
-		private readonly ValueList codes = new ValueList();
+		private readonly ObjectList names = new ObjectList();
+		private readonly ObjectList codes = new ObjectList();
 
 		public EnumField(object owner, int defaultValue, string name, string tag, int addUsage, int modUsage, int access, int maxValue)
 			: base(owner, "", name, tag, addUsage, modUsage, access)
@@ -331,7 +331,7 @@ namespace DataAccess
 	/// <summary>The transactions linked to this one, each kept as the reply's XML; QuickBooks sets them.</summary>
 	internal class LinkedTxnField : QbField
 	{
-		private readonly ValueList links = new ValueList();
+		private readonly ObjectList links = new ObjectList();
 
 		public LinkedTxnField(object owner, string name, string defaultValue, string tag, string retName, int addUsage, int modUsage, int access)
 			: base(owner, defaultValue, name, tag, addUsage, modUsage, access)
@@ -343,7 +343,7 @@ namespace DataAccess
 			this.links.Add(xml);
 		}
 
-		public ValueList Ue()
+		public ObjectList Ue()
 		{
 			return this.links;
 		}

@@ -24,25 +24,25 @@ namespace DataAccess
 		/// Name/value pairs read at the AcctSync-Export element during the last import, served by
 		/// "import-" config reads.
 		/// </summary>
-		private ValueList importTagNames;
-		private ValueList importTagValues;
+		private ObjectList importTagNames;
+		private ObjectList importTagValues;
 		/// <summary>
 		/// Reply tags that matched no field and are not line or DataExt tags; they are written back
 		/// as raw elements in export builds (flags 7 and 8).
 		/// </summary>
-		protected internal ValueList FieldNames;
-		protected internal ValueList FieldValues;
+		protected internal ObjectList FieldNames;
+		protected internal ObjectList FieldValues;
 		/// <summary>
 		/// Stay null until a response is parsed, so GetCustomField guards against null.
 		/// </summary>
-		public ValueList DataExtNames;
-		public ValueList DataExtValues;
+		public ObjectList DataExtNames;
+		public ObjectList DataExtValues;
 		/// <summary>
 		/// Fragments registered by "appendafter:" settings, emitted right after the field whose
 		/// UW() tag matches; cleared by every ResetRequest.
 		/// </summary>
-		private ValueList appendAfterNames;
-		private ValueList appendAfterValues;
+		private ObjectList appendAfterNames;
+		private ObjectList appendAfterValues;
 		/// <summary>
 		/// Only the first FieldCount slots are scanned, and slots may be null.
 		/// </summary>
@@ -116,12 +116,12 @@ namespace DataAccess
 		internal QbRequestBase(object parent) : base(parent)
 		{
 			this.LastResponse = "";
-			this.importTagNames = new ValueList();
-			this.importTagValues = new ValueList();
-			this.FieldNames = new ValueList();
-			this.FieldValues = new ValueList();
-			this.appendAfterNames = new ValueList();
-			this.appendAfterValues = new ValueList();
+			this.importTagNames = new ObjectList();
+			this.importTagValues = new ObjectList();
+			this.FieldNames = new ObjectList();
+			this.FieldValues = new ObjectList();
+			this.appendAfterNames = new ObjectList();
+			this.appendAfterValues = new ObjectList();
 			this.ResponseDocument.UZ();
 		}
 
@@ -364,8 +364,8 @@ namespace DataAccess
 		{
 			try
 			{
-				this.importTagNames = new ValueList();
-				this.importTagValues = new ValueList();
+				this.importTagNames = new ObjectList();
+				this.importTagValues = new ObjectList();
 				QbXmlDocument xNode = new QbXmlDocument();
 				xNode.UZ();
 				xNode.HW(true);
@@ -376,7 +376,7 @@ namespace DataAccess
 					this.importTagNames.Add(xNode.HN(i));
 					this.importTagValues.Add(xNode.HJ(i));
 				}
-				ValueList children = xNode.HN();
+				ObjectList children = xNode.HN();
 				int num4 = 0;
 				for (int j = 0; j < children.Kt(); j++)
 				{
@@ -482,7 +482,7 @@ namespace DataAccess
 		protected internal void ParseResponse(QbXmlDocument node, bool importMode)
 		{
 			node.HD("/[1]");
-			ValueList children = node.HN();
+			ObjectList children = node.HN();
 			int num = children.Kt();
 			string[] array = new string[num];
 			string[] array2 = new string[num];
@@ -504,10 +504,10 @@ namespace DataAccess
 			bool[] array3 = new bool[num];
 			// All four lists are rebuilt, so each parse replaces the previous leftovers and custom
 			// fields.
-			this.FieldNames = new ValueList();
-			this.FieldValues = new ValueList();
-			this.DataExtNames = new ValueList();
-			this.DataExtValues = new ValueList();
+			this.FieldNames = new ObjectList();
+			this.FieldValues = new ObjectList();
+			this.DataExtNames = new ObjectList();
+			this.DataExtValues = new ObjectList();
 			for (int j = 0; j < num; j++)
 			{
 				array3[j] = false;
@@ -872,7 +872,7 @@ namespace DataAccess
 			customField2.cvv = cvv;
 			customField2.Uo(key);
 			customField2.Ue(val);
-			if (this is QbTransactionRequest)
+			if (this is TransactionCoreBase)
 			{
 				customField2.UP(1);
 			}
@@ -909,8 +909,8 @@ namespace DataAccess
 			// here when no reply was parsed.
 			if (this.DataExtNames == null)
 			{
-				this.DataExtNames = new ValueList();
-				this.DataExtValues = new ValueList();
+				this.DataExtNames = new ObjectList();
+				this.DataExtValues = new ObjectList();
 			}
 			int num = -1;
 			for (int i = 0; i < this.DataExtNames.Kt() && num == -1; i++)
@@ -971,10 +971,10 @@ namespace DataAccess
 		public virtual void ResetRequest()
 		{
 			this.ClearFieldState();
-			this.FieldNames = new ValueList();
-			this.FieldValues = new ValueList();
-			this.appendAfterNames = new ValueList();
-			this.appendAfterValues = new ValueList();
+			this.FieldNames = new ObjectList();
+			this.FieldValues = new ObjectList();
+			this.appendAfterNames = new ObjectList();
+			this.appendAfterValues = new ObjectList();
 			QbMessageBase.cwd = 0;
 			base.HK();
 		}

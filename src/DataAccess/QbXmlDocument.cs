@@ -145,7 +145,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The child elements, as QbNodes.</summary>
-		public ValueList HN()
+		public ObjectList HN()
 		{
 			return QbNode.Children(this.current);
 		}
@@ -220,14 +220,14 @@ namespace DataAccess
 			return this.Ko().Kt();
 		}
 
-		public ValueList Ko()
+		public ObjectList Ko()
 		{
 			return Children(this.Element);
 		}
 
-		internal static ValueList Children(XContainer node)
+		internal static ObjectList Children(XContainer node)
 		{
-			ValueList children = new ValueList();
+			ObjectList children = new ObjectList();
 			foreach (XElement child in node.Elements())
 			{
 				children.Add(new QbNode(child));

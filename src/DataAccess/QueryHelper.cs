@@ -245,7 +245,7 @@ namespace DataAccess
                             string name = column.GetAttr(StringHelper.tv);
                             if (!isKey) continue;
                             bool selected = false;
-                            using (ItemEnumerator<WhereClause> aliases = table.t.wa.tD())
+                            using (ItemEnumerator<ColumnAlias> aliases = table.t.wa.tD())
                             {
                                 while (aliases.MoveNext())
                                 {
@@ -273,7 +273,7 @@ namespace DataAccess
                     for (int i = 0; i < Hiddens.tG(); i++)
                     {
                         string name = (string)Hiddens.tD(i);
-                        table.t.wa.Add(new WhereClause(name, name));
+                        table.t.wa.Add(new ColumnAlias(name, name));
                     }
                 }
                 return request.t(table);

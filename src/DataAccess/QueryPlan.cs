@@ -7,9 +7,9 @@ using System.Collections.Generic;
 
 namespace DataAccess {
   public class QueryPlan {
-    public QueryClauses t;
+    public QueryCommand t;
 
-    public QueryClauses Clauses { get { return t; } }
+    public QueryCommand Clauses { get { return t; } }
 
     /// <summary>Parses one statement; a keyword no statement starts with is a syntax error ("Unknown statement").</summary>
     public static QueryPlan U(string sql) {

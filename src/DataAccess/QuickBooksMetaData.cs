@@ -15,7 +15,7 @@ namespace DataAccess
     internal class ColumnMapper
     {
         private DataSession session;
-        private QueryClauses query;
+        private QueryCommand query;
         /// <summary>
         /// Keyed by lowercase table name; each list keeps the session's column order.
         /// </summary>
@@ -35,13 +35,13 @@ namespace DataAccess
         private LookupMap<string, int> ordinals = new LookupMap<string, int>();
         private ItemList<ColumnInfo> columns = new ItemList<ColumnInfo>();
 
-        public ColumnMapper(DataSession session, QueryClauses query)
+        public ColumnMapper(DataSession session, QueryCommand query)
         {
             this.session = session;
             Load(query);
         }
 
-        private void Load(QueryClauses query)
+        private void Load(QueryCommand query)
         {
             int index = 0;
             this.query = query;
@@ -64,11 +64,11 @@ namespace DataAccess
             if (this.query is SelectStatement)
             {
                 SelectStatement select = (SelectStatement)this.query;
-                using (ItemEnumerator<JoinItem> joinItems = select.wf.tD())
+                using (ItemEnumerator<JoinClause> joinItems = select.wf.tD())
                 {
                     while (joinItems.MoveNext())
                     {
-                        JoinItem join = joinItems.Current;
+                        JoinClause join = joinItems.Current;
                         AddTable(join.t);
                         // Recording the table in joins makes FindColumn flag columns qualified
                         // with this table's name as keys.
@@ -79,11 +79,11 @@ namespace DataAccess
                 // control falls through to the GetDeleted or all-columns branches below.
                 if (!StringHelper.N(select))
                 {
-                    using (ItemEnumerator<WhereClause> selected = select.wa.tD())
+                    using (ItemEnumerator<ColumnAlias> selected = select.wa.tD())
                     {
                         while (selected.MoveNext())
                         {
-                            WhereClause alias = selected.Current;
+                            ColumnAlias alias = selected.Current;
                             ColumnInfo column = FindColumn(alias.t);
                             // The column is a clone from FindColumn, so setting its alias and item
                             // does not change the shared entry in tables.
@@ -112,7 +112,7 @@ namespace DataAccess
                                     index++;
                                     continue;
                                 }
-                                ComparisonOperator constant = null;
+                                ConstantValue constant = null;
                                 if (session != null)
                                 {
                                     constant = session.M(alias.S);
@@ -124,7 +124,7 @@ namespace DataAccess
                                     // double otherwise, so '42' gives int while '4.2' or
                                     // '3000000000' gives double; booleans give bool, and
                                     // everything else stays string.
-                                    if (constant.L == ColumnKind.Number)
+                                    if (constant.L == ValueKind.Number)
                                     {
                                         try
                                         {
@@ -136,7 +136,7 @@ namespace DataAccess
                                             type = "double";
                                         }
                                     }
-                                    else if (constant.L == ColumnKind.Boolean)
+                                    else if (constant.L == ValueKind.Boolean)
                                     {
                                         type = "bool";
                                     }
@@ -363,7 +363,7 @@ namespace DataAccess
 
     internal class ColumnInfo
     {
-        private WhereClause alias;
+        private ColumnAlias alias;
         private RSBItem item;
         public bool IsKey;
         public bool IsAvailable = true;
@@ -501,7 +501,7 @@ namespace DataAccess
             return expression;
         }
 
-        public void SetAlias(WhereClause alias)
+        public void SetAlias(ColumnAlias alias)
         {
             this.alias = alias;
         }

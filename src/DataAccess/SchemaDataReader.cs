@@ -31,7 +31,7 @@ namespace DataAccess
         /// <summary>
         /// Released in Close, after the wrapped reader has been closed.
         /// </summary>
-        private CommandContext context;
+        private DbSession context;
         /// <summary>
         /// True if there was another Record in the set
         /// </summary>
@@ -53,7 +53,7 @@ namespace DataAccess
         /// <param name="context">The command context.</param>
         /// <param name="reader">The reader.</param>
         /// <param name="name">Not used.</param>
-        internal SchemaDataReader(CommandContext context, System.Data.IDataReader reader, string name)
+        internal SchemaDataReader(DbSession context, System.Data.IDataReader reader, string name)
         {
             this.reader = reader;
             this.context = context;
@@ -63,7 +63,7 @@ namespace DataAccess
             schemaTable = reader.GetSchemaTable();
         }
 
-        internal SchemaDataReader(CommandContext context, System.Data.IDataReader reader, System.Collections.Generic.List<RSBItem> knownItems, ConnectionBase connection)
+        internal SchemaDataReader(DbSession context, System.Data.IDataReader reader, System.Collections.Generic.List<RSBItem> knownItems, ConnectionBase connection)
         {
             this.reader = reader;
             this.context = context;
@@ -254,7 +254,7 @@ namespace DataAccess
         /// </summary>
         /// <param name="context">The command context.</param>
         /// <param name="reader">The reader.</param>
-        internal SchemaDataReader(CommandContext context, System.Data.IDataReader reader) : this(context, reader, "")
+        internal SchemaDataReader(DbSession context, System.Data.IDataReader reader) : this(context, reader, "")
         {
 
         }

@@ -251,7 +251,7 @@ namespace DataAccess {
             return result;
         }
         
-        private void FillRecordFromClauses(DataRecord record, QueryClauses clauses, ItemList<ParameterValue> parameters, int operation) {
+        private void FillRecordFromClauses(DataRecord record, QueryCommand clauses, ItemList<ParameterValue> parameters, int operation) {
             // Column metadata for the clause table is fetched once and passed on so literal
             // numbers can be normalized by column type.
             ItemList<RSBItem> columns = this.session.GetTableColumns(clauses.TableName);
@@ -260,7 +260,7 @@ namespace DataAccess {
             bool flag = ((clauses.Items != null) 
                         && (operation != 0));
             if (flag) {
-                foreach (WhereClause item in clauses.Items) {
+                foreach (ColumnAlias item in clauses.Items) {
                     flag = ((item.Value.Text != null) 
                                 && (item.Direction == ParamDirection.Input));
                     if (flag) {
@@ -292,7 +292,7 @@ namespace DataAccess {
             if ((expression is Comparison)) {
                 Comparison comparison = ((Comparison)(expression));
                 bool flag = (comparison.Operator.Equals("=") 
-                            && ((object)(comparison.Right) != (object)ComparisonOperator.Null));
+                            && ((object)(comparison.Right) != (object)ConstantValue.Null));
                 if (flag) {
                     this.AddValue(record, comparison.Left.Text, comparison.Right, parameters, columns);
                 }
@@ -362,13 +362,13 @@ namespace DataAccess {
             }
         }
         
-        private void AddValue(DataRecord record, string column, ComparisonOperator value, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
+        private void AddValue(DataRecord record, string column, ConstantValue value, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             // Parameter references resolve either by name or, for the unnamed placeholder, by
             // position through parameterIndex.
             bool isParameter = value.IsParameter();
             if (isParameter) {
                 ParameterValue parameter = null;
-                bool named = !value.Equals(ComparisonOperator.Placeholder);
+                bool named = !value.Equals(ConstantValue.Placeholder);
                 if (named) {
                     parameter = this.FindParameter(parameters, value.Text);
                 }
@@ -389,7 +389,7 @@ namespace DataAccess {
             else {
                 // Literal values of the Null kind are skipped; other literals are normalized
                 // against the column's declared type before being stored.
-                bool flag = value.Kind != ColumnKind.Null;
+                bool flag = value.Kind != ValueKind.Null;
                 if (flag) {
                     // The normalized text is written back into the expression object, so the plan
                     // keeps the changed text after this call.
@@ -518,7 +518,7 @@ namespace DataAccess {
                     flag = ((this.query.GetSelect() != null) 
                                 && (this.query.GetSelect().Joins.Size() > 0));
                     if (flag) {
-                        foreach (JoinItem join in this.query.GetSelect().Joins) {
+                        foreach (JoinClause join in this.query.GetSelect().Joins) {
                             columnsByTable.Put(join.TableName.ToLower(), this.session.GetColumnItems(join.TableName, 0));
                         }
                     }
@@ -583,7 +583,7 @@ namespace DataAccess {
                 SelectStatement select = this.query.GetSelect();
                 flag = (select != null);
                 if (flag) {
-                    foreach (WhereClause column in select.Items) {
+                    foreach (ColumnAlias column in select.Items) {
                         names.Add(column.Name);
                     }
                 }
