@@ -1,5 +1,5 @@
 /*
- * The error the QuickBooks connector reports: a numeric code (tQ) and a description (tD).
+ * The error the QuickBooks connector reports: a numeric code and a description.
  */
 using System;
 
@@ -14,8 +14,8 @@ namespace DataAccess
             this.code = code;
         }
 
-        public int tQ() { return code; }
+        public int GetCode() { return code; }
 
-        public string tD() { return Message; }
+        public string GetDescription() { return Message; }
     }
 }

@@ -37,10 +37,10 @@ namespace DataAccess
         public TimeStamp(DateTime time) { this.time = time; }
 
         /// <summary>Now.</summary>
-        public static TimeStamp tc() { return new TimeStamp(DateTime.Now); }
+        public static TimeStamp Now() { return new TimeStamp(DateTime.Now); }
 
         /// <summary>"file" gives the Windows file time as a number; any other format is a DateTime format.</summary>
-        public String SU(String format)
+        public String Format(String format)
         {
             return format == "file" ? time.ToFileTime().ToString() : time.ToString(format);
         }

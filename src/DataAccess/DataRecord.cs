@@ -19,16 +19,12 @@ namespace DataAccess
 
         public Object get(Object key) { return this[key]; }
 
-        public Object tF(Object key) { return this[key]; }
-
         public bool ContainsKey(Object key) { return Contains(key); }
 
         /// <summary>Walks the keys in the order they were put.</summary>
         public RecordEnumerator Iterator() { return new RecordEnumerator(Keys); }
 
         public RecordEnumerator keys() { return Iterator(); }
-
-        public RecordEnumerator tc() { return Iterator(); }
     }
 
     public class RecordEnumerator
@@ -45,10 +41,6 @@ namespace DataAccess
         public bool hasMoreElements() { return HasNext(); }
 
         public Object nextElement() { return Next(); }
-
-        public bool ta() { return HasNext(); }
-
-        public Object tG() { return Next(); }
     }
 
     public class ObjectList : ArrayList
@@ -56,18 +48,10 @@ namespace DataAccess
         public int Size() { return Count; }
 
         public Object Get(int index) { return this[index]; }
-
-        public int tG() { return Count; }
-
-        public Object tD(int index) { return this[index]; }
-
-        public int Kt() { return Count; }
-        public Object KG(int index) { return this[index]; }
-        public Object Ka(int index) { return this[index]; }
         /// <summary>The last element.</summary>
-        public Object KS() { return this[Count - 1]; }
+        public Object Last() { return this[Count - 1]; }
         /// <summary>Replaces the element at index.</summary>
-        public void Ui(Object value, int index) { this[index] = value; }
+        public void Set(Object value, int index) { this[index] = value; }
         public void Remove(int index) { RemoveAt(index); }
     }
 

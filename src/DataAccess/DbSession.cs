@@ -185,8 +185,8 @@ namespace DataAccess {
             CloseReader();
             rowsAffected = -1;
             int index = 1;
-            for (int i = 0; i < parameters.to(); i++) {
-                QueryParameter parameter = parameters.tF(i);
+            for (int i = 0; i < parameters.Size(); i++) {
+                QueryParameter parameter = parameters.Get(i);
                 object value = provider.ConvertParameterValue(parameter.GetValue(), parameter.GetDbType());
                 DbParameter dbParameter = command.CreateParameter();
                 if (parameter.HasName()) {
@@ -321,7 +321,7 @@ namespace DataAccess {
             }
         }
         public QuoteStyle GetConnectionKind() {
-            if (TextMatcher.to(SqlServerProvider.ProviderInvariantName, providerName)) {
+            if (TextMatcher.EqualsIgnoreCase(SqlServerProvider.ProviderInvariantName, providerName)) {
                 return QuoteStyle.DoubleQuoting;
             }
             return QuoteStyle.Brackets;

@@ -117,9 +117,9 @@ namespace DataAccess
 			document.HG(xml);
 			document.HD("/[1]");
 			ObjectList children = document.HN();
-			for (int i = 0; i < children.Kt(); i++)
+			for (int i = 0; i < children.Size(); i++)
 			{
-				QbNode child = (QbNode)children.Ka(i);
+				QbNode child = (QbNode)children.Get(i);
 				for (int j = 0; j < this.cyc; j++)
 				{
 					QbField field = ((FieldListBase)this).L[j];
@@ -262,9 +262,9 @@ namespace DataAccess
 		public void Uo(QbXmlDocument document)
 		{
 			ObjectList children = document.HN();
-			for (int i = 0; i < children.Kt(); i++)
+			for (int i = 0; i < children.Size(); i++)
 			{
-				QbNode child = (QbNode)children.Ka(i);
+				QbNode child = (QbNode)children.Get(i);
 				if (child.Ka() == this.t || child.Ka() == this.U)
 				{
 					this.AddLine(document.HN(child));
@@ -285,7 +285,7 @@ namespace DataAccess
 		/// <summary>True when the list holds a line.</summary>
 		internal virtual bool HasLines()
 		{
-			return this.L.Kt() > 0;
+			return this.L.Size() > 0;
 		}
 
 		public override bool UB()
@@ -297,9 +297,9 @@ namespace DataAccess
 		internal virtual string MergeLines()
 		{
 			string xml = "";
-			for (int i = 0; i < this.L.Kt(); i++)
+			for (int i = 0; i < this.L.Size(); i++)
 			{
-				xml += ((ElementBase)this.L.KG(i)).HH(this.flags);
+				xml += ((ElementBase)this.L.Get(i)).HH(this.flags);
 			}
 			return xml;
 		}

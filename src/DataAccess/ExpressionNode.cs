@@ -33,7 +33,7 @@ abstract class ExpressionNode {
 	/// </summary>
 	public static ExpressionNode Parse(String expression) {
 
-		if (StringHelper2.SN(expression)) {
+		if (StringHelper2.IsEmpty(expression)) {
 			return null;
 		}
         int lastOperator = -1;
@@ -41,7 +41,7 @@ abstract class ExpressionNode {
 		ValueStack operators = new ValueStack();
 		// 100000 is handed to the operator stack first as a bottom marker; the closing loop stops
 		// when Pop yields 100000 or more.
-		operators.tF(100000);
+		operators.Push(100000);
 
         ExpressionTokenizer tokenizer = new ExpressionTokenizer(expression);
 		int code = 100000;
@@ -49,12 +49,12 @@ abstract class ExpressionNode {
 		try {
 			for (; ; ) {
 				String token = tokenizer.NextToken();
-				if (StringHelper2.SN(token)) {
+				if (StringHelper2.IsEmpty(token)) {
 					break;
 				}
 				switch (tokenizer.GetTokenType()) {
 				case 2:
-					operands.tF(new NumberNode(tokenizer.GetPosition(), token));
+					operands.Push(new NumberNode(tokenizer.GetPosition(), token));
 					break;
 				case 1:
 					code = GetOperatorCode(token, lastType, code);
@@ -74,11 +74,11 @@ abstract class ExpressionNode {
 						}
 						// The code that stopped the loop is put back beneath the new one; it is
 						// the opening parenthesis, the bottom marker or a looser operator.
-						operators.tF(top);
-						operators.tF(code);
+						operators.Push(top);
+						operators.Push(code);
 						break;
 					} else if (code == 1) {
-						operators.tF(code);
+						operators.Push(code);
 						break;
 					} else if (code == 2) {
 						int top;
@@ -107,12 +107,12 @@ abstract class ExpressionNode {
 			}
             throw ex;
 		} catch (System.Exception ex2) {
-			throw new ExpressionException(tokenizer.GetPosition(), StringHelper2.SZ(ex2));
+			throw new ExpressionException(tokenizer.GetPosition(), StringHelper2.GetMessage(ex2));
 		}
-		if (operands.tD() != 1) {
+		if (operands.Size() != 1) {
 			throw new ExpressionException(-1, "Invalid expression");
 		}
-        ExpressionNode root = (ExpressionNode) operands.tQ();
+        ExpressionNode root = (ExpressionNode) operands.Pop();
 		root.OperatorCode = lastOperator;
 		return root;
 	}
@@ -125,7 +125,7 @@ abstract class ExpressionNode {
 		}
         double number = ToDouble(result);
         // A numeric result whose root code is a comparison, equality, &&, || or ! prints as true
-        // when above 0 and false otherwise. Every other result goes through StringHelper2.Si.
+        // when above 0 and false otherwise. Every other result goes through StringHelper2.FormatDouble.
         if (IsNumeric(result) && (OperatorCode == 51 ||
                 OperatorCode == 52 ||
                 OperatorCode == 53 ||
@@ -139,11 +139,11 @@ abstract class ExpressionNode {
                 ) {
             return number > 0 ? "true" : "false";
         }
-        return StringHelper2.Si(number);
+        return StringHelper2.FormatDouble(number);
 	}
 
 	private static int Pop(ValueStack stack) {
-        int value = (int) stack.tQ();
+        int value = (int) stack.Pop();
 		return value;
 	}
 
@@ -283,19 +283,19 @@ abstract class ExpressionNode {
 	/// </summary>
 	private static void Reduce(ValueStack operands, int code) {
         ExpressionNode right;
-		if (operands.tD() < 1) {
+		if (operands.Size() < 1) {
 			throw new ExpressionException(-1, "Missing operands for " + GetOperatorText(code) + ".");
 		}
-		right = (ExpressionNode) operands.tQ();
+		right = (ExpressionNode) operands.Pop();
 		if (code == 11 || code == 12 || code == 13) {
-			operands.tF(new UnaryNode(code, right));
+			operands.Push(new UnaryNode(code, right));
 			return;
 		}
-		if (operands.tD() < 1) {
+		if (operands.Size() < 1) {
 			throw new ExpressionException(-1, "Missing operands for " + GetOperatorText(code) + ".");
 		}
-        ExpressionNode left = (ExpressionNode) operands.tQ();
-		operands.tF(new BinaryNode(code, right, left));
+        ExpressionNode left = (ExpressionNode) operands.Pop();
+		operands.Push(new BinaryNode(code, right, left));
 	}
 	
 	public abstract int GetPosition();
@@ -334,17 +334,17 @@ sealed class NumberNode: ExpressionNode {
 
 		try {
 
-			// An @p operand reads from args. The text after '@p' goes through StringHelper2.ta
+			// An @p operand reads from args. The text after '@p' goes through StringHelper2.ParseInt
 			// with -1 as the second argument, then 1 is subtracted, and the resulting index must
 			// be above -1.
 			if (this.text.StartsWith("@p")) {
-				String indexText = StringHelper3.tB(this.text, 2);
-				int index = StringHelper2.ta(indexText, -1) - 1;
+				String indexText = StringHelper3.Substring(this.text, 2);
+				int index = StringHelper2.ParseInt(indexText, -1) - 1;
 				if (args != null && args.Length > 0 && index > -1) {
-					return StringHelper2.tG(args[index], 0d);
+					return StringHelper2.ParseDouble(args[index], 0d);
 				}
 			} else {
-				return StringHelper2.tG(this.text, 0d);
+				return StringHelper2.ParseDouble(this.text, 0d);
 			}
 		} catch (Exception) {}
 		throw new ExpressionException(position, "Unable to convert the value [" + this.text
@@ -481,7 +481,7 @@ sealed class ExpressionTokenizer {
     }
 
     public String NextToken() {
-        if (StringHelper2.SN(text)) {
+        if (StringHelper2.IsEmpty(text)) {
             return text;
         }
         this.tokenType = -1;
@@ -498,10 +498,10 @@ sealed class ExpressionTokenizer {
                     this.tokenType = 2;
                 }
                 if (this.tokenType == 2) {
-                    if (current == '.' && token.tQ() == 0) {
-                        token.tF('0');
+                    if (current == '.' && token.Length() == 0) {
+                        token.Append('0');
                     }
-                    token.tF(current);
+                    token.Append(current);
                 } else if (this.tokenType == 1) {
                     break;
                 }
@@ -510,10 +510,10 @@ sealed class ExpressionTokenizer {
                 if (this.tokenType == -1) {
                     this.tokenType = 2;
                 }
-                // In the branch where token.tQ() is not above 0, a case-insensitive true or false
+                // In the branch where token.Length() is not above 0, a case-insensitive true or false
                 // returns 1 or 0 at once. Other letters join the token, which is how @p1 forms.
-                if (token.tQ() > 0) {
-                    token.tF(current);
+                if (token.Length() > 0) {
+                    token.Append(current);
                     continue;
                 } else {
                     if (Matches("true")) {
@@ -521,7 +521,7 @@ sealed class ExpressionTokenizer {
                     } else if (Matches("false")) {
                         return "0";
                     }
-                    token.tF(current);
+                    token.Append(current);
                     continue;
                 }
             }
@@ -533,7 +533,7 @@ sealed class ExpressionTokenizer {
             if (this.tokenType == 2) {
                 break;
             }
-            token.tF(current);
+            token.Append(current);
             switch (current) {
             case '*':
                 TryAppend(token, '*');
@@ -564,7 +564,7 @@ sealed class ExpressionTokenizer {
             position++;
             break;
         }
-        return token.tc();
+        return token.Build();
     }
 
 	public int GetPosition() {
@@ -579,9 +579,9 @@ sealed class ExpressionTokenizer {
 
 	private bool Matches(String word) {
         int length = word.Length;
-        // Compares the lowercased StringHelper3.R result for position to position + length with
+        // Compares the lowercased StringHelper3.Substring result for position to position + length with
         // the word, and moves position past it only on a match.
-        if (this.text.Length >= position + length && StringHelper3.R(this.text, position, position + length).ToLower().Equals(word.ToLower())) {
+        if (this.text.Length >= position + length && StringHelper3.Substring(this.text, position, position + length).ToLower().Equals(word.ToLower())) {
             position += length;
 			return true;
 		}
@@ -592,7 +592,7 @@ sealed class ExpressionTokenizer {
         // Takes the next character into the token only when it is the expected one, so <= becomes
         // one token while <5 leaves <.
         if (position + 1 < this.text.Length && this.text[position + 1] == expected) {
-            token.tF(expected);
+            token.Append(expected);
             position++;
             return true;
         } else {

@@ -29,10 +29,10 @@ namespace DataAccess
         public static ItemList<RSBItem> ToItemList(ObjectList list)
         {
             ItemList<RSBItem> result = new ItemList<RSBItem>();
-            for (int i = 0; i < list.tG(); i++)
+            for (int i = 0; i < list.Size(); i++)
             {
                 // Every element is cast to RSBItem, so an element of any other type throws.
-                result.Add((RSBItem)list.tD(i));
+                result.Add((RSBItem)list.Get(i));
             }
             return result;
         }

@@ -353,8 +353,8 @@ namespace DataAccess
       bool notMatched;
       // Only direct children are examined, and names must match exactly. Other children are
       // ignored, and a repeated child overwrites the earlier value.
-      for (int i = 0; i < children.Kt(); ++i) {
-        QbNode child = (QbNode) children.Ka(i);
+      for (int i = 0; i < children.Size(); ++i) {
+        QbNode child = (QbNode) children.Get(i);
         string name = child.Ka();
         notMatched = !name.Equals("TxnLineID");
         if (!notMatched) {

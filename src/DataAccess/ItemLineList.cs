@@ -19,10 +19,10 @@ namespace DataAccess
     public override void AddItemLine(string xml)
     {
       base.L.Add((object) new ItemLine(xml));
-      ((ElementBase) base.L.KS()).Uc(cyy);
-      ((ElementBase) base.L.KS()).Uo(this.S);
-      ((ElementBase) base.L.KS()).Ue(this.t);
-      ((ElementBase) base.L.KS()).UP(this.U);
+      ((ElementBase) base.L.Last()).Uc(cyy);
+      ((ElementBase) base.L.Last()).Uo(this.S);
+      ((ElementBase) base.L.Last()).Ue(this.t);
+      ((ElementBase) base.L.Last()).UP(this.U);
     }
   }
 }

@@ -12,11 +12,9 @@ namespace DataAccess {
     public ItemList() { }
     public ItemList(IEnumerable<T> items) : base(items) { }
     public int Size() { return Count; }
-    public int to() { return Count; }
     public int GetCount() { return Count; }
     public T Get(int index) { return this[index]; }
-    public T tF(int index) { return this[index]; }
-    public ItemEnumerator<T> tD() { return new ItemEnumerator<T>(this); }
+    public ItemEnumerator<T> Iterator() { return new ItemEnumerator<T>(this); }
     public ColumnEnumerator<T> Enumerate() { return new ColumnEnumerator<T>(this); }
   }
 
@@ -41,13 +39,11 @@ namespace DataAccess {
     public int Count { get { return entries.Count; } }
     public bool ContainsKey(K key) { return entries.Contains(key); }
     public void Put(K key, V value) { entries[key] = value; }
-    public void tx(K key, V value) { Put(key, value); }
     public void Add(K key, V value) { Put(key, value); }
     public V this[K key] { get { return Get(key); } set { Put(key, value); } }
     public V Get(K key) { return entries.Contains(key) ? (V)entries[key] : default(V); }
-    public V tF(K key) { return Get(key); }
     public void Remove(K key) { entries.Remove(key); }
-    public RecordEnumerator tD() { return new RecordEnumerator(entries.Keys); }
+    public RecordEnumerator Iterator() { return new RecordEnumerator(entries.Keys); }
     public IEnumerator GetEnumerator() { return entries.GetEnumerator(); }
   }
 

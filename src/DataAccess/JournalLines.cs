@@ -56,12 +56,12 @@ namespace DataAccess
       // Example: adding D1 with key 1, C1 with key 2 and D2 with no key gives lineKeys [1, 2]. The
       // key loop yields D1 then C1, and the debit sweep appends D2, so L becomes D1, C1, D2.
       base.L.Clear();
-      for (int i = 0; i < this.lineKeys.Kt(); ++i) {
-        string key = (string) this.lineKeys.Ka(i);
+      for (int i = 0; i < this.lineKeys.Size(); ++i) {
+        string key = (string) this.lineKeys.Get(i);
         JournalLine line = (JournalLine) null;
         if (key != null && !key.Equals("")) {
-          for (int j = 0; j < this.debitLines.Kt(); ++j) {
-            line = (JournalLine) this.debitLines.KG(j);
+          for (int j = 0; j < this.debitLines.Size(); ++j) {
+            line = (JournalLine) this.debitLines.Get(j);
             if (((ElementBase) line).HL().Equals(key)) {
               // In JournalLine's enum, 1 is Debit and 2 is Credit, and that value decides the
               // element name the line writes.
@@ -72,8 +72,8 @@ namespace DataAccess
           }
         }
         if (key != null && !key.Equals("")) {
-          for (int j = 0; j < this.creditLines.Kt(); ++j) {
-            line = (JournalLine) this.creditLines.KG(j);
+          for (int j = 0; j < this.creditLines.Size(); ++j) {
+            line = (JournalLine) this.creditLines.Get(j);
             if (((ElementBase) line).HL().Equals(key)) {
               line.journalLineType.HN(2);
               key = (string) null;
@@ -86,8 +86,8 @@ namespace DataAccess
           base.L.Add((object) line);
         }
       }
-      for (int i = 0; i < this.debitLines.Kt(); ++i) {
-        JournalLine line = (JournalLine) this.debitLines.KG(i);
+      for (int i = 0; i < this.debitLines.Size(); ++i) {
+        JournalLine line = (JournalLine) this.debitLines.Get(i);
         // The IndexOf check stops keyed lines that are already placed from being added a second
         // time.
         bool notMerged = base.L.IndexOf((object) line) == -1;
@@ -96,8 +96,8 @@ namespace DataAccess
           base.L.Add((object) line);
         }
       }
-      for (int i = 0; i < this.creditLines.Kt(); ++i) {
-        JournalLine line = (JournalLine) this.creditLines.KG(i);
+      for (int i = 0; i < this.creditLines.Size(); ++i) {
+        JournalLine line = (JournalLine) this.creditLines.Get(i);
         bool notMerged = base.L.IndexOf((object) line) == -1;
         if (notMerged) {
           line.journalLineType.HN(2);
@@ -114,9 +114,9 @@ namespace DataAccess
     /// </summary>
     internal override bool HasLines() {
       bool hasLines;
-      if (this.debitLines != null && this.debitLines.Kt() > 0) {
+      if (this.debitLines != null && this.debitLines.Size() > 0) {
         hasLines = true;
-      } else if (this.creditLines != null && this.creditLines.Kt() > 0) {
+      } else if (this.creditLines != null && this.creditLines.Size() > 0) {
         hasLines = true;
       } else {
         hasLines = false;

@@ -254,13 +254,13 @@ namespace DataAccess
 		public int HL()
 		{
 			int index = this.names.IndexOf(this.value);
-			return index == -1 ? 0 : (int)this.codes.KG(index);
+			return index == -1 ? 0 : (int)this.codes.Get(index);
 		}
 
 		public void HJ(int code)
 		{
 			int index = this.codes.IndexOf(code);
-			this.value = index == -1 ? "" : (string)this.names.KG(index);
+			this.value = index == -1 ? "" : (string)this.names.Get(index);
 		}
 
 		public void HN(int code)

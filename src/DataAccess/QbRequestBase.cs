@@ -253,18 +253,18 @@ namespace DataAccess
 					int num2 = this.appendAfterNames.IndexOf(this.Fields[i].UW());
 					if (num2 != -1)
 					{
-						text = text + this.appendAfterValues.KG(num2);
+						text = text + this.appendAfterValues.Get(num2);
 					}
 				}
 			}
 			// Only export builds write back the leftover reply tags kept from the last parse.
 			if (flags == 7 || flags == 8)
 			{
-				for (int j = 0; j < this.FieldNames.Kt(); j++)
+				for (int j = 0; j < this.FieldNames.Size(); j++)
 				{
-					text = text + "<" + this.FieldNames.KG(j) + ">";
-					text = text + this.FieldValues.KG(j);
-					text = text + "</" + this.FieldNames.KG(j) + ">";
+					text = text + "<" + this.FieldNames.Get(j) + ">";
+					text = text + this.FieldValues.Get(j);
+					text = text + "</" + this.FieldNames.Get(j) + ">";
 				}
 			}
 			return text;
@@ -378,9 +378,9 @@ namespace DataAccess
 				}
 				ObjectList children = xNode.HN();
 				int num4 = 0;
-				for (int j = 0; j < children.Kt(); j++)
+				for (int j = 0; j < children.Size(); j++)
 				{
-					QbNode node = (QbNode)children.Ka(j);
+					QbNode node = (QbNode)children.Get(j);
 					string name = node.Ka();
 					if (name.Equals("SenderName"))
 					{
@@ -483,13 +483,13 @@ namespace DataAccess
 		{
 			node.HD("/[1]");
 			ObjectList children = node.HN();
-			int num = children.Kt();
+			int num = children.Size();
 			string[] array = new string[num];
 			string[] array2 = new string[num];
 			int i = 0;
 			while (i < num)
 			{
-				QbNode child = (QbNode)children.Ka(i);
+				QbNode child = (QbNode)children.Get(i);
 				array[i] = child.Ka();
 				if (child.Kc() == 0)
 				{
@@ -913,9 +913,9 @@ namespace DataAccess
 				this.DataExtValues = new ObjectList();
 			}
 			int num = -1;
-			for (int i = 0; i < this.DataExtNames.Kt() && num == -1; i++)
+			for (int i = 0; i < this.DataExtNames.Size() && num == -1; i++)
 			{
-				if (StringUtil.Ue((string)this.DataExtNames.Ka(i), key))
+				if (StringUtil.Ue((string)this.DataExtNames.Get(i), key))
 				{
 					num = i;
 				}
@@ -928,7 +928,7 @@ namespace DataAccess
 			}
 			if (!val.Equals(""))
 			{
-				this.DataExtValues.Ui(val, num);
+				this.DataExtValues.Set(val, num);
 				return;
 			}
 			this.DataExtNames.Remove(num);
@@ -945,12 +945,12 @@ namespace DataAccess
 			{
 				return "";
 			}
-			for (int i = 0; i < this.DataExtNames.Kt(); i++)
+			for (int i = 0; i < this.DataExtNames.Size(); i++)
 			{
-				string text = (string)this.DataExtNames.Ka(i);
+				string text = (string)this.DataExtNames.Get(i);
 				if (text.ToLower().Equals(key.ToLower()))
 				{
-					return (string)this.DataExtValues.Ka(i);
+					return (string)this.DataExtValues.Get(i);
 				}
 			}
 			return "";
@@ -1081,18 +1081,18 @@ namespace DataAccess
 				// an unknown name gives 401.
 				string text = StringUtil.Uo(input.KW(), 7);
 				int num;
-				for (num = 0; num < this.importTagNames.Kt(); num++)
+				for (num = 0; num < this.importTagNames.Size(); num++)
 				{
-					if (text.Equals(this.importTagNames.KG(num)))
+					if (text.Equals(this.importTagNames.Get(num)))
 					{
 						break;
 					}
 				}
-				if (num >= this.importTagNames.Kt())
+				if (num >= this.importTagNames.Size())
 				{
 					throw new QbException(401, input.KW() + " may not be accessed by a Config query");
 				}
-				return (string)this.importTagValues.KG(num);
+				return (string)this.importTagValues.Get(num);
 			}
 			else if (input.KZ("acctsync-import") && !input.KM())
 			{
@@ -1189,7 +1189,7 @@ namespace DataAccess
 						int num2 = this.FieldNames.IndexOf(input.KW());
 						if (num2 != -1)
 						{
-							return (string)this.FieldValues.KG(num2);
+							return (string)this.FieldValues.Get(num2);
 						}
 						return base.SP(input);
 					}

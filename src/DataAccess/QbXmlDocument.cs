@@ -164,7 +164,7 @@ namespace DataAccess
 
 		public int HB()
 		{
-			return this.HN().Kt();
+			return this.HN().Size();
 		}
 
 		public string Hx()
@@ -217,7 +217,7 @@ namespace DataAccess
 		/// <summary>The number of child elements.</summary>
 		public int Kc()
 		{
-			return this.Ko().Kt();
+			return this.Ko().Size();
 		}
 
 		public ObjectList Ko()

@@ -64,7 +64,7 @@ namespace DataAccess
                         // The key given to the cache is the connection string followed by
                         // 'ThreadId=' and the managed thread id, so 'a=1' on thread 7 becomes
                         // 'a=1ThreadId=7'.
-                        engine = ConnectionCache.tF(conn + "ThreadId=" + threadId);
+                        engine = ConnectionCache.Get(conn + "ThreadId=" + threadId);
                     }
                     else
                     {
@@ -85,7 +85,7 @@ namespace DataAccess
                             engine.S(k,
                                 (string)sb[s]);
                         }
-                        ConnectionCache.tx(conn + "ThreadId=" + threadId, engine);
+                        ConnectionCache.Put(conn + "ThreadId=" + threadId, engine);
                     }
                     return engine;
                 }
@@ -135,7 +135,7 @@ namespace DataAccess
                 // Each schema row is read by fixed column keys and cast to a name, a System.Type,
                 // an int ordinal and a bool key flag; a cell holding any other type makes its cast
                 // throw.
-                string colname = StringHelper2.SY((string)r[StringHelper.tv]);
+                string colname = StringHelper2.ToAttributeName((string)r[StringHelper.tv]);
                 string t = ParameterLookup.H((System.Type)r[StringHelper.ta]);
                 int ordinal = (int)r[StringHelper.tw];
                 bool isKey = (bool)r[StringHelper.tW];
@@ -236,7 +236,7 @@ namespace DataAccess
                 {
                     // Walks the columns of the queried table; only those whose key attribute reads
                     // as true are considered.
-                    using (ItemEnumerator<RSBItem> tableColumns = engine.V(table.t.wb).tD())
+                    using (ItemEnumerator<RSBItem> tableColumns = engine.V(table.t.wb).Iterator())
                     {
                         while (tableColumns.MoveNext())
                         {
@@ -245,15 +245,15 @@ namespace DataAccess
                             string name = column.GetAttr(StringHelper.tv);
                             if (!isKey) continue;
                             bool selected = false;
-                            using (ItemEnumerator<ColumnAlias> aliases = table.t.wa.tD())
+                            using (ItemEnumerator<ColumnAlias> aliases = table.t.wa.Iterator())
                             {
                                 while (aliases.MoveNext())
                                 {
                                     // A key column counts as selected when any select item's t
-                                    // matches its name by StringHelper3.tM. For example, with a
+                                    // matches its name by StringHelper3.EqualsIgnoreCase. For example, with a
                                     // table keyed on ID, SELECT Name leaves ID unselected, so ID
                                     // is recorded as hidden.
-                                    if (StringHelper3.tM(aliases.Current.t, name))
+                                    if (StringHelper3.EqualsIgnoreCase(aliases.Current.t, name))
                                     {
                                         selected = true;
                                         break;
@@ -270,9 +270,9 @@ namespace DataAccess
                     // Every entry of Hiddens is appended to the select list with the column name
                     // as both arguments, including any entries the caller put there before the
                     // call.
-                    for (int i = 0; i < Hiddens.tG(); i++)
+                    for (int i = 0; i < Hiddens.Size(); i++)
                     {
-                        string name = (string)Hiddens.tD(i);
+                        string name = (string)Hiddens.Get(i);
                         table.t.wa.Add(new ColumnAlias(name, name));
                     }
                 }

@@ -48,23 +48,23 @@ namespace DataAccess
             // The main table is registered before the alias loop and the joins, so FindColumn can
             // always search it.
             AddTable(query.wb);
-            RecordEnumerator aliasKeys = query.L.tD();
-            while (aliasKeys.ta())
+            RecordEnumerator aliasKeys = query.L.Iterator();
+            while (aliasKeys.HasNext())
             {
-                string key = (string)aliasKeys.tG();
-                string value = query.L.tF(key);
-                // Entries where StringHelper2.SN is true for the key or the value are skipped;
+                string key = (string)aliasKeys.Next();
+                string value = query.L.Get(key);
+                // Entries where StringHelper2.IsEmpty is true for the key or the value are skipped;
                 // both parts are lowercased so later lookups ignore case.
-                if (!StringHelper2.SN(key) && !StringHelper2.SN(value))
+                if (!StringHelper2.IsEmpty(key) && !StringHelper2.IsEmpty(value))
                 {
-                    aliases.tx(value.ToLower(), key.ToLower());
+                    aliases.Put(value.ToLower(), key.ToLower());
                 }
             }
 
             if (this.query is SelectStatement)
             {
                 SelectStatement select = (SelectStatement)this.query;
-                using (ItemEnumerator<JoinClause> joinItems = select.wf.tD())
+                using (ItemEnumerator<JoinClause> joinItems = select.wf.Iterator())
                 {
                     while (joinItems.MoveNext())
                     {
@@ -72,14 +72,14 @@ namespace DataAccess
                         AddTable(join.t);
                         // Recording the table in joins makes FindColumn flag columns qualified
                         // with this table's name as keys.
-                        joins.tx(join.t.ToLower(), 0);
+                        joins.Put(join.t.ToLower(), 0);
                     }
                 }
                 // When this check passes, the method returns after the select list; otherwise
                 // control falls through to the GetDeleted or all-columns branches below.
                 if (!StringHelper.N(select))
                 {
-                    using (ItemEnumerator<ColumnAlias> selected = select.wa.tD())
+                    using (ItemEnumerator<ColumnAlias> selected = select.wa.Iterator())
                     {
                         while (selected.MoveNext())
                         {
@@ -91,7 +91,7 @@ namespace DataAccess
                             columns.Add(column);
                             // The ordinal is stored under the select item's S lowercased, so the
                             // first item gets 1 and the second gets 2.
-                            ordinals.tx(alias.S.ToLower(), index + 1);
+                            ordinals.Put(alias.S.ToLower(), index + 1);
                             if (!column.Exists())
                             {
                                 Formula formula = null;
@@ -163,7 +163,7 @@ namespace DataAccess
             if (this.query is GetDeletedStatement)
             {
                 ItemList<ColumnInfo> tableColumns = GetColumnsByAlias(query.wb);
-                using (ItemEnumerator<ColumnInfo> items = tableColumns.tD())
+                using (ItemEnumerator<ColumnInfo> items = tableColumns.Iterator())
                 {
                     while (items.MoveNext())
                     {
@@ -171,7 +171,7 @@ namespace DataAccess
                         if (column.IsComputed())
                         {
                             columns.Add(column);
-                            ordinals.tx(column.ErrorFactory().ToLower(), index + 1);
+                            ordinals.Put(column.ErrorFactory().ToLower(), index + 1);
                             index++;
                         }
                     }
@@ -181,17 +181,17 @@ namespace DataAccess
             {
                 // Otherwise every column of every registered table is exposed in the order the map
                 // enumerates them, each keyed by its alias name or plain name.
-                RecordEnumerator tableKeys = tables.tD();
-                while (tableKeys.ta())
+                RecordEnumerator tableKeys = tables.Iterator();
+                while (tableKeys.HasNext())
                 {
-                    string key = (string)tableKeys.tG();
-                    using (ItemEnumerator<ColumnInfo> items = tables.tF(key).tD())
+                    string key = (string)tableKeys.Next();
+                    using (ItemEnumerator<ColumnInfo> items = tables.Get(key).Iterator())
                     {
                         while (items.MoveNext())
                         {
                             ColumnInfo column = items.Current;
                             columns.Add(column);
-                            ordinals.tx(column.ErrorFactory().ToLower(), index + 1);
+                            ordinals.Put(column.ErrorFactory().ToLower(), index + 1);
                             if (!column.Exists())
                             {
                                 throw ErrorMessages.CreateExceptionWithDetail(400, "Column \"" + column.GetName() + "\" doesn't exist.");
@@ -210,7 +210,7 @@ namespace DataAccess
         private static ItemList<ColumnInfo> ToColumns(ItemList<RSBItem> items)
         {
             ItemList<ColumnInfo> result = new ItemList<ColumnInfo>();
-            using (ItemEnumerator<RSBItem> enumerator = items.tD())
+            using (ItemEnumerator<RSBItem> enumerator = items.Iterator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -221,17 +221,17 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Returns the first column whose GetName matches by StringHelper3.tM, or null when none
+        /// Returns the first column whose GetName matches by StringHelper3.EqualsIgnoreCase, or null when none
         /// does.
         /// </summary>
         private ColumnInfo FindByName(string name, ItemList<ColumnInfo> list)
         {
-            using (ItemEnumerator<ColumnInfo> enumerator = list.tD())
+            using (ItemEnumerator<ColumnInfo> enumerator = list.Iterator())
             {
                 while (enumerator.MoveNext())
                 {
                     ColumnInfo column = enumerator.Current;
-                    if (StringHelper3.tM(name, column.GetName()))
+                    if (StringHelper3.EqualsIgnoreCase(name, column.GetName()))
                     {
                         return column;
                     }
@@ -252,11 +252,11 @@ namespace DataAccess
             // column; if that table is joined, the clone is marked as a key.
             if (dot > -1)
             {
-                string tableName = StringHelper3.R(name, 0, dot);
-                string columnName = StringHelper3.tB(name, dot + 1);
+                string tableName = StringHelper3.Substring(name, 0, dot);
+                string columnName = StringHelper3.Substring(name, dot + 1);
                 if (tables.ContainsKey(tableName))
                 {
-                    ColumnInfo found = FindByName(columnName, tables.tF(tableName));
+                    ColumnInfo found = FindByName(columnName, tables.Get(tableName));
                     if (found != null)
                     {
                         found = found.Clone();
@@ -268,13 +268,13 @@ namespace DataAccess
             // An unqualified name, or a qualified one that failed above, is searched in full
             // across all tables, so 'orders.id' is then matched against a column literally named
             // orders.id.
-            RecordEnumerator tableKeys = tables.tD();
-            while (tableKeys.ta())
+            RecordEnumerator tableKeys = tables.Iterator();
+            while (tableKeys.HasNext())
             {
-                string key = ((string)tableKeys.tG()).ToLower();
+                string key = ((string)tableKeys.Next()).ToLower();
                 if (tables.ContainsKey(key))
                 {
-                    ColumnInfo found = FindByName(name, tables.tF(key));
+                    ColumnInfo found = FindByName(name, tables.Get(key));
                     if (found != null)
                     {
                         // Clones here keep the IsKey value of the stored column instead of
@@ -303,7 +303,7 @@ namespace DataAccess
         {
             // Stores the session's column list under the lowercase table name.
             ItemList<RSBItem> items = session.V(name);
-            tables.tx(name.ToLower(), ToColumns(items));
+            tables.Put(name.ToLower(), ToColumns(items));
         }
 
         /// <summary>
@@ -315,14 +315,14 @@ namespace DataAccess
             name = name.ToLower();
             if (ordinals.ContainsKey(name))
             {
-                return ordinals.tF(name);
+                return ordinals.Get(name);
             }
             return -1;
         }
 
         public int GetColumnCount()
         {
-            return columns.to();
+            return columns.Size();
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace DataAccess
         {
             if (tables.ContainsKey(name.ToLower()))
             {
-                return tables.tF(name.ToLower());
+                return tables.Get(name.ToLower());
             }
             return new ItemList<ColumnInfo>();
         }
@@ -353,9 +353,9 @@ namespace DataAccess
         public ColumnInfo GetColumnAt(int index)
         {
             // Returns null for any index outside 0..count-1.
-            if (index > -1 && index < columns.to())
+            if (index > -1 && index < columns.Size())
             {
-                return columns.tF(index);
+                return columns.Get(index);
             }
             return null;
         }

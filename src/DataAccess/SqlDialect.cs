@@ -138,10 +138,10 @@ namespace DataAccess {
             }
             // Stored names were lowercased in LoadTypeNames, so the query is lowercased to match.
             typeName = typeName.ToLower();
-            ItemEnumerator<string> enumerator = typeNames.tD();
+            ItemEnumerator<string> enumerator = typeNames.Iterator();
             try {
                 while (enumerator.MoveNext()) {
-                    if (StringHelper3.tM(enumerator.Current, typeName)) {
+                    if (StringHelper3.EqualsIgnoreCase(enumerator.Current, typeName)) {
                         return true;
                     }
                 }

@@ -21,7 +21,7 @@ namespace DataAccess {
             }
             string[] tableNames = session.GetTableNames();
             foreach (string name in tableNames) {
-                if (StringHelper3.tM(name, tableName)) {
+                if (StringHelper3.EqualsIgnoreCase(name, tableName)) {
                     return true;
                 }
             }
@@ -64,8 +64,8 @@ namespace DataAccess {
             session.Prepare(sql);
             // Every value is bound as DbType.String and left unnamed, so the SQL must refer to
             // them as the provider prefix followed by p1, p2 and so on.
-            for (int i = 0; i < values.tG(); i++) {
-                session.AddTypedParameter(DbSession.StringType, values.tD(i));
+            for (int i = 0; i < values.Size(); i++) {
+                session.AddTypedParameter(DbSession.StringType, values.Get(i));
             }
             session.ExecuteNonQuery();
         }

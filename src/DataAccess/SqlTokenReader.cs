@@ -167,7 +167,7 @@ namespace DataAccess {
 
     public static bool Ue(string a, string b) { return EqualsIgnoreCase(a, b); }
     /// <summary>The text from start up to, not including, end.</summary>
-    public static string te(string text, int start, int end) { return StringHelper3.R(text, start, end); }
-    public static string Uo(string text, int start) { return StringHelper3.tB(text, start); }
+    public static string te(string text, int start, int end) { return StringHelper3.Substring(text, start, end); }
+    public static string Uo(string text, int start) { return StringHelper3.Substring(text, start); }
   }
 }

@@ -8,13 +8,11 @@ namespace DataAccess
     public static class StringHelper3
     {
         /// <summary>The text from start up to, not including, end.</summary>
-        public static String R(String text, int start, int end) { return text.Substring(start, end - start); }
+        public static String Substring(String text, int start, int end) { return text.Substring(start, end - start); }
 
         /// <summary>The text from start to its end.</summary>
-        public static String tB(String text, int start) { return text.Substring(start); }
-        public static String Substring(String text, int start, int end) { return R(text, start, end); }
+        public static String Substring(String text, int start) { return text.Substring(start); }
         public static bool EqualsIgnoreCase(String a, String b) { return StringUtil.EqualsIgnoreCase(a, b); }
-        public static bool tM(String a, String b) { return EqualsIgnoreCase(a, b); }
 
         public static bool AreEqual(String a, String b) { return String.Equals(a, b); }
 
@@ -25,6 +23,6 @@ namespace DataAccess
     /// <summary>Matches provider and other names ignoring case.</summary>
     public static class TextMatcher
     {
-        public static bool to(String a, String b) { return StringHelper3.EqualsIgnoreCase(a, b); }
+        public static bool EqualsIgnoreCase(String a, String b) { return StringHelper3.EqualsIgnoreCase(a, b); }
     }
 }

@@ -7,7 +7,7 @@ namespace DataAccess
 {
     public static class UiWaiter
     {
-        public static void tB(object owner, int milliseconds)
+        public static void Wait(object owner, int milliseconds)
         {
             Thread.Sleep(milliseconds);
         }

@@ -13,13 +13,13 @@ namespace DataAccess
         private readonly Stack<Object> items = new Stack<Object>();
 
         /// <summary>Pushes a value.</summary>
-        public void tF(Object value) { items.Push(value); }
+        public void Push(Object value) { items.Push(value); }
 
         /// <summary>Pops the top value.</summary>
-        public Object tQ() { return items.Pop(); }
+        public Object Pop() { return items.Pop(); }
 
         /// <summary>The number of values held.</summary>
-        public int tD() { return items.Count; }
+        public int Size() { return items.Count; }
     }
 
     public class InfoBuilder
@@ -28,14 +28,8 @@ namespace DataAccess
 
         public InfoBuilder Append(Object value) { text.Append(value); return this; }
 
-        /// <summary>Appends a value.</summary>
-        public InfoBuilder tF(Object value) { text.Append(value); return this; }
-
         /// <summary>The length so far.</summary>
-        public int tQ() { return text.Length; }
-
-        /// <summary>The text built.</summary>
-        public String tc() { return text.ToString(); }
+        public int Length() { return text.Length; }
 
         public String Build() { return text.ToString(); }
 

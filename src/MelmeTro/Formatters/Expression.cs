@@ -31,12 +31,12 @@ public class Expression : SingleValueFormatter, RSBFormatter
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param) {
 		if (param.Length < 1) {
-			throw new RSBException(StringHelper2.UH(this), "Formatter accepts single valued parameter.");
+			throw new RSBException(StringHelper2.GetName(this), "Formatter accepts single valued parameter.");
 		}
 		String exp = param[0];
-		// When StringHelper2.SN holds for the expression, it is returned unchanged without
+		// When StringHelper2.IsEmpty holds for the expression, it is returned unchanged without
 		// parsing.
-		if (StringHelper2.SN(exp)) { 
+		if (StringHelper2.IsEmpty(exp)) { 
 			return exp; 
 		}
 		String ret;
@@ -51,7 +51,7 @@ public class Expression : SingleValueFormatter, RSBFormatter
 			// between StringHelper2.L values and end - 1 spaces precede the ^, so position 3
 			// prints two spaces and then the caret.
 			if(end > 0) {
-				msg += StringHelper2.L + exp + StringHelper2.L;
+				msg += StringHelper2.NewLine + exp + StringHelper2.NewLine;
 				for(int i = 0;i< end - 1;i++) {
 					msg += " ";
 				}
@@ -94,7 +94,7 @@ public class Expression : SingleValueFormatter, RSBFormatter
 						+ ", result:" + result + "]...");
 			}
 		} catch (ExpressionException e) {
-			System.Console.WriteLine("Failed:" + StringHelper2.SZ(e));
+			System.Console.WriteLine("Failed:" + StringHelper2.GetMessage(e));
 		}
 	}
 	

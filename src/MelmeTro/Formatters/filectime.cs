@@ -1,7 +1,7 @@
 /*
  * Reports when the file named by the attribute value was created, or returns Core.EMPTY when
- * StringHelper2.SN holds for the value. The FileInfo creation time is wrapped in a TimeStamp and
- * rendered with SU("s"). filectime is an empty subclass, so both class names behave the same.
+ * StringHelper2.IsEmpty holds for the value. The FileInfo creation time is wrapped in a TimeStamp and
+ * rendered with Format("s"). filectime is an empty subclass, so both class names behave the same.
  */
 namespace MelmeTro.Formatters {
 using System;
@@ -19,7 +19,7 @@ public class getfilectime : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.UH(this) + "()]' desc='Returns the creation time of a file represented by the attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the creation time of a file represented by the attribute value.'>"
 		+ Core.FPATHNS + "<output desc='The creation time of a file.'/></rsb:info>";
 	}
 	
@@ -31,14 +31,14 @@ public class getfilectime : SingleValueNotNullFormatter, RSBFormatter
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param)
 	{
-		if (StringHelper2.SN(aval))
+		if (StringHelper2.IsEmpty(aval))
 			return Core.EMPTY;
 		
 		// FileInfo does not check existence here; for a missing file, CreationTime reports a
 		// default time instead of throwing.
 		FileInfo fi = new FileInfo(aval);
 		DataAccess.TimeStamp date = new DataAccess.TimeStamp(fi.CreationTime);
-		return date.SU("s");
+		return date.Format("s");
 	}
 }
 

@@ -1,5 +1,5 @@
 /*
- * Returns the current time as rendered by TimeStamp.tc().SU("file"), ignoring the attribute value
+ * Returns the current time as rendered by TimeStamp.Now().Format("file"), ignoring the attribute value
  * and the parameters. Its base is SingleValueFormatter, unlike the SingleValueNotNullFormatter of
  * the file formatters.
  */
@@ -18,7 +18,7 @@ public class filetimenow : SingleValueFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.UH(this).ToLower() + "()]' desc='Returns the current system filetime date and time.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this).ToLower() + "()]' desc='Returns the current system filetime date and time.'>"
 				+ Core.FDATENS + "<output desc='Current date and time expressed as a system Filetime long.'/></rsb:info>";
 	}
 	
@@ -31,7 +31,7 @@ public class filetimenow : SingleValueFormatter, RSBFormatter
 	public override String Format(String aval, String[] param) {
 		// Neither aval nor param is read, so each call gives the time at that moment and the
 		// output changes between calls.
-		String date = DataAccess.TimeStamp.tc().SU("file");
+		String date = DataAccess.TimeStamp.Now().Format("file");
 		return date;
 	}
 }

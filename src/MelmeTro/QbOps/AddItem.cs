@@ -28,7 +28,7 @@ namespace MelmeTro.QbOps
                 this.OpenQBConnection(ctx, item);
 
                 //Set input
-                if (StringHelper2.SN(ctx.GetInput("name")))
+                if (StringHelper2.IsEmpty(ctx.GetInput("name")))
                     throw new DataAccessException("Item name is missing.");
 
                 item.JB(ctx.GetInput("name"));
@@ -72,27 +72,27 @@ namespace MelmeTro.QbOps
         public string Info()
         {
             InfoBuilder sb = new InfoBuilder();
-            sb.tF("<rsb:info                      "
+            sb.Append("<rsb:info                      "
                 + "desc='Adds an Item in QuickBooks.'>");
-            sb.tF(QBBase.NS);
-            sb.tF(QBBase.QBBasic);
-            sb.tF(QBBase.InWriteToFile);
-            sb.tF("<input name=name               "
+            sb.Append(QBBase.NS);
+            sb.Append(QBBase.QBBasic);
+            sb.Append(QBBase.InWriteToFile);
+            sb.Append("<input name=name               "
                 + "desc='The name of the item.' required=true/>");
-            sb.tF("<input name=account            "
+            sb.Append("<input name=account            "
                 + "desc='Account name this item is associated with. "
                 + "This must exist in QuickBooks (in Chart of Accounts).'/>");
-            sb.tF("<input name='outputitem'         "
+            sb.Append("<input name='outputitem'         "
                 + "desc='The type of item to output. Unless otherwise specified, each output item will be an entity.' default='entity' "
                 + "values='entity,lineitem,salestaxitem'/>");
-            sb.tF(ItemBase.InItemInfo);
-            sb.tF("<input name=type               desc='Item type to add.' required='true' />");
-            sb.tF("<input name=cogsaccount        desc='Cost of Goods Sold account for this item.' />");
-            sb.tF("<input name=assetaccount       desc='Inventory asset account for this item (if this is an inventory item).' />");
-            sb.tF(QBBase.InCustomField);
-            sb.tF(ItemBase.OutItemInfo);
-            sb.tF("</rsb:info>");
-            return sb.tc();
+            sb.Append(ItemBase.InItemInfo);
+            sb.Append("<input name=type               desc='Item type to add.' required='true' />");
+            sb.Append("<input name=cogsaccount        desc='Cost of Goods Sold account for this item.' />");
+            sb.Append("<input name=assetaccount       desc='Inventory asset account for this item (if this is an inventory item).' />");
+            sb.Append(QBBase.InCustomField);
+            sb.Append(ItemBase.OutItemInfo);
+            sb.Append("</rsb:info>");
+            return sb.Build();
         }
 
         protected internal override int GetJobType()

@@ -500,14 +500,14 @@ namespace MelmeTro.oputils.dbbase
 						{
 							string name = dataReader.GetName(i);
 							// A column named fakeschema is output as schema. All other names go
-							// through StringHelper2.SY.
+							// through StringHelper2.ToAttributeName.
 							if (name.Equals("fakeschema"))
 							{
 								name = "schema";
 							}
 							else
 							{
-								name = StringHelper2.SY(name);
+								name = StringHelper2.ToAttributeName(name);
 							}
 							string value = dataReader.GetString(i);
 							context.SetOutput(name, value);
@@ -693,22 +693,22 @@ namespace MelmeTro.oputils.dbbase
 			// '?'.
 			string text = this.BuildWhereClause(this._recValues, this._map, null, items);
 			InfoBuilder setClause = new InfoBuilder();
-			RecordEnumerator keys = newData.tc();
-			while (keys.ta())
+			RecordEnumerator keys = newData.Iterator();
+			while (keys.HasNext())
 			{
-				string key = (string)keys.tG();
+				string key = (string)keys.Next();
 				string column = key;
 				if (this._map != null && this._map.ContainsKey(column))
 				{
-					column = (string)this._map.tF(column);
+					column = (string)this._map.Get(column);
 				}
 				string paramName = this.NextParamName();
 				column = this._encoder.EncodeColumnName(column);
-				if (setClause.tQ() > 0)
+				if (setClause.Length() > 0)
 				{
-					setClause.tF(", ");
+					setClause.Append(", ");
 				}
-				setClause.tF(column).tF(" = ").tF(this.FormatParamPlaceholder(paramName));
+				setClause.Append(column).Append(" = ").Append(this.FormatParamPlaceholder(paramName));
 				int paramType = this.GetDefaultInParamType();
 				// A type in newDataType replaces the default. The value is then converted by
 				// ConvertString2Object according to that type.
@@ -718,21 +718,21 @@ namespace MelmeTro.oputils.dbbase
 				}
 				this.AddInParameter(paramName, this.GetParamValue(context, newData, key, paramType), paramType);
 			}
-			for (int i = 0; i < items.tG(); i++)
+			for (int i = 0; i < items.Size(); i++)
 			{
-				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.tD(i);
+				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.Get(i);
 				this.AddInParameter(parameter.GetName(), parameter.GetValue(), parameter.GetValueType(), parameter.GetValueSize());
 			}
 			InfoBuilder sql = new InfoBuilder();
-			sql.tF("UPDATE ").tF(tableName).tF(" set ");
-			sql.tF(setClause);
+			sql.Append("UPDATE ").Append(tableName).Append(" set ");
+			sql.Append(setClause);
 			// With no _recValues the statement has no WHERE clause and applies to every row of the
 			// table.
 			if (text.Length > 0)
 			{
-				sql.tF(" WHERE ").tF(text).tF(" ");
+				sql.Append(" WHERE ").Append(text).Append(" ");
 			}
-			int affected = this.CallNonQuery(sql.tc());
+			int affected = this.CallNonQuery(sql.Build());
 			if (this._pushReturn)
 			{
 				context.GetOutputItem().ClearAttrs(this.GetPrefixDb());
@@ -760,19 +760,19 @@ namespace MelmeTro.oputils.dbbase
 			InfoBuilder sql = new InfoBuilder();
 			ObjectList items = new ObjectList();
 			string text = this.BuildWhereClause(this._recValues, this._map, null, items);
-			sql.tF("DELETE FROM ").tF(tableName);
+			sql.Append("DELETE FROM ").Append(tableName);
 			if (text != null && !text.Equals(""))
 			{
-				sql.tF(" WHERE ").tF(text).tF(" ");
+				sql.Append(" WHERE ").Append(text).Append(" ");
 			}
 			// WHERE parameters are added in clause order, which keeps positional '?' placeholders
 			// matched.
-			for (int i = 0; i < items.tG(); i++)
+			for (int i = 0; i < items.Size(); i++)
 			{
-				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.tD(i);
+				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.Get(i);
 				this.AddInParameter(parameter.GetName(), parameter.GetValue(), parameter.GetValueType(), parameter.GetValueSize());
 			}
-			int affected = this.CallNonQuery(sql.tc());
+			int affected = this.CallNonQuery(sql.Build());
 			if (this._pushReturn)
 			{
 				context.GetOutputItem().ClearAttrs(this.GetPrefixDb());
@@ -804,24 +804,24 @@ namespace MelmeTro.oputils.dbbase
 			tableName = this._encoder.EncodeTableName(tableName);
 			InfoBuilder columns = new InfoBuilder();
 			InfoBuilder values = new InfoBuilder();
-			RecordEnumerator keys = this._recValues.tc();
-			while (keys.ta())
+			RecordEnumerator keys = this._recValues.Iterator();
+			while (keys.HasNext())
 			{
-				string key = (string)keys.tG();
+				string key = (string)keys.Next();
 				string column = key;
 				if (this._map != null && this._map.ContainsKey(column))
 				{
-					column = (string)this._map.tF(column);
+					column = (string)this._map.Get(column);
 				}
 				string paramName = this.NextParamName();
 				column = this._encoder.EncodeColumnName(column);
-				if (columns.tQ() > 0)
+				if (columns.Length() > 0)
 				{
-					columns.tF(", ");
-					values.tF(", ");
+					columns.Append(", ");
+					values.Append(", ");
 				}
-				columns.tF(column);
-				values.tF(this.FormatParamPlaceholder(paramName)).tF(" ");
+				columns.Append(column);
+				values.Append(this.FormatParamPlaceholder(paramName)).Append(" ");
 				int paramType = this.GetDefaultInParamType();
 				if (this._recTypes != null && this._recTypes.ContainsKey(key))
 				{
@@ -832,9 +832,9 @@ namespace MelmeTro.oputils.dbbase
 				this.AddInParameter(paramName, this.GetParamValue(context, this._recValues, key, paramType), paramType);
 			}
 			InfoBuilder sql = new InfoBuilder();
-			sql.tF("INSERT INTO ").tF(tableName).tF(" (");
-			sql.tF(columns).tF(") VALUES (").tF(values).tF(")");
-			int affected = this.CallNonQuery(sql.tc());
+			sql.Append("INSERT INTO ").Append(tableName).Append(" (");
+			sql.Append(columns).Append(") VALUES (").Append(values).Append(")");
+			int affected = this.CallNonQuery(sql.Build());
 			if (this._pushReturn)
 			{
 				context.GetOutputItem().ClearAttrs(this.GetPrefixDb());
@@ -873,22 +873,22 @@ namespace MelmeTro.oputils.dbbase
 				// '*'.
 				if (text.Equals("*"))
 				{
-					columns.tF("*");
+					columns.Append("*");
 					break;
 				}
-				if (columns.tQ() > 0)
+				if (columns.Length() > 0)
 				{
-					columns.tF(", ");
+					columns.Append(", ");
 				}
-				columns.tF(this._encoder.EncodeColumnName(text));
+				columns.Append(this._encoder.EncodeColumnName(text));
 			}
-			string text2 = (columns.tQ() > 0) ? columns.tc() : "*";
+			string text2 = (columns.Length() > 0) ? columns.Build() : "*";
 			InfoBuilder order = new InfoBuilder();
 			for (int i = 0; i < sorts.Length; i++)
 			{
-				if (order.tQ() > 0)
+				if (order.Length() > 0)
 				{
-					order.tF(", ");
+					order.Append(", ");
 				}
 				string text;
 				// A leading '-' sorts descending and a leading '+' sorts ascending. The sign is
@@ -896,22 +896,22 @@ namespace MelmeTro.oputils.dbbase
 				// followed by DESC.
 				if ((text = sorts[i].Trim()).StartsWith("-"))
 				{
-					text = this._encoder.EncodeColumnName(StringHelper3.tB(text, 1)) + " DESC";
+					text = this._encoder.EncodeColumnName(StringHelper3.Substring(text, 1)) + " DESC";
 				}
 				else
 				{
 					if (text.StartsWith("+"))
 					{
-						text = this._encoder.EncodeColumnName(StringHelper3.tB(text, 1));
+						text = this._encoder.EncodeColumnName(StringHelper3.Substring(text, 1));
 					}
 					else
 					{
 						text = this._encoder.EncodeColumnName(text);
 					}
 				}
-				order.tF(text);
+				order.Append(text);
 			}
-			string text3 = order.tc();
+			string text3 = order.Build();
 			ObjectList items = new ObjectList();
 			// Select is the only builder that passes _recOps, so only here can conditions use
 			// operators other than '='.
@@ -921,14 +921,14 @@ namespace MelmeTro.oputils.dbbase
 			{
 				text5 = text5 + " WHERE " + text4;
 			}
-			if (order.tQ() > 0)
+			if (order.Length() > 0)
 			{
 				text5 = text5 + " ORDER BY " + text3;
 			}
 			// The WHERE parameters must be on the command before CallQuery runs it.
-			for (int i = 0; i < items.tG(); i++)
+			for (int i = 0; i < items.Size(); i++)
 			{
-				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.tD(i);
+				MelmeTroDbDataParameter parameter = (MelmeTroDbDataParameter)items.Get(i);
 				this.AddInParameter(parameter.GetName(), parameter.GetValue(), parameter.GetValueType(), parameter.GetValueSize());
 			}
 			this.CallQuery(context, text5);
@@ -1010,41 +1010,41 @@ namespace MelmeTro.oputils.dbbase
 					{
 						try
 						{
-							// Each format is tried in turn, and the first StringHelper2.SU call
-							// that does not throw gives the result. StringHelper2.Ut is the last
+							// Each format is tried in turn, and the first StringHelper2.ParseExactDateTime call
+							// that does not throw gives the result. StringHelper2.ParseDateTime is the last
 							// attempt. If every attempt throws, the caller gets the 'not a valid
 							// datetime format' error.
-							result = StringHelper2.SU(text, "MM/dd/yyyy HH:mm:ss");
+							result = StringHelper2.ParseExactDateTime(text, "MM/dd/yyyy HH:mm:ss");
 						}
 						catch (Exception)
 						{
 							try
 							{
-								result = StringHelper2.SU(text, "MM/dd/yyyy");
+								result = StringHelper2.ParseExactDateTime(text, "MM/dd/yyyy");
 							}
 							catch (Exception)
 							{
 								try
 								{
-									result = StringHelper2.SU(text, "yyyy-MM-dd HH:mm:ss");
+									result = StringHelper2.ParseExactDateTime(text, "yyyy-MM-dd HH:mm:ss");
 								}
 								catch (Exception)
 								{
 									try
 									{
-										result = StringHelper2.SU(text, "yyyy-MM-dd");
+										result = StringHelper2.ParseExactDateTime(text, "yyyy-MM-dd");
 									}
 									catch (Exception)
 									{
 										try
 										{
-											result = StringHelper2.SU(text, "HH:mm:ss");
+											result = StringHelper2.ParseExactDateTime(text, "HH:mm:ss");
 										}
 										catch (Exception)
 										{
 											try
 											{
-												result = StringHelper2.Ut(text);
+												result = StringHelper2.ParseDateTime(text);
 											}
 											catch (Exception)
 											{
@@ -1070,7 +1070,7 @@ namespace MelmeTro.oputils.dbbase
 						{
 							try
 							{
-								result = StringHelper2.SU(text, "HH:mm:ss");
+								result = StringHelper2.ParseExactDateTime(text, "HH:mm:ss");
 							}
 							catch (Exception)
 							{
@@ -1090,7 +1090,7 @@ namespace MelmeTro.oputils.dbbase
 		private object GetParamValue(RSBContext context, DataRecord record, string key, int recType)
 		{
 			// The record entry is cast to string before conversion.
-			object result = this.ConvertString2Object(context, (string)record.tF(key), recType);
+			object result = this.ConvertString2Object(context, (string)record.Get(key), recType);
 			return result;
 		}
 
@@ -1134,36 +1134,36 @@ namespace MelmeTro.oputils.dbbase
 			else
 			{
 				InfoBuilder clause = new InfoBuilder();
-				RecordEnumerator keys = values.tc();
-				while (keys.ta())
+				RecordEnumerator keys = values.Iterator();
+				while (keys.HasNext())
 				{
-					string key = (string)keys.tG();
+					string key = (string)keys.Next();
 					string op = "=";
 					if (ops != null && ops.ContainsKey(key))
 					{
-						op = DbCrud.ToComparisonOperator((string)ops.tF(key));
+						op = DbCrud.ToComparisonOperator((string)ops.Get(key));
 					}
 					string column = key;
 					if (map != null && map.ContainsKey(column))
 					{
-						column = (string)map.tF(column);
+						column = (string)map.Get(column);
 					}
 					column = this._encoder.EncodeColumnName(column);
-					if (clause.tQ() > 0)
+					if (clause.Length() > 0)
 					{
-						clause.tF("AND ");
+						clause.Append("AND ");
 					}
 					string paramName = this.NextParamName();
-					clause.tF(column).tF(" ").tF(op).tF(" ").tF(this.FormatParamPlaceholder(paramName)).tF(" ");
+					clause.Append(column).Append(" ").Append(op).Append(" ").Append(this.FormatParamPlaceholder(paramName)).Append(" ");
 					int paramType = this.GetDefaultInParamType();
 					if (this._recTypes != null && this._recTypes.ContainsKey(key))
 					{
 						// Types come from _recTypes, not from the map or the ops records.
-						paramType = (int)this._recTypes.tF(key);
+						paramType = (int)this._recTypes.Get(key);
 					}
-					parameters.Add(new MelmeTroDbDataParameter(1, paramName, values.tF(key), paramType, -1));
+					parameters.Add(new MelmeTroDbDataParameter(1, paramName, values.Get(key), paramType, -1));
 				}
-				result = clause.tc();
+				result = clause.Build();
 			}
 			return result;
 		}
@@ -1411,7 +1411,7 @@ namespace MelmeTro.oputils.dbbase
 				string text = this._blobOutPath;
 				if (text.EndsWith("\\") || text.EndsWith("/"))
 				{
-					text = StringHelper3.R(text, 0, text.Length - 1);
+					text = StringHelper3.Substring(text, 0, text.Length - 1);
 				}
 				text = text + "\\" + DbCrud.NewFileName();
 				FileHandle file = (FileHandle)fileService.OpenWrite(text, "w", true);
@@ -1468,11 +1468,11 @@ namespace MelmeTro.oputils.dbbase
 				if (text == null)
 				{
 					string text2 = this.FormatValue(value);
-					context.SetOutput(StringHelper2.SY(names[i]), text2);
+					context.SetOutput(StringHelper2.ToAttributeName(names[i]), text2);
 				}
 				else
 				{
-					context.SetOutput(this.GetPrefixDbBlob() + ":" + StringHelper2.SY(names[i]), text);
+					context.SetOutput(this.GetPrefixDbBlob() + ":" + StringHelper2.ToAttributeName(names[i]), text);
 				}
 			}
 			context.PushItem(title, description);
@@ -1489,7 +1489,7 @@ namespace MelmeTro.oputils.dbbase
 			{
 				if (value is DateTime)
 				{
-					result = StringHelper2.SH((DateTime)value, "s");
+					result = StringHelper2.FormatDateTime((DateTime)value, "s");
 				}
 				else
 				{

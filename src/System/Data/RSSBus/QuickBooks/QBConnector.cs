@@ -276,11 +276,11 @@ namespace System.Data.RSSBus.QuickBooks {
                         // waits on the UI thread at a time.
                         lock (this) {
                             // BeginInvoke queues the handler on the control's thread. The loop
-                            // then calls DataAccess.UiWaiter.tB with 10 until the call reports
+                            // then calls DataAccess.UiWaiter.Wait with 10 until the call reports
                             // completion, and EndInvoke finishes it.
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnAuthorization, new object[] { this, e });
                             while (!A.IsCompleted)
-                                DataAccess.UiWaiter.tB(this, 10);
+                                DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -294,8 +294,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -321,7 +321,7 @@ namespace System.Data.RSSBus.QuickBooks {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnConnected, new object[] { this, e });
                             while (!A.IsCompleted)
-                                DataAccess.UiWaiter.tB(this, 10);
+                                DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -332,8 +332,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -356,7 +356,7 @@ namespace System.Data.RSSBus.QuickBooks {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnConnectionRequest, new object[] { this, e });
                             while (!A.IsCompleted)
-                                DataAccess.UiWaiter.tB(this, 10);
+                                DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -367,8 +367,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -394,7 +394,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnDisconnected, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -405,8 +405,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -426,7 +426,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnError, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -452,7 +452,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnHeader, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -463,8 +463,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -485,7 +485,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnRequest, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -496,8 +496,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -519,7 +519,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnResponse, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -530,8 +530,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -556,7 +556,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnSSLClientAuthentication, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -567,8 +567,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -591,7 +591,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnSSLStatus, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -602,8 +602,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -624,7 +624,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
                             IAsyncResult A = InvokeThrough.BeginInvoke(OnStatus, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.tB(this, 10);
+                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
                             InvokeThrough.EndInvoke(A);
                         }
                     } else {
@@ -635,8 +635,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.tQ();
-                        err.cra = ex.tD();
+                        err.L = ex.GetCode();
+                        err.cra = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -741,7 +741,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     Connector.JF(value);
                 }
                 catch(DataAccess.ConnectorException e) {
-                    throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                    throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                 }
             }
         }
@@ -769,7 +769,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     Connector.JG(value);
                 }
                 catch(DataAccess.ConnectorException e) {
-                    throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                    throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                 }
             }
         }
@@ -789,7 +789,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     // reads it back from the connector.
                     Connector.Ja(value);
                 } catch(DataAccess.ConnectorException e) {
-                    throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                    throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                 }
             }
         }
@@ -809,7 +809,7 @@ namespace System.Data.RSSBus.QuickBooks {
                  Connector.JQ(value);
                }
                catch(DataAccess.ConnectorException e) {
-                throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                }
             }
         }
@@ -827,7 +827,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     // The default of false is applied in the constructor.
                     Connector.JD(value);
                 } catch(DataAccess.ConnectorException e) {
-                    throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                    throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                 }
             }
         }
@@ -846,7 +846,7 @@ namespace System.Data.RSSBus.QuickBooks {
                     Connector.Jc(value);
                 }
                 catch(DataAccess.ConnectorException e) {
-                    throw new QuickBooksException(e.tQ(),e.tD(),e.InnerException);
+                    throw new QuickBooksException(e.GetCode(),e.GetDescription(),e.InnerException);
                 }
             }
         }
@@ -867,7 +867,7 @@ namespace System.Data.RSSBus.QuickBooks {
            }
            try { Connector.SH(user,password,QBConnectionString); }
            catch(DataAccess.ConnectorException ex) {
-              throw new QuickBooksException(ex.tQ(),ex.tD(),ex.InnerException);
+              throw new QuickBooksException(ex.GetCode(),ex.GetDescription(),ex.InnerException);
            }
         }
 
@@ -883,7 +883,7 @@ namespace System.Data.RSSBus.QuickBooks {
           }
           try {return Connector.Jo(configurationString); }
           catch(DataAccess.ConnectorException ex) {
-            throw new QuickBooksException(ex.tQ(),ex.tD(),ex.InnerException);
+            throw new QuickBooksException(ex.GetCode(),ex.GetDescription(),ex.InnerException);
           }
         }
 
@@ -898,7 +898,7 @@ namespace System.Data.RSSBus.QuickBooks {
           }
           try { Connector.iY(); }
           catch(DataAccess.ConnectorException ex) {
-            throw new QuickBooksException(ex.tQ(),ex.tD(),ex.InnerException);
+            throw new QuickBooksException(ex.GetCode(),ex.GetDescription(),ex.InnerException);
           }
         }
 
@@ -913,7 +913,7 @@ namespace System.Data.RSSBus.QuickBooks {
           }
           try { Connector.ix(); }
           catch(DataAccess.ConnectorException ex) {
-            throw new QuickBooksException(ex.tQ(),ex.tD(),ex.InnerException);
+            throw new QuickBooksException(ex.GetCode(),ex.GetDescription(),ex.InnerException);
           }
         }
 
@@ -928,7 +928,7 @@ namespace System.Data.RSSBus.QuickBooks {
           }
           try { Connector.iB(); }
           catch(DataAccess.ConnectorException ex) {
-            throw new QuickBooksException(ex.tQ(),ex.tD(),ex.InnerException);
+            throw new QuickBooksException(ex.GetCode(),ex.GetDescription(),ex.InnerException);
           }
         }
 
