@@ -5,7 +5,7 @@ public class SqlStatementTests
 {
     static QueryCommand Parse(string sql)
     {
-        return QueryPlan.U(sql).t;
+        return QueryPlan.Parse(sql).command;
     }
 
     [Theory]

@@ -63,29 +63,26 @@ namespace DataAccess {
   }
 
   internal static class StringHelper {
-    public const string tv = ColumnAttributes.ColumnName;
-    public const string ta = ColumnAttributes.DataType;
-    public const string tw = ColumnAttributes.ColumnOrdinal;
-    public const string tW = ColumnAttributes.IsKey;
-    public const string tB = ColumnAttributes.DefaultValue;
-    public const string tz = ColumnAttributes.Expression;
-    public const string so = "";
-    public const string ColumnNameAttribute = tv;
-    public const string TypeAttribute = ta;
+    public const string ColumnName = ColumnAttributes.ColumnName;
+    public const string DataType = ColumnAttributes.DataType;
+    public const string ColumnOrdinal = ColumnAttributes.ColumnOrdinal;
+    public const string IsKeyAttribute = ColumnAttributes.IsKey;
+    public const string DefaultValue = ColumnAttributes.DefaultValue;
+    public const string Expression = ColumnAttributes.Expression;
+    public const string NoDefaultValue = "";
     public const string ProcedureNameAttribute = "procedurename";
 
-    public static string GetColumnName(RSBItem column) { return column.GetAttr(tv); }
-    public static string M(RSBItem column) { return GetColumnName(column); }
-    public static bool IsKey(RSBItem column) { return RSBUtils.GetAsBool(column.GetAttr(tW)); }
-    public static bool c(RSBItem column) { return RSBUtils.GetAsBool(column.GetAttr(ColumnAttributes.IsExpression)); }
-    public static string a(RSBItem column) { return column.GetAttr(ta) ?? "string"; }
+    public static string GetColumnName(RSBItem column) { return column.GetAttr(ColumnName); }
+    public static bool IsKey(RSBItem column) { return RSBUtils.GetAsBool(column.GetAttr(IsKeyAttribute)); }
+    public static bool IsExpression(RSBItem column) { return RSBUtils.GetAsBool(column.GetAttr(ColumnAttributes.IsExpression)); }
+    public static string GetDataType(RSBItem column) { return column.GetAttr(DataType) ?? "string"; }
 
-    public static RSBItem L(string table, string name, int ordinal, string type, bool isKey, bool readOnly, string description) {
+    public static RSBItem CreateColumn(string table, string name, int ordinal, string type, bool isKey, bool readOnly, string description) {
       return ColumnAttributes.CreateColumn(table, name, ordinal, type, isKey, readOnly, description);
     }
 
     /// <summary>True when there is no select, or it selects every column.</summary>
-    public static bool N(SelectStatement select) {
+    public static bool SelectsAll(SelectStatement select) {
       return select == null || ColumnAttributes.IsSelectAll(select);
     }
 
@@ -103,7 +100,7 @@ namespace DataAccess {
     public readonly List<KeyValuePair<string, string>> Values = new List<KeyValuePair<string, string>>();
 
     /// <summary>Adds the other bag's values; with replace, a name already held takes the other's value.</summary>
-    public void e(AttributeBag other, bool replace) {
+    public void Merge(AttributeBag other, bool replace) {
       foreach (KeyValuePair<string, string> value in other.Values) {
         int index = Values.FindIndex(v => v.Key == value.Key);
         if (index < 0) Values.Add(value);
@@ -113,7 +110,7 @@ namespace DataAccess {
 
     public static AttributeBag Copy(AttributeBag source, bool replace) {
       AttributeBag copy = new AttributeBag();
-      copy.e(source, replace);
+      copy.Merge(source, replace);
       return copy;
     }
   }
@@ -131,9 +128,7 @@ namespace DataAccess {
       foreach (string name in ListAttrs()) bag.Values.Add(new KeyValuePair<string, string>(name, GetAttr(name)));
       return bag;
     }
-
-    public AttributeBag tB() { return GetAttributes(); }
-    public void tJ(bool value) { IsColumn = value; }
+    public void SetColumn(bool value) { IsColumn = value; }
     public void SetJoined(bool value) { IsJoined = value; }
   }
 }

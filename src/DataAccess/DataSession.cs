@@ -25,7 +25,7 @@ namespace DataAccess {
     public bool IsTrial = true;
     public int TrialRowLimit = 10;
 
-    public void S(string name, string value) { settings.Put(name.ToLowerInvariant(), value); }
+    public void SetSetting(string name, string value) { settings.Put(name.ToLowerInvariant(), value); }
     public string GetSetting(string name) { return settings.Get(name.ToLowerInvariant()) ?? ""; }
 
     public abstract void Open();
@@ -44,16 +44,13 @@ namespace DataAccess {
   }
 
   internal abstract class Formula {
-    public abstract FormulaInfo R();
-    public FormulaInfo GetInfo() { return R(); }
+    public abstract FormulaInfo GetInfo();
     public abstract string Evaluate(RSBItem record);
   }
 
   internal class FormulaInfo {
     public string Name;
     public string ResultType;
-    public string L { get { return Name; } }
-    public string rz { get { return ResultType; } }
   }
 
   internal enum StatementKind { Standard, Direct }
@@ -169,18 +166,12 @@ namespace DataAccess {
     }
 
     public override void Close() { open = false; }
-    public void tx() { Open(); }
-    public void tF() { Close(); }
     public bool IsOpen() { return open; }
-    public bool to() { return open; }
-    public bool Z() { return tables != null; }
+    public bool TablesLoaded() { return tables != null; }
 
     public int MaxRows {
       get { int rows; return int.TryParse(GetSetting("MaxRows"), out rows) ? rows : -1; }
     }
-
-    public Formula B(string name) { return FindFormula(name); }
-    public ConstantValue M(string name) { return FindConstant(name); }
 
     public void BeginRequest() { lastItem = null; }
     public RSBItem GetLastItem() { return lastItem; }
@@ -207,8 +198,6 @@ namespace DataAccess {
       hasTable[0] = false;
       return IsSystemTable(name) ? name.ToLowerInvariant() : (string)Table(name).Attribute("name");
     }
-
-    public ItemList<RSBItem> V(string table) { return GetColumnItems(table, 0); }
     public ItemList<RSBItem> GetTableColumns(string table) { return GetColumnItems(table, 0); }
     public override ItemList<RSBItem> GetColumns(string table) { return GetColumnItems(table, 0); }
 
@@ -307,9 +296,9 @@ namespace DataAccess {
         List<KeyValuePair<string, string>> columns = new List<KeyValuePair<string, string>>();
         foreach (RSBItem column in GetColumnItems(cache.tableName, 0)) {
           string name = StringHelper.GetColumnName(column);
-          if (ColumnAttributes.IsSelectAll(cache)) columns.Add(new KeyValuePair<string, string>(name, StringHelper.a(column)));
+          if (ColumnAttributes.IsSelectAll(cache)) columns.Add(new KeyValuePair<string, string>(name, StringHelper.GetDataType(column)));
           else foreach (ColumnAlias selected in cache.Columns)
-            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), name)) columns.Add(new KeyValuePair<string, string>(selected.S, StringHelper.a(column)));
+            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), name)) columns.Add(new KeyValuePair<string, string>(selected.OutputName, StringHelper.GetDataType(column)));
         }
         Cache.Store(cache, columns, result);
       }
@@ -498,21 +487,20 @@ namespace DataAccess {
   internal class ConnectionHolder {
     public readonly List<ConnectionBase> Connections = new List<ConnectionBase>();
     public void AddWrapper(ConnectionBase connection) { Connections.Add(connection); }
-    public void t(ConnectionBase connection) { AddWrapper(connection); }
   }
 
   /// <summary>One run of a query: the executor, its session and parameters, and the action that parsed it.</summary>
   internal class QueryState {
-    public StatementExecutor ow;
-    public DataSession oz;
-    public ItemList<ParameterValue> oy;
-    public int pa;
+    public StatementExecutor executor;
+    public DataSession session;
+    public ItemList<ParameterValue> parameters;
+    public int action;
     /// <summary>The command behavior passed to the executor.</summary>
-    public int pb;
+    public int behavior;
 
-    public CommandBase t(QueryPlan plan) {
-      ow.SetQuery(plan);
-      return ow.Execute(pb, oy, new int[1]);
+    public CommandBase Execute(QueryPlan plan) {
+      executor.SetQuery(plan);
+      return executor.Execute(behavior, parameters, new int[1]);
     }
   }
 }

@@ -265,7 +265,7 @@ namespace DataAccess {
             if (typeName == null || typeName.Length == 0) {
                 typeName = "string";
             }
-            Type type = ParameterLookup.S(typeName);
+            Type type = ParameterLookup.ToType(typeName);
             if (type == typeof(byte) || type == typeof(bool)) {
                 return provider.TinyIntTypeName();
             }

@@ -16,12 +16,6 @@ namespace DataAccess {
     public abstract object GetValue(int index);
     public abstract void Close();
     public virtual List<RSBItem> GetItems() { return null; }
-
-    public DataTable S() { return GetSchemaTable(); }
-    public bool H() { return Read(); }
-    public object L(int index) { return GetValue(index); }
-    public void K() { Close(); }
-    public List<RSBItem> t() { return GetItems(); }
   }
 
   internal abstract class QueryResult : CommandBase {

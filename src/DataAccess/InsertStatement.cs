@@ -66,10 +66,10 @@ namespace DataAccess {
 
           // Parameter values such as @0 are written as their bare name; other values are rendered
           // by SqlTokenReader.ToString.
-          if (columnList[i].nameValScransform.isParam)
-            retval.Append(columnList[i].nameValScransform.Val);
+          if (columnList[i].value.isParam)
+            retval.Append(columnList[i].value.Val);
           else
-            retval.Append(SqlTokenReader.ToString(columnList[i].nameValScransform));
+            retval.Append(SqlTokenReader.ToString(columnList[i].value));
         }
         retval.Append(")");
       }
@@ -159,7 +159,7 @@ namespace DataAccess {
           string paramName = "@" + (paramCount++);
           sqlToken = new ConstantValue(paramName, ValueKind.Word);
         }
-        columnList[index].nameValScransform = sqlToken;
+        columnList[index].value = sqlToken;
         index++;
         sqlToken = tokenizer.NextToken();
         if (sqlToken == null) {

@@ -10,7 +10,7 @@ namespace DataAccess
         public static RSBItem CreateEmptyItem()
         {
             ColumnItem item = new ColumnItem(new AttributeBag());
-            item.tJ(true);
+            item.SetColumn(true);
             return item;
         }
 
@@ -19,10 +19,10 @@ namespace DataAccess
             AttributeBag attributes = new AttributeBag();
             // source must be a ColumnItem, otherwise the cast throws InvalidCastException; the new
             // item gets a fresh attribute bag filled from the original's bag.
-            AttributeBag original = ((ColumnItem)source).tB();
-            attributes.e(original, true);
+            AttributeBag original = ((ColumnItem)source).GetAttributes();
+            attributes.Merge(original, true);
             ColumnItem item = new ColumnItem(attributes);
-            item.tJ(true);
+            item.SetColumn(true);
             return item;
         }
 

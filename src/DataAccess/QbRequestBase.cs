@@ -143,12 +143,12 @@ namespace DataAccess
 			if (cname.EndsWith("Name"))
 			{
 				fieldType = FieldKindName;
-				i = this.FindFieldIndex(StringUtil.te(cname, 0, cname.Length - 4));
+				i = this.FindFieldIndex(StringUtil.Substring(cname, 0, cname.Length - 4));
 			}
 			else if (cname.EndsWith("Id"))
 			{
 				fieldType = FieldKindId;
-				i = this.FindFieldIndex(StringUtil.te(cname, 0, cname.Length - 2));
+				i = this.FindFieldIndex(StringUtil.Substring(cname, 0, cname.Length - 2));
 			}
 			return new FieldLookup(i, fieldType);
 		}
@@ -161,7 +161,7 @@ namespace DataAccess
 			int result;
 			while (i < this.FieldCount)
 			{
-				if (this.Fields[i] != null && StringUtil.Ue(this.Fields[i].HN(), name))
+				if (this.Fields[i] != null && StringUtil.EqualsIgnoreCase(this.Fields[i].HN(), name))
 				{
 					result = i;
 					return result;
@@ -466,8 +466,8 @@ namespace DataAccess
 			}
 			if (num2 != -1 && num4 != -1)
 			{
-				string obj = QbXmlDocument.HH(StringUtil.te(qb_qbxml, num + 13, num2));
-				string text = QbXmlDocument.HH(StringUtil.te(qb_qbxml, num3 + 14, num4));
+				string obj = QbXmlDocument.HH(StringUtil.Substring(qb_qbxml, num + 13, num2));
+				string text = QbXmlDocument.HH(StringUtil.Substring(qb_qbxml, num3 + 14, num4));
 				this.DataExtNames.Add(obj);
 				this.DataExtValues.Add(text);
 				return;
@@ -772,16 +772,16 @@ namespace DataAccess
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
 				}
-				text = StringUtil.te(text2, 0, num2);
-				val = StringUtil.Uo(text2, num2 + 1);
+				text = StringUtil.Substring(text2, 0, num2);
+				val = StringUtil.Substring(text2, num2 + 1);
 				if (val.EndsWith("Name"))
 				{
-					val = StringUtil.te(val, 0, val.Length - 4);
+					val = StringUtil.Substring(val, 0, val.Length - 4);
 					text3 = "<FullName>" + text3 + "</FullName>";
 				}
 				else if (val.EndsWith("Id"))
 				{
-					val = StringUtil.te(val, 0, val.Length - 2);
+					val = StringUtil.Substring(val, 0, val.Length - 2);
 					text3 = "<ListID>" + text3 + "</ListID>";
 				}
 			}
@@ -811,17 +811,17 @@ namespace DataAccess
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
 				}
-				string text3 = StringUtil.te(text, 0, num2);
-				text = StringUtil.Uo(text, num2 + 1);
+				string text3 = StringUtil.Substring(text, 0, num2);
+				text = StringUtil.Substring(text, num2 + 1);
 				string text4 = "";
 				if (text.EndsWith("Name"))
 				{
-					text = StringUtil.te(text, 0, text.Length - 4);
+					text = StringUtil.Substring(text, 0, text.Length - 4);
 					text4 = "Name";
 				}
 				else if (text.EndsWith("Id") && !text.Equals("TransactionId") && !text.Equals("LineId"))
 				{
-					text = StringUtil.te(text, 0, text.Length - 2);
+					text = StringUtil.Substring(text, 0, text.Length - 2);
 					text4 = "Id";
 				}
 				string val = this.ThrowFieldNotExist(text3, text, num);
@@ -915,7 +915,7 @@ namespace DataAccess
 			int num = -1;
 			for (int i = 0; i < this.DataExtNames.Size() && num == -1; i++)
 			{
-				if (StringUtil.Ue((string)this.DataExtNames.Get(i), key))
+				if (StringUtil.EqualsIgnoreCase((string)this.DataExtNames.Get(i), key))
 				{
 					num = i;
 				}
@@ -1079,7 +1079,7 @@ namespace DataAccess
 			{
 				// Offset 7 skips "import-". The value comes from the last ParseAcctSyncImport, and
 				// an unknown name gives 401.
-				string text = StringUtil.Uo(input.KW(), 7);
+				string text = StringUtil.Substring(input.KW(), 7);
 				int num;
 				for (num = 0; num < this.importTagNames.Size(); num++)
 				{
@@ -1127,7 +1127,7 @@ namespace DataAccess
 			{
 				if (!input.KM())
 				{
-					string val = StringUtil.Uo(input.KW(), 12).Trim();
+					string val = StringUtil.Substring(input.KW(), 12).Trim();
 					this.appendAfterNames.Add(val);
 					this.appendAfterValues.Add(input.KF());
 				}
@@ -1139,7 +1139,7 @@ namespace DataAccess
 				// before the field lookup.
 				if (input.KW().StartsWith("ro-"))
 				{
-					name = StringUtil.Uo(input.KW(), 3);
+					name = StringUtil.Substring(input.KW(), 3);
 					checkReadOnly = false;
 				}
 				else

@@ -26,15 +26,12 @@ namespace DataAccess {
     public int paramCount;
 
     public string TableName { get { return tableName; } }
-    public string wb { get { return tableName; } }
     public ItemList<ColumnAlias> Columns { get { return columnList; } }
     public ItemList<ColumnAlias> Items { get { return columnList; } }
-    public ItemList<ColumnAlias> wa { get { return columnList; } }
     public ItemList<JoinClause> Joins { get { return joinList; } }
-    public ItemList<JoinClause> wf { get { return joinList; } }
     public OrderedDictionary TableAliases { get { return tableAliases; } }
     /// <summary>The table aliases as a map from table name to alias.</summary>
-    public LookupMap<string, string> L {
+    public LookupMap<string, string> AliasMap {
       get {
         LookupMap<string, string> map = new LookupMap<string, string>();
         foreach (System.Collections.DictionaryEntry entry in tableAliases) map.Put((string)entry.Key, (string)entry.Value);
@@ -207,22 +204,20 @@ namespace DataAccess {
   public class ColumnAlias {
     public string name;
     public string alias;
-    public ConstantValue nameValScransform;
+    public ConstantValue value;
 
     public ColumnAlias(string name, string alias) : this(name, alias, null) { }
 
     public string Name { get { return name; } }
-    public string Alias { get { return S; } }
-    public string t { get { return name; } }
     /// <summary>The name the column is output under: its alias, else its name.</summary>
-    public string S { get { return alias.Length > 0 ? alias : name; } }
-    public ConstantValue Value { get { return nameValScransform; } }
+    public string OutputName { get { return alias.Length > 0 ? alias : name; } }
+    public ConstantValue Value { get { return value; } }
     public ParamDirection Direction { get { return ParamDirection.Input; } }
 
     public ColumnAlias(string name, string alias, ConstantValue value) {
       this.name = name;
       this.alias = alias;
-      this.nameValScransform = value;
+      this.value = value;
     }
   }
 
@@ -232,7 +227,6 @@ namespace DataAccess {
     public TokenList condition;
 
     public string TableName { get { return tableName; } }
-    public string t { get { return tableName; } }
   }
 
   public enum SortDirection { ASCENDING, DESCENDING }

@@ -82,7 +82,7 @@ namespace DataAccess
                             // engine with its spaces removed, so 'Auth Token' reaches it as
                             // 'AuthToken'.
                             string k = s.Replace(" ", "");
-                            engine.S(k,
+                            engine.SetSetting(k,
                                 (string)sb[s]);
                         }
                         ConnectionCache.Put(conn + "ThreadId=" + threadId, engine);
@@ -114,7 +114,7 @@ namespace DataAccess
                     ParameterValue param = new ParameterValue(paramList[i].Substring("param:".Length), ctx.GetInput(paramList[i]));
                     // Every parameter gets the same t value, 'string', whatever its input looked
                     // like.
-                    param.t = "string";
+                    param.TypeName = "string";
                     parameters.Add(param);
                 }
             }
@@ -127,7 +127,7 @@ namespace DataAccess
         /// </summary>
         internal static void WriteTableOutput(CommandBase querySpecs, RSBContext ctx, ObjectList hiddens)
         {
-            DataTable schema = querySpecs.S();
+            DataTable schema = querySpecs.GetSchemaTable();
             List<string> columns = new List<string>();
             RSBItem Meta = ctx.GetMetaItem();
             foreach (DataRow r in schema.Rows)
@@ -135,10 +135,10 @@ namespace DataAccess
                 // Each schema row is read by fixed column keys and cast to a name, a System.Type,
                 // an int ordinal and a bool key flag; a cell holding any other type makes its cast
                 // throw.
-                string colname = StringHelper2.ToAttributeName((string)r[StringHelper.tv]);
-                string t = ParameterLookup.H((System.Type)r[StringHelper.ta]);
-                int ordinal = (int)r[StringHelper.tw];
-                bool isKey = (bool)r[StringHelper.tW];
+                string colname = StringHelper2.ToAttributeName((string)r[StringHelper.ColumnName]);
+                string t = ParameterLookup.ToTypeName((System.Type)r[StringHelper.DataType]);
+                int ordinal = (int)r[StringHelper.ColumnOrdinal];
+                bool isKey = (bool)r[StringHelper.IsKeyAttribute];
                 bool isHidden = hiddens != null && hiddens.Contains(colname);
                 //Meta Informations
                 columns.Add(colname);
@@ -153,14 +153,14 @@ namespace DataAccess
                 #endregion
             }
             //Feed the results
-            while (querySpecs.H())
+            while (querySpecs.Read())
             {
                 for (int i = 0; i < columns.Count; i++)
                 {
                     // Values are read by position i, so the order of schema rows must match the
                     // order of result columns; a null value stays null instead of becoming an
                     // empty string.
-                    object o = querySpecs.L(i);
+                    object o = querySpecs.GetValue(i);
                     ctx.SetOutput(columns[i], o == null ? null : o.ToString());
                 }
                 // PushItem is called once per row, after all of that row's columns are set.
@@ -170,20 +170,20 @@ namespace DataAccess
 
         /// <summary>
         /// Writes rows the same way as WriteTableOutput, but takes the column names from the items
-        /// of q.t() and writes no metadata.
+        /// of q.GetItems() and writes no metadata.
         /// </summary>
         internal static void WriteItemOutput(CommandBase q, RSBContext input)
         {
             List<string> OriginalNames = new List<string>();
-            foreach (RSBItem Columns in q.t())
+            foreach (RSBItem Columns in q.GetItems())
             {
-                OriginalNames.Add(Columns.GetAttr(StringHelper.tv));
+                OriginalNames.Add(Columns.GetAttr(StringHelper.ColumnName));
             }
-            while (q.H())
+            while (q.Read())
             {
                 for (int i = 0; i < OriginalNames.Count; i++)
                 {
-                    object o = q.L(i);
+                    object o = q.GetValue(i);
                     input.SetOutput(OriginalNames[i],
                         o == null ? null : o.ToString());
                 }
@@ -203,57 +203,57 @@ namespace DataAccess
             try
             {
                 QueryState request = new QueryState();
-                request.ow = new StatementExecutor();
-                request.oz = engine;
+                request.executor = new StatementExecutor();
+                request.session = engine;
                 // The executor is given the same engine as the request before the query runs.
-                request.ow.SetSession(engine);
-                request.oy = Parameters;
-                request.pa = action;
-                request.pb = 0;
+                request.executor.SetSession(engine);
+                request.parameters = Parameters;
+                request.action = action;
+                request.behavior = 0;
                 QueryPlan table = null;
                 // action picks how the query is parsed: 1 uses QueryPlan.U only when both engine
                 // checks pass and QueryPlan.K otherwise, while 4 sets command type 4 and always
                 // uses U.
                 if (action == 1)
                 {
-                    if (request.oz.to() && request.oz.Z())
+                    if (request.session.IsOpen() && request.session.TablesLoaded())
                     {
-                        table = QueryPlan.U(query);
+                        table = QueryPlan.Parse(query);
                     }
                     else
                     {
-                        table = QueryPlan.K(query);
+                        table = QueryPlan.Parse(query);
                     }
                 }
                 else if (action == 4)
                 {
-                    request.ow.SetCommandType(4);
-                    table = QueryPlan.U(query);
+                    request.executor.SetCommandType(4);
+                    table = QueryPlan.Parse(query);
                 }
                 // Key columns are added only when the caller supplied a hidden list and
                 // StringHelper.N rejects table.G().
-                if (Hiddens != null && !StringHelper.N(table.G()))
+                if (Hiddens != null && !StringHelper.SelectsAll(table.GetSelect()))
                 {
                     // Walks the columns of the queried table; only those whose key attribute reads
                     // as true are considered.
-                    using (ItemEnumerator<RSBItem> tableColumns = engine.V(table.t.wb).Iterator())
+                    using (ItemEnumerator<RSBItem> tableColumns = engine.GetTableColumns(table.command.TableName).Iterator())
                     {
                         while (tableColumns.MoveNext())
                         {
                             RSBItem column = tableColumns.Current;
-                            bool isKey = RSBUtils.GetAsBool(column.GetAttr(StringHelper.tW));
-                            string name = column.GetAttr(StringHelper.tv);
+                            bool isKey = RSBUtils.GetAsBool(column.GetAttr(StringHelper.IsKeyAttribute));
+                            string name = column.GetAttr(StringHelper.ColumnName);
                             if (!isKey) continue;
                             bool selected = false;
-                            using (ItemEnumerator<ColumnAlias> aliases = table.t.wa.Iterator())
+                            using (ItemEnumerator<ColumnAlias> aliases = table.command.Columns.Iterator())
                             {
                                 while (aliases.MoveNext())
                                 {
-                                    // A key column counts as selected when any select item's t
+                                    // A key column counts as selected when any select item's Name
                                     // matches its name by StringHelper3.EqualsIgnoreCase. For example, with a
                                     // table keyed on ID, SELECT Name leaves ID unselected, so ID
                                     // is recorded as hidden.
-                                    if (StringHelper3.EqualsIgnoreCase(aliases.Current.t, name))
+                                    if (StringHelper3.EqualsIgnoreCase(aliases.Current.Name, name))
                                     {
                                         selected = true;
                                         break;
@@ -273,10 +273,10 @@ namespace DataAccess
                     for (int i = 0; i < Hiddens.Size(); i++)
                     {
                         string name = (string)Hiddens.Get(i);
-                        table.t.wa.Add(new ColumnAlias(name, name));
+                        table.command.Columns.Add(new ColumnAlias(name, name));
                     }
                 }
-                return request.t(table);
+                return request.Execute(table);
             }
             catch (Exception err)
             {

@@ -7,45 +7,38 @@ using System.Collections.Generic;
 
 namespace DataAccess {
   public class QueryPlan {
-    public QueryCommand t;
+    public QueryCommand command;
 
-    public QueryCommand Clauses { get { return t; } }
+    public QueryCommand Clauses { get { return command; } }
 
     /// <summary>Parses one statement; a keyword no statement starts with is a syntax error ("Unknown statement").</summary>
-    public static QueryPlan U(string sql) {
+    public static QueryPlan Parse(string sql) {
       SqlTokenReader reader = new SqlTokenReader(sql);
       QueryPlan plan = new QueryPlan();
       switch (reader.NextTokenValue().ToUpperInvariant()) {
-        case "SELECT": plan.t = new SelectStatement(reader); break;
-        case "INSERT": plan.t = new InsertStatement(reader); break;
-        case "UPDATE": plan.t = new UpdateStatement(reader); break;
-        case "DELETE": plan.t = new DeleteStatement(reader); break;
-        case "CACHE": plan.t = new CacheStatement(reader); break;
-        case "GETDELETED": plan.t = new GetDeletedStatement(reader); break;
+        case "SELECT": plan.command = new SelectStatement(reader); break;
+        case "INSERT": plan.command = new InsertStatement(reader); break;
+        case "UPDATE": plan.command = new UpdateStatement(reader); break;
+        case "DELETE": plan.command = new DeleteStatement(reader); break;
+        case "CACHE": plan.command = new CacheStatement(reader); break;
+        case "GETDELETED": plan.command = new GetDeletedStatement(reader); break;
         case "METAQUERY":
           // A metadata query reads every column of the sys_ table of its name: 'tables' or 'tablecolumns'.
-          plan.t = new MetaQueryStatement(reader);
-          plan.t.tableName = "sys_" + ((MetaQueryStatement)plan.t).QueryName;
-          plan.t.columnList.Add(new ColumnAlias("*", "", new ConstantValue(null, ValueKind.Empty)));
+          plan.command = new MetaQueryStatement(reader);
+          plan.command.tableName = "sys_" + ((MetaQueryStatement)plan.command).QueryName;
+          plan.command.columnList.Add(new ColumnAlias("*", "", new ConstantValue(null, ValueKind.Empty)));
           break;
         default: throw reader.SyntaxError("Unknown statement: " + reader.CurrentToken().Val);
       }
       return plan;
     }
-
-    /// <summary>The same parse as U; the statement classes accept every form either path needs.</summary>
-    public static QueryPlan K(string sql) {
-      return U(sql);
-    }
-
-    public SelectStatement G() { return GetSelect(); }
-    public SelectStatement GetSelect() { return t as SelectStatement; }
-    public InsertStatement GetInsert() { return t as InsertStatement; }
-    public UpdateStatement GetUpdate() { return t as UpdateStatement; }
-    public DeleteStatement GetDelete() { return t as DeleteStatement; }
+    public SelectStatement GetSelect() { return command as SelectStatement; }
+    public InsertStatement GetInsert() { return command as InsertStatement; }
+    public UpdateStatement GetUpdate() { return command as UpdateStatement; }
+    public DeleteStatement GetDelete() { return command as DeleteStatement; }
     /// <summary>A statement run for the rows it answers without being a SELECT: GETDELETED or METAQUERY.</summary>
-    public QueryCommand GetExec() { return t is GetDeletedStatement || t is MetaQueryStatement ? t : null; }
-    public string GetProcedureName() { return t.tableName; }
+    public QueryCommand GetExec() { return command is GetDeletedStatement || command is MetaQueryStatement ? command : null; }
+    public string GetProcedureName() { return command.tableName; }
   }
 
   public enum ParamDirection { Input }

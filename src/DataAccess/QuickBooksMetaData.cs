@@ -47,12 +47,12 @@ namespace DataAccess
             this.query = query;
             // The main table is registered before the alias loop and the joins, so FindColumn can
             // always search it.
-            AddTable(query.wb);
-            RecordEnumerator aliasKeys = query.L.Iterator();
+            AddTable(query.TableName);
+            RecordEnumerator aliasKeys = query.AliasMap.Iterator();
             while (aliasKeys.HasNext())
             {
                 string key = (string)aliasKeys.Next();
-                string value = query.L.Get(key);
+                string value = query.AliasMap.Get(key);
                 // Entries where StringHelper2.IsEmpty is true for the key or the value are skipped;
                 // both parts are lowercased so later lookups ignore case.
                 if (!StringHelper2.IsEmpty(key) && !StringHelper2.IsEmpty(value))
@@ -64,34 +64,34 @@ namespace DataAccess
             if (this.query is SelectStatement)
             {
                 SelectStatement select = (SelectStatement)this.query;
-                using (ItemEnumerator<JoinClause> joinItems = select.wf.Iterator())
+                using (ItemEnumerator<JoinClause> joinItems = select.Joins.Iterator())
                 {
                     while (joinItems.MoveNext())
                     {
                         JoinClause join = joinItems.Current;
-                        AddTable(join.t);
+                        AddTable(join.TableName);
                         // Recording the table in joins makes FindColumn flag columns qualified
                         // with this table's name as keys.
-                        joins.Put(join.t.ToLower(), 0);
+                        joins.Put(join.TableName.ToLower(), 0);
                     }
                 }
                 // When this check passes, the method returns after the select list; otherwise
                 // control falls through to the GetDeleted or all-columns branches below.
-                if (!StringHelper.N(select))
+                if (!StringHelper.SelectsAll(select))
                 {
-                    using (ItemEnumerator<ColumnAlias> selected = select.wa.Iterator())
+                    using (ItemEnumerator<ColumnAlias> selected = select.Columns.Iterator())
                     {
                         while (selected.MoveNext())
                         {
                             ColumnAlias alias = selected.Current;
-                            ColumnInfo column = FindColumn(alias.t);
+                            ColumnInfo column = FindColumn(alias.Name);
                             // The column is a clone from FindColumn, so setting its alias and item
                             // does not change the shared entry in tables.
                             column.SetAlias(alias);
                             columns.Add(column);
                             // The ordinal is stored under the select item's S lowercased, so the
                             // first item gets 1 and the second gets 2.
-                            ordinals.Put(alias.S.ToLower(), index + 1);
+                            ordinals.Put(alias.OutputName.ToLower(), index + 1);
                             if (!column.Exists())
                             {
                                 Formula formula = null;
@@ -100,14 +100,14 @@ namespace DataAccess
                                     // A name no table knows is looked up first as a session
                                     // formula, then as a constant; the formula path increments
                                     // index and continues, skipping the existence check below.
-                                    formula = session.B(alias.S);
+                                    formula = session.FindFormula(alias.OutputName);
                                 }
                                 if (formula != null)
                                 {
-                                    FormulaInfo info = formula.R();
-                                    // The generated item takes the formula's rz as its type and is
+                                    FormulaInfo info = formula.GetInfo();
+                                    // The generated item takes the formula's ResultType as its type and is
                                     // placed at the current index.
-                                    RSBItem formulaItem = StringHelper.L(query.wb, column.GetName(), index, info.rz, false, false, "This column is automatically generated and maps to the formula " + info.L);
+                                    RSBItem formulaItem = StringHelper.CreateColumn(query.TableName, column.GetName(), index, info.ResultType, false, false, "This column is automatically generated and maps to the formula " + info.Name);
                                     column.SetItem(formulaItem);
                                     index++;
                                     continue;
@@ -115,7 +115,7 @@ namespace DataAccess
                                 ConstantValue constant = null;
                                 if (session != null)
                                 {
-                                    constant = session.M(alias.S);
+                                    constant = session.FindConstant(alias.OutputName);
                                 }
                                 if (constant != null)
                                 {
@@ -124,11 +124,11 @@ namespace DataAccess
                                     // double otherwise, so '42' gives int while '4.2' or
                                     // '3000000000' gives double; booleans give bool, and
                                     // everything else stays string.
-                                    if (constant.L == ValueKind.Number)
+                                    if (constant.Kind == ValueKind.Number)
                                     {
                                         try
                                         {
-                                            int.Parse(constant.ve);
+                                            int.Parse(constant.Value);
                                             type = "int";
                                         }
                                         catch (Exception)
@@ -136,11 +136,11 @@ namespace DataAccess
                                             type = "double";
                                         }
                                     }
-                                    else if (constant.L == ValueKind.Boolean)
+                                    else if (constant.Kind == ValueKind.Boolean)
                                     {
                                         type = "bool";
                                     }
-                                    RSBItem constantItem = StringHelper.L(query.wb, column.GetName(), index, type, false, false, "This column ia automatically generated and maps to a constant.");
+                                    RSBItem constantItem = StringHelper.CreateColumn(query.TableName, column.GetName(), index, type, false, false, "This column ia automatically generated and maps to a constant.");
                                     column.SetItem(constantItem);
                                 }
                             }
@@ -162,7 +162,7 @@ namespace DataAccess
             // and no existence check is made.
             if (this.query is GetDeletedStatement)
             {
-                ItemList<ColumnInfo> tableColumns = GetColumnsByAlias(query.wb);
+                ItemList<ColumnInfo> tableColumns = GetColumnsByAlias(query.TableName);
                 using (ItemEnumerator<ColumnInfo> items = tableColumns.Iterator())
                 {
                     while (items.MoveNext())
@@ -286,10 +286,10 @@ namespace DataAccess
             // The placeholder carries the lowercased name so the error raised in Load can report
             // it; an RSBException while setting the name is ignored.
             ColumnItem item = new ColumnItem(new AttributeBag());
-            item.tJ(true);
+            item.SetColumn(true);
             try
             {
-                item.SetAttr(StringHelper.tv, name);
+                item.SetAttr(StringHelper.ColumnName, name);
             }
             catch (RSBException)
             {
@@ -302,7 +302,7 @@ namespace DataAccess
         private void AddTable(string name)
         {
             // Stores the session's column list under the lowercase table name.
-            ItemList<RSBItem> items = session.V(name);
+            ItemList<RSBItem> items = session.GetTableColumns(name);
             tables.Put(name.ToLower(), ToColumns(items));
         }
 
@@ -386,7 +386,7 @@ namespace DataAccess
             string name = "";
             try
             {
-                name = StringHelper.M(item);
+                name = StringHelper.GetColumnName(item);
             }
             catch (RSBException)
             {
@@ -422,9 +422,9 @@ namespace DataAccess
             {
                 return GetName();
             }
-            if (alias.S != null)
+            if (alias.OutputName != null)
             {
-                return alias.S;
+                return alias.OutputName;
             }
             return GetName();
         }
@@ -434,7 +434,7 @@ namespace DataAccess
             bool computed = false;
             try
             {
-                computed = StringHelper.c(item);
+                computed = StringHelper.IsExpression(item);
             }
             catch (RSBException)
             {
@@ -448,7 +448,7 @@ namespace DataAccess
             string type = "string";
             try
             {
-                type = StringHelper.a(item);
+                type = StringHelper.GetDataType(item);
             }
             catch (RSBException)
             {
@@ -458,10 +458,10 @@ namespace DataAccess
 
         public string GetDefaultValue()
         {
-            string value = StringHelper.so;
+            string value = StringHelper.NoDefaultValue;
             try
             {
-                value = item.GetAttr(StringHelper.tB);
+                value = item.GetAttr(StringHelper.DefaultValue);
             }
             catch (RSBException)
             {
@@ -488,7 +488,7 @@ namespace DataAccess
             {
                 try
                 {
-                    expression = item.GetAttr(StringHelper.tz);
+                    expression = item.GetAttr(StringHelper.Expression);
                     if (expression == null)
                     {
                         expression = "";

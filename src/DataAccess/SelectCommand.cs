@@ -20,8 +20,8 @@ namespace DataAccess
             try
             {
                 engine = QueryHelper.GetConnection(conn, ctx);
-                ls.t(engine);
-                engine.tx();
+                ls.AddWrapper(engine);
+                engine.Open();
                 string l = ctx.GetInput("query");
                 var query = QueryHelper.BuildParameters(ctx);// Get all parameters together
 
@@ -53,11 +53,11 @@ namespace DataAccess
                 {
                     try
                     {
-                        if (qr != null) qr.K();
+                        if (qr != null) qr.Close();
                     }
                     finally
                     {
-                        engine.tF();
+                        engine.Close();
                     }
                 }
                 catch (Exception)

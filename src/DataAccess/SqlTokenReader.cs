@@ -30,10 +30,8 @@ namespace DataAccess {
     }
 
     public string Text { get { return Val; } set { Val = value; } }
-    public string ve { get { return Val; } }
     public string Value { get { return Val; } }
     public ValueKind Kind { get { return type; } }
-    public ValueKind L { get { return type; } }
 
     public bool IsParameter() {
       return isParam || this == QUESTION;
@@ -164,10 +162,8 @@ namespace DataAccess {
     public static bool EqualsIgnoreCase(string a, string b) {
       return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     }
-
-    public static bool Ue(string a, string b) { return EqualsIgnoreCase(a, b); }
     /// <summary>The text from start up to, not including, end.</summary>
-    public static string te(string text, int start, int end) { return StringHelper3.Substring(text, start, end); }
-    public static string Uo(string text, int start) { return StringHelper3.Substring(text, start); }
+    public static string Substring(string text, int start, int end) { return StringHelper3.Substring(text, start, end); }
+    public static string Substring(string text, int start) { return StringHelper3.Substring(text, start); }
   }
 }

@@ -171,7 +171,7 @@ namespace DataAccess
         /// and user to that database's ReaderWriterLock, and it also serves as the monitor guarding
         /// lookups and inserts.
         /// </summary>
-        static DataRecord cnd = new DataRecord();
+        static DataRecord locks = new DataRecord();
         
         public override void CallQuery(MIRORELContext ctx, string sql)
 		{		
@@ -183,17 +183,17 @@ namespace DataAccess
   			
   			// Lookup and insert happen under one lock, so two threads cannot create two different
   			// locks for the same key.
-  			lock( cnd )
+  			lock( locks )
   			{
-  				if ( cnd.ContainsKey( dsn )  )
-  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( cnd, dsn );
+  				if ( locks.ContainsKey( dsn )  )
+  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( locks, dsn );
   				else
   				{
   					writerLock = new System.Threading.ReaderWriterLock();
-  					SetCachedValue( cnd, dsn, writerLock );
+  					SetCachedValue( locks, dsn, writerLock );
   				} 
 					
-  				System.Threading.Monitor.PulseAll( cnd );
+  				System.Threading.Monitor.PulseAll( locks );
   			}
   			
   			// A reader lock lets queries on the same database run together while excluding
@@ -217,17 +217,17 @@ namespace DataAccess
   			System.Threading.ReaderWriterLock writerLock = null;
   			String dsn = GetConnectionDBUrl () + "_username=" + GetConnectionUser();
   			
-  			lock( cnd )
+  			lock( locks )
   			{
-  				if ( cnd.ContainsKey( dsn )  )
-  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( cnd, dsn );
+  				if ( locks.ContainsKey( dsn )  )
+  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( locks, dsn );
   				else
   				{
   					writerLock = new System.Threading.ReaderWriterLock();
-  					SetCachedValue( cnd, dsn, writerLock );
+  					SetCachedValue( locks, dsn, writerLock );
   				} 
 					
-  				System.Threading.Monitor.PulseAll( cnd );
+  				System.Threading.Monitor.PulseAll( locks );
   			}
   			
   			int affectedRows = -1;
@@ -252,17 +252,17 @@ namespace DataAccess
   			System.Threading.ReaderWriterLock writerLock = null;
   			String dsn = GetConnectionDBUrl () + "_username=" + GetConnectionUser();
   			
-  			lock( cnd )
+  			lock( locks )
   			{
-  				if ( cnd.ContainsKey( dsn )  )
-  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( cnd, dsn );
+  				if ( locks.ContainsKey( dsn )  )
+  					writerLock = (System.Threading.ReaderWriterLock ) GetCachedValue( locks, dsn );
   				else
   				{
   					writerLock = new System.Threading.ReaderWriterLock();
-  					SetCachedValue( cnd, dsn, writerLock );
+  					SetCachedValue( locks, dsn, writerLock );
   				} 
 					
-  				System.Threading.Monitor.PulseAll( cnd );
+  				System.Threading.Monitor.PulseAll( locks );
   			}
   			
   			// The metadata calls handled in OnRawCalling only read the schema, and raw calls take

@@ -405,7 +405,7 @@ namespace DataAccess {
         /// returned unchanged.
         /// </summary>
         private string NormalizeNumber(ItemList<RSBItem> columns, string column, string value) {
-            string type = this.GetColumnAttribute(columns, column, StringHelper.TypeAttribute);
+            string type = this.GetColumnAttribute(columns, column, StringHelper.DataType);
             string text = value;
             bool flag = "double".Equals(type);
             if (flag) {
@@ -437,7 +437,7 @@ namespace DataAccess {
         private string GetColumnAttribute(ItemList<RSBItem> columns, string column, string attribute) {
             try {
                 foreach (RSBItem item in columns) {
-                    string name = item.GetAttr(StringHelper.ColumnNameAttribute);
+                    string name = item.GetAttr(StringHelper.ColumnName);
                     bool flag = StringHelper3.EqualsIgnoreCase(column, name);
                     if (flag) {
                         return item.GetAttr(attribute);

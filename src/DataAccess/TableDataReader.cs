@@ -151,11 +151,11 @@ namespace DataAccess
 
                 if (this.aliases.TryGetValue(column.Name.ToUpper(), out List<string> list))
                 {
-                    list.Add(column.Alias);
+                    list.Add(column.OutputName);
                 }
                 else
                 {
-                    this.aliases.Add(column.Name.ToUpper(), new List<string>(new string[] { column.Alias }));
+                    this.aliases.Add(column.Name.ToUpper(), new List<string>(new string[] { column.OutputName }));
                 }
             }
         }

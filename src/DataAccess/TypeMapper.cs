@@ -49,8 +49,8 @@ namespace DataAccess {
   }
 
   internal static class ParameterLookup {
-    public static string H(Type type) { return TypeMapper.ToTypeName(type); }
-    public static Type S(string typeName) { return TypeMapper.ToType(typeName); }
+    public static string ToTypeName(Type type) { return TypeMapper.ToTypeName(type); }
+    public static Type ToType(string typeName) { return TypeMapper.ToType(typeName); }
 
     /// <summary>
     /// Finds a parameter by name ignoring case and a leading @ on either side. A ? is numbered @0,
@@ -76,7 +76,7 @@ namespace DataAccess {
     public string Name;
     public string Value;
     /// <summary>The parameter's type name.</summary>
-    public string t;
+    public string TypeName;
 
     public ParameterValue(string name, string value) {
       Name = name;

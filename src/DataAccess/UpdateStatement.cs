@@ -38,11 +38,11 @@ namespace DataAccess {
 
         retval.Append(ConvertName(columnList[i].name, style)).Append(" = ");
 
-        if (columnList[i].nameValScransform.isParam) {
-          retval.Append(columnList[i].nameValScransform.Val);
+        if (columnList[i].value.isParam) {
+          retval.Append(columnList[i].value.Val);
         }
         else {
-          retval.Append(SqlTokenReader.ToString(columnList[i].nameValScransform));
+          retval.Append(SqlTokenReader.ToString(columnList[i].value));
         }
       }
 
