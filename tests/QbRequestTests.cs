@@ -11,7 +11,7 @@ public class QbRequestTests
     JournalEntryTransaction AddJournalEntry()
     {
         JournalEntryTransaction entry = new JournalEntryTransaction(null, null);
-        entry.Uo(companyFile);
+        entry.SetCompanyFile(companyFile);
         entry.SetRefNumber("J1");
         entry.SetTransactionDate("2026-12-01");
         foreach (string account in new[] { "Rent", "Checking" })
@@ -39,7 +39,7 @@ public class QbRequestTests
         Assert.NotEqual("", id);
         JournalLine debit = (JournalLine)entry.GetJournalDebitLines().Cast<object>().Single();
         Assert.Equal("Rent 100.00", debit.GetAccountValue() + " " + debit.GetAmount());
-        Assert.NotEqual("", debit.HL());
+        Assert.NotEqual("", debit.GetLineId());
         Assert.Equal("Checking", ((JournalLine)entry.GetJournalCreditLines().Cast<object>().Single()).GetAccountValue());
         entry.SendQuery();
         Assert.Equal(id, Found(entry, "JournalEntryRet/TxnID"));
@@ -50,24 +50,24 @@ public class QbRequestTests
     public void AnItemReceiptIsAddedWithItsItemLineAndFoundByAQuery()
     {
         ItemReceiptTransaction receipt = new ItemReceiptTransaction(null, null);
-        receipt.Uo(companyFile);
-        receipt.L.HR("Acme");
+        receipt.SetCompanyFile(companyFile);
+        receipt.vendorRef.SetFullName("Acme");
         ItemLine line = new ItemLine();
-        line.Uc("ItemLine");
-        ((QbSpecialField)((ItemLineFieldsBase)line).L).HR("Pens");
-        line.cye.HR("3");
-        receipt.dad.L.Add(line);
+        line.SetLineName("ItemLine");
+        ((QbSpecialField)((ItemLineFieldsBase)line).itemRef).SetFullName("Pens");
+        line.quantity.SetQuantity("3");
+        receipt.itemLines.lines.Add(line);
         receipt.SendAdd();
-        string id = receipt.SP(new QbQueryArgument("Id"));
+        string id = receipt.AccessSetting(new QbQueryArgument("Id"));
         Assert.NotEqual("", id);
-        ItemLine received = (ItemLine)receipt.dad.L.Cast<object>().Single();
-        Assert.Equal("Pens 3", ((QbSpecialField)((ItemLineFieldsBase)received).L).Ht() + " " + received.cye.Ux());
+        ItemLine received = (ItemLine)receipt.itemLines.lines.Cast<object>().Single();
+        Assert.Equal("Pens 3", ((QbSpecialField)((ItemLineFieldsBase)received).itemRef).GetFullName() + " " + received.quantity.GetValue());
         received.SetIsManuallyClosed(1);
         receipt.SendModify();
         ItemReceiptTransaction read = new ItemReceiptTransaction(null, null);
-        read.Uo(companyFile);
+        read.SetCompanyFile(companyFile);
         read.SendGet(id);
-        Assert.Equal(1, ((ItemLine)read.dad.L.Cast<object>().Single()).GetIsManuallyClosed());
+        Assert.Equal(1, ((ItemLine)read.itemLines.lines.Cast<object>().Single()).GetIsManuallyClosed());
         receipt.SendQuery();
         Assert.Equal(id, Found(receipt, "ItemReceiptRet/TxnID"));
         Assert.Equal("Acme", Found(receipt, "ItemReceiptRet/VendorRef/FullName"));
@@ -97,7 +97,7 @@ public class QbRequestTests
         JournalEntryTransaction entry = AddJournalEntry();
         entry.SetCustomField("Project", "alpha");
         JournalEntryTransaction read = new JournalEntryTransaction(null, null);
-        read.Uo(companyFile);
+        read.SetCompanyFile(companyFile);
         read.SendGet(entry.GetId());
         Assert.Equal("alpha", read.GetCustomField("project"));
     }
@@ -107,7 +107,7 @@ public class QbRequestTests
     {
         JournalEntryTransaction entry = AddJournalEntry();
         JournalEntryTransaction other = new JournalEntryTransaction(null, null);
-        other.Uo(companyFile);
+        other.SetCompanyFile(companyFile);
         other.SendGet(entry.GetId());
         other.SetRefNumber("J2");
         other.SendModify();
@@ -115,19 +115,19 @@ public class QbRequestTests
         Assert.Equal(2, other.GetJournalDebitLines().Count + other.GetJournalCreditLines().Count);
         entry.SetRefNumber("J3");
         QbException e = Assert.Throws<QbException>(() => entry.SendModify());
-        Assert.Equal(3200, e.UZ());
+        Assert.Equal(3200, e.GetCode());
     }
 
     [Fact]
     public void RequestsThatCannotBeSentAreRefused()
     {
         ItemReceiptTransaction receipt = new ItemReceiptTransaction(null, null);
-        receipt.Uo(companyFile);
+        receipt.SetCompanyFile(companyFile);
         Assert.Equal("Required field Vendor not specified.", Assert.Throws<QbException>(() => receipt.SendAdd()).Message);
-        Assert.Equal(110, Assert.Throws<QbException>(() => receipt.SendGet(" ")).UZ());
+        Assert.Equal(110, Assert.Throws<QbException>(() => receipt.SendGet(" ")).GetCode());
         JournalEntryTransaction entry = AddJournalEntry();
-        entry.UF("5.0");
-        Assert.Equal(752, Assert.Throws<QbException>(() => entry.SendModify()).UZ());
+        entry.SetVersion("5.0");
+        Assert.Equal(752, Assert.Throws<QbException>(() => entry.SendModify()).GetCode());
         Assert.DoesNotContain("ItemReceiptRet", File.ReadAllText(companyFile));
     }
 }

@@ -9,7 +9,7 @@ namespace DataAccess
 	internal abstract class NamedItemBase : QbField
 	{
 		/// <summary>The XML the item was read from.</summary>
-		internal string t;
+		internal string sourceXml;
 
 		protected NamedItemBase(string name, int addUsage, int modUsage, int access)
 			: base(null, "", name, name, addUsage, modUsage, access)
@@ -19,9 +19,9 @@ namespace DataAccess
 
 	internal abstract class FieldListBase : NamedItemBase
 	{
-		/// <summary>The fields, of which the first cyc are used.</summary>
-		internal QbField[] L = new QbField[0];
-		internal int cyc;
+		/// <summary>The fields, of which the first fieldCount are used.</summary>
+		internal QbField[] fields = new QbField[0];
+		internal int fieldCount;
 
 		protected FieldListBase(string name, int addUsage, int modUsage, int access)
 			: base(name, addUsage, modUsage, access)
@@ -34,10 +34,10 @@ namespace DataAccess
 	internal abstract class ElementBase : FieldListBase
 	{
 		/// <summary>The line's TxnLineID.</summary>
-		internal StringField cyd;
-		internal QuantityField cye;
-		internal new QbField L;
-		internal new QbField t;
+		internal StringField txnLineId;
+		internal QuantityField quantity;
+		internal QbField accountRef;
+		internal QbField description;
 		private string lineName;
 		private string retName;
 		private string groupName;
@@ -49,31 +49,31 @@ namespace DataAccess
 		}
 
 		/// <summary>The line's key, its TxnLineID; empty for a new line.</summary>
-		public string HL()
+		public string GetLineId()
 		{
-			return this.cyd == null ? "" : this.cyd.Ux();
+			return this.txnLineId == null ? "" : this.txnLineId.GetValue();
 		}
 
 		/// <summary>Names the line, whose add element is name + "Add" and modify element name + "Mod".</summary>
-		public void Uc(string name)
+		public void SetLineName(string name)
 		{
 			this.lineName = name;
 		}
 
 		/// <summary>Renames the line's element.</summary>
-		public void Uo(string name)
+		public void SetElementName(string name)
 		{
-			this.HJ(name);
+			this.SetTag(name);
 		}
 
 		/// <summary>Names the reply element the line is read from.</summary>
-		public void Ue(string name)
+		public void SetRetName(string name)
 		{
 			this.retName = name;
 		}
 
 		/// <summary>Names the group the line belongs to.</summary>
-		public void UP(string name)
+		public void SetGroupName(string name)
 		{
 			this.groupName = name;
 		}
@@ -110,22 +110,22 @@ namespace DataAccess
 		}
 
 		/// <summary>Reads the fields from the line element's XML.</summary>
-		public override void UM(string xml)
+		public override void LoadValue(string xml)
 		{
 			QbXmlDocument document = new QbXmlDocument();
-			document.HW(true);
-			document.HG(xml);
-			document.HD("/[1]");
-			ObjectList children = document.HN();
+			document.SetIgnoreWhitespace(true);
+			document.Load(xml);
+			document.MoveTo("/[1]");
+			ObjectList children = document.GetChildren();
 			for (int i = 0; i < children.Size(); i++)
 			{
 				QbNode child = (QbNode)children.Get(i);
-				for (int j = 0; j < this.cyc; j++)
+				for (int j = 0; j < this.fieldCount; j++)
 				{
-					QbField field = ((FieldListBase)this).L[j];
-					if (field != null && field.UW() == child.Ka())
+					QbField field = this.fields[j];
+					if (field != null && field.GetTag() == child.GetName())
 					{
-						field.UM(child.Kc() == 0 ? child.Ke() : document.HJ(child));
+						field.LoadValue(child.GetChildCount() == 0 ? child.GetValue() : document.GetInnerXml(child));
 						break;
 					}
 				}
@@ -135,24 +135,24 @@ namespace DataAccess
 		/// <summary>The line's modify element, with the fields a modify (H) writes.</summary>
 		internal virtual string BuildXml()
 		{
-			return this.GetModStartTag() + this.BuildFields(this.H) + this.GetModEndTag();
+			return this.GetModStartTag() + this.BuildFields(this.operation) + this.GetModEndTag();
 		}
 
-		public override string HH(int flags)
+		public override string GetFragment(int flags)
 		{
-			this.H = flags;
+			this.operation = flags;
 			return flags == 1 ? this.BuildXml() : this.GetStartTag() + this.BuildFields(flags) + this.GetEndTag();
 		}
 
 		private string BuildFields(int flags)
 		{
 			string xml = "";
-			for (int i = 0; i < this.cyc; i++)
+			for (int i = 0; i < this.fieldCount; i++)
 			{
-				QbField field = ((FieldListBase)this).L[i];
-				if (field != null && field.UB(flags) != 2 && field.UW(flags))
+				QbField field = this.fields[i];
+				if (field != null && field.GetUsage(flags) != 2 && field.HasFragment(flags))
 				{
-					xml += field.HH(flags);
+					xml += field.GetFragment(flags);
 				}
 			}
 			return xml;
@@ -162,10 +162,10 @@ namespace DataAccess
 	/// <summary>The references and amounts an item line shares with the lines built on it.</summary>
 	internal abstract class ItemLineFieldsBase : ElementBase
 	{
-		internal new QbField L;
-		internal new QbField t;
-		internal QbField S;
-		internal QbField U;
+		internal QbField itemRef;
+		internal QbField customerRef;
+		internal QbField classRef;
+		internal QbField overrideItemAccountRef;
 
 		protected ItemLineFieldsBase(string name, int addUsage, int modUsage, int access)
 			: base(name, addUsage, modUsage, access)
@@ -176,17 +176,17 @@ namespace DataAccess
 	/// <summary>The fields of an item line, or of an expense line read as one.</summary>
 	internal abstract class ItemLineBase : ItemLineFieldsBase
 	{
-		internal new QbField L;
-		internal new QbField H;
-		internal QbField cyh;
-		internal QbField cym;
-		internal QbField cyn;
-		internal QbField cyj;
-		internal QbField cyi;
-		internal QbField cyo;
-		internal QbField cyk;
-		internal QbField cyp;
-		internal QbField cyq;
+		internal QbField amount;
+		internal QbField salesRepRef;
+		internal QbField inventorySiteRef;
+		internal QbField unitOfMeasure;
+		internal QbField cost;
+		internal QbField memo;
+		internal QbField salesTaxCodeRef;
+		internal QbField billableStatus;
+		internal QbField serialNumber;
+		internal QbField lotNumber;
+		internal QbField overrideUOMSetRef;
 
 		protected ItemLineBase(string name, int addUsage, int modUsage, int access)
 			: base(name, addUsage, modUsage, access)
@@ -195,79 +195,79 @@ namespace DataAccess
 
 		protected internal override void InitializeFields()
 		{
-			this.cyd = new StringField(null, "", "LineId", "TxnLineID", 2, 0, 0);
-			((ItemLineFieldsBase)this).L = new QbSpecialField(null, "", "Item", "ItemRef", 1, 1, 2);
-			((ElementBase)this).L = new QbSpecialField(null, "", "Account", "AccountRef", 1, 1, 2);
-			this.cyh = new QbSpecialField(null, "", "InventorySite", "InventorySiteRef", 1, 1, 2);
-			this.cye = new QuantityField(null, "", "Quantity", "Quantity", 1, 1, 2);
-			((ElementBase)this).t = new StringField(null, "", "Description", "Desc", 1, 1, 2);
-			this.cym = new StringField(null, "", "UnitOfMeasure", "UnitOfMeasure", 1, 1, 2);
-			this.cyn = new AmountField(null, "", "Cost", "Cost", 1, 1, 2);
-			this.L = new AmountField(null, "", "Amount", "Amount", 1, 1, 2);
-			this.cyj = new StringField(null, "", "Memo", "Memo", 1, 1, 2);
-			((ItemLineFieldsBase)this).t = new QbSpecialField(null, "", "Customer", "CustomerRef", 1, 1, 2);
-			((ItemLineFieldsBase)this).S = new QbSpecialField(null, "", "Class", "ClassRef", 1, 1, 2);
-			this.cyi = new QbSpecialField(null, "", "SalesTaxCode", "SalesTaxCodeRef", 1, 1, 2);
+			this.txnLineId = new StringField(null, "", "LineId", "TxnLineID", 2, 0, 0);
+			this.itemRef = new QbSpecialField(null, "", "Item", "ItemRef", 1, 1, 2);
+			this.accountRef = new QbSpecialField(null, "", "Account", "AccountRef", 1, 1, 2);
+			this.inventorySiteRef = new QbSpecialField(null, "", "InventorySite", "InventorySiteRef", 1, 1, 2);
+			this.quantity = new QuantityField(null, "", "Quantity", "Quantity", 1, 1, 2);
+			this.description = new StringField(null, "", "Description", "Desc", 1, 1, 2);
+			this.unitOfMeasure = new StringField(null, "", "UnitOfMeasure", "UnitOfMeasure", 1, 1, 2);
+			this.cost = new AmountField(null, "", "Cost", "Cost", 1, 1, 2);
+			this.amount = new AmountField(null, "", "Amount", "Amount", 1, 1, 2);
+			this.memo = new StringField(null, "", "Memo", "Memo", 1, 1, 2);
+			this.customerRef = new QbSpecialField(null, "", "Customer", "CustomerRef", 1, 1, 2);
+			this.classRef = new QbSpecialField(null, "", "Class", "ClassRef", 1, 1, 2);
+			this.salesTaxCodeRef = new QbSpecialField(null, "", "SalesTaxCode", "SalesTaxCodeRef", 1, 1, 2);
 			EnumField billableStatus = new EnumField(null, 0, "BillableStatus", "BillableStatus", 1, 1, 2, 3);
-			billableStatus.Sa("Billable", 1);
-			billableStatus.Sa("NotBillable", 2);
-			billableStatus.Sa("HasBeenBilled", 3);
-			this.cyo = billableStatus;
-			((ItemLineFieldsBase)this).U = new QbSpecialField(null, "", "OverrideItemAccount", "OverrideItemAccountRef", 1, 1, 2);
-			this.cyk = new StringField(null, "", "SerialNumber", "SerialNumber", 1, 1, 2);
-			this.H = new QbSpecialField(null, "", "SalesRep", "SalesRepRef", 1, 1, 2);
-			this.cyp = new StringField(null, "", "LotNumber", "LotNumber", 1, 1, 2);
-			this.cyq = new QbSpecialField(null, "", "OverrideUOMSet", "OverrideUOMSetRef", 1, 1, 2);
+			billableStatus.AddValue("Billable", 1);
+			billableStatus.AddValue("NotBillable", 2);
+			billableStatus.AddValue("HasBeenBilled", 3);
+			this.billableStatus = billableStatus;
+			this.overrideItemAccountRef = new QbSpecialField(null, "", "OverrideItemAccount", "OverrideItemAccountRef", 1, 1, 2);
+			this.serialNumber = new StringField(null, "", "SerialNumber", "SerialNumber", 1, 1, 2);
+			this.salesRepRef = new QbSpecialField(null, "", "SalesRep", "SalesRepRef", 1, 1, 2);
+			this.lotNumber = new StringField(null, "", "LotNumber", "LotNumber", 1, 1, 2);
+			this.overrideUOMSetRef = new QbSpecialField(null, "", "OverrideUOMSet", "OverrideUOMSetRef", 1, 1, 2);
 		}
 	}
 
 	/// <summary>
-	/// A request's lines of one kind: read from the reply's elements named t (and U), written in
-	/// turn for an add or a modify. cyy names the lines, S their group.
+	/// A request's lines of one kind: read from the reply's elements named lineRetName (and groupRetName), written in
+	/// turn for an add or a modify. lineName names the lines, groupName their group.
 	/// </summary>
 	internal abstract class LineListBase : QbField
 	{
-		internal ObjectList L = new ObjectList();
-		internal string cyy;
-		internal string S;
-		internal string t;
-		internal string U;
+		internal ObjectList lines = new ObjectList();
+		internal string lineName;
+		internal string groupName;
+		internal string lineRetName;
+		internal string groupRetName;
 		private int flags;
 
 		protected LineListBase(object owner, string lineName, string groupName, string lineRetName, string groupRetName, int addUsage, int modUsage, int access)
 			: base(owner, "", "", "", addUsage, modUsage, access)
 		{
-			this.cyy = lineName;
-			this.S = groupName;
-			this.t = lineRetName;
-			this.U = groupRetName;
+			this.lineName = lineName;
+			this.groupName = groupName;
+			this.lineRetName = lineRetName;
+			this.groupRetName = groupRetName;
 		}
 
-		public void Ue(string lineRetName)
+		public void SetLineRetName(string lineRetName)
 		{
-			this.t = lineRetName;
+			this.lineRetName = lineRetName;
 		}
 
-		public void UP(string lineName)
+		public void SetLineName(string lineName)
 		{
-			this.cyy = lineName;
+			this.lineName = lineName;
 		}
 
-		public ObjectList Ue()
+		public ObjectList GetLines()
 		{
-			return this.L;
+			return this.lines;
 		}
 
 		/// <summary>Reads the lines among the children of the document's current element.</summary>
-		public void Uo(QbXmlDocument document)
+		public void ReadLines(QbXmlDocument document)
 		{
-			ObjectList children = document.HN();
+			ObjectList children = document.GetChildren();
 			for (int i = 0; i < children.Size(); i++)
 			{
 				QbNode child = (QbNode)children.Get(i);
-				if (child.Ka() == this.t || child.Ka() == this.U)
+				if (child.GetName() == this.lineRetName || child.GetName() == this.groupRetName)
 				{
-					this.AddLine(document.HN(child));
+					this.AddLine(document.GetOuterXml(child));
 				}
 			}
 		}
@@ -285,10 +285,10 @@ namespace DataAccess
 		/// <summary>True when the list holds a line.</summary>
 		internal virtual bool HasLines()
 		{
-			return this.L.Size() > 0;
+			return this.lines.Size() > 0;
 		}
 
-		public override bool UB()
+		public override bool HasValue()
 		{
 			return this.HasLines();
 		}
@@ -297,14 +297,14 @@ namespace DataAccess
 		internal virtual string MergeLines()
 		{
 			string xml = "";
-			for (int i = 0; i < this.L.Size(); i++)
+			for (int i = 0; i < this.lines.Size(); i++)
 			{
-				xml += ((ElementBase)this.L.Get(i)).HH(this.flags);
+				xml += ((ElementBase)this.lines.Get(i)).GetFragment(this.flags);
 			}
 			return xml;
 		}
 
-		public override string HH(int flags)
+		public override string GetFragment(int flags)
 		{
 			this.flags = flags;
 			return this.MergeLines();

@@ -2,7 +2,7 @@
  * Describes one line that points at an item and carries a quantity, written either as an
  * ItemGroupLine element or as an ItemInventoryAssemblyLine element. SetInventoryMode switches
  * between the two by renaming the element and the item reference. The xml constructor applies the
- * mode before it parses with UM. Start and modify tags are both built from UW(), so an update
+ * mode before it parses with LoadValue. Start and modify tags are both built from GetTag(), so an update
  * writes the same element name as an add.
  */
 using System;
@@ -23,32 +23,32 @@ namespace DataAccess
     public ItemGroupLine(string xml, bool inventoryAssembly)
       : this()
     {
-      // The mode is set before UM, so the parse already runs with the element names of the chosen
+      // The mode is set before LoadValue, so the parse already runs with the element names of the chosen
       // mode.
       SetInventoryMode(inventoryAssembly);
-      UM(xml);
+      LoadValue(xml);
     }
 
     public object Clone() {
-      // The clone gets copies of itemRef and cye, in its field list too, so a setter called on
+      // The clone gets copies of itemRef and quantity, in its field list too, so a setter called on
       // either one leaves the other as it is.
       ItemGroupLine clone = (ItemGroupLine) MemberwiseClone();
       clone.itemRef = (QbSpecialField) this.itemRef.Copy();
-      clone.cye = (QuantityField) cye.Copy();
-      ((FieldListBase) clone).L = new QbField[] { clone.itemRef, clone.cye };
+      clone.quantity = (QuantityField) quantity.Copy();
+      ((FieldListBase) clone).fields = new QbField[] { clone.itemRef, clone.quantity };
       return clone;
     }
 
     internal protected override void InitializeFields()
     {
-      this.itemRef = new QbSpecialField((QbMessageBase) null, "", "Item", "ItemRef", 1, 0, 2);
-      cye = new QuantityField((object) null, "", "Quantity", "Quantity", 1, 1, 2);
-      // cyc counts the filled slots: itemRef then cye, two entries for an array of two.
-      cyc = 0;
+      this.itemRef = new QbSpecialField(null, "", "Item", "ItemRef", 1, 0, 2);
+      quantity = new QuantityField(null, "", "Quantity", "Quantity", 1, 1, 2);
+      // fieldCount counts the filled slots: itemRef then quantity, two entries for an array of two.
+      fieldCount = 0;
       QbField[] fields = new QbField[2];
-      ((FieldListBase) this).L = fields;
-      fields[cyc++] = (QbField) this.itemRef;
-      fields[cyc++] = (QbField) cye;
+      this.fields = fields;
+      fields[fieldCount++] = this.itemRef;
+      fields[fieldCount++] = quantity;
       // Ends in group-line mode, so a line made by the parameterless constructor uses the
       // ItemGroupLine and ItemRef names until SetInventoryMode(true) is called.
       SetInventoryMode(false);
@@ -56,60 +56,60 @@ namespace DataAccess
 
     public string GetQuantityValue()
     {
-      return cye.Ux();
+      return quantity.GetValue();
     }
 
     public string GetItemName()
     {
-      return this.itemRef.Ht();
+      return this.itemRef.GetFullName();
     }
 
     public string GetItemRefValue()
     {
-      return this.itemRef.HL();
+      return this.itemRef.GetListId();
     }
 
     public void SetQuantity(string value)
     {
-      cye.HR(value);
+      quantity.SetQuantity(value);
     }
 
     public void SetItemRef(string value)
     {
-      this.itemRef.HR(value);
+      this.itemRef.SetFullName(value);
     }
 
     public void SetItemName(string value)
     {
-      this.itemRef.HJ(value);
+      this.itemRef.SetListId(value);
     }
 
     public void SetInventoryMode(bool inventoryAssembly)
     {
       bool isGroupLine = !inventoryAssembly;
       if (isGroupLine) {
-        base.Uo("ItemGroupLine");
-        this.Uc("ItemGroupLine");
-        ((QbField) this.itemRef).HJ("ItemRef");
+        base.SetElementName("ItemGroupLine");
+        this.SetLineName("ItemGroupLine");
+        this.itemRef.SetTag("ItemRef");
       } else {
-        base.Uo("ItemInventoryAssemblyLine");
-        this.Uc("ItemInventoryAssemblyLine");
-        ((QbField) this.itemRef).HJ("ItemInventoryRef");
+        base.SetElementName("ItemInventoryAssemblyLine");
+        this.SetLineName("ItemInventoryAssemblyLine");
+        this.itemRef.SetTag("ItemInventoryRef");
       }
     }
 
     public override string GetStartTag() {
-      string tag = "<" + this.UW() + ">";
+      string tag = "<" + this.GetTag() + ">";
       return tag;
     }
 
     public override string GetEndTag() {
-      string tag = "</" + this.UW() + ">";
+      string tag = "</" + this.GetTag() + ">";
       return tag;
     }
 
     /// <summary>
-    /// Modify tags reuse the plain tags, so a modify request writes the same element name that UW()
+    /// Modify tags reuse the plain tags, so a modify request writes the same element name that GetTag()
     /// gives for an add.
     /// </summary>
     public override string GetModStartTag() {

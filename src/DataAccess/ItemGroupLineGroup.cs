@@ -39,9 +39,9 @@ namespace DataAccess
     {
       // New field objects replace any earlier ones, and itemLines restarts with the generic
       // ItemLine names, which match groupType 0.
-      this.quantity = new QuantityField((QbMessageBase) this, "", "Quantity", "Quantity", 1, 1, 2);
-      this.itemGroupRef = new QbSpecialField((QbMessageBase) this, "", "ItemGroupRef", "ItemGroupRef", 1, 1, 2);
-      this.itemLines = new ItemLineList((object) this, "ItemLine", "ItemLineGroup", "ItemLineRet", "ItemLineGroupRet", 1, 1, 2);
+      this.quantity = new QuantityField(this, "", "Quantity", "Quantity", 1, 1, 2);
+      this.itemGroupRef = new QbSpecialField(this, "", "ItemGroupRef", "ItemGroupRef", 1, 1, 2);
+      this.itemLines = new ItemLineList(this, "ItemLine", "ItemLineGroup", "ItemLineRet", "ItemLineGroupRet", 1, 1, 2);
       this.isFlagged = false;
       this.groupType = 0;
       this.description = "";
@@ -80,21 +80,21 @@ namespace DataAccess
 
     /// <summary>
     /// BuildGetRequest, SelectXmlPath and HasXPathMatch only forward a value: to itemGroupRef
-    /// through HJ, to itemGroupRef through HR, and to quantity through HJ.
+    /// through SetString, to itemGroupRef through SetFullName, and to quantity through SetQuantity.
     /// </summary>
     public void BuildGetRequest(string value)
     {
-      this.itemGroupRef.HJ(value);
+      this.itemGroupRef.SetListId(value);
     }
 
     public void SelectXmlPath(string value)
     {
-      this.itemGroupRef.HR(value);
+      this.itemGroupRef.SetFullName(value);
     }
 
     public void HasXPathMatch(string value)
     {
-      this.quantity.HJ(value);
+      this.quantity.SetTag(value);
     }
 
     public void SetTxnLineId(string value)
@@ -116,37 +116,37 @@ namespace DataAccess
         throw new QbException(104, "Invalid value for GroupType.");
       }
       this.groupType = type;
-      // Each type passes its returned name to Ue and its line name to UP: 1 credit memo, 2
+      // Each type passes its returned name to SetLineRetName and its line name to SetLineName: 1 credit memo, 2
       // estimate, 3 invoice, 4 purchase order, 5 sales order, 6 sales receipt, and 0 the generic
       // ItemLine pair.
       switch (this.groupType) {
         case 2:
-          this.itemLines.Ue("EstimateLineRet");
-          this.itemLines.UP("EstimateLine");
+          this.itemLines.SetLineRetName("EstimateLineRet");
+          this.itemLines.SetLineName("EstimateLine");
           break;
         case 3:
-          this.itemLines.Ue("InvoiceLineRet");
-          this.itemLines.UP("InvoiceLine");
+          this.itemLines.SetLineRetName("InvoiceLineRet");
+          this.itemLines.SetLineName("InvoiceLine");
           break;
         case 4:
-          this.itemLines.Ue("PurchaseOrderLineRet");
-          this.itemLines.UP("PurchaseOrderLine");
+          this.itemLines.SetLineRetName("PurchaseOrderLineRet");
+          this.itemLines.SetLineName("PurchaseOrderLine");
           break;
         case 5:
-          this.itemLines.Ue("SalesOrderLineRet");
-          this.itemLines.UP("SalesOrderLine");
+          this.itemLines.SetLineRetName("SalesOrderLineRet");
+          this.itemLines.SetLineName("SalesOrderLine");
           break;
         case 6:
-          this.itemLines.Ue("SalesReceiptLineRet");
-          this.itemLines.UP("SalesReceiptLine");
+          this.itemLines.SetLineRetName("SalesReceiptLineRet");
+          this.itemLines.SetLineName("SalesReceiptLine");
           break;
         default:
           if (this.groupType == 1) {
-            this.itemLines.Ue("CreditMemoLineRet");
-            this.itemLines.UP("CreditMemoLine");
+            this.itemLines.SetLineRetName("CreditMemoLineRet");
+            this.itemLines.SetLineName("CreditMemoLine");
           } else {
-            this.itemLines.Ue("ItemLineRet");
-            this.itemLines.UP("ItemLine");
+            this.itemLines.SetLineRetName("ItemLineRet");
+            this.itemLines.SetLineName("ItemLine");
           }
           break;
       }
@@ -159,16 +159,16 @@ namespace DataAccess
 
     public string GetItemGroupRef()
     {
-      return this.itemGroupRef.HL();
+      return this.itemGroupRef.GetListId();
     }
 
     /// <summary>
     /// SendQuery, BuildAddRequest, BuildModRequest, GetCurrentText and CountNodes are plain reads
-    /// of itemGroupRef.Ht(), txnLineId, groupType, totalAmount and itemLines.Ue().
+    /// of itemGroupRef.GetFullName(), txnLineId, groupType, totalAmount and itemLines.GetLines().
     /// </summary>
     public string SendQuery()
     {
-      return this.itemGroupRef.Ht();
+      return this.itemGroupRef.GetFullName();
     }
 
     public string BuildAddRequest()
@@ -188,7 +188,7 @@ namespace DataAccess
 
     public ObjectList CountNodes()
     {
-      return this.itemLines.Ue();
+      return this.itemLines.GetLines();
     }
 
     private string GetGroupModStartTag() {
@@ -256,80 +256,80 @@ namespace DataAccess
     public string BuildXml()
     {
       // Example: with groupType 3, txnLineId 5 and no unit of measure, the output starts
-      // <InvoiceLineGroupMod><TxnLineID>5</TxnLineID>, goes on with itemGroupRef.UM() and possibly
+      // <InvoiceLineGroupMod><TxnLineID>5</TxnLineID>, goes on with itemGroupRef.GetFragment() and possibly
       // the quantity, and ends with </InvoiceLineGroupMod>.
       string text = "";
       string header = text + this.GetGroupModStartTag();
       // TxnLineID is written every time, even when empty, and the value is inserted as given.
       header = header + "<TxnLineID>" + this.txnLineId + "</TxnLineID>";
-      text = header + this.itemGroupRef.UM();
+      text = header + this.itemGroupRef.GetFragment();
       bool includeQuantity;
-      // Quantity is written when quantity.UB() is true or, failing that, when its cxy flag is set.
-      if (this.quantity.UB()) {
+      // Quantity is written when quantity.HasValue() is true or, failing that, when its given flag is set.
+      if (this.quantity.HasValue()) {
         includeQuantity = true;
       } else {
-        includeQuantity = this.quantity.cxy;
+        includeQuantity = this.quantity.given;
       }
       if (includeQuantity) {
-        text += this.quantity.UM();
+        text += this.quantity.GetFragment();
       }
       // UnitOfMeasure is left out when the string is empty, and its text is escaped.
       if (this.unitOfMeasure.Length > 0) {
         text = text + "<UnitOfMeasure>" + SecurityElement.Escape(this.unitOfMeasure) + "</UnitOfMeasure>";
       }
-      // Lines are written only when itemLines.HasLines() returns true. The list's HH(1) output is
-      // parsed and then re-read by a writer chosen by groupType, and that writer's HH(1) output is
+      // Lines are written only when itemLines.HasLines() returns true. The list's GetFragment(1) output is
+      // parsed and then re-read by a writer chosen by groupType, and that writer's GetFragment(1) output is
       // appended.
       if (this.itemLines.HasLines()) {
         string lines;
         QbXmlDocument request = new QbXmlDocument();
-        request.HW(true);
+        request.SetIgnoreWhitespace(true);
         // The Dummy wrapper gives the joined line fragments one root element, which XML requires
         // before the document can be loaded; the writer reads the lines inside it.
-        request.HG("<Dummy>" + this.itemLines.HH(1) + "</Dummy>");
-        request.HD("/[1]");
+        request.Load("<Dummy>" + this.itemLines.GetFragment(1) + "</Dummy>");
+        request.MoveTo("/[1]");
         // The writers follow the same mapping: each kind's ItemLineList has its own line and
         // modify names.
         switch (this.BuildModRequest()) {
           case 2: {
             ItemLineList writer = new ItemLineList(this, "EstimateLine", "", "EstimateLineMod", "", 1, 1, 2);
-            writer.Uo(request);
-            lines = writer.HH(1);
+            writer.ReadLines(request);
+            lines = writer.GetFragment(1);
             break;
           }
           case 3: {
             ItemLineList writer = new ItemLineList(this, "InvoiceLine", "", "InvoiceLineMod", "", 1, 1, 2);
-            writer.Uo(request);
-            lines = writer.HH(1);
+            writer.ReadLines(request);
+            lines = writer.GetFragment(1);
             break;
           }
           case 4: {
             ItemLineList writer = new ItemLineList(this, "PurchaseOrderLine", "", "PurchaseOrderLineMod", "", 1, 1, 2);
-            writer.Uo(request);
-            lines = writer.HH(1);
+            writer.ReadLines(request);
+            lines = writer.GetFragment(1);
             break;
           }
           case 5: {
             ItemLineList writer = new ItemLineList(this, "SalesOrderLine", "", "SalesOrderLineMod", "", 1, 1, 2);
-            writer.Uo(request);
-            lines = writer.HH(1);
+            writer.ReadLines(request);
+            lines = writer.GetFragment(1);
             break;
           }
           case 6: {
             ItemLineList writer = new ItemLineList(this, "SalesReceiptLine", "", "SalesReceiptLineMod", "", 1, 1, 2);
-            writer.Uo(request);
-            lines = writer.HH(1);
+            writer.ReadLines(request);
+            lines = writer.GetFragment(1);
             break;
           }
           default:
             if (this.BuildModRequest() == 1) {
               ItemLineList writer = new ItemLineList(this, "CreditMemoLine", "", "CreditMemoLineMod", "", 1, 1, 2);
-              writer.Uo(request);
-              lines = writer.HH(1);
+              writer.ReadLines(request);
+              lines = writer.GetFragment(1);
             } else {
               ItemLineList writer = new ItemLineList(this, "ItemLine", "", "ItemLineMod", "", 1, 1, 2);
-              writer.Uo(request);
-              lines = writer.HH(1);
+              writer.ReadLines(request);
+              lines = writer.GetFragment(1);
             }
             break;
         }
@@ -343,44 +343,44 @@ namespace DataAccess
     public void ParseXml(string xml)
     {
       QbXmlDocument document = new QbXmlDocument();
-      document.HW(true);
-      document.HG(xml);
-      document.HD("/[1]");
-      QbNode root = document.dlc;
+      document.SetIgnoreWhitespace(true);
+      document.Load(xml);
+      document.MoveTo("/[1]");
+      QbNode root = document.CurrentNode;
       // The root name is kept so that groupType can be chosen after the child loop.
-      string rootName = root.Ka();
-      ObjectList children = root.Ko();
+      string rootName = root.GetName();
+      ObjectList children = root.GetChildren();
       bool notMatched;
       // Only direct children are examined, and names must match exactly. Other children are
       // ignored, and a repeated child overwrites the earlier value.
       for (int i = 0; i < children.Size(); ++i) {
         QbNode child = (QbNode) children.Get(i);
-        string name = child.Ka();
+        string name = child.GetName();
         notMatched = !name.Equals("TxnLineID");
         if (!notMatched) {
-          this.SetTxnLineId(child.Ke());
+          this.SetTxnLineId(child.GetValue());
         } else {
           notMatched = !name.Equals("Quantity");
           if (!notMatched) {
-            this.quantity.UM(child.Ke());
+            this.quantity.LoadValue(child.GetValue());
           } else {
             notMatched = !name.Equals("UnitOfMeasure");
             if (!notMatched) {
-              this.unitOfMeasure = child.Ke();
+              this.unitOfMeasure = child.GetValue();
             } else {
               notMatched = !name.Equals("TotalAmount");
               if (!notMatched) {
-                this.totalAmount = child.Ke();
+                this.totalAmount = child.GetValue();
               } else {
                 notMatched = !name.Equals("Desc");
                 if (!notMatched) {
-                  this.SetDescription(child.Ke());
+                  this.SetDescription(child.GetValue());
                 } else {
                   notMatched = !name.Equals("ItemGroupRef");
                   if (!notMatched) {
-                    // The ItemGroupRef child goes through document.HJ before UM, while the other
-                    // children pass their Ke() text.
-                    this.itemGroupRef.UM(document.HJ(child));
+                    // The ItemGroupRef child goes through document.GetInnerXml before LoadValue, while the other
+                    // children pass their GetValue() text.
+                    this.itemGroupRef.LoadValue(document.GetInnerXml(child));
                   }
                 }
               }
@@ -389,7 +389,7 @@ namespace DataAccess
         }
       }
       // This runs after the loop whether or not a Quantity child was present.
-      this.quantity.UP(false);
+      this.quantity.SetGiven(false);
       // Prefixes are tested in the order Estimate, Invoice, PurchaseOrder, SalesOrder,
       // SalesReceipt, CreditMemo, and any other root gives 0. Example: a root of
       // InvoiceLineGroupRet sets 3, so itemLines get InvoiceLineRet and InvoiceLine.
@@ -426,7 +426,7 @@ namespace DataAccess
       }
       // This runs after SetGroupType, so itemLines read the document with the names already set
       // for the document kind.
-      this.itemLines.Uo(document);
+      this.itemLines.ReadLines(document);
     }
   }
 }

@@ -1,7 +1,7 @@
 /*
  * Represents an item line built on ItemLineBase's fields and a manually-closed flag, arranged in
- * a 20-entry list. The xml constructor parses through UM and also keeps the raw fragment in
- * NamedItemBase's t. BuildXml sets the QbField H member to 1 before every build. GetElementName
+ * a 20-entry list. The xml constructor parses through LoadValue and also keeps the raw fragment in
+ * NamedItemBase's sourceXml. BuildXml sets the QbField operation member to 1 before every build. GetElementName
  * falls back to ItemLineMod when the base gives no name.
  */
 namespace DataAccess
@@ -18,8 +18,8 @@ namespace DataAccess
     public ItemLine(string xml)
       : base("Items Undefined", 1, 1, 2)
     {
-      this.UM(xml);
-      ((NamedItemBase) this).t = xml;
+      this.LoadValue(xml);
+      this.sourceXml = xml;
     }
 
     public override string GetElementName() {
@@ -31,7 +31,7 @@ namespace DataAccess
 
     internal override string BuildXml()
     {
-      ((QbField) this).H = 1;
+      this.operation = 1;
       string xml = base.BuildXml();
       return xml;
     }
@@ -41,40 +41,40 @@ namespace DataAccess
       // The base runs first so that its field objects exist, and the array built after it replaces
       // whatever list the base assigned.
       base.InitializeFields();
-      this.isManuallyClosed = new BoolIntField((QbMessageBase) null, 0, "IsManuallyClosed", "IsManuallyClosed", 2, 1, 2);
-      cyc = 0;
+      this.isManuallyClosed = new BoolIntField(null, 0, "IsManuallyClosed", "IsManuallyClosed", 2, 1, 2);
+      fieldCount = 0;
       QbField[] fields = new QbField[20];
-      ((FieldListBase) this).L = fields;
-      fields[cyc++] = (QbField) cyd;
-      fields[cyc++] = (QbField) ((ItemLineFieldsBase) this).L;
-      fields[cyc++] = (QbField) ((ElementBase) this).L;
-      fields[cyc++] = (QbField) cyh;
-      fields[cyc++] = (QbField) cye;
-      fields[cyc++] = (QbField) ((ElementBase) this).t;
-      fields[cyc++] = (QbField) cym;
-      fields[cyc++] = (QbField) cyn;
-      fields[cyc++] = (QbField) base.L;
-      fields[cyc++] = (QbField) cyj;
-      fields[cyc++] = (QbField) ((ItemLineFieldsBase) this).t;
-      fields[cyc++] = (QbField) ((ItemLineFieldsBase) this).S;
-      fields[cyc++] = (QbField) cyi;
-      fields[cyc++] = (QbField) cyo;
-      fields[cyc++] = (QbField) ((ItemLineFieldsBase) this).U;
-      fields[cyc++] = (QbField) cyk;
-      fields[cyc++] = (QbField) this.H;
-      fields[cyc++] = (QbField) cyp;
-      fields[cyc++] = (QbField) cyq;
-      fields[cyc++] = (QbField) this.isManuallyClosed;
+      this.fields = fields;
+      fields[fieldCount++] = txnLineId;
+      fields[fieldCount++] = this.itemRef;
+      fields[fieldCount++] = this.accountRef;
+      fields[fieldCount++] = inventorySiteRef;
+      fields[fieldCount++] = quantity;
+      fields[fieldCount++] = this.description;
+      fields[fieldCount++] = unitOfMeasure;
+      fields[fieldCount++] = cost;
+      fields[fieldCount++] = base.amount;
+      fields[fieldCount++] = memo;
+      fields[fieldCount++] = this.customerRef;
+      fields[fieldCount++] = this.classRef;
+      fields[fieldCount++] = salesTaxCodeRef;
+      fields[fieldCount++] = billableStatus;
+      fields[fieldCount++] = this.overrideItemAccountRef;
+      fields[fieldCount++] = serialNumber;
+      fields[fieldCount++] = this.salesRepRef;
+      fields[fieldCount++] = lotNumber;
+      fields[fieldCount++] = overrideUOMSetRef;
+      fields[fieldCount++] = this.isManuallyClosed;
     }
 
     public int GetIsManuallyClosed()
     {
-      return this.isManuallyClosed.HL();
+      return this.isManuallyClosed.GetFlag();
     }
 
     public void SetIsManuallyClosed(int value)
     {
-      this.isManuallyClosed.HJ(value);
+      this.isManuallyClosed.SetFlag(value);
     }
   }
 }

@@ -1,6 +1,6 @@
 /*
  * Collects item lines for one document section. Each line added is built from its XML and then
- * given the list's cyy, S, t and U values through Uc, Uo, Ue and UP, so every line carries the
+ * given the list's lineName, groupName, lineRetName and groupRetName values through SetLineName, SetElementName, SetRetName and SetGroupName, so every line carries the
  * list's settings.
  */
 using System.Data.RSSBus.QuickBooks;
@@ -18,11 +18,11 @@ namespace DataAccess
 
     public override void AddItemLine(string xml)
     {
-      base.L.Add((object) new ItemLine(xml));
-      ((ElementBase) base.L.Last()).Uc(cyy);
-      ((ElementBase) base.L.Last()).Uo(this.S);
-      ((ElementBase) base.L.Last()).Ue(this.t);
-      ((ElementBase) base.L.Last()).UP(this.U);
+      base.lines.Add((object) new ItemLine(xml));
+      ((ElementBase) base.lines.Last()).SetLineName(lineName);
+      ((ElementBase) base.lines.Last()).SetElementName(this.groupName);
+      ((ElementBase) base.lines.Last()).SetRetName(this.lineRetName);
+      ((ElementBase) base.lines.Last()).SetGroupName(this.groupRetName);
     }
   }
 }

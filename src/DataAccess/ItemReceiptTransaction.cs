@@ -33,58 +33,58 @@ namespace DataAccess
     public ItemReceiptTransaction(object source, object owner)
       : base(owner)
     {
-      // cvv is set only when source is a ReceiptSourceTxn; any other source, null included, leaves
-      // cvv as the base set it.
+      // base.source is set only when source is a ReceiptSourceTxn; any other source, null included, leaves
+      // base.source as the base set it.
       bool isReceiptSource = source is ReceiptSourceTxn;
       if (isReceiptSource) {
-        cvv = (ReceiptSourceTxn) source;
+        base.source = (ReceiptSourceTxn) source;
       }
       this.InitializeFields();
     }
 
     internal protected override void InitializeFields()
     {
-      // The base runs first because the array below also holds base fields such as czx, daf and
-      // dae.
+      // The base runs first because the array below also holds base fields such as txnNumber, currencyRef and
+      // externalGuid.
       base.InitializeFields();
-      czz = new AmountField((QbMessageBase) this, "", "TotalAmount", "TotalAmount", 2, 2, 0);
-      czy = new DateField((QbMessageBase) this, "", "TransactionDate", "TxnDate", 1, 1, 2);
-      this.linkToTxnId = new StringField((QbMessageBase) this, "", "LinkToTxnID", "LinkToTxnID", 1, 2, 2);
-      cyz = new LinkedTxnField((QbMessageBase) this, "LinkedTxn", "", "LinkedTxn", "", 2, 2, 0);
+      totalAmount = new AmountField(this, "", "TotalAmount", "TotalAmount", 2, 2, 0);
+      txnDate = new DateField(this, "", "TransactionDate", "TxnDate", 1, 1, 2);
+      this.linkToTxnId = new StringField(this, "", "LinkToTxnID", "LinkToTxnID", 1, 2, 2);
+      linkedTxn = new LinkedTxnField(this, "LinkedTxn", "", "LinkedTxn", "", 2, 2, 0);
       FieldCount = 0;
       Fields = new QbField[18];
-      Fields[FieldCount++] = (QbField) ((TransactionCoreBase) this).L;
-      Fields[FieldCount++] = (QbField) ((TransactionCoreBase) this).t;
-      Fields[FieldCount++] = (QbField) this.S;
-      Fields[FieldCount++] = (QbField) this.U;
-      Fields[FieldCount++] = (QbField) czx;
-      Fields[FieldCount++] = (QbField) base.L;
-      Fields[FieldCount++] = (QbField) base.t;
-      Fields[FieldCount++] = (QbField) czy;
-      Fields[FieldCount++] = (QbField) czz;
-      Fields[FieldCount++] = (QbField) daf;
-      Fields[FieldCount++] = (QbField) this.K;
-      Fields[FieldCount++] = (QbField) this.H;
-      Fields[FieldCount++] = (QbField) this.linkToTxnId;
-      Fields[FieldCount++] = (QbField) cyz;
-      Fields[FieldCount++] = (QbField) dae;
-      Fields[FieldCount++] = (QbField) ((LinkedBase) this).L;
-      // This index is taken after LinkedBase's L lands in slot 15, so firstFieldIndex is 15. dad
-      // and dac then fill 16 and 17, which makes lastFieldIndex 17 and uses all 18 slots.
+      Fields[FieldCount++] = this.txnId;
+      Fields[FieldCount++] = this.timeCreated;
+      Fields[FieldCount++] = this.timeModified;
+      Fields[FieldCount++] = this.editSequence;
+      Fields[FieldCount++] = txnNumber;
+      Fields[FieldCount++] = base.vendorRef;
+      Fields[FieldCount++] = base.apAccountRef;
+      Fields[FieldCount++] = txnDate;
+      Fields[FieldCount++] = totalAmount;
+      Fields[FieldCount++] = currencyRef;
+      Fields[FieldCount++] = this.refNumber;
+      Fields[FieldCount++] = this.memo;
+      Fields[FieldCount++] = this.linkToTxnId;
+      Fields[FieldCount++] = linkedTxn;
+      Fields[FieldCount++] = externalGuid;
+      Fields[FieldCount++] = this.expenseLines;
+      // This index is taken after LinkedBase's expenseLines lands in slot 15, so firstFieldIndex is 15. itemLines
+      // and itemGroupLines then fill 16 and 17, which makes lastFieldIndex 17 and uses all 18 slots.
       this.firstFieldIndex = FieldCount - 1;
-      Fields[FieldCount++] = (QbField) dad;
-      Fields[FieldCount++] = (QbField) dac;
+      Fields[FieldCount++] = itemLines;
+      Fields[FieldCount++] = itemGroupLines;
       this.lastFieldIndex = FieldCount - 1;
     }
 
     public void SetLinkToTxnId(string value)
     {
-      this.linkToTxnId.HN(value);
+      this.linkToTxnId.SetString(value);
     }
 
     public ObjectList GetLinkedTxn()
     {
-      return cyz.Ue();
+      return linkedTxn.GetLinks();
     }
 
     /// <summary>

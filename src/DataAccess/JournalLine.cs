@@ -3,7 +3,7 @@
  * sales tax item and billable status, kept in a nine-entry field list. The start and end tags are
  * built from the line type, which is why JournalLines sets journalLineType to 1 or 2 before the
  * line is written. Modify requests use JournalLineMod whatever the type. The xml constructor
- * parses a fragment through UM, and the getters and setters forward to the field objects.
+ * parses a fragment through LoadValue, and the getters and setters forward to the field objects.
  */
 using System;
 
@@ -32,14 +32,14 @@ namespace DataAccess
     public JournalLine(string xml)
       : this()
     {
-      UM(xml);
+      LoadValue(xml);
     }
 
     public object Clone() {
       // The clone gets copies of the nine field objects, in its field list in the same order, so
       // a setter called on either one leaves the other as it is.
       JournalLine clone = (JournalLine) MemberwiseClone();
-      clone.cyd = (StringField) cyd.Copy();
+      clone.txnLineId = (StringField) txnLineId.Copy();
       clone.journalLineType = (EnumField) this.journalLineType.Copy();
       clone.account = (QbSpecialField) this.account.Copy();
       clone.amount = (AmountField) this.amount.Copy();
@@ -48,47 +48,47 @@ namespace DataAccess
       clone.classRef = (QbSpecialField) this.classRef.Copy();
       clone.taxItem = (QbSpecialField) this.taxItem.Copy();
       clone.billableStatus = (EnumField) this.billableStatus.Copy();
-      ((FieldListBase) clone).L = new QbField[] { clone.cyd, clone.journalLineType, clone.account, clone.amount, clone.memo,
+      ((FieldListBase) clone).fields = new QbField[] { clone.txnLineId, clone.journalLineType, clone.account, clone.amount, clone.memo,
         clone.entity, clone.classRef, clone.taxItem, clone.billableStatus };
       return clone;
     }
 
     internal protected override void InitializeFields()
     {
-      cyd = new StringField((QbMessageBase) null, "", "LineId", "TxnLineID", 2, 0, 0);
+      txnLineId = new StringField(null, "", "LineId", "TxnLineID", 2, 0, 0);
       // The type starts at 0, which is neither of the registered values (Debit 1, Credit 2);
       // JournalLines' MergeLines assigns one of them.
-      this.journalLineType = new EnumField((QbMessageBase) null, 0, "JournalLineType", "JournalLineType", 2, 1, 1, 2);
-      this.account = new QbSpecialField((QbMessageBase) null, "", "Account", "AccountRef", 0, 1, 2);
-      this.amount = new AmountField((QbMessageBase) null, "", "Amount", "Amount", 0, 1, 2);
-      this.memo = new StringField((QbMessageBase) null, "", "Memo", "Memo", 1, 1, 2);
-      this.entity = new QbSpecialField((QbMessageBase) null, "", "Entity", "EntityRef", 1, 1, 2);
-      this.classRef = new QbSpecialField((QbMessageBase) null, "", "Class", "ClassRef", 1, 1, 2);
-      this.billableStatus = new EnumField((QbMessageBase) null, 0, "BillableStatus", "BillableStatus", 1, 1, 2, 3);
-      this.taxItem = new QbSpecialField((QbMessageBase) null, "", "TaxItem", "ItemSalesTaxRef", 1, 1, 2);
-      this.taxItem.Ht("6.0");
-      this.billableStatus.Ht("3.0");
+      this.journalLineType = new EnumField(null, 0, "JournalLineType", "JournalLineType", 2, 1, 1, 2);
+      this.account = new QbSpecialField(null, "", "Account", "AccountRef", 0, 1, 2);
+      this.amount = new AmountField(null, "", "Amount", "Amount", 0, 1, 2);
+      this.memo = new StringField(null, "", "Memo", "Memo", 1, 1, 2);
+      this.entity = new QbSpecialField(null, "", "Entity", "EntityRef", 1, 1, 2);
+      this.classRef = new QbSpecialField(null, "", "Class", "ClassRef", 1, 1, 2);
+      this.billableStatus = new EnumField(null, 0, "BillableStatus", "BillableStatus", 1, 1, 2, 3);
+      this.taxItem = new QbSpecialField(null, "", "TaxItem", "ItemSalesTaxRef", 1, 1, 2);
+      this.taxItem.SetMinimumVersion("6.0");
+      this.billableStatus.SetMinimumVersion("3.0");
       // Registers the three billable labels with codes 1 to 3. SetBillableStatus and
       // GetBillableStatus work through this same field with integers.
-      this.billableStatus.Sa("Billable", 1);
-      this.billableStatus.Sa("NotBillable", 2);
-      this.billableStatus.Sa("HasBeenBilled", 3);
-      this.journalLineType.Sa("Debit", 1);
-      this.journalLineType.Sa("Credit", 2);
-      cyc = 0;
+      this.billableStatus.AddValue("Billable", 1);
+      this.billableStatus.AddValue("NotBillable", 2);
+      this.billableStatus.AddValue("HasBeenBilled", 3);
+      this.journalLineType.AddValue("Debit", 1);
+      this.journalLineType.AddValue("Credit", 2);
+      fieldCount = 0;
       QbField[] fields = new QbField[9];
-      ((FieldListBase) this).L = fields;
-      // cyd, the TxnLineID field, comes first and the line type second, both ahead of account and
+      this.fields = fields;
+      // txnLineId, the TxnLineID field, comes first and the line type second, both ahead of account and
       // amount.
-      fields[cyc++] = (QbField) cyd;
-      fields[cyc++] = (QbField) this.journalLineType;
-      fields[cyc++] = (QbField) this.account;
-      fields[cyc++] = (QbField) this.amount;
-      fields[cyc++] = (QbField) this.memo;
-      fields[cyc++] = (QbField) this.entity;
-      fields[cyc++] = (QbField) this.classRef;
-      fields[cyc++] = (QbField) this.taxItem;
-      fields[cyc++] = (QbField) this.billableStatus;
+      fields[fieldCount++] = txnLineId;
+      fields[fieldCount++] = this.journalLineType;
+      fields[fieldCount++] = this.account;
+      fields[fieldCount++] = this.amount;
+      fields[fieldCount++] = this.memo;
+      fields[fieldCount++] = this.entity;
+      fields[fieldCount++] = this.classRef;
+      fields[fieldCount++] = this.taxItem;
+      fields[fieldCount++] = this.billableStatus;
     }
 
     public override string GetStartTag() {
@@ -113,122 +113,122 @@ namespace DataAccess
     }
 
     public override string GetLineElementName() {
-      // The middle part comes from journalLineType.Ux(), so the type has to be set before any tag
+      // The middle part comes from journalLineType.GetValue(), so the type has to be set before any tag
       // is built.
-      string name = "Journal" + this.journalLineType.Ux() + "Line";
+      string name = "Journal" + this.journalLineType.GetValue() + "Line";
       return name;
     }
 
     public string GetAccountValue()
     {
-      // The Value getters for account, entity, class and tax item read through Ht, while the Name
-      // getters read through HL.
-      return this.account.Ht();
+      // The Value getters for account, entity, class and tax item read through GetFullName, while the Name
+      // getters read through GetListId.
+      return this.account.GetFullName();
     }
 
     public string GetAccountName()
     {
-      return this.account.HL();
+      return this.account.GetListId();
     }
 
     public string GetAmount()
     {
-      return this.amount.HL();
+      return this.amount.GetString();
     }
 
     public string GetMemo()
     {
-      return this.memo.HL();
+      return this.memo.GetString();
     }
 
     public string GetEntityValue()
     {
-      return this.entity.Ht();
+      return this.entity.GetFullName();
     }
 
     public string GetEntityName()
     {
-      return this.entity.HL();
+      return this.entity.GetListId();
     }
 
     public string GetClassValue()
     {
-      return this.classRef.Ht();
+      return this.classRef.GetFullName();
     }
 
     public string GetClassName()
     {
-      return this.classRef.HL();
+      return this.classRef.GetListId();
     }
 
     public int GetBillableStatus()
     {
-      return this.billableStatus.HL();
+      return this.billableStatus.GetCode();
     }
 
     public string GetTaxItemName()
     {
-      return this.taxItem.HL();
+      return this.taxItem.GetListId();
     }
 
     public string GetTaxItemValue()
     {
-      return this.taxItem.Ht();
+      return this.taxItem.GetFullName();
     }
 
     public void SetAccountRef(string value)
     {
-      this.account.HR(value);
+      this.account.SetFullName(value);
     }
 
     public void SetAccountName(string value)
     {
-      this.account.HJ(value);
+      this.account.SetListId(value);
     }
 
     public void SetAmount(string value)
     {
-      this.amount.HK(value);
+      this.amount.SetAmount(value);
     }
 
     public void SetMemo(string value)
     {
-      this.memo.Hi(value);
+      this.memo.SetString(value);
     }
 
     public void SetEntityRef(string value)
     {
-      this.entity.HR(value);
+      this.entity.SetFullName(value);
     }
 
     public void SetEntityName(string value)
     {
-      this.entity.HJ(value);
+      this.entity.SetListId(value);
     }
 
     public void SetClassRef(string value)
     {
-      this.classRef.HR(value);
+      this.classRef.SetFullName(value);
     }
 
     public void SetClassName(string value)
     {
-      this.classRef.HJ(value);
+      this.classRef.SetListId(value);
     }
 
     public void SetBillableStatus(int value)
     {
-      this.billableStatus.HJ(value);
+      this.billableStatus.SetCode(value);
     }
 
     public void SetTaxItemName(string value)
     {
-      this.taxItem.HJ(value);
+      this.taxItem.SetListId(value);
     }
 
     public void SetTaxItemRef(string value)
     {
-      this.taxItem.HR(value);
+      this.taxItem.SetFullName(value);
     }
   }
 }

@@ -1,7 +1,7 @@
 /*
  * Collects journal debit and credit lines parsed from XML and rebuilds them into one ordered list
  * before output. AddLine files each line under debit or credit by its opening tag and records its
- * HL key when that key is not empty. MergeLines refills the base list in key order and stamps each
+ * GetLineId key when that key is not empty. MergeLines refills the base list in key order and stamps each
  * line's journalLineType. It then appends lines without a key and hands the result to the base
  * MergeLines.
  */
@@ -41,7 +41,7 @@ namespace DataAccess
           this.creditLines.Add((object) line);
         }
       }
-      string key = ((ElementBase) line).HL();
+      string key = ((ElementBase) line).GetLineId();
       // Only non-empty keys are kept, so lines without a key are reached later by the debit and
       // credit sweeps in MergeLines.
       notFound = key.Length <= 0;
@@ -55,17 +55,17 @@ namespace DataAccess
     {
       // Example: adding D1 with key 1, C1 with key 2 and D2 with no key gives lineKeys [1, 2]. The
       // key loop yields D1 then C1, and the debit sweep appends D2, so L becomes D1, C1, D2.
-      base.L.Clear();
+      base.lines.Clear();
       for (int i = 0; i < this.lineKeys.Size(); ++i) {
         string key = (string) this.lineKeys.Get(i);
         JournalLine line = (JournalLine) null;
         if (key != null && !key.Equals("")) {
           for (int j = 0; j < this.debitLines.Size(); ++j) {
             line = (JournalLine) this.debitLines.Get(j);
-            if (((ElementBase) line).HL().Equals(key)) {
+            if (((ElementBase) line).GetLineId().Equals(key)) {
               // In JournalLine's enum, 1 is Debit and 2 is Credit, and that value decides the
               // element name the line writes.
-              line.journalLineType.HN(1);
+              line.journalLineType.SetCode(1);
               key = (string) null;
               break;
             }
@@ -74,8 +74,8 @@ namespace DataAccess
         if (key != null && !key.Equals("")) {
           for (int j = 0; j < this.creditLines.Size(); ++j) {
             line = (JournalLine) this.creditLines.Get(j);
-            if (((ElementBase) line).HL().Equals(key)) {
-              line.journalLineType.HN(2);
+            if (((ElementBase) line).GetLineId().Equals(key)) {
+              line.journalLineType.SetCode(2);
               key = (string) null;
               break;
             }
@@ -83,25 +83,25 @@ namespace DataAccess
         }
         // key becomes null only when a match is found, so a key that matches no line adds nothing.
         if (key == null && line != null) {
-          base.L.Add((object) line);
+          base.lines.Add((object) line);
         }
       }
       for (int i = 0; i < this.debitLines.Size(); ++i) {
         JournalLine line = (JournalLine) this.debitLines.Get(i);
         // The IndexOf check stops keyed lines that are already placed from being added a second
         // time.
-        bool notMerged = base.L.IndexOf((object) line) == -1;
+        bool notMerged = base.lines.IndexOf((object) line) == -1;
         if (notMerged) {
-          line.journalLineType.HN(1);
-          base.L.Add((object) line);
+          line.journalLineType.SetCode(1);
+          base.lines.Add((object) line);
         }
       }
       for (int i = 0; i < this.creditLines.Size(); ++i) {
         JournalLine line = (JournalLine) this.creditLines.Get(i);
-        bool notMerged = base.L.IndexOf((object) line) == -1;
+        bool notMerged = base.lines.IndexOf((object) line) == -1;
         if (notMerged) {
-          line.journalLineType.HN(2);
-          base.L.Add((object) line);
+          line.journalLineType.SetCode(2);
+          base.lines.Add((object) line);
         }
       }
       string xml = base.MergeLines();

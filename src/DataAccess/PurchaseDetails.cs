@@ -1,9 +1,9 @@
 /*
  * Holds an item's purchase cost, description, date, preferred vendor and three account references,
  * each in its own field object that has this instance as its owner. The getters and setters only
- * forward to those objects. Vendor and account names are set through HJ and read through HL,
- * references are set through HR and read through Ht, and the Value getters read through Ux.
- * Description, date and cost are set through UM and read through HL. The class derives from no
+ * forward to those objects. Vendor and account names are set through SetListId and read through GetListId,
+ * references are set through SetFullName and read through GetFullName, and the Value getters read through GetValue.
+ * Description, date and cost are set through LoadValue and read through GetString. The class derives from no
  * field-list base, so it keeps no ordered field array.
  */
 using System;
@@ -28,9 +28,9 @@ namespace DataAccess
     {
       // Every field gets N/A as its second name, and only expenseAccount passes 2 instead of 0 as
       // its middle number.
-      this.date = new DateField((object) this, "", "PurchaseDate", "N/A", 0, 0, 2);
-      this.cost = new AmountField((object) this, "", "PurchaseCost", "N/A", 0, 0, 2);
-      this.description = new StringField((object) this, "", "PurchaseDescription", "N/A", 0, 0, 2);
+      this.date = new DateField(this, "", "PurchaseDate", "N/A", 0, 0, 2);
+      this.cost = new AmountField(this, "", "PurchaseCost", "N/A", 0, 0, 2);
+      this.description = new StringField(this, "", "PurchaseDescription", "N/A", 0, 0, 2);
       this.preferredVendor = new QbSpecialField(this, "", "PurchasePreferredVendor", "N/A", 0, 0, 2);
       this.expenseAccount = new QbSpecialField(this, "", "PurchaseExpenseAccount", "N/A", 0, 2, 2);
       this.cogsAccount = new QbSpecialField(this, "", "PurchaseCOGSAccount", "N/A", 0, 0, 2);
@@ -39,132 +39,132 @@ namespace DataAccess
 
     public string GetCost()
     {
-      return this.cost.HL();
+      return this.cost.GetString();
     }
 
     public string GetDate()
     {
-      return this.date.HL();
+      return this.date.GetString();
     }
 
     public string GetDescription()
     {
-      return this.description.HL();
+      return this.description.GetString();
     }
 
     public string GetAssetAccountName()
     {
-      return this.assetAccount.HL();
+      return this.assetAccount.GetListId();
     }
 
     public string GetAssetAccountRef()
     {
-      return this.assetAccount.Ht();
+      return this.assetAccount.GetFullName();
     }
 
     public string GetCogsAccountName()
     {
-      return this.cogsAccount.HL();
+      return this.cogsAccount.GetListId();
     }
 
     public string GetCogsAccountRef()
     {
-      return this.cogsAccount.Ht();
+      return this.cogsAccount.GetFullName();
     }
 
     public string GetExpenseAccountName()
     {
-      return this.expenseAccount.HL();
+      return this.expenseAccount.GetListId();
     }
 
     public string GetExpenseAccountRef()
     {
-      return this.expenseAccount.Ht();
+      return this.expenseAccount.GetFullName();
     }
 
     public string GetVendorName()
     {
-      return this.preferredVendor.HL();
+      return this.preferredVendor.GetListId();
     }
 
     public string GetVendorRef()
     {
-      return this.preferredVendor.Ht();
+      return this.preferredVendor.GetFullName();
     }
 
     public void SetAssetAccountName(string value)
     {
-      this.assetAccount.HJ(value);
+      this.assetAccount.SetListId(value);
     }
 
     public void SetAssetAccountRef(string value)
     {
-      this.assetAccount.HR(value);
+      this.assetAccount.SetFullName(value);
     }
 
     public void SetCogsAccountName(string value)
     {
-      this.cogsAccount.HJ(value);
+      this.cogsAccount.SetListId(value);
     }
 
     public void SetCogsAccountRef(string value)
     {
-      this.cogsAccount.HR(value);
+      this.cogsAccount.SetFullName(value);
     }
 
     public void SetExpenseAccountName(string value)
     {
-      this.expenseAccount.HJ(value);
+      this.expenseAccount.SetListId(value);
     }
 
     public void SetExpenseAccountRef(string value)
     {
-      this.expenseAccount.HR(value);
+      this.expenseAccount.SetFullName(value);
     }
 
     public void SetVendorName(string value)
     {
-      this.preferredVendor.HJ(value);
+      this.preferredVendor.SetListId(value);
     }
 
     public void SetVendorRef(string value)
     {
-      this.preferredVendor.HR(value);
+      this.preferredVendor.SetFullName(value);
     }
 
     public void SetDescription(string value)
     {
-      this.description.UM(value);
+      this.description.LoadValue(value);
     }
 
     public void SetDate(string value)
     {
-      this.date.UM(value);
+      this.date.LoadValue(value);
     }
 
     public void SetCost(string value)
     {
-      this.cost.UM(value);
+      this.cost.LoadValue(value);
     }
 
     public string GetAssetAccountValue()
     {
-      return this.assetAccount.Ux();
+      return this.assetAccount.GetValue();
     }
 
     public string GetCogsAccountValue()
     {
-      return this.cogsAccount.Ux();
+      return this.cogsAccount.GetValue();
     }
 
     public string GetExpenseAccountValue()
     {
-      return this.expenseAccount.Ux();
+      return this.expenseAccount.GetValue();
     }
 
     public string GetVendorValue()
     {
-      return this.preferredVendor.Ux();
+      return this.preferredVendor.GetValue();
     }
 
     public object Clone() {

@@ -24,9 +24,9 @@ namespace DataAccess
 		protected string defaultValue;
 		protected string value = "";
 		/// <summary>Set when the value was given, so that an empty value is written too.</summary>
-		internal bool cxy;
+		internal bool given;
 		/// <summary>The operation (0 add, 1 modify) a line element is being written for.</summary>
-		internal int H;
+		internal int operation;
 
 		protected QbField(object owner, string defaultValue, string name, string tag, int addUsage, int modUsage, int access)
 		{
@@ -39,7 +39,7 @@ namespace DataAccess
 			this.access = access;
 		}
 
-		public string HN()
+		public string GetName()
 		{
 			return this.name;
 		}
@@ -50,87 +50,87 @@ namespace DataAccess
 			return (QbField)this.MemberwiseClone();
 		}
 
-		public string UW()
+		public string GetTag()
 		{
 			return this.tag;
 		}
 
 		/// <summary>Renames the field's element.</summary>
-		public void HJ(string tag)
+		public void SetTag(string tag)
 		{
 			this.tag = tag;
 		}
 
 		/// <summary>Takes the value as the reply gives it.</summary>
-		public virtual void UM(string value)
+		public virtual void LoadValue(string value)
 		{
 			this.value = value;
 		}
 
 		/// <summary>The field's fragment.</summary>
-		public string UM()
+		public string GetFragment()
 		{
-			return this.HH(0);
+			return this.GetFragment(0);
 		}
 
-		public void UP(bool given)
+		public void SetGiven(bool given)
 		{
-			this.cxy = given;
+			this.given = given;
 		}
 
-		public bool UY()
+		public bool IsGiven()
 		{
-			return this.cxy;
+			return this.given;
 		}
 
 		/// <summary>True when the field has a value.</summary>
-		public virtual bool UB()
+		public virtual bool HasValue()
 		{
 			return this.value.Length > 0;
 		}
 
 		/// <summary>How the operation uses the field: add and modify as given, an export writes what is set.</summary>
-		public int UB(int flags)
+		public int GetUsage(int flags)
 		{
 			return flags == 0 ? this.addUsage : flags == 1 ? this.modUsage : flags == 7 || flags == 8 ? 1 : 2;
 		}
 
-		public virtual string Ux()
+		public virtual string GetValue()
 		{
 			return this.value.Length > 0 ? this.value : this.defaultValue;
 		}
 
 		/// <summary>True when the field has a fragment to write: it is set and its version is reached.</summary>
-		public bool UW(int flags)
+		public bool HasFragment(int flags)
 		{
 			QbMessageBase request = this.owner as QbMessageBase;
-			return (this.UB() || this.cxy) && (this.minimumVersion == null || request == null || request.UB(this.minimumVersion));
+			return (this.HasValue() || this.given) && (this.minimumVersion == null || request == null || request.IsVersionAtLeast(this.minimumVersion));
 		}
 
-		public virtual string HH(int flags)
+		public virtual string GetFragment(int flags)
 		{
-			return "<" + this.tag + ">" + SecurityElement.Escape(this.Ux()) + "</" + this.tag + ">";
+			return "<" + this.tag + ">" + SecurityElement.Escape(this.GetValue()) + "</" + this.tag + ">";
 		}
 
 		/// <summary>True for a field of the desktop program alone; none is.</summary>
-		public bool HU()
+		public bool IsDesktopOnly()
 		{
 			return false;
 		}
 
 		/// <summary>True for a field of QuickBooks Online alone; none is.</summary>
-		public bool HK()
+		public bool IsOnlineOnly()
 		{
 			return false;
 		}
 
-		public int Ht()
+		public int GetAccess()
 		{
 			return this.access;
 		}
 
 		/// <summary>Sets the QBXML version the field needs.</summary>
-		public void Ht(string version)
+		public void SetMinimumVersion(string version)
 		{
 			this.minimumVersion = version;
 		}
@@ -148,17 +148,12 @@ namespace DataAccess
 		{
 		}
 
-		public string HL()
+		public string GetString()
 		{
-			return this.Ux();
+			return this.GetValue();
 		}
 
-		public void Hi(string value)
-		{
-			this.value = value;
-		}
-
-		public void HN(string value)
+		public void SetString(string value)
 		{
 			this.value = value;
 		}
@@ -179,7 +174,7 @@ namespace DataAccess
 		{
 		}
 
-		public void HK(string value)
+		public void SetAmount(string value)
 		{
 			this.value = value;
 		}
@@ -192,7 +187,7 @@ namespace DataAccess
 		{
 		}
 
-		public void HR(string value)
+		public void SetQuantity(string value)
 		{
 			this.value = value;
 		}
@@ -223,18 +218,18 @@ namespace DataAccess
 		{
 		}
 
-		public int HL()
+		public int GetFlag()
 		{
-			return RSBUtils.GetAsBool(this.Ux()) ? 1 : 0;
+			return RSBUtils.GetAsBool(this.GetValue()) ? 1 : 0;
 		}
 
-		public void HJ(int value)
+		public void SetFlag(int value)
 		{
 			this.value = value != 0 ? "true" : "false";
 		}
 	}
 
-	/// <summary>One of the named values Sa registers, given and read by its number and written by its name.</summary>
+	/// <summary>One of the named values AddValue registers, given and read by its number and written by its name.</summary>
 	internal class EnumField : QbField
 	{
 		private readonly ObjectList names = new ObjectList();
@@ -245,31 +240,26 @@ namespace DataAccess
 		{
 		}
 
-		public void Sa(string name, int code)
+		public void AddValue(string name, int code)
 		{
 			this.names.Add(name);
 			this.codes.Add(code);
 		}
 
-		public int HL()
+		public int GetCode()
 		{
 			int index = this.names.IndexOf(this.value);
 			return index == -1 ? 0 : (int)this.codes.Get(index);
 		}
 
-		public void HJ(int code)
+		public void SetCode(int code)
 		{
 			int index = this.codes.IndexOf(code);
 			this.value = index == -1 ? "" : (string)this.names.Get(index);
 		}
-
-		public void HN(int code)
-		{
-			this.HJ(code);
-		}
 	}
 
-	/// <summary>A reference to a list entry, by its ListID (HJ, HL) and its FullName (HR, Ht).</summary>
+	/// <summary>A reference to a list entry, by its ListID (SetListId, GetListId) and its FullName (SetFullName, GetFullName).</summary>
 	internal class QbSpecialField : QbField
 	{
 		private string listId = "";
@@ -280,28 +270,28 @@ namespace DataAccess
 		{
 		}
 
-		public new void HJ(string listId)
+		public void SetListId(string listId)
 		{
 			this.listId = listId;
 		}
 
-		public string HL()
+		public string GetListId()
 		{
 			return this.listId;
 		}
 
-		public void HR(string fullName)
+		public void SetFullName(string fullName)
 		{
 			this.fullName = fullName;
 		}
 
-		public new string Ht()
+		public string GetFullName()
 		{
 			return this.fullName;
 		}
 
 		/// <summary>Reads the ListID and FullName of a reference's XML.</summary>
-		public override void UM(string xml)
+		public override void LoadValue(string xml)
 		{
 			XElement reference = XElement.Parse("<Ref>" + xml + "</Ref>");
 			foreach (XElement part in reference.Descendants())
@@ -311,20 +301,20 @@ namespace DataAccess
 			}
 		}
 
-		public override bool UB()
+		public override bool HasValue()
 		{
 			return this.listId.Length > 0 || this.fullName.Length > 0;
 		}
 
-		public override string Ux()
+		public override string GetValue()
 		{
 			return this.fullName.Length > 0 ? this.fullName : this.listId;
 		}
 
-		public override string HH(int flags)
+		public override string GetFragment(int flags)
 		{
-			return "<" + this.UW() + ">" + (this.listId.Length > 0 ? "<ListID>" + SecurityElement.Escape(this.listId) + "</ListID>" : "")
-				+ (this.fullName.Length > 0 ? "<FullName>" + SecurityElement.Escape(this.fullName) + "</FullName>" : "") + "</" + this.UW() + ">";
+			return "<" + this.GetTag() + ">" + (this.listId.Length > 0 ? "<ListID>" + SecurityElement.Escape(this.listId) + "</ListID>" : "")
+				+ (this.fullName.Length > 0 ? "<FullName>" + SecurityElement.Escape(this.fullName) + "</FullName>" : "") + "</" + this.GetTag() + ">";
 		}
 	}
 
@@ -338,12 +328,12 @@ namespace DataAccess
 		{
 		}
 
-		public override void UM(string xml)
+		public override void LoadValue(string xml)
 		{
 			this.links.Add(xml);
 		}
 
-		public ObjectList Ue()
+		public ObjectList GetLinks()
 		{
 			return this.links;
 		}

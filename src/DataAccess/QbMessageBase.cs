@@ -1,9 +1,9 @@
 /*
  * The base of the QBXML requests: the settings a request is sent with (the QBXML version, the
- * company file, the region), the request document's header and footer, and the send hook UZ,
+ * company file, the region), the request document's header and footer, and the send hook Send,
  * which hands a request to the QuickBooks program for the company file set on the object. Also
  * the exceptions the requests raise, the name (and value) of a setting read or written through
- * SP, and the writer that sets a custom field of a list or transaction.
+ * AccessSetting, and the writer that sets a custom field of a list or transaction.
  */
 using System;
 using System.Diagnostics;
@@ -15,25 +15,25 @@ namespace DataAccess
 	internal abstract class QbMessageBase
 	{
 		/// <summary>The version written on AcctSync exports.</summary>
-		internal static string L = "1.0";
+		internal static string ExportVersion = "1.0";
 		/// <summary>Cleared by every ResetRequest.</summary>
 		internal static int cwd;
 		/// <summary>The object that made this request; a custom field writer is made with it.</summary>
-		internal object cvl;
+		internal object parent;
 		/// <summary>The object the transaction was read from, handed on to a custom field writer.</summary>
-		internal object cvv;
+		internal object source;
 		internal object cwf;
 		/// <summary>The country code of the QuickBooks edition (US, CA, UK, AU or OZ).</summary>
-		internal string i = "US";
+		internal string countryCode = "US";
 		/// <summary>The connection ticket of QuickBooks Online; empty for the desktop program.</summary>
-		internal string D = "";
+		internal string onlineTicket = "";
 		private string version = "13.0";
 		private string companyFile = "";
 		private bool handedOn;
 
 		protected QbMessageBase(object parent)
 		{
-			this.cvl = parent;
+			this.parent = parent;
 		}
 
 		public abstract void SH(string name, string value);
@@ -41,119 +41,114 @@ namespace DataAccess
 		public abstract string US(string name);
 
 		/// <summary>Reads or writes a setting by name; this base knows none, so a read gives "".</summary>
-		protected internal virtual string SP(QbQueryArgument input)
+		protected internal virtual string AccessSetting(QbQueryArgument input)
 		{
 			return "";
 		}
 
 		/// <summary>The QBXML version requests are written for.</summary>
-		public string UW()
+		public string GetVersion()
 		{
 			return this.version;
 		}
 
-		public void UF(string version)
+		public void SetVersion(string version)
 		{
 			this.version = version;
 		}
 
 		/// <summary>True when the QBXML version is at least the one given.</summary>
-		public bool UB(string minimum)
+		public bool IsVersionAtLeast(string minimum)
 		{
 			return double.Parse(this.version, CultureInfo.InvariantCulture) >= double.Parse(minimum, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>The company file that requests are answered from.</summary>
-		public string UQ()
+		public string GetCompanyFile()
 		{
 			return this.companyFile;
 		}
 
-		public void Uo(string companyFile)
+		public void SetCompanyFile(string companyFile)
 		{
 			this.companyFile = companyFile;
 		}
 
 		/// <summary>A flag a request hands on to the custom field writers it makes; a modify clears it.</summary>
-		public bool UD()
+		public bool IsHandedOn()
 		{
 			return this.handedOn;
 		}
 
-		public void UD(bool value)
-		{
-			this.handedOn = value;
-		}
-
-		public void Ut(bool value)
+		public void SetHandedOn(bool value)
 		{
 			this.handedOn = value;
 		}
 
 		/// <summary>True for QuickBooks Online; these requests go to the desktop program.</summary>
-		public bool Ux()
+		public bool IsOnline()
 		{
 			return false;
 		}
 
 		/// <summary>The request document up to its messages.</summary>
-		public string UB()
+		public string GetHeader()
 		{
 			return "<?xml version=\"1.0\"?><?qbxml version=\"" + this.version + "\"?><QBXML><QBXMLMsgsRq onError=\"stopOnError\">";
 		}
 
 		/// <summary>The header for the operation of the flags; every operation has the same one.</summary>
-		public string UW(int flags)
+		public string GetHeader(int flags)
 		{
-			return this.UB();
+			return this.GetHeader();
 		}
 
-		public string UM()
+		public string GetFooter()
 		{
 			return "</QBXMLMsgsRq></QBXML>";
 		}
 
 		/// <summary>Called once a whole request is built; a request keeps no state between sends.</summary>
-		public void HK()
+		public void OnRequestBuilt()
 		{
 		}
 
-		public void Ua(string text)
+		public void Log(string text)
 		{
 			Trace.WriteLine(text);
 		}
 
 		/// <summary>Reports a warning that does not stop the request.</summary>
-		public void SY(int code, string message)
+		public void Warn(int code, string message)
 		{
 			Trace.WriteLine("Warning " + code + ": " + message);
 		}
 
 		/// <summary>Sends a request document to QuickBooks and returns the reply.</summary>
-		public string UZ(string request)
+		public string Send(string request)
 		{
 			return QuickBooks.Host.Process(this.companyFile, request);
 		}
 
 		/// <summary>Sends a request document as given and returns the reply.</summary>
-		public string SM(string request, int flags)
+		public string SendAsGiven(string request, int flags)
 		{
-			return this.UZ(request);
+			return this.Send(request);
 		}
 
-		/// <summary>The status of the reply at path, as tt gives it; null when it is OK.</summary>
-		internal QbException tL(QbXmlDocument reply, int flags, string path)
+		/// <summary>The status of the reply at path, as StatusException gives it; null when it is OK.</summary>
+		internal QbException CheckStatus(QbXmlDocument reply, int flags, string path)
 		{
-			reply.HD(path);
-			QbException status = this.tt(int.Parse(reply.HY("statusCode")), reply.HY("statusMessage"), flags);
-			return status.UZ() == 0 ? null : status;
+			reply.MoveTo(path);
+			QbException status = this.StatusException(int.Parse(reply.GetAttribute("statusCode")), reply.GetAttribute("statusMessage"), flags);
+			return status.GetCode() == 0 ? null : status;
 		}
 
 		/// <summary>
 		/// The exception for a reply's status: code 0 for OK, and for a query that found nothing
 		/// (status 1); any other code is the error to throw.
 		/// </summary>
-		internal QbException tt(int code, string message, int flags)
+		internal QbException StatusException(int code, string message, int flags)
 		{
 			return new QbException(code == 1 && flags == 5 ? 0 : code, message);
 		}
@@ -168,7 +163,7 @@ namespace DataAccess
 			this.code = code;
 		}
 
-		public int UZ()
+		public int GetCode()
 		{
 			return this.code;
 		}
@@ -190,7 +185,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// A setting read through SP by its name, with an index after a dot-path as "Lines.Item[2]".
+	/// A setting read through AccessSetting by its name, with an index after a dot-path as "Lines.Item[2]".
 	/// The requests here only read settings, so an argument carries no value.
 	/// </summary>
 	internal class QbQueryArgument
@@ -202,23 +197,23 @@ namespace DataAccess
 			this.name = name;
 		}
 
-		public string KW()
+		public string GetName()
 		{
 			return this.name;
 		}
 
-		public string KF()
+		public string GetValue()
 		{
 			return null;
 		}
 
 		/// <summary>True for a read.</summary>
-		public bool KM()
+		public bool IsRead()
 		{
 			return true;
 		}
 
-		public bool KZ(string name)
+		public bool IsNamed(string name)
 		{
 			return StringUtil.EqualsIgnoreCase(this.name, name);
 		}
@@ -229,7 +224,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The index in brackets at the end of the name, else -1.</summary>
-		public int KB()
+		public int GetIndex()
 		{
 			int open = this.name.LastIndexOf('[');
 			return open == -1 || !this.name.EndsWith("]") ? -1 : int.Parse(this.name.Substring(open + 1, this.name.Length - open - 2));
@@ -239,20 +234,20 @@ namespace DataAccess
 	/// <summary>A field's index and whether it was named as itself, by its Id or by its Name.</summary>
 	internal class FieldLookup
 	{
-		public int L;
-		public int t;
+		public int Index;
+		public int Kind;
 
 		public FieldLookup(int index, int kind)
 		{
-			this.L = index;
-			this.t = kind;
+			this.Index = index;
+			this.Kind = kind;
 		}
 	}
 
 	internal static class XmlChecksum
 	{
 		/// <summary>A checksum of the text, which an import can compare with the MIC it was given.</summary>
-		public static int Uo(string text)
+		public static int Compute(string text)
 		{
 			int sum = 0;
 			foreach (char c in text)
@@ -266,7 +261,7 @@ namespace DataAccess
 	internal static class QbConstants
 	{
 		/// <summary>What an import answers.</summary>
-		public const string cuy = "";
+		public const string ImportAnswer = "";
 	}
 
 	/// <summary>
@@ -285,27 +280,27 @@ namespace DataAccess
 		{
 		}
 
-		public new void Uo(string name)
+		public void SetName(string name)
 		{
 			this.name = name;
 		}
 
-		public void Ue(string value)
+		public void SetValue(string value)
 		{
 			this.value = value;
 		}
 
-		public void UP(int kind)
+		public void SetKind(int kind)
 		{
 			this.kind = kind;
 		}
 
-		public void UV(string entity)
+		public void SetEntity(string entity)
 		{
 			this.entity = entity;
 		}
 
-		public new void UZ(string ownerId)
+		public void SetOwnerId(string ownerId)
 		{
 			this.ownerId = ownerId;
 		}

@@ -9,7 +9,7 @@ namespace DataAccess
 	internal abstract class QbReportRequest : QbRequestBase
 	{
 		/// <summary>The exchange rate of a transaction in a foreign currency.</summary>
-		internal QuantityField czd;
+		internal QuantityField exchangeRate;
 
 		protected QbReportRequest(object owner) : base(owner)
 		{
@@ -84,14 +84,14 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>The fields every transaction has: TxnID (L), TimeCreated (t), TimeModified, EditSequence and TxnNumber.</summary>
+	/// <summary>The fields every transaction has: TxnID, TimeCreated, TimeModified, EditSequence and TxnNumber.</summary>
 	internal abstract class TransactionCoreBase : QbReportRequest
 	{
-		internal new StringField L;
-		internal StringField t;
-		internal StringField S;
-		internal StringField U;
-		internal IntegerField czx;
+		internal StringField txnId;
+		internal StringField timeCreated;
+		internal StringField timeModified;
+		internal StringField editSequence;
+		internal IntegerField txnNumber;
 
 		protected TransactionCoreBase(object owner) : base(owner)
 		{
@@ -99,18 +99,18 @@ namespace DataAccess
 
 		protected internal override void InitializeFields()
 		{
-			this.L = new StringField(this, "", "Id", "TxnID", 2, 0, 0);
-			this.t = new StringField(this, "", "TimeCreated", "TimeCreated", 2, 2, 0);
-			this.S = new StringField(this, "", "TimeModified", "TimeModified", 2, 2, 0);
-			this.U = new StringField(this, "", "EditSequence", "EditSequence", 2, 0, 0);
-			this.czx = new IntegerField(this, 0, "TransactionNumber", "TxnNumber", 2, 2, 0);
+			this.txnId = new StringField(this, "", "Id", "TxnID", 2, 0, 0);
+			this.timeCreated = new StringField(this, "", "TimeCreated", "TimeCreated", 2, 2, 0);
+			this.timeModified = new StringField(this, "", "TimeModified", "TimeModified", 2, 2, 0);
+			this.editSequence = new StringField(this, "", "EditSequence", "EditSequence", 2, 0, 0);
+			this.txnNumber = new IntegerField(this, 0, "TransactionNumber", "TxnNumber", 2, 2, 0);
 		}
 	}
 
-	/// <summary>A transaction with expense lines (L).</summary>
+	/// <summary>A transaction with expense lines.</summary>
 	internal abstract class LinkedBase : TransactionCoreBase
 	{
-		internal new ItemLineList L;
+		internal ItemLineList expenseLines;
 
 		protected LinkedBase(object owner) : base(owner)
 		{
@@ -119,28 +119,28 @@ namespace DataAccess
 		protected internal override void InitializeFields()
 		{
 			base.InitializeFields();
-			this.L = new ItemLineList(this, "ExpenseLine", "", "ExpenseLineRet", "", 1, 1, 2);
+			this.expenseLines = new ItemLineList(this, "ExpenseLine", "", "ExpenseLineRet", "", 1, 1, 2);
 		}
 	}
 
 	/// <summary>
-	/// A transaction with a vendor (L) and payables account (t), a date, total, currency,
-	/// reference number (K), memo (H), linked transactions, an external GUID and item and item
+	/// A transaction with a vendor and payables account, a date, total, currency,
+	/// reference number, memo, linked transactions, an external GUID and item and item
 	/// group lines besides the expense lines.
 	/// </summary>
 	internal abstract class LinkedTransactionBase : LinkedBase
 	{
-		internal new QbSpecialField L;
-		internal new QbSpecialField t;
-		internal DateField czy;
-		internal AmountField czz;
-		internal QbSpecialField daf;
-		internal StringField K;
-		internal StringField H;
-		internal LinkedTxnField cyz;
-		internal StringField dae;
-		internal ItemLineList dad;
-		internal ItemLineList dac;
+		internal QbSpecialField vendorRef;
+		internal QbSpecialField apAccountRef;
+		internal DateField txnDate;
+		internal AmountField totalAmount;
+		internal QbSpecialField currencyRef;
+		internal StringField refNumber;
+		internal StringField memo;
+		internal LinkedTxnField linkedTxn;
+		internal StringField externalGuid;
+		internal ItemLineList itemLines;
+		internal ItemLineList itemGroupLines;
 
 		protected LinkedTransactionBase(object owner) : base(owner)
 		{
@@ -149,34 +149,34 @@ namespace DataAccess
 		protected internal override void InitializeFields()
 		{
 			base.InitializeFields();
-			this.L = new QbSpecialField(this, "", "Vendor", "VendorRef", 0, 1, 2);
-			this.t = new QbSpecialField(this, "", "APAccount", "APAccountRef", 1, 1, 2);
-			this.czy = new DateField(this, "", "TransactionDate", "TxnDate", 1, 1, 2);
-			this.czz = new AmountField(this, "", "TotalAmount", "TotalAmount", 2, 2, 0);
-			this.daf = new QbSpecialField(this, "", "Currency", "CurrencyRef", 2, 2, 0);
-			this.K = new StringField(this, "", "RefNumber", "RefNumber", 1, 1, 2);
-			this.H = new StringField(this, "", "Memo", "Memo", 1, 1, 2);
-			this.cyz = new LinkedTxnField(this, "LinkedTxn", "", "LinkedTxn", "", 2, 2, 0);
-			this.dae = new StringField(this, "", "ExternalGUID", "ExternalGUID", 1, 2, 2);
-			this.dad = new ItemLineList(this, "ItemLine", "", "ItemLineRet", "", 1, 1, 2);
-			this.dac = new ItemLineList(this, "ItemGroupLine", "", "ItemGroupLineRet", "", 1, 1, 2);
-			this.daf.Ht("8.0");
+			this.vendorRef = new QbSpecialField(this, "", "Vendor", "VendorRef", 0, 1, 2);
+			this.apAccountRef = new QbSpecialField(this, "", "APAccount", "APAccountRef", 1, 1, 2);
+			this.txnDate = new DateField(this, "", "TransactionDate", "TxnDate", 1, 1, 2);
+			this.totalAmount = new AmountField(this, "", "TotalAmount", "TotalAmount", 2, 2, 0);
+			this.currencyRef = new QbSpecialField(this, "", "Currency", "CurrencyRef", 2, 2, 0);
+			this.refNumber = new StringField(this, "", "RefNumber", "RefNumber", 1, 1, 2);
+			this.memo = new StringField(this, "", "Memo", "Memo", 1, 1, 2);
+			this.linkedTxn = new LinkedTxnField(this, "LinkedTxn", "", "LinkedTxn", "", 2, 2, 0);
+			this.externalGuid = new StringField(this, "", "ExternalGUID", "ExternalGUID", 1, 2, 2);
+			this.itemLines = new ItemLineList(this, "ItemLine", "", "ItemLineRet", "", 1, 1, 2);
+			this.itemGroupLines = new ItemLineList(this, "ItemGroupLine", "", "ItemGroupLineRet", "", 1, 1, 2);
+			this.currencyRef.SetMinimumVersion("8.0");
 		}
 
 		protected internal override void ApplyRequest(QbXmlDocument document)
 		{
-			((LinkedBase)this).L.Uo(document);
-			this.dad.Uo(document);
-			this.dac.Uo(document);
+			this.expenseLines.ReadLines(document);
+			this.itemLines.ReadLines(document);
+			this.itemGroupLines.ReadLines(document);
 		}
 	}
 
-	/// <summary>A journal entry's source, which a journal entry keeps as cvv.</summary>
+	/// <summary>A journal entry's source, which a journal entry keeps as source.</summary>
 	internal class JournalSourceTxn
 	{
 	}
 
-	/// <summary>An item receipt's source, which an item receipt keeps as cvv.</summary>
+	/// <summary>An item receipt's source, which an item receipt keeps as source.</summary>
 	internal class ReceiptSourceTxn
 	{
 	}

@@ -4,7 +4,7 @@
  * BuildRequest or a get string through SendRequest, which calls ExtractReturnedObject, then
  * ResetRequest, then ProcessResponse and ParseResponse, so parsed values land in freshly cleared
  * state. Reply tags that no field consumes are kept in FieldNames/FieldValues, and DataExt entries
- * are kept in DataExtNames/DataExtValues. The SP override routes named configuration settings to
+ * are kept in DataExtNames/DataExtValues. The AccessSetting override routes named configuration settings to
  * field reads and writes, XPath navigation over ResponseDocument, export and import in the
  * AcctSync-Export format, and custom fields. ResponseDocument keeps the last checked reply, so
  * query results are read through the xpath settings rather than through fields.
@@ -39,7 +39,7 @@ namespace DataAccess
 		public ObjectList DataExtValues;
 		/// <summary>
 		/// Fragments registered by "appendafter:" settings, emitted right after the field whose
-		/// UW() tag matches; cleared by every ResetRequest.
+		/// GetTag() tag matches; cleared by every ResetRequest.
 		/// </summary>
 		private ObjectList appendAfterNames;
 		private ObjectList appendAfterValues;
@@ -89,12 +89,12 @@ namespace DataAccess
 		{
 			// True when base.i starts with CA, OZ, AU or UK; IsUkOrAustralia is the same test
 			// without CA.
-			return base.i.StartsWith("CA") || base.i.StartsWith("OZ") || base.i.StartsWith("AU") || base.i.StartsWith("UK");
+			return base.countryCode.StartsWith("CA") || base.countryCode.StartsWith("OZ") || base.countryCode.StartsWith("AU") || base.countryCode.StartsWith("UK");
 		}
 
 		public bool IsUkOrAustralia()
 		{
-			return base.i.StartsWith("OZ") || base.i.StartsWith("AU") || base.i.StartsWith("UK");
+			return base.countryCode.StartsWith("OZ") || base.countryCode.StartsWith("AU") || base.countryCode.StartsWith("UK");
 		}
 
 		public bool IsQueryAllMode()
@@ -122,7 +122,7 @@ namespace DataAccess
 			this.FieldValues = new ObjectList();
 			this.appendAfterNames = new ObjectList();
 			this.appendAfterValues = new ObjectList();
-			this.ResponseDocument.UZ();
+			this.ResponseDocument.Clear();
 		}
 
 		/// <summary>
@@ -155,13 +155,13 @@ namespace DataAccess
 
 		protected internal int FindFieldIndex(string name)
 		{
-			// Linear scan using StringUtil.Ue on each field's HN() name, passing over null slots;
+			// Linear scan using StringUtil.EqualsIgnoreCase on each field's GetName() name, passing over null slots;
 			// returns -100 rather than -1 when nothing matches.
 			int i = 0;
 			int result;
 			while (i < this.FieldCount)
 			{
-				if (this.Fields[i] != null && StringUtil.EqualsIgnoreCase(this.Fields[i].HN(), name))
+				if (this.Fields[i] != null && StringUtil.EqualsIgnoreCase(this.Fields[i].GetName(), name))
 				{
 					result = i;
 					return result;
@@ -190,19 +190,19 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Finds the reply tag for this field's UW() tag and hands it the value. When checkRO is
-		/// set and obj.UB() is false, UP(true) is also called. The returned index lets
+		/// Finds the reply tag for this field's GetTag() tag and hands it the value. When checkRO is
+		/// set and obj.HasValue() is false, SetGiven(true) is also called. The returned index lets
 		/// ParseResponse mark the tag as consumed.
 		/// </summary>
 		protected internal int ApplyFieldValue(QbField obj, string[] tags, string[] vals, int cOffset, bool checkRO)
 		{
-			int num = this.IndexOfName(tags, obj.UW(), cOffset);
+			int num = this.IndexOfName(tags, obj.GetTag(), cOffset);
 			if (num != -1)
 			{
-				obj.UM(vals[num]);
-				if (checkRO && !obj.UB())
+				obj.LoadValue(vals[num]);
+				if (checkRO && !obj.HasValue())
 				{
-					obj.UP(true);
+					obj.SetGiven(true);
 				}
 			}
 			return num;
@@ -211,7 +211,7 @@ namespace DataAccess
 		/// <summary>
 		/// Concatenates each field's fragment in table order. Flags used in this class are 0 add, 1
 		/// modify, 3 get, 5 query, and 7 or 8 export with or without a set Id field. Fields are
-		/// skipped when null or excluded by the base.Ux() test against HU()/HK().
+		/// skipped when null or excluded by the base.IsOnline() test against IsDesktopOnly()/IsOnlineOnly().
 		/// </summary>
 		protected internal virtual string BuildBody(int flags)
 		{
@@ -220,12 +220,12 @@ namespace DataAccess
 			this.OnBeforeBuild(flags);
 			for (int i = 0; i < this.FieldCount; i++)
 			{
-				if (this.Fields[i] != null && (!base.Ux() || !this.Fields[i].HU()) && (base.Ux() || !this.Fields[i].HK()))
+				if (this.Fields[i] != null && (!base.IsOnline() || !this.Fields[i].IsDesktopOnly()) && (base.IsOnline() || !this.Fields[i].IsOnlineOnly()))
 				{
 					// Status 3 defers to the ThrowSpecialUsage hook, which throws in this class.
-					// Status 2 suppresses output, and status 0 on a field whose UB() is false is
+					// Status 2 suppresses output, and status 0 on a field whose HasValue() is false is
 					// an error.
-					int num = this.Fields[i].UB(flags);
+					int num = this.Fields[i].GetUsage(flags);
 					// Remembers that the status came from the special-usage hook, so the 201
 					// message can say the field is required in this context.
 					flag = (num == 3);
@@ -233,24 +233,24 @@ namespace DataAccess
 					{
 						num = this.ThrowSpecialUsage(i, flags);
 					}
-					if (num == 2 && this.Fields[i].UY() && flags == 1)
+					if (num == 2 && this.Fields[i].IsGiven() && flags == 1)
 					{
-						this.SY(801, "User-set value of " + this.Fields[i].HN() + ": " + this.Fields[i].Ux() + " cannot be set for this operation. Ignoring.");
+						this.Warn(801, "User-set value of " + this.Fields[i].GetName() + ": " + this.Fields[i].GetValue() + " cannot be set for this operation. Ignoring.");
 					}
-					if (num == 0 && !this.Fields[i].UB() && flag)
+					if (num == 0 && !this.Fields[i].HasValue() && flag)
 					{
-						throw new QbException(201, "Field " + this.Fields[i].HN() + " is required in this context.");
+						throw new QbException(201, "Field " + this.Fields[i].GetName() + " is required in this context.");
 					}
-					if (num == 0 && !this.Fields[i].UB())
+					if (num == 0 && !this.Fields[i].HasValue())
 					{
-						throw new QbException(201, "Required field " + this.Fields[i].HN() + " not specified.");
+						throw new QbException(201, "Required field " + this.Fields[i].GetName() + " not specified.");
 					}
-					if (num != 2 && this.Fields[i].UW(flags))
+					if (num != 2 && this.Fields[i].HasFragment(flags))
 					{
-						text += this.Fields[i].HH(flags);
+						text += this.Fields[i].GetFragment(flags);
 					}
 					// Appended even when the field itself produced no fragment.
-					int num2 = this.appendAfterNames.IndexOf(this.Fields[i].UW());
+					int num2 = this.appendAfterNames.IndexOf(this.Fields[i].GetTag());
 					if (num2 != -1)
 					{
 						text = text + this.appendAfterValues.Get(num2);
@@ -272,11 +272,11 @@ namespace DataAccess
 
 		protected internal virtual string BuildRequest(int flags, string input_tag, string ret_tag)
 		{
-			return base.UB() + input_tag + this.BuildBody(flags) + ret_tag + base.UM();
+			return base.GetHeader() + input_tag + this.BuildBody(flags) + ret_tag + base.GetFooter();
 		}
 
 		/// <summary>
-		/// True only when a field named exactly "Id" exists and its UB() is true; this picks export
+		/// True only when a field named exactly "Id" exists and its HasValue() is true; this picks export
 		/// flag 7 over 8.
 		/// </summary>
 		private bool HasIdField()
@@ -285,9 +285,9 @@ namespace DataAccess
 			bool result;
 			while (i < this.FieldCount)
 			{
-				if (this.Fields[i] != null && this.Fields[i].HN().Equals("Id"))
+				if (this.Fields[i] != null && this.Fields[i].GetName().Equals("Id"))
 				{
-					if (this.Fields[i].UB())
+					if (this.Fields[i].HasValue())
 					{
 						result = true;
 						return result;
@@ -328,9 +328,9 @@ namespace DataAccess
 				text4 = text4 + "<SenderAddress>" + this.senderAddress + "</SenderAddress>";
 			}
 			text4 = text4 + text2 + text + text3;
-			int num = XmlChecksum.Uo(text4);
+			int num = XmlChecksum.Compute(text4);
 			string text5 = "<?xml version=\"1.0\" ?>";
-			text5 = text5 + "<AcctSync-Export Version=\"" + QbMessageBase.L;
+			text5 = text5 + "<AcctSync-Export Version=\"" + QbMessageBase.ExportVersion;
 			text5 = text5 + "\" MIC=\"" + num + "\">";
 			text5 += text4;
 			text5 += "</AcctSync-Export>";
@@ -367,30 +367,30 @@ namespace DataAccess
 				this.importTagNames = new ObjectList();
 				this.importTagValues = new ObjectList();
 				QbXmlDocument xNode = new QbXmlDocument();
-				xNode.UZ();
-				xNode.HW(true);
-				xNode.HG(qbxml);
-				xNode.HD("/AcctSync-Export");
-				for (int i = 0; i < xNode.HH(); i++)
+				xNode.Clear();
+				xNode.SetIgnoreWhitespace(true);
+				xNode.Load(qbxml);
+				xNode.MoveTo("/AcctSync-Export");
+				for (int i = 0; i < xNode.GetAttributeCount(); i++)
 				{
-					this.importTagNames.Add(xNode.HN(i));
-					this.importTagValues.Add(xNode.HJ(i));
+					this.importTagNames.Add(xNode.GetAttributeName(i));
+					this.importTagValues.Add(xNode.GetAttributeValue(i));
 				}
-				ObjectList children = xNode.HN();
+				ObjectList children = xNode.GetChildren();
 				int num4 = 0;
 				for (int j = 0; j < children.Size(); j++)
 				{
 					QbNode node = (QbNode)children.Get(j);
-					string name = node.Ka();
+					string name = node.GetName();
 					if (name.Equals("SenderName"))
 					{
-						this.senderName = node.Ke();
+						this.senderName = node.GetValue();
 					}
 					else if (name.Equals("SenderAddress"))
 					{
-						// Unlike SenderName, this takes xNode.HJ(node) rather than the node's Ke()
+						// Unlike SenderName, this takes xNode.GetInnerXml(node) rather than the node's GetValue()
 						// text.
-						this.senderAddress = xNode.HJ(node);
+						this.senderAddress = xNode.GetInnerXml(node);
 					}
 					else
 					{
@@ -403,7 +403,7 @@ namespace DataAccess
 						{
 							throw new QbException(500, "Can't import multiple objects at once.");
 						}
-						string qbxml2 = xNode.HN(node);
+						string qbxml2 = xNode.GetOuterXml(node);
 						this.importingAcctSync = true;
 						this.ProcessResponse(qbxml2, true);
 						this.importingAcctSync = false;
@@ -466,8 +466,8 @@ namespace DataAccess
 			}
 			if (num2 != -1 && num4 != -1)
 			{
-				string obj = QbXmlDocument.HH(StringUtil.Substring(qb_qbxml, num + 13, num2));
-				string text = QbXmlDocument.HH(StringUtil.Substring(qb_qbxml, num3 + 14, num4));
+				string obj = QbXmlDocument.DecodeEntities(StringUtil.Substring(qb_qbxml, num + 13, num2));
+				string text = QbXmlDocument.DecodeEntities(StringUtil.Substring(qb_qbxml, num3 + 14, num4));
 				this.DataExtNames.Add(obj);
 				this.DataExtValues.Add(text);
 				return;
@@ -477,12 +477,12 @@ namespace DataAccess
 
 		/// <summary>
 		/// Works on the first element below the root. Each child's name and value are gathered into
-		/// parallel arrays: leaf children give Ke(), and others give node.HJ(child).
+		/// parallel arrays: leaf children give GetValue(), and others give node.GetInnerXml(child).
 		/// </summary>
 		protected internal void ParseResponse(QbXmlDocument node, bool importMode)
 		{
-			node.HD("/[1]");
-			ObjectList children = node.HN();
+			node.MoveTo("/[1]");
+			ObjectList children = node.GetChildren();
 			int num = children.Size();
 			string[] array = new string[num];
 			string[] array2 = new string[num];
@@ -490,14 +490,14 @@ namespace DataAccess
 			while (i < num)
 			{
 				QbNode child = (QbNode)children.Get(i);
-				array[i] = child.Ka();
-				if (child.Kc() == 0)
+				array[i] = child.GetName();
+				if (child.GetChildCount() == 0)
 				{
-					array2[i] = child.Ke();
+					array2[i] = child.GetValue();
 				}
 				else
 				{
-					array2[i] = node.HJ(child);
+					array2[i] = node.GetInnerXml(child);
 				}
 				i++;
 			}
@@ -553,8 +553,8 @@ namespace DataAccess
 		protected internal virtual void ProcessResponse(string qbxml, bool importMode)
 		{
 			QbXmlDocument document = new QbXmlDocument();
-			document.HW(true);
-			document.HG(qbxml);
+			document.SetIgnoreWhitespace(true);
+			document.Load(qbxml);
 			this.ParseResponse(document, importMode);
 			this.OnResponseParsed(document);
 		}
@@ -562,30 +562,30 @@ namespace DataAccess
 		/// <summary>
 		/// Reloads ResponseDocument with the raw reply. When D is non-empty, the signon ticket
 		/// reply is checked first, then the message-set level, then the first response element,
-		/// whose statusCode and statusMessage go through tt. When that exception's UZ() is zero,
-		/// the body from HY() is returned. A non-zero exception is thrown.
+		/// whose statusCode and statusMessage go through StatusException. When that exception's GetCode() is zero,
+		/// the body from GetInnerXml() is returned. A non-zero exception is thrown.
 		/// </summary>
 		protected internal string ExtractReturnedObject(string qbxml, int flags)
 		{
 			QbException error = null;
 			try
 			{
-				this.ResponseDocument.UZ();
-				this.ResponseDocument.HW(true);
-				this.ResponseDocument.HG(qbxml);
-				if (!this.D.Equals(""))
+				this.ResponseDocument.Clear();
+				this.ResponseDocument.SetIgnoreWhitespace(true);
+				this.ResponseDocument.Load(qbxml);
+				if (!this.onlineTicket.Equals(""))
 				{
-					error = this.tL(this.ResponseDocument, flags, "/QBXML/SignonMsgsRs/SignonTicketRs");
+					error = this.CheckStatus(this.ResponseDocument, flags, "/QBXML/SignonMsgsRs/SignonTicketRs");
 				}
 				if (error == null)
 				{
-					this.ResponseDocument.HD("/QBXML/QBXMLMsgsRs");
+					this.ResponseDocument.MoveTo("/QBXML/QBXMLMsgsRs");
 					// A messageSetStatusCode entry at the message-set level is reported as a
 					// reused request Id with code 511.
-					int num = this.ResponseDocument.HH();
+					int num = this.ResponseDocument.GetAttributeCount();
 					for (int i = 0; i < num; i++)
 					{
-						if (this.ResponseDocument.HN(i).Equals("messageSetStatusCode"))
+						if (this.ResponseDocument.GetAttributeName(i).Equals("messageSetStatusCode"))
 						{
 							error = new QbException(511, "The QBRequestId has been used previously for another request. Please use a different Id.");
 						}
@@ -593,12 +593,12 @@ namespace DataAccess
 				}
 				if (error == null)
 				{
-					this.ResponseDocument.HD("/QBXML/QBXMLMsgsRs/[1]");
-					int num2 = int.Parse(this.ResponseDocument.HY("statusCode"));
-					error = this.tt(num2, QbXmlDocument.HH(this.ResponseDocument.HY("statusMessage")), flags);
-					if (error.UZ() == 0)
+					this.ResponseDocument.MoveTo("/QBXML/QBXMLMsgsRs/[1]");
+					int num2 = int.Parse(this.ResponseDocument.GetAttribute("statusCode"));
+					error = this.StatusException(num2, QbXmlDocument.DecodeEntities(this.ResponseDocument.GetAttribute("statusMessage")), flags);
+					if (error.GetCode() == 0)
 					{
-						return this.ResponseDocument.HY();
+						return this.ResponseDocument.GetInnerXml();
 					}
 				}
 			}
@@ -610,11 +610,11 @@ namespace DataAccess
 			{
 				throw new QbException(901, "Internal error in XML Parser (ParseForReturnedObject)", qbxml);
 			}
-			if (error.UZ() != 0)
+			if (error.GetCode() != 0)
 			{
 				throw error;
 			}
-			// Reached only when the signon check returned an exception whose UZ() is zero.
+			// Reached only when the signon check returned an exception whose GetCode() is zero.
 			return "";
 		}
 
@@ -622,13 +622,13 @@ namespace DataAccess
 		{
 			if (DebugMode)
 			{
-				base.Ua("\n\n*** DEBUGGING INFO --- Outgoing To QB: \n" + msg);
+				base.Log("\n\n*** DEBUGGING INFO --- Outgoing To QB: \n" + msg);
 			}
-			// this.UZ(msg) yields the reply text that is logged and checked below.
-			string text = this.UZ(msg);
+			// this.Send(msg) yields the reply text that is logged and checked below.
+			string text = this.Send(msg);
 			if (DebugMode)
 			{
-				base.Ua("\n\n*** DEBUGGING INFO --- Incoming From QB: \n" + text);
+				base.Log("\n\n*** DEBUGGING INFO --- Incoming From QB: \n" + text);
 			}
 			string text2 = this.ExtractReturnedObject(text, flags);
 			// Runs before ProcessResponse so the clear does not wipe the values just parsed. It
@@ -694,8 +694,8 @@ namespace DataAccess
 
 		private void EnsureConnection()
 		{
-			// Applies only when base.Ux() is true and D is empty.
-			if (base.Ux() && this.D.Length == 0)
+			// Applies only when base.IsOnline() is true and onlineTicket is empty.
+			if (base.IsOnline() && this.onlineTicket.Length == 0)
 			{
 				throw new QbException(821, "You must first explicitly open the connection to use QuickBooks Online.");
 			}
@@ -711,7 +711,7 @@ namespace DataAccess
 		public virtual void SendModify()
 		{
 			this.EnsureConnection();
-			this.UD(false);
+			this.SetHandedOn(false);
 			// In this class this throws 421, so a modify is built and sent only when a subclass
 			// overrides the hook.
 			this.ThrowUpdateUnsupported();
@@ -734,9 +734,9 @@ namespace DataAccess
 			{
 				throw new QbException(110, "An Id must be specified to Get.");
 			}
-			// Trimmed, so "  " counts as empty. The wrapper comes from UW(3) rather than
-			// base.UB(), unlike add and query.
-			string qbxml = this.UW(3) + this.GetOpenTag() + name + this.GetCloseTag() + base.UM();
+			// Trimmed, so "  " counts as empty. The wrapper comes from GetHeader(3) rather than
+			// base.GetHeader(), unlike add and query.
+			string qbxml = this.GetHeader(3) + this.GetOpenTag() + name + this.GetCloseTag() + base.GetFooter();
 			this.SendRequest(qbxml, 3);
 		}
 
@@ -762,12 +762,12 @@ namespace DataAccess
 			string text = "";
 			string val = "";
 			int num = -1;
-			string text2 = input.KW();
-			string text3 = input.KF();
+			string text2 = input.GetName();
+			string text3 = input.GetValue();
 			try
 			{
 				int num2 = text2.IndexOf(".");
-				num = input.KB();
+				num = input.GetIndex();
 				if (num2 == -1)
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
@@ -794,19 +794,19 @@ namespace DataAccess
 
 		/// <summary>
 		/// Same key parsing for reads, except that TransactionId and LineId keep their suffix. A
-		/// Name or Id read loads the raw value into a temporary QbSpecialField and returns its Ht()
-		/// or HL(). QbParseException is rethrown, and any other exception, including the 401 from
+		/// Name or Id read loads the raw value into a temporary QbSpecialField and returns its GetFullName()
+		/// or GetListId(). QbParseException is rethrown, and any other exception, including the 401 from
 		/// ThrowFieldNotExist, becomes 112.
 		/// </summary>
 		private string GetSpecialField(QbQueryArgument input)
 		{
 			string result;
 			int num = -1;
-			string text = input.KW();
+			string text = input.GetName();
 			try
 			{
 				int num2 = text.IndexOf(".");
-				num = input.KB();
+				num = input.GetIndex();
 				if (num2 == -1)
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
@@ -832,14 +832,14 @@ namespace DataAccess
 				else
 				{
 					QbSpecialField text5 = new QbSpecialField(null, "", "", "", 0, 0, 2);
-					text5.UM(val);
+					text5.LoadValue(val);
 					if (text4.Equals("Name"))
 					{
-						result = text5.Ht();
+						result = text5.GetFullName();
 					}
 					else
 					{
-						result = text5.HL();
+						result = text5.GetListId();
 					}
 				}
 			}
@@ -858,39 +858,39 @@ namespace DataAccess
 		/// Whether an existing value is found decides between a DataExt add and a modify. Clearing
 		/// a value that was never set returns without sending anything. The writer is tagged 1 for
 		/// transaction requests and 2 for report requests. An object without an Id, read back
-		/// through SP, is refused with -1.
+		/// through AccessSetting, is refused with -1.
 		/// </summary>
 		public void SetCustomField(string key, string val)
 		{
-			if (!base.UB("3.0"))
+			if (!base.IsVersionAtLeast("3.0"))
 			{
 				throw new QbException(752, "Setting custom fields requires that QBXMLVersion be at least 3.0.");
 			}
 			string customField = this.GetCustomField(key);
-			CustomFieldWriter customField2 = new CustomFieldWriter(cvl);
-			customField2.UF(base.UW());
-			customField2.cvv = cvv;
-			customField2.Uo(key);
-			customField2.Ue(val);
+			CustomFieldWriter customField2 = new CustomFieldWriter(parent);
+			customField2.SetVersion(base.GetVersion());
+			customField2.source = source;
+			customField2.SetName(key);
+			customField2.SetValue(val);
 			if (this is TransactionCoreBase)
 			{
-				customField2.UP(1);
+				customField2.SetKind(1);
 			}
 			else if (this is QbReportRequest)
 			{
-				customField2.UP(2);
+				customField2.SetKind(2);
 			}
-			customField2.UV(this.EntityName());
+			customField2.SetEntity(this.EntityName());
 			customField2.cwf = cwf;
 			QbQueryArgument idArgument = new QbQueryArgument("Id");
-			string text = this.SP(idArgument);
+			string text = this.AccessSetting(idArgument);
 			if (text == null || text.Equals(""))
 			{
 				throw new QbException(-1, "You must retreive this object from QuickBooks before setting custom fields.");
 			}
-			customField2.UZ(text);
-			((QbMessageBase)customField2).Uo(base.UQ());
-			customField2.Ut(base.UD());
+			customField2.SetOwnerId(text);
+			((QbMessageBase)customField2).SetCompanyFile(base.GetCompanyFile());
+			customField2.SetHandedOn(base.IsHandedOn());
 			if (customField.Equals(""))
 			{
 				if (val.Equals(""))
@@ -976,110 +976,110 @@ namespace DataAccess
 			this.appendAfterNames = new ObjectList();
 			this.appendAfterValues = new ObjectList();
 			QbMessageBase.cwd = 0;
-			base.HK();
+			base.OnRequestBuilt();
 		}
 
 		/// <summary>
-		/// Handles reserved setting names first. Branches where KM() is true return a value; the
-		/// others mostly store input.KF() and return "". A KW() containing a dot goes to the
+		/// Handles reserved setting names first. Branches where IsRead() is true return a value; the
+		/// others mostly store input.GetValue() and return "". A GetName() containing a dot goes to the
 		/// special-field parsers. Names that reach the final else are resolved as fields, then
-		/// custom fields, then leftover reply tags, then base.SP.
+		/// custom fields, then leftover reply tags, then base.AccessSetting.
 		/// </summary>
-		protected internal override string SP(QbQueryArgument input)
+		protected internal override string AccessSetting(QbQueryArgument input)
 		{
 			bool checkReadOnly = true;
-			if (input.KW().IndexOf('.') != -1)
+			if (input.GetName().IndexOf('.') != -1)
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.GetSpecialField(input);
 				}
 				this.SetSpecialField(input);
 				return "";
 			}
-			if (input.KZ("FullRequest"))
+			if (input.IsNamed("FullRequest"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					// Concatenation gives .NET's "True"/"False".
 					return this.IsFullRequest + "";
 				}
 				this.IsFullRequest = input.Ka();
 			}
-			else if (input.KZ("xpath"))
+			else if (input.IsNamed("xpath"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.GetCurrentText();
 				}
-				this.SelectXmlPath(input.KF());
+				this.SelectXmlPath(input.GetValue());
 			}
-			else if (input.KZ("HasXPath"))
+			else if (input.IsNamed("HasXPath"))
 			{
 				// Answers whether the path matches in ResponseDocument, for reads and writes
 				// alike.
-				return this.HasXPathMatch(input.KF()) ? "True" : "False";
+				return this.HasXPathMatch(input.GetValue()) ? "True" : "False";
 			}
-			else if (input.KZ("XChildren"))
+			else if (input.IsNamed("XChildren"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.CountNodes() + "";
 				}
 			}
-			else if (input.KZ("XElement"))
+			else if (input.IsNamed("XElement"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.GetCurrentName();
 				}
 			}
-			else if (input.KZ("XText"))
+			else if (input.IsNamed("XText"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.GetNodeValue();
 				}
 			}
-			else if (input.KZ("Get"))
+			else if (input.IsNamed("Get"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return "";
 				}
 				// A write returns the get request text instead of storing anything.
-				return this.BuildGetRequest(input.KF());
+				return this.BuildGetRequest(input.GetValue());
 			}
-			else if (input.KZ("sendername"))
+			else if (input.IsNamed("sendername"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.senderName;
 				}
-				this.senderName = input.KF();
+				this.senderName = input.GetValue();
 			}
-			else if (input.KZ("senderaddress"))
+			else if (input.IsNamed("senderaddress"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.senderAddress;
 				}
-				this.senderAddress = input.KF();
+				this.senderAddress = input.GetValue();
 			}
-			else if (input.KZ("sendrawxml"))
+			else if (input.IsNamed("sendrawxml"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					throw new QbParseException(401, "SendRawXML is a write-only configuration setting.");
 				}
-				// The value is trimmed and passed to SM with flag 0, and SM's result is returned.
-				return this.SM(input.KF().Trim(), 0);
+				// The value is trimmed and passed to SendAsGiven with flag 0, and SendAsGiven's result is returned.
+				return this.SendAsGiven(input.GetValue().Trim(), 0);
 			}
-			else if (input.KW().StartsWith("import-") && input.KM())
+			else if (input.GetName().StartsWith("import-") && input.IsRead())
 			{
 				// Offset 7 skips "import-". The value comes from the last ParseAcctSyncImport, and
 				// an unknown name gives 401.
-				string text = StringUtil.Substring(input.KW(), 7);
+				string text = StringUtil.Substring(input.GetName(), 7);
 				int num;
 				for (num = 0; num < this.importTagNames.Size(); num++)
 				{
@@ -1090,46 +1090,46 @@ namespace DataAccess
 				}
 				if (num >= this.importTagNames.Size())
 				{
-					throw new QbException(401, input.KW() + " may not be accessed by a Config query");
+					throw new QbException(401, input.GetName() + " may not be accessed by a Config query");
 				}
 				return (string)this.importTagValues.Get(num);
 			}
-			else if (input.KZ("acctsync-import") && !input.KM())
+			else if (input.IsNamed("acctsync-import") && !input.IsRead())
 			{
-				this.ParseAcctSyncImport(input.KF());
-				return QbConstants.cuy;
+				this.ParseAcctSyncImport(input.GetValue());
+				return QbConstants.ImportAnswer;
 			}
-			else if (input.KZ("AXMImport") && !input.KM())
+			else if (input.IsNamed("AXMImport") && !input.IsRead())
 			{
-				this.ParseAcctSyncImport(input.KF());
-				return QbConstants.cuy;
+				this.ParseAcctSyncImport(input.GetValue());
+				return QbConstants.ImportAnswer;
 			}
-			else if (input.KZ("AXMExport"))
+			else if (input.IsNamed("AXMExport"))
 			{
 				return this.BuildAcctSyncExport();
 			}
-			else if (input.KZ("WebExport"))
+			else if (input.IsNamed("WebExport"))
 			{
 				// ThrowNoHttpContext builds the export and then always throws 862, so the return
 				// is not reached.
 				this.ThrowNoHttpContext();
-				return QbConstants.cuy;
+				return QbConstants.ImportAnswer;
 			}
-			else if (input.KZ("forcelineitemupdate"))
+			else if (input.IsNamed("forcelineitemupdate"))
 			{
-				if (input.KM())
+				if (input.IsRead())
 				{
 					return this.forceLineItemUpdate ? "True" : "False";
 				}
 				this.forceLineItemUpdate = input.Ka();
 			}
-			else if (input.KW().ToLower().StartsWith("appendafter:"))
+			else if (input.GetName().ToLower().StartsWith("appendafter:"))
 			{
-				if (!input.KM())
+				if (!input.IsRead())
 				{
-					string val = StringUtil.Substring(input.KW(), 12).Trim();
+					string val = StringUtil.Substring(input.GetName(), 12).Trim();
 					this.appendAfterNames.Add(val);
-					this.appendAfterValues.Add(input.KF());
+					this.appendAfterValues.Add(input.GetValue());
 				}
 			}
 			else
@@ -1137,111 +1137,111 @@ namespace DataAccess
 				string name;
 				// "ro-" turns off the read-only check for this write only; the prefix is cut
 				// before the field lookup.
-				if (input.KW().StartsWith("ro-"))
+				if (input.GetName().StartsWith("ro-"))
 				{
-					name = StringUtil.Substring(input.KW(), 3);
+					name = StringUtil.Substring(input.GetName(), 3);
 					checkReadOnly = false;
 				}
 				else
 				{
-					name = input.KW();
+					name = input.GetName();
 				}
 				name = name.Trim();
 				FieldLookup offsetType = this.ResolveField(name);
-				if (input.KM())
+				if (input.IsRead())
 				{
-					if (offsetType.L >= 0)
+					if (offsetType.Index >= 0)
 					{
-						// Ht() of 1 marks a field that cannot be read, and Ht() of 0 one that
+						// GetAccess() of 1 marks a field that cannot be read, and GetAccess() of 0 one that
 						// cannot be written.
-						if (this.Fields[offsetType.L].Ht() == 1)
+						if (this.Fields[offsetType.Index].GetAccess() == 1)
 						{
 							throw new QbException(403, "Read access attempted of write only field " + name);
 						}
-						if (offsetType.t == FieldKindNormal)
+						if (offsetType.Kind == FieldKindNormal)
 						{
-							return this.Fields[offsetType.L].Ux();
+							return this.Fields[offsetType.Index].GetValue();
 						}
 						QbSpecialField text2;
 						try
 						{
-							text2 = (QbSpecialField)this.Fields[offsetType.L];
+							text2 = (QbSpecialField)this.Fields[offsetType.Index];
 						}
 						catch (Exception)
 						{
 							throw new QbException(999, "Error parsing config name.");
 						}
-						if (offsetType.t == FieldKindId)
+						if (offsetType.Kind == FieldKindId)
 						{
-							return text2.HL();
+							return text2.GetListId();
 						}
-						return text2.Ht();
+						return text2.GetFullName();
 					}
 					else
 					{
 						// Not a field: a non-empty custom field wins over a leftover reply tag of
 						// the same name, and anything else goes to the base class.
-						string customField = this.GetCustomField(input.KW());
+						string customField = this.GetCustomField(input.GetName());
 						if (!customField.Equals(""))
 						{
 							return customField;
 						}
-						int num2 = this.FieldNames.IndexOf(input.KW());
+						int num2 = this.FieldNames.IndexOf(input.GetName());
 						if (num2 != -1)
 						{
 							return (string)this.FieldValues.Get(num2);
 						}
-						return base.SP(input);
+						return base.AccessSetting(input);
 					}
 				}
-				else if (offsetType.L >= 0)
+				else if (offsetType.Index >= 0)
 				{
-					if (this.Fields[offsetType.L].Ht() == 0 && checkReadOnly)
+					if (this.Fields[offsetType.Index].GetAccess() == 0 && checkReadOnly)
 					{
 						string text3 = "Write access attempted of read only field " + name;
 						throw new QbException(402, text3);
 					}
-					// UP(true) is called before the value is stored.
-					this.Fields[offsetType.L].UP(true);
-					if (offsetType.t == FieldKindNormal)
+					// SetGiven(true) is called before the value is stored.
+					this.Fields[offsetType.Index].SetGiven(true);
+					if (offsetType.Kind == FieldKindNormal)
 					{
-						this.Fields[offsetType.L].UM(input.KF());
+						this.Fields[offsetType.Index].LoadValue(input.GetValue());
 					}
 					else
 					{
 						QbSpecialField text4;
 						try
 						{
-							text4 = (QbSpecialField)this.Fields[offsetType.L];
+							text4 = (QbSpecialField)this.Fields[offsetType.Index];
 						}
 						catch (Exception)
 						{
 							throw new QbException(999, "Error parsing special field name.");
 						}
-						// An Id key sets the field through HJ and a Name key through HR, so
+						// An Id key sets the field through SetListId and a Name key through SetFullName, so
 						// "CustomerName" and "CustomerId" write two different parts of the field
 						// "Customer".
-						if (offsetType.t == FieldKindId)
+						if (offsetType.Kind == FieldKindId)
 						{
-							text4.HJ(input.KF());
+							text4.SetListId(input.GetValue());
 						}
-						else if (offsetType.t == FieldKindName)
+						else if (offsetType.Kind == FieldKindName)
 						{
-							text4.HR(input.KF());
+							text4.SetFullName(input.GetValue());
 						}
 					}
 					return "";
 				}
 				else
 				{
-					return base.SP(input);
+					return base.AccessSetting(input);
 				}
 			}
 			return "";
 		}
 
 		/// <summary>
-		/// With IsFullRequest, the fragment is wrapped with base.UB() and base.UM(), and base.HK()
+		/// With IsFullRequest, the fragment is wrapped with base.GetHeader() and base.GetFooter(), and base.OnRequestBuilt()
 		/// is called afterward. Without it, only the bare Add fragment is returned, for embedding
 		/// in a larger request.
 		/// </summary>
@@ -1250,8 +1250,8 @@ namespace DataAccess
 			string result;
 			if (this.IsFullRequest)
 			{
-				string text = base.UB() + this.AddOpenTags() + this.BuildBody(0) + this.AddCloseTags() + base.UM();
-				base.HK();
+				string text = base.GetHeader() + this.AddOpenTags() + this.BuildBody(0) + this.AddCloseTags() + base.GetFooter();
+				base.OnRequestBuilt();
 				result = text;
 			}
 			else
@@ -1266,8 +1266,8 @@ namespace DataAccess
 			string result;
 			if (this.IsFullRequest)
 			{
-				string text = base.UB() + this.ModOpenTags() + this.BuildBody(1) + this.ModCloseTags() + base.UM();
-				base.HK();
+				string text = base.GetHeader() + this.ModOpenTags() + this.BuildBody(1) + this.ModCloseTags() + base.GetFooter();
+				base.OnRequestBuilt();
 				result = text;
 			}
 			else
@@ -1278,7 +1278,7 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Same empty-name rule as SendGet; only the full form adds the UW(3) and UM() wrapper.
+		/// Same empty-name rule as SendGet; only the full form adds the GetHeader(3) and GetFooter() wrapper.
 		/// </summary>
 		public string BuildGetRequest(string name)
 		{
@@ -1290,7 +1290,7 @@ namespace DataAccess
 			string result;
 			if (this.IsFullRequest)
 			{
-				result = this.UW(3) + this.GetOpenTag() + name + this.GetCloseTag() + base.UM();
+				result = this.GetHeader(3) + this.GetOpenTag() + name + this.GetCloseTag() + base.GetFooter();
 			}
 			else
 			{
@@ -1305,36 +1305,36 @@ namespace DataAccess
 		/// </summary>
 		public void SelectXmlPath(string path)
 		{
-			this.ResponseDocument.HD(path);
+			this.ResponseDocument.MoveTo(path);
 		}
 
 		public string GetCurrentText()
 		{
-			return this.ResponseDocument.HW();
+			return this.ResponseDocument.GetPath();
 		}
 
 		public int CountNodes()
 		{
-			return this.ResponseDocument.HB();
+			return this.ResponseDocument.GetChildCount();
 		}
 
 		public string GetNodeValue()
 		{
-			return this.ResponseDocument.Hx();
+			return this.ResponseDocument.GetValue();
 		}
 
 		public string GetCurrentName()
 		{
-			return this.ResponseDocument.HM();
+			return this.ResponseDocument.GetName();
 		}
 
 		public bool HasXPathMatch(string path)
 		{
-			return this.ResponseDocument.Ha(path);
+			return this.ResponseDocument.HasPath(path);
 		}
 
 		/// <summary>
-		/// Kind codes carried by FieldLookup; SP relies on them to tell plain, Id and Name accesses
+		/// Kind codes carried by FieldLookup; AccessSetting relies on them to tell plain, Id and Name accesses
 		/// apart.
 		/// </summary>
 		private static int FieldKindNormal = 0;

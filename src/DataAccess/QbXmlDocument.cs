@@ -1,5 +1,5 @@
 /*
- * A QBXML document loaded for reading: HG parses it, HD moves to the element a path names
+ * A QBXML document loaded for reading: Load parses it, MoveTo moves to the element a path names
  * ("/QBXML/QBXMLMsgsRs/[1]" is the first element in QBXMLMsgsRs, "Name[2]" the second Name) and
  * the other members read that element: its attributes, its children as QbNodes, its name, text
  * and XML.
@@ -17,27 +17,27 @@ namespace DataAccess
 		private string path = "/";
 		private bool ignoreWhitespace;
 
-		/// <summary>The element HD moved to.</summary>
-		public QbNode dlc
+		/// <summary>The element MoveTo moved to.</summary>
+		public QbNode CurrentNode
 		{
 			get { return new QbNode((XElement)this.current); }
 		}
 
 		/// <summary>Empties the document.</summary>
-		public void UZ()
+		public void Clear()
 		{
 			this.document = null;
 			this.current = null;
 			this.path = "/";
 		}
 
-		/// <summary>Whether HG drops the white space between elements.</summary>
-		public void HW(bool ignoreWhitespace)
+		/// <summary>Whether Load drops the white space between elements.</summary>
+		public void SetIgnoreWhitespace(bool ignoreWhitespace)
 		{
 			this.ignoreWhitespace = ignoreWhitespace;
 		}
 
-		public void HG(string xml)
+		public void Load(string xml)
 		{
 			try
 			{
@@ -52,7 +52,7 @@ namespace DataAccess
 		}
 
 		/// <summary>Moves to the element of the path, from the top for a path that starts with '/'.</summary>
-		public void HD(string path)
+		public void MoveTo(string path)
 		{
 			XContainer found = this.Find(path);
 			if (found == null)
@@ -63,7 +63,7 @@ namespace DataAccess
 			this.path = path.StartsWith("/") ? path : this.path.TrimEnd('/') + "/" + path;
 		}
 
-		public bool Ha(string path)
+		public bool HasPath(string path)
 		{
 			return this.Find(path) != null;
 		}
@@ -94,14 +94,14 @@ namespace DataAccess
 			return node;
 		}
 
-		/// <summary>The path HD moved to.</summary>
-		public string HW()
+		/// <summary>The path MoveTo moved to.</summary>
+		public string GetPath()
 		{
 			return this.path;
 		}
 
 		/// <summary>The number of attributes of the element.</summary>
-		public int HH()
+		public int GetAttributeCount()
 		{
 			int count = 0;
 			foreach (XAttribute attribute in ((XElement)this.current).Attributes())
@@ -111,12 +111,12 @@ namespace DataAccess
 			return count;
 		}
 
-		public string HN(int index)
+		public string GetAttributeName(int index)
 		{
 			return this.Attribute(index).Name.LocalName;
 		}
 
-		public string HJ(int index)
+		public string GetAttributeValue(int index)
 		{
 			return this.Attribute(index).Value;
 		}
@@ -132,53 +132,53 @@ namespace DataAccess
 		}
 
 		/// <summary>The value of the element's attribute, or "" without one.</summary>
-		public string HY(string name)
+		public string GetAttribute(string name)
 		{
 			XAttribute attribute = ((XElement)this.current).Attribute(name);
 			return attribute == null ? "" : attribute.Value;
 		}
 
 		/// <summary>The XML inside the element.</summary>
-		public string HY()
+		public string GetInnerXml()
 		{
 			return Inner(this.current);
 		}
 
 		/// <summary>The child elements, as QbNodes.</summary>
-		public ObjectList HN()
+		public ObjectList GetChildren()
 		{
 			return QbNode.Children(this.current);
 		}
 
 		/// <summary>The node's XML, its own tags included.</summary>
-		public string HN(QbNode node)
+		public string GetOuterXml(QbNode node)
 		{
 			return node.Element.ToString(SaveOptions.DisableFormatting);
 		}
 
 		/// <summary>The XML inside the node.</summary>
-		public string HJ(QbNode node)
+		public string GetInnerXml(QbNode node)
 		{
 			return Inner(node.Element);
 		}
 
-		public int HB()
+		public int GetChildCount()
 		{
-			return this.HN().Size();
+			return this.GetChildren().Size();
 		}
 
-		public string Hx()
+		public string GetValue()
 		{
 			return ((XElement)this.current).Value;
 		}
 
-		public string HM()
+		public string GetName()
 		{
 			return ((XElement)this.current).Name.LocalName;
 		}
 
 		/// <summary>Decodes the XML entities of a text.</summary>
-		public static string HH(string text)
+		public static string DecodeEntities(string text)
 		{
 			return WebUtility.HtmlDecode(text);
 		}
@@ -204,23 +204,23 @@ namespace DataAccess
 			this.Element = element;
 		}
 
-		public string Ka()
+		public string GetName()
 		{
 			return this.Element.Name.LocalName;
 		}
 
-		public string Ke()
+		public string GetValue()
 		{
 			return this.Element.Value;
 		}
 
 		/// <summary>The number of child elements.</summary>
-		public int Kc()
+		public int GetChildCount()
 		{
-			return this.Ko().Size();
+			return this.GetChildren().Size();
 		}
 
-		public ObjectList Ko()
+		public ObjectList GetChildren()
 		{
 			return Children(this.Element);
 		}
