@@ -261,11 +261,11 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.t(string userName, int code, string password, string qbConnectionString, bool[] valid) {
             if (OnAuthorization != null) {
                 QbconnectorAuthorizationEventArgs e = new QbconnectorAuthorizationEventArgs();
-                e.L = userName;
-                e.cqu = code;
-                e.t = password;
-                e.S = qbConnectionString;
-                e.cqv = valid[0];
+                e.User = userName;
+                e.Code = code;
+                e.Password = password;
+                e.ConnectionString = qbConnectionString;
+                e.Accept = valid[0];
 
                 try {
                     // Marshalling is used only when a control is set and reports InvokeRequired.
@@ -278,10 +278,10 @@ namespace System.Data.RSSBus.QuickBooks {
                             // BeginInvoke queues the handler on the control's thread. The loop
                             // then calls DataAccess.UiWaiter.Wait with 10 until the call reports
                             // completion, and EndInvoke finishes it.
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnAuthorization, new object[] { this, e });
-                            while (!A.IsCompleted)
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnAuthorization, new object[] { this, e });
+                            while (!result.IsCompleted)
                                 DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnAuthorization(this, e);
@@ -294,14 +294,14 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
                 // Runs even after a handler exception. For example, if valid[0] arrives true and
                 // the handler sets the flag to false before throwing, the caller still sees false.
-                valid[0] = e.cqv;
+                valid[0] = e.Accept;
             }
         }
 
@@ -312,17 +312,17 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.G(string connectionId, int statusCode, string description) {
             if (OnConnected != null) {
                 QbconnectorConnectedEventArgs e = new QbconnectorConnectedEventArgs();
-                e.L = connectionId;
-                e.cqw = statusCode;
-                e.t = description;
+                e.ConnectionId = connectionId;
+                e.StatusCode = statusCode;
+                e.Description = description;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnConnected, new object[] { this, e });
-                            while (!A.IsCompleted)
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnConnected, new object[] { this, e });
+                            while (!result.IsCompleted)
                                 DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnConnected(this, e);
@@ -332,8 +332,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -347,17 +347,17 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.a(string address, int port, bool[] accept) {
             if (OnConnectionRequest != null) {
                 QbconnectorConnectionRequestEventArgs e = new QbconnectorConnectionRequestEventArgs();
-                e.L = address;
-                e.cqx = port;
-                e.cqy = accept[0];
+                e.Address = address;
+                e.Port = port;
+                e.Accept = accept[0];
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnConnectionRequest, new object[] { this, e });
-                            while (!A.IsCompleted)
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnConnectionRequest, new object[] { this, e });
+                            while (!result.IsCompleted)
                                 DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnConnectionRequest(this, e);
@@ -367,15 +367,15 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
                 // The handler's choice replaces the incoming value. For example, true in with the
                 // handler setting the flag to false gives false back to the caller. With no
                 // OnConnectionRequest subscribers the array is left untouched.
-                accept[0] = e.cqy;
+                accept[0] = e.Accept;
             }
         }
 
@@ -386,16 +386,16 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.Q(string connectionId, int statusCode, string description) {
             if (OnDisconnected != null) {
                 QbconnectorDisconnectedEventArgs e = new QbconnectorDisconnectedEventArgs();
-                e.L = connectionId;
-                e.cqz = statusCode;
-                e.t = description;
+                e.ConnectionId = connectionId;
+                e.StatusCode = statusCode;
+                e.Description = description;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnDisconnected, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnDisconnected, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnDisconnected(this, e);
@@ -405,8 +405,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -419,15 +419,15 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.tP(int errorCode, string description) {
             if (OnError != null) {
                 QbconnectorErrorEventArgs e = new QbconnectorErrorEventArgs();
-                e.L = errorCode;
-                e.cra = description;
+                e.ErrorCode = errorCode;
+                e.Description = description;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnError, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnError, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnError(this, e);
@@ -444,16 +444,16 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.D(string connectionId, string field, string value) {
             if (OnHeader != null) {
                 QbconnectorHeaderEventArgs e = new QbconnectorHeaderEventArgs();
-                e.L = connectionId;
-                e.t = field;
-                e.S = value;
+                e.ConnectionId = connectionId;
+                e.Field = field;
+                e.Value = value;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnHeader, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnHeader, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnHeader(this, e);
@@ -463,8 +463,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -477,16 +477,16 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.c(string connectionId, int requestType, string url) {
             if (OnRequest != null) {
                 QbconnectorRequestEventArgs e = new QbconnectorRequestEventArgs();
-                e.L = connectionId;
-                e.crb = requestType;
-                e.t = url;
+                e.ConnectionId = connectionId;
+                e.RequestType = requestType;
+                e.Url = url;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnRequest, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnRequest, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnRequest(this, e);
@@ -496,8 +496,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -511,16 +511,16 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.o(string connectionId, int statusCode, string description) {
             if (OnResponse != null) {
                 QbconnectorResponseEventArgs e = new QbconnectorResponseEventArgs();
-                e.L = connectionId;
-                e.crc = statusCode;
-                e.t = description;
+                e.ConnectionId = connectionId;
+                e.StatusCode = statusCode;
+                e.Description = description;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnResponse, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnResponse, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnResponse(this, e);
@@ -530,8 +530,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -545,19 +545,19 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.S(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLClientAuthentication != null) {
                 QbconnectorSSLClientAuthenticationEventArgs e = new QbconnectorSSLClientAuthenticationEventArgs();
-                e.L = connectionId;
-                e.crd = certEncoded;
-                e.t = certSubject;
-                e.S = certIssuer;
-                e.U = status;
-                e.cre = accept[0];
+                e.ConnectionId = connectionId;
+                e.CertEncoded = certEncoded;
+                e.CertSubject = certSubject;
+                e.CertIssuer = certIssuer;
+                e.Status = status;
+                e.Accept = accept[0];
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnSSLClientAuthentication, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnSSLClientAuthentication, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnSSLClientAuthentication(this, e);
@@ -567,14 +567,14 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
                 // As with the other array callbacks, the handler's flag is written back even if
                 // the handler threw.
-                accept[0] = e.cre;
+                accept[0] = e.Accept;
             }
         }
 
@@ -584,15 +584,15 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.tV(string connectionId, string message) {
             if (OnSSLStatus != null) {
                 QbconnectorSSLStatusEventArgs e = new QbconnectorSSLStatusEventArgs();
-                e.L = connectionId;
-                e.t = message;
+                e.ConnectionId = connectionId;
+                e.Message = message;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnSSLStatus, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnSSLStatus, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnSSLStatus(this, e);
@@ -602,8 +602,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }
@@ -617,15 +617,15 @@ namespace System.Data.RSSBus.QuickBooks {
         void nsoftware.InQB.IEQBConnectorEvents.tZ(string connectionId, string description) {
             if (OnStatus != null) {
                 QbconnectorStatusEventArgs e = new QbconnectorStatusEventArgs();
-                e.L = connectionId;
-                e.t = description;
+                e.ConnectionId = connectionId;
+                e.Description = description;
 
                 try {
                     if ((this.InvokeThrough != null) && (this.InvokeThrough.InvokeRequired)) {
                         lock (this) {
-                            IAsyncResult A = InvokeThrough.BeginInvoke(OnStatus, new object[] { this, e });
-                            while (!A.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
-                            InvokeThrough.EndInvoke(A);
+                            IAsyncResult result = InvokeThrough.BeginInvoke(OnStatus, new object[] { this, e });
+                            while (!result.IsCompleted) DataAccess.UiWaiter.Wait(this, 10);
+                            InvokeThrough.EndInvoke(result);
                         }
                     } else {
                         OnStatus(this, e);
@@ -635,8 +635,8 @@ namespace System.Data.RSSBus.QuickBooks {
                     DataAccess.ConnectorException ex = new DataAccess.ConnectorException(-1, "External application error: " + e_.Message);
                     if (OnError != null) {
                         QbconnectorErrorEventArgs err = new QbconnectorErrorEventArgs();
-                        err.L = ex.GetCode();
-                        err.cra = ex.GetDescription();
+                        err.ErrorCode = ex.GetCode();
+                        err.Description = ex.GetDescription();
                         OnError(this, err);
                     }
                 }

@@ -3,117 +3,117 @@
  * event, and reads the accept flags back after the handler ran.
  */
 namespace System.Data.RSSBus.QuickBooks {
-    /// <summary>Raised when the client presents its credentials; the handler sets cqv to accept them.</summary>
+    /// <summary>Raised when the client presents its credentials; the handler sets Accept to accept them.</summary>
     public class QbconnectorAuthorizationEventArgs : EventArgs {
         /// <summary>The user name.</summary>
-        public string L;
+        public string User;
         /// <summary>The code.</summary>
-        public int cqu;
+        public int Code;
         /// <summary>The password.</summary>
-        public string t;
+        public string Password;
         /// <summary>The QuickBooks connection string.</summary>
-        public string S;
-        /// <summary>The whether the credentials are accepted.</summary>
-        public bool cqv;
+        public string ConnectionString;
+        /// <summary>Whether the credentials are accepted.</summary>
+        public bool Accept;
     }
 
     /// <summary>Raised when a connection completes or fails.</summary>
     public class QbconnectorConnectedEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The status code.</summary>
-        public int cqw;
+        public int StatusCode;
         /// <summary>The description.</summary>
-        public string t;
+        public string Description;
     }
 
-    /// <summary>Raised when a remote host asks to connect; the handler sets cqy to accept it.</summary>
+    /// <summary>Raised when a remote host asks to connect; the handler sets Accept to accept it.</summary>
     public class QbconnectorConnectionRequestEventArgs : EventArgs {
         /// <summary>The remote address.</summary>
-        public string L;
+        public string Address;
         /// <summary>The remote port.</summary>
-        public int cqx;
-        /// <summary>The whether the connection is accepted.</summary>
-        public bool cqy;
+        public int Port;
+        /// <summary>Whether the connection is accepted.</summary>
+        public bool Accept;
     }
 
     /// <summary>Raised when a connection is closed.</summary>
     public class QbconnectorDisconnectedEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The status code.</summary>
-        public int cqz;
+        public int StatusCode;
         /// <summary>The description.</summary>
-        public string t;
+        public string Description;
     }
 
-    /// <summary>Raised when an error during data delivery.</summary>
+    /// <summary>Raised on an error during data delivery.</summary>
     public class QbconnectorErrorEventArgs : EventArgs {
         /// <summary>The error code.</summary>
-        public int L;
+        public int ErrorCode;
         /// <summary>The description.</summary>
-        public string cra;
+        public string Description;
     }
 
-    /// <summary>Raised when one HTTP header sent by the client.</summary>
+    /// <summary>Raised for each HTTP header the client sends.</summary>
     public class QbconnectorHeaderEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The field name.</summary>
-        public string t;
+        public string Field;
         /// <summary>The value.</summary>
-        public string S;
+        public string Value;
     }
 
     /// <summary>Raised when a client sends a request.</summary>
     public class QbconnectorRequestEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The request type.</summary>
-        public int crb;
+        public int RequestType;
         /// <summary>The URL.</summary>
-        public string t;
+        public string Url;
     }
 
     /// <summary>Raised when the component sends a response.</summary>
     public class QbconnectorResponseEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The status code.</summary>
-        public int crc;
+        public int StatusCode;
         /// <summary>The description.</summary>
-        public string t;
+        public string Description;
     }
 
-    /// <summary>Raised when the client presents its certificate; the handler sets cre to accept it.</summary>
+    /// <summary>Raised when the client presents its certificate; the handler sets Accept to accept it.</summary>
     public class QbconnectorSSLClientAuthenticationEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The encoded certificate.</summary>
-        public byte[] crd;
+        public byte[] CertEncoded;
         /// <summary>The certificate subject.</summary>
-        public string t;
+        public string CertSubject;
         /// <summary>The certificate issuer.</summary>
-        public string S;
+        public string CertIssuer;
         /// <summary>The status.</summary>
-        public string U;
-        /// <summary>The whether the certificate is accepted.</summary>
-        public bool cre;
+        public string Status;
+        /// <summary>Whether the certificate is accepted.</summary>
+        public bool Accept;
     }
 
-    /// <summary>Raised when progress of the secure connection.</summary>
+    /// <summary>Raised as the secure connection progresses.</summary>
     public class QbconnectorSSLStatusEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The message.</summary>
-        public string t;
+        public string Message;
     }
 
-    /// <summary>Raised when server status as clients connect and transactions are made.</summary>
+    /// <summary>Raised with the server status as clients connect and transactions are made.</summary>
     public class QbconnectorStatusEventArgs : EventArgs {
         /// <summary>The connection id.</summary>
-        public string L;
+        public string ConnectionId;
         /// <summary>The description.</summary>
-        public string t;
+        public string Description;
     }
 }
