@@ -62,7 +62,7 @@ namespace DataAccess
         public NativeCommand(Driver.SqliteCommand inner) { this.inner = inner; parameters = new NativeParameters(inner); }
 
         /// <summary>The command's parameters.</summary>
-        public NativeParameters tQ() { return parameters; }
+        public NativeParameters GetParameters() { return parameters; }
 
         public override string CommandText { get { return inner.CommandText; } set { inner.CommandText = value; } }
         public override int CommandTimeout { get { return inner.CommandTimeout; } set { inner.CommandTimeout = value; } }
@@ -89,7 +89,7 @@ namespace DataAccess
         public DbParameter this[string name] { get { return command.Parameters[name]; } }
 
         /// <summary>Binds a parameter to the command.</summary>
-        public void tQ(NativeParameter param)
+        public void Add(NativeParameter param)
         {
             Driver.SqliteParameter bound = new Driver.SqliteParameter(param.Name, param.DbType);
             bound.Direction = param.Direction;

@@ -218,7 +218,7 @@ namespace DataAccess
 			return StringUtil.EqualsIgnoreCase(this.name, name);
 		}
 
-		public bool Ka()
+		public bool GetBoolValue()
 		{
 			return false;
 		}

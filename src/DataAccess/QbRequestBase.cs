@@ -1004,7 +1004,7 @@ namespace DataAccess
 					// Concatenation gives .NET's "True"/"False".
 					return this.IsFullRequest + "";
 				}
-				this.IsFullRequest = input.Ka();
+				this.IsFullRequest = input.GetBoolValue();
 			}
 			else if (input.IsNamed("xpath"))
 			{
@@ -1121,7 +1121,7 @@ namespace DataAccess
 				{
 					return this.forceLineItemUpdate ? "True" : "False";
 				}
-				this.forceLineItemUpdate = input.Ka();
+				this.forceLineItemUpdate = input.GetBoolValue();
 			}
 			else if (input.GetName().ToLower().StartsWith("appendafter:"))
 			{

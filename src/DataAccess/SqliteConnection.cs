@@ -100,7 +100,7 @@ namespace DataAccess
             NativeCommand sqliteCommand = cmd as NativeCommand;
             if (sqliteCommand != null)
             {
-                return sqliteCommand.tQ()["@" + name].Value;
+                return sqliteCommand.GetParameters()["@" + name].Value;
             }
             return null;
         }
@@ -149,7 +149,7 @@ namespace DataAccess
                 if (param.Value == null)
                     param.Value = DBNull.Value;
                 param.Size = -1;
-                sqliteCommand.tQ().tQ( param );
+                sqliteCommand.GetParameters().Add( param );
             }
         }
     }
