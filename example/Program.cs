@@ -22,7 +22,7 @@ static class Program
             return 2;
         }
         // Loads the project's assembly, where the engine looks for the class.
-        typeof(DataAccess.StringHelper2).Assembly.GetTypes();
+        typeof(DataAccess.StringHelper).Assembly.GetTypes();
         object target = args[0] == "sql" || args[0] == "testconnection" ? args[0] : EngineHandle.Create(args[0]);
         if (target == null)
         {

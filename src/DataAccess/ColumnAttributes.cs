@@ -1,7 +1,7 @@
 /*
  * Column descriptions as the engine passes them: a ColumnItem is an item whose attributes name one
  * column (columnname, datatype, iskey, ...), AttributeBag carries those attributes between items,
- * ColumnAttributes names the schema table's columns and builds column items, and StringHelper reads
+ * ColumnAttributes names the schema table's columns and builds column items, and ColumnHelper reads
  * them back.
  */
 using System;
@@ -62,7 +62,7 @@ namespace DataAccess {
     }
   }
 
-  internal static class StringHelper {
+  internal static class ColumnHelper {
     public const string ColumnName = ColumnAttributes.ColumnName;
     public const string DataType = ColumnAttributes.DataType;
     public const string ColumnOrdinal = ColumnAttributes.ColumnOrdinal;

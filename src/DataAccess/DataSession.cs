@@ -68,7 +68,7 @@ namespace DataAccess {
 
   internal static class IdentifierHelper {
     public static string Normalize(string name) {
-      return StringHelper.IsQuoted(name) ? StringHelper.Unquote(name) : name;
+      return ColumnHelper.IsQuoted(name) ? ColumnHelper.Unquote(name) : name;
     }
   }
 
@@ -114,7 +114,7 @@ namespace DataAccess {
         database.ExecuteQuery();
         while (database.ReadNext()) {
           RSBItem row = new RSBItem();
-          for (int i = 0; i < database.GetFieldCount(); i++) row.SetAttr(database.GetColumnName(i), StringHelper2.ToText(database.GetValue(i)));
+          for (int i = 0; i < database.GetFieldCount(); i++) row.SetAttr(database.GetColumnName(i), StringHelper.ToText(database.GetValue(i)));
           rows.Add(row);
         }
       } finally {
@@ -295,10 +295,10 @@ namespace DataAccess {
         if (Cache == null) throw new DataAccessException("No CacheConnection is set.");
         List<KeyValuePair<string, string>> columns = new List<KeyValuePair<string, string>>();
         foreach (RSBItem column in GetColumnItems(cache.tableName, 0)) {
-          string name = StringHelper.GetColumnName(column);
-          if (ColumnAttributes.IsSelectAll(cache)) columns.Add(new KeyValuePair<string, string>(name, StringHelper.GetDataType(column)));
+          string name = ColumnHelper.GetColumnName(column);
+          if (ColumnAttributes.IsSelectAll(cache)) columns.Add(new KeyValuePair<string, string>(name, ColumnHelper.GetDataType(column)));
           else foreach (ColumnAlias selected in cache.Columns)
-            if (StringHelper3.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), name)) columns.Add(new KeyValuePair<string, string>(selected.OutputName, StringHelper.GetDataType(column)));
+            if (TextHelper.EqualsIgnoreCase(IdentifierHelper.Normalize(selected.name), name)) columns.Add(new KeyValuePair<string, string>(selected.OutputName, ColumnHelper.GetDataType(column)));
         }
         Cache.Store(cache, columns, result);
       }
@@ -343,7 +343,7 @@ namespace DataAccess {
     private ItemList<RSBItem> Qualify(ItemList<RSBItem> rows, QueryCommand clauses, string table, HashSet<string> columns) {
       string alias = clauses.tableAliases[table] as string;
       string prefix = (string.IsNullOrEmpty(alias) ? table : alias) + ".";
-      foreach (RSBItem column in GetColumnItems(table, 0)) columns.Add(prefix + StringHelper.GetColumnName(column));
+      foreach (RSBItem column in GetColumnItems(table, 0)) columns.Add(prefix + ColumnHelper.GetColumnName(column));
       foreach (RSBItem row in rows)
         foreach (string name in row.ListAttrs()) row.SetAttr(prefix + name, row.GetAttr(name));
       return rows;
@@ -416,11 +416,11 @@ namespace DataAccess {
     }
 
     private static bool IsSystemTable(string name) {
-      return StringHelper3.EqualsIgnoreCase(name, "sys_tables") || StringHelper3.EqualsIgnoreCase(name, "sys_tablecolumns");
+      return TextHelper.EqualsIgnoreCase(name, "sys_tables") || TextHelper.EqualsIgnoreCase(name, "sys_tablecolumns");
     }
 
     private static XElement Table(string name) {
-      XElement table = tables.Elements("Table").FirstOrDefault(t => StringHelper3.EqualsIgnoreCase((string)t.Attribute("name"), IdentifierHelper.Normalize(name)));
+      XElement table = tables.Elements("Table").FirstOrDefault(t => TextHelper.EqualsIgnoreCase((string)t.Attribute("name"), IdentifierHelper.Normalize(name)));
       if (table == null) throw new DataAccessException("Table \"" + name + "\" doesn't exist.");
       return table;
     }
@@ -457,7 +457,7 @@ namespace DataAccess {
       foreach (System.Collections.DictionaryEntry entry in record) {
         string name = (string)entry.Key;
         if (!(entry.Value is string)) continue;
-        if (!StringHelper3.EqualsIgnoreCase((string)row.Element(name), (string)entry.Value)) return false;
+        if (!TextHelper.EqualsIgnoreCase((string)row.Element(name), (string)entry.Value)) return false;
       }
       return true;
     }

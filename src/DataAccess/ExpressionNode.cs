@@ -33,7 +33,7 @@ abstract class ExpressionNode {
 	/// </summary>
 	public static ExpressionNode Parse(String expression) {
 
-		if (StringHelper2.IsEmpty(expression)) {
+		if (StringHelper.IsEmpty(expression)) {
 			return null;
 		}
         int lastOperator = -1;
@@ -49,7 +49,7 @@ abstract class ExpressionNode {
 		try {
 			for (; ; ) {
 				String token = tokenizer.NextToken();
-				if (StringHelper2.IsEmpty(token)) {
+				if (StringHelper.IsEmpty(token)) {
 					break;
 				}
 				switch (tokenizer.GetTokenType()) {
@@ -107,7 +107,7 @@ abstract class ExpressionNode {
 			}
             throw ex;
 		} catch (System.Exception ex2) {
-			throw new ExpressionException(tokenizer.GetPosition(), StringHelper2.GetMessage(ex2));
+			throw new ExpressionException(tokenizer.GetPosition(), StringHelper.GetMessage(ex2));
 		}
 		if (operands.Size() != 1) {
 			throw new ExpressionException(-1, "Invalid expression");
@@ -125,7 +125,7 @@ abstract class ExpressionNode {
 		}
         double number = ToDouble(result);
         // A numeric result whose root code is a comparison, equality, &&, || or ! prints as true
-        // when above 0 and false otherwise. Every other result goes through StringHelper2.FormatDouble.
+        // when above 0 and false otherwise. Every other result goes through StringHelper.FormatDouble.
         if (IsNumeric(result) && (OperatorCode == 51 ||
                 OperatorCode == 52 ||
                 OperatorCode == 53 ||
@@ -139,7 +139,7 @@ abstract class ExpressionNode {
                 ) {
             return number > 0 ? "true" : "false";
         }
-        return StringHelper2.FormatDouble(number);
+        return StringHelper.FormatDouble(number);
 	}
 
 	private static int Pop(ValueStack stack) {
@@ -334,17 +334,17 @@ sealed class NumberNode: ExpressionNode {
 
 		try {
 
-			// An @p operand reads from args. The text after '@p' goes through StringHelper2.ParseInt
+			// An @p operand reads from args. The text after '@p' goes through StringHelper.ParseInt
 			// with -1 as the second argument, then 1 is subtracted, and the resulting index must
 			// be above -1.
 			if (this.text.StartsWith("@p")) {
-				String indexText = StringHelper3.Substring(this.text, 2);
-				int index = StringHelper2.ParseInt(indexText, -1) - 1;
+				String indexText = TextHelper.Substring(this.text, 2);
+				int index = StringHelper.ParseInt(indexText, -1) - 1;
 				if (args != null && args.Length > 0 && index > -1) {
-					return StringHelper2.ParseDouble(args[index], 0d);
+					return StringHelper.ParseDouble(args[index], 0d);
 				}
 			} else {
-				return StringHelper2.ParseDouble(this.text, 0d);
+				return StringHelper.ParseDouble(this.text, 0d);
 			}
 		} catch (Exception) {}
 		throw new ExpressionException(position, "Unable to convert the value [" + this.text
@@ -481,7 +481,7 @@ sealed class ExpressionTokenizer {
     }
 
     public String NextToken() {
-        if (StringHelper2.IsEmpty(text)) {
+        if (StringHelper.IsEmpty(text)) {
             return text;
         }
         this.tokenType = -1;
@@ -579,9 +579,9 @@ sealed class ExpressionTokenizer {
 
 	private bool Matches(String word) {
         int length = word.Length;
-        // Compares the lowercased StringHelper3.Substring result for position to position + length with
+        // Compares the lowercased TextHelper.Substring result for position to position + length with
         // the word, and moves position past it only on a match.
-        if (this.text.Length >= position + length && StringHelper3.Substring(this.text, position, position + length).ToLower().Equals(word.ToLower())) {
+        if (this.text.Length >= position + length && TextHelper.Substring(this.text, position, position + length).ToLower().Equals(word.ToLower())) {
             position += length;
 			return true;
 		}

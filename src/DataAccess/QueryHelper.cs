@@ -135,10 +135,10 @@ namespace DataAccess
                 // Each schema row is read by fixed column keys and cast to a name, a System.Type,
                 // an int ordinal and a bool key flag; a cell holding any other type makes its cast
                 // throw.
-                string colname = StringHelper2.ToAttributeName((string)r[StringHelper.ColumnName]);
-                string t = ParameterLookup.ToTypeName((System.Type)r[StringHelper.DataType]);
-                int ordinal = (int)r[StringHelper.ColumnOrdinal];
-                bool isKey = (bool)r[StringHelper.IsKeyAttribute];
+                string colname = StringHelper.ToAttributeName((string)r[ColumnHelper.ColumnName]);
+                string t = ParameterLookup.ToTypeName((System.Type)r[ColumnHelper.DataType]);
+                int ordinal = (int)r[ColumnHelper.ColumnOrdinal];
+                bool isKey = (bool)r[ColumnHelper.IsKeyAttribute];
                 bool isHidden = hiddens != null && hiddens.Contains(colname);
                 //Meta Informations
                 columns.Add(colname);
@@ -177,7 +177,7 @@ namespace DataAccess
             List<string> OriginalNames = new List<string>();
             foreach (RSBItem Columns in q.GetItems())
             {
-                OriginalNames.Add(Columns.GetAttr(StringHelper.ColumnName));
+                OriginalNames.Add(Columns.GetAttr(ColumnHelper.ColumnName));
             }
             while (q.Read())
             {
@@ -231,8 +231,8 @@ namespace DataAccess
                     table = QueryPlan.Parse(query);
                 }
                 // Key columns are added only when the caller supplied a hidden list and
-                // StringHelper.N rejects table.G().
-                if (Hiddens != null && !StringHelper.SelectsAll(table.GetSelect()))
+                // ColumnHelper.SelectsAll rejects table.GetSelect().
+                if (Hiddens != null && !ColumnHelper.SelectsAll(table.GetSelect()))
                 {
                     // Walks the columns of the queried table; only those whose key attribute reads
                     // as true are considered.
@@ -241,8 +241,8 @@ namespace DataAccess
                         while (tableColumns.MoveNext())
                         {
                             RSBItem column = tableColumns.Current;
-                            bool isKey = RSBUtils.GetAsBool(column.GetAttr(StringHelper.IsKeyAttribute));
-                            string name = column.GetAttr(StringHelper.ColumnName);
+                            bool isKey = RSBUtils.GetAsBool(column.GetAttr(ColumnHelper.IsKeyAttribute));
+                            string name = column.GetAttr(ColumnHelper.ColumnName);
                             if (!isKey) continue;
                             bool selected = false;
                             using (ItemEnumerator<ColumnAlias> aliases = table.command.Columns.Iterator())
@@ -250,10 +250,10 @@ namespace DataAccess
                                 while (aliases.MoveNext())
                                 {
                                     // A key column counts as selected when any select item's Name
-                                    // matches its name by StringHelper3.EqualsIgnoreCase. For example, with a
+                                    // matches its name by TextHelper.EqualsIgnoreCase. For example, with a
                                     // table keyed on ID, SELECT Name leaves ID unselected, so ID
                                     // is recorded as hidden.
-                                    if (StringHelper3.EqualsIgnoreCase(aliases.Current.Name, name))
+                                    if (TextHelper.EqualsIgnoreCase(aliases.Current.Name, name))
                                     {
                                         selected = true;
                                         break;

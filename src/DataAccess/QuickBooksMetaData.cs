@@ -53,9 +53,9 @@ namespace DataAccess
             {
                 string key = (string)aliasKeys.Next();
                 string value = query.AliasMap.Get(key);
-                // Entries where StringHelper2.IsEmpty is true for the key or the value are skipped;
+                // Entries where StringHelper.IsEmpty is true for the key or the value are skipped;
                 // both parts are lowercased so later lookups ignore case.
-                if (!StringHelper2.IsEmpty(key) && !StringHelper2.IsEmpty(value))
+                if (!StringHelper.IsEmpty(key) && !StringHelper.IsEmpty(value))
                 {
                     aliases.Put(value.ToLower(), key.ToLower());
                 }
@@ -77,7 +77,7 @@ namespace DataAccess
                 }
                 // When this check passes, the method returns after the select list; otherwise
                 // control falls through to the GetDeleted or all-columns branches below.
-                if (!StringHelper.SelectsAll(select))
+                if (!ColumnHelper.SelectsAll(select))
                 {
                     using (ItemEnumerator<ColumnAlias> selected = select.Columns.Iterator())
                     {
@@ -107,7 +107,7 @@ namespace DataAccess
                                     FormulaInfo info = formula.GetInfo();
                                     // The generated item takes the formula's ResultType as its type and is
                                     // placed at the current index.
-                                    RSBItem formulaItem = StringHelper.CreateColumn(query.TableName, column.GetName(), index, info.ResultType, false, false, "This column is automatically generated and maps to the formula " + info.Name);
+                                    RSBItem formulaItem = ColumnHelper.CreateColumn(query.TableName, column.GetName(), index, info.ResultType, false, false, "This column is automatically generated and maps to the formula " + info.Name);
                                     column.SetItem(formulaItem);
                                     index++;
                                     continue;
@@ -140,7 +140,7 @@ namespace DataAccess
                                     {
                                         type = "bool";
                                     }
-                                    RSBItem constantItem = StringHelper.CreateColumn(query.TableName, column.GetName(), index, type, false, false, "This column ia automatically generated and maps to a constant.");
+                                    RSBItem constantItem = ColumnHelper.CreateColumn(query.TableName, column.GetName(), index, type, false, false, "This column ia automatically generated and maps to a constant.");
                                     column.SetItem(constantItem);
                                 }
                             }
@@ -221,7 +221,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Returns the first column whose GetName matches by StringHelper3.EqualsIgnoreCase, or null when none
+        /// Returns the first column whose GetName matches by TextHelper.EqualsIgnoreCase, or null when none
         /// does.
         /// </summary>
         private ColumnInfo FindByName(string name, ItemList<ColumnInfo> list)
@@ -231,7 +231,7 @@ namespace DataAccess
                 while (enumerator.MoveNext())
                 {
                     ColumnInfo column = enumerator.Current;
-                    if (StringHelper3.EqualsIgnoreCase(name, column.GetName()))
+                    if (TextHelper.EqualsIgnoreCase(name, column.GetName()))
                     {
                         return column;
                     }
@@ -252,8 +252,8 @@ namespace DataAccess
             // column; if that table is joined, the clone is marked as a key.
             if (dot > -1)
             {
-                string tableName = StringHelper3.Substring(name, 0, dot);
-                string columnName = StringHelper3.Substring(name, dot + 1);
+                string tableName = TextHelper.Substring(name, 0, dot);
+                string columnName = TextHelper.Substring(name, dot + 1);
                 if (tables.ContainsKey(tableName))
                 {
                     ColumnInfo found = FindByName(columnName, tables.Get(tableName));
@@ -289,7 +289,7 @@ namespace DataAccess
             item.SetColumn(true);
             try
             {
-                item.SetAttr(StringHelper.ColumnName, name);
+                item.SetAttr(ColumnHelper.ColumnName, name);
             }
             catch (RSBException)
             {
@@ -386,7 +386,7 @@ namespace DataAccess
             string name = "";
             try
             {
-                name = StringHelper.GetColumnName(item);
+                name = ColumnHelper.GetColumnName(item);
             }
             catch (RSBException)
             {
@@ -434,7 +434,7 @@ namespace DataAccess
             bool computed = false;
             try
             {
-                computed = StringHelper.IsExpression(item);
+                computed = ColumnHelper.IsExpression(item);
             }
             catch (RSBException)
             {
@@ -448,7 +448,7 @@ namespace DataAccess
             string type = "string";
             try
             {
-                type = StringHelper.GetDataType(item);
+                type = ColumnHelper.GetDataType(item);
             }
             catch (RSBException)
             {
@@ -458,10 +458,10 @@ namespace DataAccess
 
         public string GetDefaultValue()
         {
-            string value = StringHelper.NoDefaultValue;
+            string value = ColumnHelper.NoDefaultValue;
             try
             {
-                value = item.GetAttr(StringHelper.DefaultValue);
+                value = item.GetAttr(ColumnHelper.DefaultValue);
             }
             catch (RSBException)
             {
@@ -488,7 +488,7 @@ namespace DataAccess
             {
                 try
                 {
-                    expression = item.GetAttr(StringHelper.Expression);
+                    expression = item.GetAttr(ColumnHelper.Expression);
                     if (expression == null)
                     {
                         expression = "";

@@ -141,7 +141,7 @@ namespace DataAccess {
             ItemEnumerator<string> enumerator = typeNames.Iterator();
             try {
                 while (enumerator.MoveNext()) {
-                    if (StringHelper3.EqualsIgnoreCase(enumerator.Current, typeName)) {
+                    if (TextHelper.EqualsIgnoreCase(enumerator.Current, typeName)) {
                         return true;
                     }
                 }

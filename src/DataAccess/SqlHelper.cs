@@ -21,7 +21,7 @@ namespace DataAccess {
             }
             string[] tableNames = session.GetTableNames();
             foreach (string name in tableNames) {
-                if (StringHelper3.EqualsIgnoreCase(name, tableName)) {
+                if (TextHelper.EqualsIgnoreCase(name, tableName)) {
                     return true;
                 }
             }

@@ -163,7 +163,7 @@ namespace DataAccess {
       return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     }
     /// <summary>The text from start up to, not including, end.</summary>
-    public static string Substring(string text, int start, int end) { return StringHelper3.Substring(text, start, end); }
-    public static string Substring(string text, int start) { return StringHelper3.Substring(text, start); }
+    public static string Substring(string text, int start, int end) { return TextHelper.Substring(text, start, end); }
+    public static string Substring(string text, int start) { return TextHelper.Substring(text, start); }
   }
 }

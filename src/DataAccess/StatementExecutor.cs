@@ -126,9 +126,9 @@ namespace DataAccess {
             current.BeginRequest();
             StatementKind kind = StatementKind.Standard;
             string unquoted = this.tableName;
-            bool flag = StringHelper.IsQuoted(unquoted);
+            bool flag = ColumnHelper.IsQuoted(unquoted);
             if (flag) {
-                unquoted = StringHelper.Unquote(unquoted);
+                unquoted = ColumnHelper.Unquote(unquoted);
             }
             string target = this.tableName;
             bool isText = (this.commandType == 1);
@@ -142,9 +142,9 @@ namespace DataAccess {
                 ItemList<RSBItem> procedures = current.GetSchemaObjects(SchemaObjectKind.Procedures);
                 bool missing = true;
                 foreach (RSBItem procedure in procedures) {
-                    string procedureName = procedure.GetAttr(StringHelper.ProcedureNameAttribute);
+                    string procedureName = procedure.GetAttr(ColumnHelper.ProcedureNameAttribute);
                     flag = ((procedureName != null) 
-                                && StringHelper3.EqualsIgnoreCase(procedureName, this.tableName));
+                                && TextHelper.EqualsIgnoreCase(procedureName, this.tableName));
                     if (flag) {
                         missing = false;
                         break;
@@ -243,7 +243,7 @@ namespace DataAccess {
                 bool flag = ((parameter.Name != null) 
                             && (parameter.Value != null));
                 if (flag) {
-                    record.Put(parameter.Name, StringHelper2.ToText(parameter.Value));
+                    record.Put(parameter.Name, StringHelper.ToText(parameter.Value));
                 }
                 index++;
             }
@@ -313,9 +313,9 @@ namespace DataAccess {
             ItemList<Comparison> found = new ItemList<Comparison>();
             ItemList<string> keys = new ItemList<string>();
             foreach (RSBItem column in columns) {
-                bool isKey = StringHelper.IsKey(column);
+                bool isKey = ColumnHelper.IsKey(column);
                 if (isKey) {
-                    keys.Add(StringHelper.GetColumnName(column));
+                    keys.Add(ColumnHelper.GetColumnName(column));
                 }
             }
             this.FindKeyComparison(expression, keys, found);
@@ -383,7 +383,7 @@ namespace DataAccess {
                             && ((parameter.Value != null) 
                             && !(record.ContainsKey(column))));
                 if (named) {
-                    this.PutValue(record, column, StringHelper2.ToText(parameter.Value));
+                    this.PutValue(record, column, StringHelper.ToText(parameter.Value));
                 }
             }
             else {
@@ -405,13 +405,13 @@ namespace DataAccess {
         /// returned unchanged.
         /// </summary>
         private string NormalizeNumber(ItemList<RSBItem> columns, string column, string value) {
-            string type = this.GetColumnAttribute(columns, column, StringHelper.DataType);
+            string type = this.GetColumnAttribute(columns, column, ColumnHelper.DataType);
             string text = value;
             bool flag = "double".Equals(type);
             if (flag) {
                 try {
                     double number = double.Parse(text);
-                    text = StringHelper2.FormatDouble(number);
+                    text = StringHelper.FormatDouble(number);
                 }
                 catch (Exception ex) {
                 }
@@ -421,7 +421,7 @@ namespace DataAccess {
                 if (flag) {
                     try {
                         decimal number = decimal.Parse(text);
-                        text = StringHelper2.ToText(number);
+                        text = StringHelper.ToText(number);
                     }
                     catch (Exception ex) {
                     }
@@ -437,8 +437,8 @@ namespace DataAccess {
         private string GetColumnAttribute(ItemList<RSBItem> columns, string column, string attribute) {
             try {
                 foreach (RSBItem item in columns) {
-                    string name = item.GetAttr(StringHelper.ColumnName);
-                    bool flag = StringHelper3.EqualsIgnoreCase(column, name);
+                    string name = item.GetAttr(ColumnHelper.ColumnName);
+                    bool flag = TextHelper.EqualsIgnoreCase(column, name);
                     if (flag) {
                         return item.GetAttr(attribute);
                     }
@@ -483,7 +483,7 @@ namespace DataAccess {
         private string StripSuffix(string name) {
             bool flag = name.Contains("#");
             if (flag) {
-                return StringHelper3.Substring(name, 0, name.IndexOf('#'));
+                return TextHelper.Substring(name, 0, name.IndexOf('#'));
             }
             return name;
         }

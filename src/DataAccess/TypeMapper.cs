@@ -58,7 +58,7 @@ namespace DataAccess {
     /// </summary>
     public static ParameterValue Find(ItemList<ParameterValue> parameters, string name) {
       foreach (ParameterValue parameter in parameters) {
-        if (StringHelper3.EqualsIgnoreCase(parameter.Name.TrimStart('@'), name.TrimStart('@'))) return parameter;
+        if (TextHelper.EqualsIgnoreCase(parameter.Name.TrimStart('@'), name.TrimStart('@'))) return parameter;
       }
       int position;
       return int.TryParse(name.TrimStart('@'), out position) && position < parameters.Count ? parameters[position] : null;
@@ -66,7 +66,7 @@ namespace DataAccess {
 
     public static bool ContainsName(string name, ItemList<string> names) {
       foreach (string candidate in names) {
-        if (StringHelper3.EqualsIgnoreCase(candidate, name)) return true;
+        if (TextHelper.EqualsIgnoreCase(candidate, name)) return true;
       }
       return false;
     }

@@ -24,7 +24,7 @@ public class equals : SingleValueNotNullFormatter, RSBFormatter
     /// </summary>
     /// <returns>An information string, represented by XML</returns>
     public String Info() {
-        return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "(value[, ifequals][, ifnotequals])]' desc='Compares the attribute value with the first parameter value and returns true (or ifequals) if it they are equal and false (or ifnotequals) if they are not.'>"
+        return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "(value[, ifequals][, ifnotequals])]' desc='Compares the attribute value with the first parameter value and returns true (or ifequals) if it they are equal and false (or ifnotequals) if they are not.'>"
             + Core.FSTRINGNS + "<input name='value' desc='The string to compare with the attribute value.' required='true' /><input name='ifequals' desc='The value returned if attribute value equals the value represented by the first parameter.' default= 'true' /><input name='ifnotequals' desc='The value returned if attribute value does not equal the value represented by the first parameter.' default= 'false' /><output desc='The string true/false or equals/notequals as described.'/></rsb:info>";
     }
 
@@ -40,7 +40,7 @@ public class equals : SingleValueNotNullFormatter, RSBFormatter
         String t = Core.TRUE, f = Core.FALSE;
         // The comparison value is mandatory, so an empty parameter array fails at once.
         if (param.Length < 1)
-            throw new RSBException(StringHelper2.GetName(this), "Formatter accepts single valued parameter at least.");
+            throw new RSBException(StringHelper.GetName(this), "Formatter accepts single valued parameter at least.");
 
         // Each optional result replaces its default only when present, so equals('x', 'yes')
         // returns 'yes' or Core.FALSE.

@@ -34,12 +34,12 @@ public class escapecharacter : SingleValueNotNullFormatter, RSBFormatter
 		// Both the character to escape and the escape character must be supplied.
 		if (param.Length < 2)
 		{
-             throw new RSBException(StringHelper2.GetName(this),"You passed an incorrect number of arguments to " + StringHelper2.GetName(this));
+             throw new RSBException(StringHelper.GetName(this),"You passed an incorrect number of arguments to " + StringHelper.GetName(this));
 		}
 		// Empty parameters are rejected because the first character of each is read just below.
 		if (param[0].Length <= 0 || param[1].Length <= 0)
 		{
-			throw new RSBException(StringHelper2.GetName(this), "You passed incorrect arguments to " + StringHelper2.GetName(this));
+			throw new RSBException(StringHelper.GetName(this), "You passed incorrect arguments to " + StringHelper.GetName(this));
 		}
 		String ret = Core.EMPTY;
 		// Only the first character of each parameter is used, so longer parameters are cut to it.

@@ -32,11 +32,11 @@ public class expandtabs : SingleValueNotNullFormatter, RSBFormatter
 	/// <param name="param">The set of parameter values passed to the formatter.</param>
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param) {
-		// This value is used when no parameter is given; when one is, StringHelper2.ParseInt also
+		// This value is used when no parameter is given; when one is, StringHelper.ParseInt also
 		// receives 8 as its second argument.
 		int tabstop = 8;
 		if(param != null && param.Length > 0) {
-			tabstop = StringHelper2.ParseInt(param[0], 8);
+			tabstop = StringHelper.ParseInt(param[0], 8);
 		}
 
         String tabStr = Core.EMPTY;

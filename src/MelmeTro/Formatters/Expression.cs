@@ -31,12 +31,12 @@ public class Expression : SingleValueFormatter, RSBFormatter
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param) {
 		if (param.Length < 1) {
-			throw new RSBException(StringHelper2.GetName(this), "Formatter accepts single valued parameter.");
+			throw new RSBException(StringHelper.GetName(this), "Formatter accepts single valued parameter.");
 		}
 		String exp = param[0];
-		// When StringHelper2.IsEmpty holds for the expression, it is returned unchanged without
+		// When StringHelper.IsEmpty holds for the expression, it is returned unchanged without
 		// parsing.
-		if (StringHelper2.IsEmpty(exp)) { 
+		if (StringHelper.IsEmpty(exp)) { 
 			return exp; 
 		}
 		String ret;
@@ -48,10 +48,10 @@ public class Expression : SingleValueFormatter, RSBFormatter
 			String msg = "Invalid expression syntax.";
 			int end = e.GetPosition();
 			// Positions of 0 or less give the bare message. Otherwise the expression is echoed
-			// between StringHelper2.L values and end - 1 spaces precede the ^, so position 3
+			// between StringHelper.NewLine values and end - 1 spaces precede the ^, so position 3
 			// prints two spaces and then the caret.
 			if(end > 0) {
-				msg += StringHelper2.NewLine + exp + StringHelper2.NewLine;
+				msg += StringHelper.NewLine + exp + StringHelper.NewLine;
 				for(int i = 0;i< end - 1;i++) {
 					msg += " ";
 				}
@@ -94,7 +94,7 @@ public class Expression : SingleValueFormatter, RSBFormatter
 						+ ", result:" + result + "]...");
 			}
 		} catch (ExpressionException e) {
-			System.Console.WriteLine("Failed:" + StringHelper2.GetMessage(e));
+			System.Console.WriteLine("Failed:" + StringHelper.GetMessage(e));
 		}
 	}
 	

@@ -33,9 +33,9 @@ public class fileexists : SingleValueNotNullFormatter, RSBFormatter
 	    // fileexists('yes') returns 'yes' or Core.FALSE.
 	    String retexist = param != null && param.Length > 0? param[0]: Core.TRUE;
 	    String retnotexist = param != null && param.Length > 1? param[1]: Core.FALSE;
-		// The ifexist value is returned only when IsEmpty is false for aval and StringHelper2.FileExists(aval)
+		// The ifexist value is returned only when IsEmpty is false for aval and StringHelper.FileExists(aval)
 		// is true.
-		if (StringHelper2.IsEmpty(aval) || !StringHelper2.FileExists(aval))
+		if (StringHelper.IsEmpty(aval) || !StringHelper.FileExists(aval))
 			return retnotexist;
 		
 		return retexist;

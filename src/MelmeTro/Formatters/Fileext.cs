@@ -1,5 +1,5 @@
 /*
- * Returns the extension of the path in the attribute value, or Core.EMPTY when StringHelper2.IsEmpty
+ * Returns the extension of the path in the attribute value, or Core.EMPTY when StringHelper.IsEmpty
  * holds for it. fileext is an empty subclass with the same behaviour.
  */
 namespace MelmeTro.Formatters {
@@ -18,7 +18,7 @@ public class getfileext : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the file extension from the path represented by attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "()]' desc='Returns the file extension from the path represented by attribute value.'>"
 		+ Core.FPATHNS + "<output desc=\"The extension of the file, ie '.htm'.\"/></rsb:info>";
 	}
 	
@@ -29,7 +29,7 @@ public class getfileext : SingleValueNotNullFormatter, RSBFormatter
 	/// <param name="param">The set of parameter values passed to the formatter.</param>
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param) {
-		if (StringHelper2.IsEmpty(aval))
+		if (StringHelper.IsEmpty(aval))
 			return Core.EMPTY;
 		
 		// Path.GetExtension keeps the leading period and uses only the last one: report.htm gives

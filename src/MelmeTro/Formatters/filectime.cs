@@ -1,6 +1,6 @@
 /*
  * Reports when the file named by the attribute value was created, or returns Core.EMPTY when
- * StringHelper2.IsEmpty holds for the value. The FileInfo creation time is wrapped in a TimeStamp and
+ * StringHelper.IsEmpty holds for the value. The FileInfo creation time is wrapped in a TimeStamp and
  * rendered with Format("s"). filectime is an empty subclass, so both class names behave the same.
  */
 namespace MelmeTro.Formatters {
@@ -19,7 +19,7 @@ public class getfilectime : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the creation time of a file represented by the attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "()]' desc='Returns the creation time of a file represented by the attribute value.'>"
 		+ Core.FPATHNS + "<output desc='The creation time of a file.'/></rsb:info>";
 	}
 	
@@ -31,7 +31,7 @@ public class getfilectime : SingleValueNotNullFormatter, RSBFormatter
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param)
 	{
-		if (StringHelper2.IsEmpty(aval))
+		if (StringHelper.IsEmpty(aval))
 			return Core.EMPTY;
 		
 		// FileInfo does not check existence here; for a missing file, CreationTime reports a

@@ -1,6 +1,6 @@
 /*
  * Reports the last write time of the file named by the attribute value, wrapped in a TimeStamp and
- * rendered with Format("s"), or Core.EMPTY when StringHelper2.IsEmpty holds for the value. filemtime is an
+ * rendered with Format("s"), or Core.EMPTY when StringHelper.IsEmpty holds for the value. filemtime is an
  * empty subclass, so both names behave the same.
  */
 namespace MelmeTro.Formatters {
@@ -19,7 +19,7 @@ public class getfilemtime : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the last modification time of a file represented by the attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "()]' desc='Returns the last modification time of a file represented by the attribute value.'>"
 		+ Core.FPATHNS + "<output desc='The last modification time of a file.'/></rsb:info>";
 	}
 	
@@ -31,7 +31,7 @@ public class getfilemtime : SingleValueNotNullFormatter, RSBFormatter
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param)
 	{
-		if (StringHelper2.IsEmpty(aval))
+		if (StringHelper.IsEmpty(aval))
 		{
 			return Core.EMPTY;
 		}

@@ -1,6 +1,6 @@
 /*
  * Extracts the file name, extension included, from the path in the attribute value. It returns
- * Core.EMPTY when StringHelper2.IsEmpty or StringHelper2.IsBlank holds for the value, and filename is an
+ * Core.EMPTY when StringHelper.IsEmpty or StringHelper.IsBlank holds for the value, and filename is an
  * empty subclass with the same behaviour.
  */
 namespace MelmeTro.Formatters {
@@ -19,7 +19,7 @@ public class getfilename : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the file name from the path represented by attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "()]' desc='Returns the file name from the path represented by attribute value.'>"
 		+ Core.FPATHNS + "<output desc='The name of the file, including the file extension.'/></rsb:info>";
 	}
 	
@@ -30,7 +30,7 @@ public class getfilename : SingleValueNotNullFormatter, RSBFormatter
 	/// <param name="param">The set of parameter values passed to the formatter.</param>
 	/// <returns>The formatted content.</returns>
 	public override String Format(String aval, String[] param) {
-		if (StringHelper2.IsEmpty(aval) || StringHelper2.IsBlank(aval)) {
+		if (StringHelper.IsEmpty(aval) || StringHelper.IsBlank(aval)) {
 			return Core.EMPTY;
 		}
 		

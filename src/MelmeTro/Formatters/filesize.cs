@@ -1,6 +1,6 @@
 /*
  * Returns the size in bytes of the file named by the attribute value as decimal text, or
- * Core.EMPTY when StringHelper2.IsEmpty holds for the value. filesize is an empty subclass with the
+ * Core.EMPTY when StringHelper.IsEmpty holds for the value. filesize is an empty subclass with the
  * same behaviour.
  */
 namespace MelmeTro.Formatters {
@@ -19,7 +19,7 @@ public class getfilesize : SingleValueNotNullFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this) + "()]' desc='Returns the file size from the path represented by attribute value.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this) + "()]' desc='Returns the file size from the path represented by attribute value.'>"
 		+ Core.FPATHNS + "<output desc='The size of the file.'/></rsb:info>";
 	}
 	
@@ -30,7 +30,7 @@ public class getfilesize : SingleValueNotNullFormatter, RSBFormatter
 	/// <param name="param">The set of parameter values passed to the formatter.</param>
 	/// <returns>The formatted content.</returns>
     public override String Format(String aval, String[] param) {
-        if (StringHelper2.IsEmpty(aval)) {
+        if (StringHelper.IsEmpty(aval)) {
             return Core.EMPTY;
         }
         // Unlike the time formatters, reading Length throws FileNotFoundException when no file

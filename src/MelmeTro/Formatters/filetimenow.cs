@@ -18,7 +18,7 @@ public class filetimenow : SingleValueFormatter, RSBFormatter
 	/// </summary>
 	/// <returns>An information string, represented by XML</returns>
 	public String Info() {
-		return "<rsb:info title='[rss:attr | " + StringHelper2.GetName(this).ToLower() + "()]' desc='Returns the current system filetime date and time.'>"
+		return "<rsb:info title='[rss:attr | " + StringHelper.GetName(this).ToLower() + "()]' desc='Returns the current system filetime date and time.'>"
 				+ Core.FDATENS + "<output desc='Current date and time expressed as a system Filetime long.'/></rsb:info>";
 	}
 	

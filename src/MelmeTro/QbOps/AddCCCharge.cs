@@ -23,7 +23,7 @@ namespace MelmeTro.QbOps
                 
 				LogRequest(ctx, cCChargeCtl);
 
-                bool writeToFile = StringHelper2.IsTrue(ctx.GetInput("writetofile"));
+                bool writeToFile = StringHelper.IsTrue(ctx.GetInput("writetofile"));
                 if (!writeToFile) {
                     cCChargeCtl.Add();
                     UpdateCustomFields(ctx, cCChargeCtl);

@@ -20,7 +20,7 @@ namespace MelmeTro.QbOps
                 GetData(ctx, check);
                 LogRequest(ctx, check);
 
-                if (StringHelper2.IsFalse(ctx.GetInput("writetofile")))
+                if (StringHelper.IsFalse(ctx.GetInput("writetofile")))
                 {
                     // Custom fields and output run only after Add returns; if Add throws, they are
                     // skipped.

@@ -28,7 +28,7 @@ namespace MelmeTro.QbOps
                 this.OpenQBConnection(ctx, item);
 
                 //Set input
-                if (StringHelper2.IsEmpty(ctx.GetInput("name")))
+                if (StringHelper.IsEmpty(ctx.GetInput("name")))
                     throw new DataAccessException("Item name is missing.");
 
                 item.JB(ctx.GetInput("name"));
@@ -38,7 +38,7 @@ namespace MelmeTro.QbOps
                 //Logging
                 LogRequest(ctx, item);
 
-                if (StringHelper2.IsFalse(ctx.GetInput("writetofile")))
+                if (StringHelper.IsFalse(ctx.GetInput("writetofile")))
                 {
                     item.NR();
 

@@ -74,7 +74,7 @@ namespace MelmeTro.QbOps
 		internal void ProcessUpdate(RSBContext ctx, ECreditMemo creditmemo)
 		{
 			// Setting the ID
-			if (!StringHelper2.IsEmpty(ctx.GetInput("id")))
+			if (!StringHelper.IsEmpty(ctx.GetInput("id")))
 				creditmemo.SetId(ctx.GetInput("id"));
 			else
 				throw new DataAccessException("Please enter the ID of the Credit Memo you want to update.");

@@ -79,11 +79,11 @@ namespace MelmeTro.QbOps
 			string custId = ctx.GetInput("id");
 			string editSequence = ctx.GetInput("editsequence");
 			// The id is required on both routes.
-			if (StringHelper2.IsEmpty(custId))
+			if (StringHelper.IsEmpty(custId))
 				throw new DataAccessException("Please enter the ID of the Customer you want to update.");
 			// An empty editsequence selects the component route. A non-empty one selects the raw
 			// request, which sends the value as EditSequence alongside ListID.
-			if (StringHelper2.IsEmpty(editSequence))
+			if (StringHelper.IsEmpty(editSequence))
 			{
 				cust.SetId(ctx.GetInput("id"));
 				// The addresses are read before GetData, so InputAddress receives as its third
@@ -159,12 +159,12 @@ namespace MelmeTro.QbOps
 				String billaddr = InputAddress(ctx, "billing", "");
 				String shipaddr = InputAddress(ctx, "shipping", "");
 
-				if (!StringHelper2.IsEmpty(billaddr))
+				if (!StringHelper.IsEmpty(billaddr))
 				{
 					session.AddField("BillAddress", billaddr);
 				}
 
-				if (!StringHelper2.IsEmpty(shipaddr))
+				if (!StringHelper.IsEmpty(shipaddr))
 				{
 					session.AddField("ShipAddress", shipaddr);
 				}

@@ -24,7 +24,7 @@ namespace MelmeTro.QbOps
 			{
 				OpenQBConnection(ctx, empl);
 				// The id is checked only after the connection is open.
-				if (!StringHelper2.IsEmpty(ctx.GetInput("id")))
+				if (!StringHelper.IsEmpty(ctx.GetInput("id")))
 					empl.SetId(ctx.GetInput("id"));
 				else
 					throw new DataAccessException("Please enter the ID of the Employee you want to update.");

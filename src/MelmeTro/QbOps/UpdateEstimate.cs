@@ -77,7 +77,7 @@ namespace MelmeTro.QbOps
 				String shipaddr;
 
 				// Setting the ID and Customer Info
-				if (!StringHelper2.IsEmpty(ctx.GetInput("id")))
+				if (!StringHelper.IsEmpty(ctx.GetInput("id")))
 					estimate.SetId(ctx.GetInput("id"));
 				else
 					throw new DataAccessException("Please enter Estimate ID.");
@@ -86,7 +86,7 @@ namespace MelmeTro.QbOps
 				// Only customername switches the address source. When it is given, the estimate's
 				// customer is set to it and that customer's stored bill and ship addresses become
 				// the base; otherwise the estimate's own addresses are used.
-				if (!StringHelper2.IsEmpty(ctx.GetInput("customername")))
+				if (!StringHelper.IsEmpty(ctx.GetInput("customername")))
 				{
 					estimate.SetCustomerName(ctx.GetInput("customername"));
 					cust.SetName(ctx.GetInput("customername"));

@@ -82,7 +82,7 @@ namespace MelmeTro.QbOps
 			string shipping;
 
 			// Setting the ID, Customer and Invoice Info
-			if (!StringHelper2.IsEmpty(ctx.GetInput("id")))
+			if (!StringHelper.IsEmpty(ctx.GetInput("id")))
 				invoice.SetId(ctx.GetInput("id"));
 			else
 				throw new DataAccessException("Please enter the ID of the Invoice you want to update.");
@@ -90,9 +90,9 @@ namespace MelmeTro.QbOps
 			// customerid is used only when customername is empty, so when both are given
 			// customerid is ignored. Either one makes that customer's stored addresses the base
 			// for the merge below.
-			if (!StringHelper2.IsEmpty(ctx.GetInput("customername")) || !StringHelper2.IsEmpty(ctx.GetInput("customerid")))
+			if (!StringHelper.IsEmpty(ctx.GetInput("customername")) || !StringHelper.IsEmpty(ctx.GetInput("customerid")))
 			{
-				if (!StringHelper2.IsEmpty(ctx.GetInput("customername")))
+				if (!StringHelper.IsEmpty(ctx.GetInput("customername")))
 				{
 					cust.SetName(ctx.GetInput("customername"));
 					invoice.SetCustomerName(ctx.GetInput("customername"));
@@ -112,7 +112,7 @@ namespace MelmeTro.QbOps
 				shipping = invoice.GetShipAddress();
 			}
 			// The template is changed only when the input is non-empty.
-			if (!StringHelper2.IsEmpty(ctx.GetInput("template")))
+			if (!StringHelper.IsEmpty(ctx.GetInput("template")))
 			{
 				invoice.SetTemplateName(ctx.GetInput("template"));
 			}

@@ -23,7 +23,7 @@ namespace MelmeTro.QbOps
 			try
 			{
 				OpenQBConnection(ctx, item);
-				if (!StringHelper2.IsEmpty(ctx.GetInput("id")))
+				if (!StringHelper.IsEmpty(ctx.GetInput("id")))
 					item.SetId(ctx.GetInput("id"));
 				else
 					throw new DataAccessException("Please enter the ID of the Item you want to update.");

@@ -17,27 +17,27 @@ namespace MelmeTro.SqliteOps
 	public class SqliteDbBase : DbBase
 	{
 		/// <summary>
-		/// Names are compared with StringHelper3.AreEqual, and dbType is not used. An unknown name
+		/// Names are compared with TextHelper.AreEqual, and dbType is not used. An unknown name
 		/// such as "Date" throws instead of falling back to a default code.
 		/// </summary>
 		protected internal override int ConvertParamType(int dbType, string typeName)
 		{
-			if (StringHelper3.AreEqual(typeName, "String"))
+			if (TextHelper.AreEqual(typeName, "String"))
 			{
 				return 1;
 			}
 			
-			if (StringHelper3.AreEqual(typeName, "Integer"))
+			if (TextHelper.AreEqual(typeName, "Integer"))
 			{
 				return 2;
 			}
 			
-			if (StringHelper3.AreEqual(typeName, "Double"))
+			if (TextHelper.AreEqual(typeName, "Double"))
 			{
 				return 3;
 			}
 			
-			if (StringHelper3.AreEqual(typeName, "Blob"))
+			if (TextHelper.AreEqual(typeName, "Blob"))
 			{
 				return 7;
 			}

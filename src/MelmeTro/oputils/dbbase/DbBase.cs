@@ -74,7 +74,7 @@ namespace MelmeTro.oputils.dbbase
         public static String INPUT_DATABASE_SQLCE = "<input name=database source='sqlce_datafile' desc='The path to the Sqlce database file.' required='TRUE'/>";
         public static String INPUT_DATABASE_VISTADB = "<input name=database source='vistadb_datafile' desc='The path to the vistadb database file.' required='TRUE'/>";
         /// <summary>
-        /// Read back by GetInputQuery, which passes the value through StringHelper2.DecodePass
+        /// Read back by GetInputQuery, which passes the value through StringHelper.DecodePass
         /// before returning it.
         /// </summary>
         public static String INPUT_QUERY = "<input name=query desc='The SQL query string.' required=true/>";
@@ -688,9 +688,9 @@ namespace MelmeTro.oputils.dbbase
         /// </summary>
         protected internal String GetInputDatabase(RSBContext ctx)
         {
-            // Returns the database value passed through StringHelper2.DecodePass.
+            // Returns the database value passed through StringHelper.DecodePass.
             String channel = ctx.GetInput("database");
-            return StringHelper2.DecodePass(channel);
+            return StringHelper.DecodePass(channel);
         }
 
         /// <summary>
@@ -711,7 +711,7 @@ namespace MelmeTro.oputils.dbbase
             // The decoded driver value is what GetInputDatabaseToDburl compares with "" to decide
             // whether to choose a provider itself.
             String channel = ctx.GetInput("driver");
-            return StringHelper2.DecodePass(channel);
+            return StringHelper.DecodePass(channel);
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace MelmeTro.oputils.dbbase
         {
             // The conn input declared by GetCONNInfo, returned after DecodePass.
             String dburl = ctx.GetInput("conn");
-            return StringHelper2.DecodePass(dburl);
+            return StringHelper.DecodePass(dburl);
         }
 
         /// <summary>
@@ -791,7 +791,7 @@ namespace MelmeTro.oputils.dbbase
         {
             // The SQL text is passed through DecodePass before it is returned.
             String query = ctx.GetInput("query");
-            return StringHelper2.DecodePass(query);
+            return StringHelper.DecodePass(query);
         }
 
         /// <summary>
@@ -872,7 +872,7 @@ namespace MelmeTro.oputils.dbbase
         {
             // The stored-query name is passed through DecodePass before use.
             String queryName = ctx.GetInput("queryname");
-            return StringHelper2.DecodePass(queryName);
+            return StringHelper.DecodePass(queryName);
         }
 
         /// <summary>
@@ -892,7 +892,7 @@ namespace MelmeTro.oputils.dbbase
         {
             // The procedure name is passed through DecodePass before use.
             String feed = ctx.GetInput("sp");
-            return StringHelper2.DecodePass(feed);
+            return StringHelper.DecodePass(feed);
         }
 
         /// <summary>
@@ -1046,7 +1046,7 @@ namespace MelmeTro.oputils.dbbase
         {
             // The table name is passed through DecodePass before it is returned.
             String tableName = ctx.GetInput("table");
-            return StringHelper2.DecodePass(tableName);
+            return StringHelper.DecodePass(tableName);
         }
 
         /// <summary>
@@ -1386,7 +1386,7 @@ namespace MelmeTro.oputils.dbbase
                     {
                         // With trim set, both name and value pass through DecodePass, and the
                         // decoded name is then lower-cased.
-                        inparams.put(StringHelper2.DecodePass(paramName).ToLower(), StringHelper2.DecodePass(paramValue));
+                        inparams.put(StringHelper.DecodePass(paramName).ToLower(), StringHelper.DecodePass(paramValue));
                     }
                     else
                     {
@@ -1521,7 +1521,7 @@ namespace MelmeTro.oputils.dbbase
             }
             // Splits on commas, then trims each piece. For example, " a, b ,c" becomes "a", "b",
             // "c".
-            String[] arr = StringHelper3.split(s, ",");
+            String[] arr = TextHelper.split(s, ",");
             String[] sRet = new String[arr.Length];
             for (int i = 0; i < arr.Length; i++)
             {

@@ -500,14 +500,14 @@ namespace MelmeTro.oputils.dbbase
 						{
 							string name = dataReader.GetName(i);
 							// A column named fakeschema is output as schema. All other names go
-							// through StringHelper2.ToAttributeName.
+							// through StringHelper.ToAttributeName.
 							if (name.Equals("fakeschema"))
 							{
 								name = "schema";
 							}
 							else
 							{
-								name = StringHelper2.ToAttributeName(name);
+								name = StringHelper.ToAttributeName(name);
 							}
 							string value = dataReader.GetString(i);
 							context.SetOutput(name, value);
@@ -896,13 +896,13 @@ namespace MelmeTro.oputils.dbbase
 				// followed by DESC.
 				if ((text = sorts[i].Trim()).StartsWith("-"))
 				{
-					text = this._encoder.EncodeColumnName(StringHelper3.Substring(text, 1)) + " DESC";
+					text = this._encoder.EncodeColumnName(TextHelper.Substring(text, 1)) + " DESC";
 				}
 				else
 				{
 					if (text.StartsWith("+"))
 					{
-						text = this._encoder.EncodeColumnName(StringHelper3.Substring(text, 1));
+						text = this._encoder.EncodeColumnName(TextHelper.Substring(text, 1));
 					}
 					else
 					{
@@ -1010,41 +1010,41 @@ namespace MelmeTro.oputils.dbbase
 					{
 						try
 						{
-							// Each format is tried in turn, and the first StringHelper2.ParseExactDateTime call
-							// that does not throw gives the result. StringHelper2.ParseDateTime is the last
+							// Each format is tried in turn, and the first StringHelper.ParseExactDateTime call
+							// that does not throw gives the result. StringHelper.ParseDateTime is the last
 							// attempt. If every attempt throws, the caller gets the 'not a valid
 							// datetime format' error.
-							result = StringHelper2.ParseExactDateTime(text, "MM/dd/yyyy HH:mm:ss");
+							result = StringHelper.ParseExactDateTime(text, "MM/dd/yyyy HH:mm:ss");
 						}
 						catch (Exception)
 						{
 							try
 							{
-								result = StringHelper2.ParseExactDateTime(text, "MM/dd/yyyy");
+								result = StringHelper.ParseExactDateTime(text, "MM/dd/yyyy");
 							}
 							catch (Exception)
 							{
 								try
 								{
-									result = StringHelper2.ParseExactDateTime(text, "yyyy-MM-dd HH:mm:ss");
+									result = StringHelper.ParseExactDateTime(text, "yyyy-MM-dd HH:mm:ss");
 								}
 								catch (Exception)
 								{
 									try
 									{
-										result = StringHelper2.ParseExactDateTime(text, "yyyy-MM-dd");
+										result = StringHelper.ParseExactDateTime(text, "yyyy-MM-dd");
 									}
 									catch (Exception)
 									{
 										try
 										{
-											result = StringHelper2.ParseExactDateTime(text, "HH:mm:ss");
+											result = StringHelper.ParseExactDateTime(text, "HH:mm:ss");
 										}
 										catch (Exception)
 										{
 											try
 											{
-												result = StringHelper2.ParseDateTime(text);
+												result = StringHelper.ParseDateTime(text);
 											}
 											catch (Exception)
 											{
@@ -1070,7 +1070,7 @@ namespace MelmeTro.oputils.dbbase
 						{
 							try
 							{
-								result = StringHelper2.ParseExactDateTime(text, "HH:mm:ss");
+								result = StringHelper.ParseExactDateTime(text, "HH:mm:ss");
 							}
 							catch (Exception)
 							{
@@ -1411,7 +1411,7 @@ namespace MelmeTro.oputils.dbbase
 				string text = this._blobOutPath;
 				if (text.EndsWith("\\") || text.EndsWith("/"))
 				{
-					text = StringHelper3.Substring(text, 0, text.Length - 1);
+					text = TextHelper.Substring(text, 0, text.Length - 1);
 				}
 				text = text + "\\" + DbCrud.NewFileName();
 				FileHandle file = (FileHandle)fileService.OpenWrite(text, "w", true);
@@ -1468,11 +1468,11 @@ namespace MelmeTro.oputils.dbbase
 				if (text == null)
 				{
 					string text2 = this.FormatValue(value);
-					context.SetOutput(StringHelper2.ToAttributeName(names[i]), text2);
+					context.SetOutput(StringHelper.ToAttributeName(names[i]), text2);
 				}
 				else
 				{
-					context.SetOutput(this.GetPrefixDbBlob() + ":" + StringHelper2.ToAttributeName(names[i]), text);
+					context.SetOutput(this.GetPrefixDbBlob() + ":" + StringHelper.ToAttributeName(names[i]), text);
 				}
 			}
 			context.PushItem(title, description);
@@ -1489,7 +1489,7 @@ namespace MelmeTro.oputils.dbbase
 			{
 				if (value is DateTime)
 				{
-					result = StringHelper2.FormatDateTime((DateTime)value, "s");
+					result = StringHelper.FormatDateTime((DateTime)value, "s");
 				}
 				else
 				{

@@ -215,7 +215,7 @@ namespace MelmeTro.oputils.dbbase
 			}
 
 			// The empty-string test runs before the DateTime test. A date held as a string is
-			// rejected, not parsed. A DateTime is formatted by StringHelper2.FormatDateTime with
+			// rejected, not parsed. A DateTime is formatted by StringHelper.FormatDateTime with
 			// the caller's format.
 			if (value_.Equals(""))
 			{
@@ -224,7 +224,7 @@ namespace MelmeTro.oputils.dbbase
 
 			if (value_ is DateTime)
 			{
-				return StringHelper2.FormatDateTime((DateTime)value_, format);
+				return StringHelper.FormatDateTime((DateTime)value_, format);
 			}
 
 			throw new DataAccessException("The value of parameter '" + name_ + "' is not a valid datetime data.");

@@ -16,8 +16,8 @@ namespace MelmeTro
 
         protected void GetOtherData(RSBContext ctx, ECreditMemo memo)
         {
-            if (!StringHelper2.IsEmpty(ctx.GetInput("customername"))) memo.SetCustomerName(ctx.GetInput("customername"));
-            else if (!StringHelper2.IsEmpty(ctx.GetInput("customerid"))) memo.SetCustomerId(ctx.GetInput("customerid"));
+            if (!StringHelper.IsEmpty(ctx.GetInput("customername"))) memo.SetCustomerName(ctx.GetInput("customername"));
+            else if (!StringHelper.IsEmpty(ctx.GetInput("customerid"))) memo.SetCustomerId(ctx.GetInput("customerid"));
             memo.SetBillAddress(InputAddress(ctx, "billing", memo.GetBillAddress()));
             memo.SetShipAddress(InputAddress(ctx, "shipping", memo.GetShipAddress()));
             GetOtherData(ctx, (EQBObject)memo);

@@ -28,7 +28,7 @@ namespace MelmeTro
 
         protected void GetData(RSBContext ctx, EItem item)
         {
-            if (!StringHelper2.IsEmpty(ctx.GetInput("type"))) item.SetOperation("Item" + ctx.GetInput("type"));
+            if (!StringHelper.IsEmpty(ctx.GetInput("type"))) item.SetOperation("Item" + ctx.GetInput("type"));
             String[,] fields = Fields(item);
             for (int i = 0; i < fields.GetLength(0); i++) item.Set(fields[i, 1], ctx.GetInput(fields[i, 0]));
         }

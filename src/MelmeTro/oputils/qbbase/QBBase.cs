@@ -62,7 +62,7 @@ namespace MelmeTro
         protected void LogRequest(RSBContext ctx, EQBObject obj)
         {
             String logFile = ctx.GetInput("logfile");
-            if (!StringHelper2.IsEmpty(logFile)) File.AppendAllText(ctx.MapPath(logFile), obj.GetRequestXml() + Environment.NewLine);
+            if (!StringHelper.IsEmpty(logFile)) File.AppendAllText(ctx.MapPath(logFile), obj.GetRequestXml() + Environment.NewLine);
         }
 
         /// <summary>Appends the search's query request XML to the logfile input's file, when one is given.</summary>
@@ -78,13 +78,13 @@ namespace MelmeTro
         {
             String match = (ctx.GetInput("referencenumbermatchtype") ?? "CONTAINS").Trim().ToUpperInvariant();
             if (match == "EXACT") Filter(search, "RefNumber", refNumber);
-            else if (!StringHelper2.IsEmpty(refNumber))
+            else if (!StringHelper.IsEmpty(refNumber))
             {
                 search.Set("RefNumberFilter/MatchCriterion", match == "STARTSWITH" ? "StartsWith" : match == "ENDSWITH" ? "EndsWith" : "Contains");
                 search.Set("RefNumberFilter/RefNumber", refNumber);
             }
-            Filter(search, StringHelper2.IsEmpty(entityId) ? "EntityFilter/FullName" : "EntityFilter/ListID", StringHelper2.IsEmpty(entityId) ? entityName : entityId);
-            Filter(search, StringHelper2.IsEmpty(accountId) ? "AccountFilter/FullName" : "AccountFilter/ListID", StringHelper2.IsEmpty(accountId) ? accountName : accountId);
+            Filter(search, StringHelper.IsEmpty(entityId) ? "EntityFilter/FullName" : "EntityFilter/ListID", StringHelper.IsEmpty(entityId) ? entityName : entityId);
+            Filter(search, StringHelper.IsEmpty(accountId) ? "AccountFilter/FullName" : "AccountFilter/ListID", StringHelper.IsEmpty(accountId) ? accountName : accountId);
             Filter(search, "TxnDateRangeFilter/FromTxnDate", startDate);
             Filter(search, "TxnDateRangeFilter/ToTxnDate", endDate);
             Filter(search, "ModifiedDateRangeFilter/FromModifiedDate", startModified);
@@ -92,12 +92,12 @@ namespace MelmeTro
             Filter(search, "MaxReturned", maxResults);
         }
 
-        private static void Filter(EObjSearch search, String field, String value) { if (!StringHelper2.IsEmpty(value)) search.Set(field, value); }
+        private static void Filter(EObjSearch search, String field, String value) { if (!StringHelper.IsEmpty(value)) search.Set(field, value); }
 
         protected void WriteToFile(RSBContext ctx, String xml)
         {
             String fileName = ctx.GetInput("filename");
-            if (StringHelper2.IsEmpty(fileName)) throw new DataAccessException("A filename is required when writetofile is true.");
+            if (StringHelper.IsEmpty(fileName)) throw new DataAccessException("A filename is required when writetofile is true.");
             File.WriteAllText(ctx.MapPath(fileName), xml);
         }
 
@@ -111,21 +111,21 @@ namespace MelmeTro
         /// <summary>Throws when a version is given and it is below the least one the operation needs.</summary>
         protected void EnsureQbXmlVer(String version, double least)
         {
-            if (!StringHelper2.IsEmpty(version) && ToDouble(version) < least)
+            if (!StringHelper.IsEmpty(version) && ToDouble(version) < least)
                 throw new DataAccessException("This operation requires QBXML version " + least.ToString("0.0", CultureInfo.InvariantCulture) + " or higher.");
         }
 
-        protected double ToDouble(String value) { return StringHelper2.ParseDouble(value, 0); }
+        protected double ToDouble(String value) { return StringHelper.ParseDouble(value, 0); }
 
         /// <summary>A date in QBXML form (yyyy-MM-dd), or null when none is given.</summary>
         protected String NormalizeDate(String date)
         {
-            return StringHelper2.IsEmpty(date) ? null : StringHelper2.FormatDateTime(StringHelper2.ParseDateTime(date), "yyyy-MM-dd");
+            return StringHelper.IsEmpty(date) ? null : StringHelper.FormatDateTime(StringHelper.ParseDateTime(date), "yyyy-MM-dd");
         }
 
         protected String NormalizeDateTime(RSBContext ctx, String date)
         {
-            return StringHelper2.IsEmpty(date) ? null : StringHelper2.FormatDateTime(StringHelper2.ParseDateTime(date), "yyyy-MM-ddTHH:mm:ss");
+            return StringHelper.IsEmpty(date) ? null : StringHelper.FormatDateTime(StringHelper.ParseDateTime(date), "yyyy-MM-ddTHH:mm:ss");
         }
 
         /// <summary>Adds one line per value of the first input in the table, taking the others at the same index.</summary>

@@ -5,7 +5,7 @@ namespace DataAccess
 {
     using System;
 
-    public static class StringHelper3
+    public static class TextHelper
     {
         /// <summary>The text from start up to, not including, end.</summary>
         public static String Substring(String text, int start, int end) { return text.Substring(start, end - start); }
@@ -23,6 +23,6 @@ namespace DataAccess
     /// <summary>Matches provider and other names ignoring case.</summary>
     public static class TextMatcher
     {
-        public static bool EqualsIgnoreCase(String a, String b) { return StringHelper3.EqualsIgnoreCase(a, b); }
+        public static bool EqualsIgnoreCase(String a, String b) { return TextHelper.EqualsIgnoreCase(a, b); }
     }
 }

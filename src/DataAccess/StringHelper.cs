@@ -9,7 +9,7 @@ namespace DataAccess
     using System.Globalization;
     using System.IO;
 
-    public static class StringHelper2
+    public static class StringHelper
     {
         /// <summary>Line separator used in messages.</summary>
         public static readonly String NewLine = Environment.NewLine;
