@@ -211,9 +211,8 @@ namespace DataAccess
                 request.action = action;
                 request.behavior = 0;
                 QueryPlan table = null;
-                // action picks how the query is parsed: 1 uses QueryPlan.U only when both engine
-                // checks pass and QueryPlan.K otherwise, while 4 sets command type 4 and always
-                // uses U.
+                // action picks how the query is parsed: 1 checks the engine first, and 4 sets
+                // command type 4; each branch parses with QueryPlan.Parse.
                 if (action == 1)
                 {
                     if (request.session.IsOpen() && request.session.TablesLoaded())

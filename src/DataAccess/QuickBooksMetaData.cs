@@ -21,7 +21,7 @@ namespace DataAccess
         /// </summary>
         private LookupMap<string, ItemList<ColumnInfo>> tables = new LookupMap<string, ItemList<ColumnInfo>>();
         /// <summary>
-        /// Maps the lowercased value of each kept query.L entry to its lowercased key.
+        /// Maps the lowercased value of each kept query.AliasMap entry to its lowercased key.
         /// </summary>
         private LookupMap<string, string> aliases = new LookupMap<string, string>();
         /// <summary>
