@@ -156,7 +156,7 @@ namespace DataAccess
 
 	internal sealed class SqliteDbCrud :DbCrud
 	{
-		public SqliteDbCrud( int driverVersion ) : base ( driverVersion ){
+		public SqliteDbCrud( int dbType ) : base ( dbType ){
 			_paramToken = "@";
 		}
 		

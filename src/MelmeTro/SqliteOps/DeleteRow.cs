@@ -48,15 +48,15 @@ namespace MelmeTro.SqliteOps
 			
 			// Connect
 			
-			DbCrud crud = new SqliteDbCrud(4);
-			// The crud is fully configured before SetRec and Delete run. The 4 passed to
+			DbCrud crud = new SqliteDbCrud(DbConst.DB_SQLITE);
+			// The crud is fully configured before SetRec and Delete run. The DB_SQLITE passed to
 			// GetInputRecType is the same value given to the SqliteDbCrud constructor.
 			crud.SetConnectionInfo(GetInputDriver(ctx), dburl, GetInputUser(ctx), GetInputPassword(ctx));
 			crud.SetTimeOut(GetInputTimeOut(ctx));
 			crud.SetMap(GetInputMap(ctx));
 
 			// set the record
-			crud.SetRec(GetInputRec(ctx), GetInputRecType(4, ctx));
+			crud.SetRec(GetInputRec(ctx), GetInputRecType(DbConst.DB_SQLITE, ctx));
 			
 			// delete
 			crud.Delete(ctx, GetInputTable(ctx));

@@ -55,7 +55,7 @@ namespace MelmeTro.SqliteOps
 			// FireItem inserts nothing.
 			colsU_ = GetInputRec(ctx);
 			
-			crud_ = new SqliteDbCrud(4);
+			crud_ = new SqliteDbCrud(DbConst.DB_SQLITE);
 			
 			crud_.SetConnectionInfo(GetInputDriver(ctx), dburl, GetInputUser(ctx), GetInputPassword(ctx));
 			// Both flags are set to false before the feed runs, because FireItem reuses this one

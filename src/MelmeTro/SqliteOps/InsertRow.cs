@@ -51,15 +51,15 @@ namespace MelmeTro.SqliteOps
 			
 
 			// Connect
-			DbCrud crud = new SqliteDbCrud(4);
-			// Same setup order as DeleteRow. The 4 given to GetInputRecType matches the
+			DbCrud crud = new SqliteDbCrud(DbConst.DB_SQLITE);
+			// Same setup order as DeleteRow. The DB_SQLITE given to GetInputRecType matches the
 			// SqliteDbCrud constructor argument.
 			crud.SetConnectionInfo(GetInputDriver(ctx), dburl, GetInputUser(ctx), GetInputPassword(ctx));
 			crud.SetTimeOut(GetInputTimeOut(ctx));
 			crud.SetMap(GetInputMap(ctx));
 
 			// set the record
-			crud.SetRec(GetInputRec(ctx), GetInputRecType(4, ctx));
+			crud.SetRec(GetInputRec(ctx), GetInputRecType(DbConst.DB_SQLITE, ctx));
 
 			// insert
 			crud.Insert(ctx, GetInputTable(ctx));

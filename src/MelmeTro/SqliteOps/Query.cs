@@ -42,7 +42,7 @@ namespace MelmeTro.SqliteOps
 			string  DBUrl = GetSqliteDbUrl( ctx );
 			
 			// Query with the sqlite driver
-			DbCrud op = new SqliteDbCrud( 4 );
+			DbCrud op = new SqliteDbCrud(DbConst.DB_SQLITE);
 			
 			op.SetConnectionInfo( GetInputDriver( ctx), DBUrl, GetInputUser( ctx ), GetInputPassword( ctx ) );
 			op.SetTimeOut( GetInputTimeOut (ctx ) );
