@@ -240,9 +240,7 @@ namespace DataAccess {
              ; (index < parameters.Size()); 
             ) {
                 ParameterValue parameter = parameters.Get(index);
-                bool flag = ((parameter.Name != null) 
-                            && (parameter.Value != null));
-                if (flag) {
+                if ((parameter.Name != null) && (parameter.Value != null)) {
                     record.Put(parameter.Name, StringHelper.ToText(parameter.Value));
                 }
                 index++;
@@ -291,9 +289,7 @@ namespace DataAccess {
         private void AddEqualityConditions(DataRecord record, Expression expression, ItemList<ParameterValue> parameters, ItemList<RSBItem> columns) {
             if ((expression is Comparison)) {
                 Comparison comparison = ((Comparison)(expression));
-                bool flag = (comparison.Operator.Equals("=") 
-                            && ((object)(comparison.Right) != (object)ConstantValue.Null));
-                if (flag) {
+                if (comparison.Operator.Equals("=") && ((object)(comparison.Right) != (object)ConstantValue.Null)) {
                     this.AddValue(record, comparison.Left.Text, comparison.Right, parameters, columns);
                 }
             }
@@ -319,8 +315,7 @@ namespace DataAccess {
                 }
             }
             this.FindKeyComparison(expression, keys, found);
-            bool flag = (found.Size() == 0);
-            if (flag) {
+            if (found.Size() == 0) {
                 throw new RSBException("", "The Primary Key must be specified to make changes.");
             }
             this.AddComparisons(record, found, parameters, columns);
@@ -349,8 +344,7 @@ namespace DataAccess {
                 return null;
             }
             Comparison match = this.FindKeyComparison(compound.Right, keys, found);
-            bool flag = (match != null);
-            if (flag) {
+            if (match != null) {
                 return match;
             }
             return this.FindKeyComparison(compound.Left, keys, found);
@@ -389,8 +383,7 @@ namespace DataAccess {
             else {
                 // Literal values of the Null kind are skipped; other literals are normalized
                 // against the column's declared type before being stored.
-                bool flag = value.Kind != ValueKind.Null;
-                if (flag) {
+                if (value.Kind != ValueKind.Null) {
                     // The normalized text is written back into the expression object, so the plan
                     // keeps the changed text after this call.
                     value.Text = this.NormalizeNumber(columns, column, value.Text);
@@ -438,8 +431,7 @@ namespace DataAccess {
             try {
                 foreach (RSBItem item in columns) {
                     string name = item.GetAttr(ColumnHelper.ColumnName);
-                    bool flag = TextHelper.EqualsIgnoreCase(column, name);
-                    if (flag) {
+                    if (TextHelper.EqualsIgnoreCase(column, name)) {
                         return item.GetAttr(attribute);
                     }
                 }
@@ -458,8 +450,7 @@ namespace DataAccess {
             string key = this.StripSuffix(column);
             if (record.ContainsKey(key)) {
                 object existing = record.Get(key);
-                bool flag = (existing is ItemList<string>);
-                if (flag) {
+                if (existing is ItemList<string>) {
                     ((ItemList<string>)(existing)).Add(value);
                 }
                 else {
@@ -481,8 +472,7 @@ namespace DataAccess {
         /// returned as given.
         /// </summary>
         private string StripSuffix(string name) {
-            bool flag = name.Contains("#");
-            if (flag) {
+            if (name.Contains("#")) {
                 return TextHelper.Substring(name, 0, name.IndexOf('#'));
             }
             return name;
@@ -595,8 +585,7 @@ namespace DataAccess {
         }
         
         private string GetTableName() {
-            bool flag = (this.commandType == 1);
-            if (flag) {
+            if (this.commandType == 1) {
                 return this.query.Clauses.TableName;
             }
             else {
