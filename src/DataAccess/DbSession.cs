@@ -321,7 +321,7 @@ namespace DataAccess {
             }
         }
         public QuoteStyle GetConnectionKind() {
-            if (TextMatcher.EqualsIgnoreCase(SqlServerProvider.ProviderInvariantName, providerName)) {
+            if (TextHelper.EqualsIgnoreCase(SqlServerProvider.ProviderInvariantName, providerName)) {
                 return QuoteStyle.DoubleQuoting;
             }
             return QuoteStyle.Brackets;

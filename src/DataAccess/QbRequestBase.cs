@@ -143,12 +143,12 @@ namespace DataAccess
 			if (cname.EndsWith("Name"))
 			{
 				fieldType = FieldKindName;
-				i = this.FindFieldIndex(StringUtil.Substring(cname, 0, cname.Length - 4));
+				i = this.FindFieldIndex(TextHelper.Substring(cname, 0, cname.Length - 4));
 			}
 			else if (cname.EndsWith("Id"))
 			{
 				fieldType = FieldKindId;
-				i = this.FindFieldIndex(StringUtil.Substring(cname, 0, cname.Length - 2));
+				i = this.FindFieldIndex(TextHelper.Substring(cname, 0, cname.Length - 2));
 			}
 			return new FieldLookup(i, fieldType);
 		}
@@ -466,8 +466,8 @@ namespace DataAccess
 			}
 			if (num2 != -1 && num4 != -1)
 			{
-				string obj = QbXmlDocument.DecodeEntities(StringUtil.Substring(qb_qbxml, num + 13, num2));
-				string text = QbXmlDocument.DecodeEntities(StringUtil.Substring(qb_qbxml, num3 + 14, num4));
+				string obj = QbXmlDocument.DecodeEntities(TextHelper.Substring(qb_qbxml, num + 13, num2));
+				string text = QbXmlDocument.DecodeEntities(TextHelper.Substring(qb_qbxml, num3 + 14, num4));
 				this.DataExtNames.Add(obj);
 				this.DataExtValues.Add(text);
 				return;
@@ -772,16 +772,16 @@ namespace DataAccess
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
 				}
-				text = StringUtil.Substring(text2, 0, num2);
-				val = StringUtil.Substring(text2, num2 + 1);
+				text = TextHelper.Substring(text2, 0, num2);
+				val = TextHelper.Substring(text2, num2 + 1);
 				if (val.EndsWith("Name"))
 				{
-					val = StringUtil.Substring(val, 0, val.Length - 4);
+					val = TextHelper.Substring(val, 0, val.Length - 4);
 					text3 = "<FullName>" + text3 + "</FullName>";
 				}
 				else if (val.EndsWith("Id"))
 				{
-					val = StringUtil.Substring(val, 0, val.Length - 2);
+					val = TextHelper.Substring(val, 0, val.Length - 2);
 					text3 = "<ListID>" + text3 + "</ListID>";
 				}
 			}
@@ -811,17 +811,17 @@ namespace DataAccess
 				{
 					throw new QbException(112, "Incorrect special field syntax.");
 				}
-				string text3 = StringUtil.Substring(text, 0, num2);
-				text = StringUtil.Substring(text, num2 + 1);
+				string text3 = TextHelper.Substring(text, 0, num2);
+				text = TextHelper.Substring(text, num2 + 1);
 				string text4 = "";
 				if (text.EndsWith("Name"))
 				{
-					text = StringUtil.Substring(text, 0, text.Length - 4);
+					text = TextHelper.Substring(text, 0, text.Length - 4);
 					text4 = "Name";
 				}
 				else if (text.EndsWith("Id") && !text.Equals("TransactionId") && !text.Equals("LineId"))
 				{
-					text = StringUtil.Substring(text, 0, text.Length - 2);
+					text = TextHelper.Substring(text, 0, text.Length - 2);
 					text4 = "Id";
 				}
 				string val = this.ThrowFieldNotExist(text3, text, num);
@@ -1079,7 +1079,7 @@ namespace DataAccess
 			{
 				// Offset 7 skips "import-". The value comes from the last ParseAcctSyncImport, and
 				// an unknown name gives 401.
-				string text = StringUtil.Substring(input.GetName(), 7);
+				string text = TextHelper.Substring(input.GetName(), 7);
 				int num;
 				for (num = 0; num < this.importTagNames.Size(); num++)
 				{
@@ -1127,7 +1127,7 @@ namespace DataAccess
 			{
 				if (!input.IsRead())
 				{
-					string val = StringUtil.Substring(input.GetName(), 12).Trim();
+					string val = TextHelper.Substring(input.GetName(), 12).Trim();
 					this.appendAfterNames.Add(val);
 					this.appendAfterValues.Add(input.GetValue());
 				}
@@ -1139,7 +1139,7 @@ namespace DataAccess
 				// before the field lookup.
 				if (input.GetName().StartsWith("ro-"))
 				{
-					name = StringUtil.Substring(input.GetName(), 3);
+					name = TextHelper.Substring(input.GetName(), 3);
 					checkReadOnly = false;
 				}
 				else

@@ -162,8 +162,5 @@ namespace DataAccess {
     public static bool EqualsIgnoreCase(string a, string b) {
       return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     }
-    /// <summary>The text from start up to, not including, end.</summary>
-    public static string Substring(string text, int start, int end) { return TextHelper.Substring(text, start, end); }
-    public static string Substring(string text, int start) { return TextHelper.Substring(text, start); }
   }
 }

@@ -19,10 +19,4 @@ namespace DataAccess
         /// <summary>The pieces of the text between the separators.</summary>
         public static String[] split(String text, String separator) { return text.Split(new[] { separator }, StringSplitOptions.None); }
     }
-
-    /// <summary>Matches provider and other names ignoring case.</summary>
-    public static class TextMatcher
-    {
-        public static bool EqualsIgnoreCase(String a, String b) { return TextHelper.EqualsIgnoreCase(a, b); }
-    }
 }
